@@ -1,0 +1,9 @@
+using TrustYourDoctor.Runtime.InputSystem;
+
+/// <summary>
+/// Input profile for scenes booted through DepLoader.
+/// </summary>
+public class DevInputProfile : GameStateInputProfile
+{
+    public override bool KeepCached => false;
+}

@@ -1,0 +1,12 @@
+namespace Evdevel.UI.Animator
+{
+	/// <summary>
+	/// Single, ping-pong or looping playback.
+	/// </summary>
+	public enum AnimationType
+	{
+		Single,
+		PingPong,
+		Loop
+	}
+}

@@ -1,0 +1,14 @@
+using System;
+using GameAnalyticsSDK;
+using GameAnalyticsSDK.Setup;
+using UnityEngine;
+
+public class GAAequusIntegration
+{
+    /// <summary>
+    /// Callback is never called.
+    /// </summary>
+    public static void ListenForImpressions(Action<string, string> callback)
+    {
+    }
+}

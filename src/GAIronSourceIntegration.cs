@@ -1,0 +1,14 @@
+using System;
+using GameAnalyticsSDK;
+using GameAnalyticsSDK.Setup;
+using UnityEngine;
+
+public class GAIronSourceIntegration
+{
+    /// <summary>
+    /// Callback is never called.
+    /// </summary>
+    public static void ListenForImpressions(Action<string> callback)
+    {
+    }
+}

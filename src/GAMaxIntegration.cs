@@ -1,0 +1,15 @@
+using System;
+using GameAnalyticsSDK;
+using GameAnalyticsSDK.Setup;
+using UnityEngine;
+
+public class GAMaxIntegration
+{
+    /// <summary>
+    /// Callback is never called.
+    /// </summary>
+    public static void ListenForImpressions(Action<string> callback)
+    {
+        
+    }
+}

@@ -1,0 +1,17 @@
+namespace GameAnalyticsSDK
+{
+    /// <summary>
+    /// Ad types reported to GameAnalytics.
+    /// </summary>
+    public enum GAAdType
+    {
+        Undefined,
+        Video,
+        RewardedVideo,
+        Playable,
+        Interstitial,
+        OfferWall,
+        Banner,
+        AppOpen
+    }
+}

@@ -1,0 +1,12 @@
+namespace GameAnalyticsSDK
+{
+    /// <summary>
+    /// Whether a resource flow is a source or a sink.
+    /// </summary>
+    public enum GAResourceFlowType
+    {
+        Undefined,
+        Source,
+        Sink
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Anything with a settable int id.
+/// </summary>
+public interface IGetId
+{
+    public int Id { get; set; }
+}

@@ -1,0 +1,13 @@
+namespace MiteZa.Core.UI
+{
+    /// <summary>
+    /// The side a tooltip appears on.
+    /// </summary>
+    public enum ShowTooltipSide
+    {
+        Up,
+        Right,
+        Down,
+        Left
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace MiteZa.Core.UI
+{
+    /// <summary>
+    /// A serializable tooltip key.
+    /// </summary>
+    [Serializable]
+    public struct TooltipInfo
+    {
+        public string key;
+    }
+}

@@ -1,0 +1,10 @@
+namespace MiteZa.Spark.Interfaces
+{
+	/// <summary>
+	/// Returns a copy typed as T.
+	/// </summary>
+	public interface IClone<T>
+	{
+		T Clone();
+	}
+}

@@ -1,0 +1,19 @@
+using System.Collections.Generic;
+using MiteZa.Extensions;
+using MiteZa.GameModules;
+using MiteZa.Runtime;
+using MiteZa.Runtime.Generation;
+using MiteZa.TrustYourDoctor.Core.TreatmentGame;
+using UnityEngine;
+
+namespace MiteZa.TrustYourDoctor.Core.TreatmentGame
+{
+    /// <summary>
+    /// Per-game-mode asset listing symptom generation sets by difficulty.
+    /// </summary>
+    [CreateAssetMenu(fileName = "New GenerationParameters", menuName = "TrustYourDoctor/Treatment/Generation/Generation parameters")]
+    public class GenerationParameters : ScriptableObject
+    {
+        public List<SymptomsGeneration> symptomsGenerations = new();
+    }
+}

@@ -1,0 +1,11 @@
+namespace MiteZa.TrustYourDoctor.Core.TreatmentGame
+{
+	/// <summary>
+	/// The health type an illness affects.
+	/// </summary>
+	public enum IllnessHealthType
+	{
+		Vital,
+		Digestive,
+	}
+}

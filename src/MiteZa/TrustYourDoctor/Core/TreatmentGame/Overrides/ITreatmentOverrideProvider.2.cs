@@ -1,0 +1,10 @@
+namespace MiteZa.TrustYourDoctor.Core.TreatmentGame.Overrides
+{
+    /// <summary>
+    /// Creates a treatment override.
+    /// </summary>
+    public interface ITreatmentOverrideProvider
+    {
+        ITreatmentOverride GenerateTreatmentOverride();
+    }
+}

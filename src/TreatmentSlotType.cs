@@ -1,0 +1,9 @@
+/// <summary>
+/// Which treatment slot to use.
+/// </summary>
+public enum TreatmentSlotType
+{
+    First,
+    Last,
+    Any
+}

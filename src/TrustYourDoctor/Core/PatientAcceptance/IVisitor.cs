@@ -1,0 +1,14 @@
+using Cysharp.Threading.Tasks;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.Rendering;
+
+namespace TrustYourDoctor.Core.PatientAcceptance {
+    /// <summary>
+    /// Arrive and Leave are synchronous and return nothing.
+    /// </summary>
+    public interface IVisitor {
+        public void Arrive();
+        public void Leave();
+    }
+}

@@ -1,0 +1,28 @@
+using TrustYourDoctor.Core.GameStates;
+using TrustYourDoctor.Core.Mods;
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace TrustYourDoctor.Runtime.Mods
+{
+    /// <summary>
+    /// Registers the "CheatsActive" identifier. Applying it changes nothing here.
+    /// </summary>
+    public class CheatsMod : IModApplier
+    {
+        public Type ApplicableState => typeof(GameplayState);
+
+        public string ModIdentifier => "CheatsActive";
+
+        public void Apply(List<string> args)
+        {
+        }
+
+        [RuntimeInitializeOnLoadMethod]
+        private static void Register()
+        {
+            ModsContainer.Register(new CheatsMod());
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace TrustYourDoctor.Runtime.Pet {
+    /// <summary>
+    /// Outside is 0, so an unset pet is Outside.
+    /// </summary>
+    public enum PetState {
+        Outside,
+        Inside,
+        Dead
+    }
+}

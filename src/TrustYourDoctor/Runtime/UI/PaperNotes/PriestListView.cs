@@ -1,0 +1,18 @@
+using MiteZa.Core.Localization;
+using MiteZa.GameModules;
+using MiteZa.TrustYourDoctor.Core.TreatmentGame;
+using Testing.GlobalTests.Priest;
+using TrustYourDoctor.Core.ListGiver;
+using TrustYourDoctor.Core.Symptoms;
+using UnityEngine;
+
+namespace TrustYourDoctor.Runtime.UI.PaperNotes
+{
+    /// <summary>
+    /// List view bound to the priest module. All of its behaviour comes from ListViewBase.
+    /// </summary>
+    public class PriestListView : ListViewBase<PriestGameModule>
+    {
+       
+    }
+}
