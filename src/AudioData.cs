@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using MiteZa.Extensions;
 using FMOD.Studio;
 using FMODUnity;
+using GUID = FMOD.GUID;
 using UnityEngine;
 
 public class AudioData
@@ -126,7 +127,7 @@ public class AudioData
                     isPaused = paused;
           }
 
-          public bool Stop(bool immediate){
+          public bool Stop(bool immediate = false){
                     // Stopping always clears the pause flag, even when the sound was already
                     // stopped.
                     isPaused = false;

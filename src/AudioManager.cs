@@ -6,6 +6,7 @@ using MiteZa.Extensions;
 using MiteZa.GameModules;
 using FMOD.Studio;
 using FMODUnity;
+using GUID = FMOD.GUID;
 using TrustYourDoctor.Core.GameStates;
 using TrustYourDoctor.Runtime.EventsBus;
 using UnityEngine;
@@ -137,7 +138,13 @@ public class AudioManager : MonoBehaviour{
           }
 
           public EventInstance? PlayOneShot(EventReference reference, Vector3 position = default){
-                    return RuntimeManager.PlayOneShot(reference, position);
+                    // Played and released like a one-shot, but handed back so the caller can stop
+                    // it early.
+                    EventInstance instance = RuntimeManager.CreateInstance(reference);
+                    instance.set3DAttributes(RuntimeUtils.To3DAttributes(position));
+                    instance.start();
+                    instance.release();
+                    return instance;
           }
 
           public void SetAmbientMusic(EventReference eventRef, bool instant = false){

@@ -6,6 +6,7 @@ using MiteZa.Extensions;
 using MiteZa.GameModules;
 using FMOD.Studio;
 using FMODUnity;
+using GUID = FMOD.GUID;
 using JetBrains.Annotations;
 using TrustYourDoctor.Core.DayTime;
 using TrustYourDoctor.Core.GameStates;

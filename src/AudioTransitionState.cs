@@ -1,7 +1,5 @@
-using MiteZa.Audio;
 using MiteZa.GameModules;
 using MiteZa.SaveSystem;
-using TrustYourDoctor.Core.GameController;
 
 /// <summary>
 /// Byte-sized audio transition states with fixed values.

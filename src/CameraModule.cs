@@ -239,7 +239,7 @@ public class CameraModule : GameModule
     /// Moves the camera to the closest focus point of given type.
     /// </summary>
     /// <param name="argFocusPoint"></param>
-    public void FocusCamera(FixedCamera.FocusPointsType argFocusPoint, Action argCameraReached = null)
+    public void FocusCamera(FixedCamera.FocusPointsType argFocusPoint = FixedCamera.FocusPointsType.Default, Action argCameraReached = null)
     {
         // Picks the first registered match in registration order, not the nearest; First throws
         // when no point of this type is registered.

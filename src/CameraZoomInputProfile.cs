@@ -1,6 +1,6 @@
 using MiteZa.Extensions;
 using TrustYourDoctor.Core.InputSystem;
-using TrustYourDoctor.Core.InputSystem.DGRaycaster;
+using static TrustYourDoctor.Core.InputSystem.DGRaycaster;
 using TrustYourDoctor.Runtime.EventsBus;
 using UnityEngine;
 using UnityEngine.InputSystem;

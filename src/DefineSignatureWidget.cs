@@ -2,7 +2,7 @@ using System;
 using MiteZa.Core.Localization;
 using MiteZa.Core.UI;
 using MiteZa.GameModules;
-using MiteZa.SaveSystem.SaveUtils;
+using static MiteZa.SaveSystem.SaveUtils;
 using TrustYourDoctor.MainMenu;
 using TrustYourDoctor.Runtime.EventsBus;
 using TrustYourDoctor.Runtime.SaveMap;

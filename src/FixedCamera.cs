@@ -1,5 +1,4 @@
 using System.Collections;
-using Core;
 using Evdevel.Extensions;
 using TrustYourDoctor.Runtime.InterationSystem;
 using UnityEngine;

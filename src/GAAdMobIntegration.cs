@@ -1,5 +1,4 @@
 using GameAnalyticsSDK;
-using GameAnalyticsSDK.Setup;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using GameAnalyticsSDK;
-using GameAnalyticsSDK.Setup;
 using UnityEngine;
 
 public class GAFyberIntegration

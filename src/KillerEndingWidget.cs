@@ -1,11 +1,8 @@
 using MiteZa.Core.UI;
 using MiteZa.GameModules;
 using FMODUnity;
-using Evdevel.Timeline;
 using UnityEngine;
 using UnityEngine.Playables;
-
-using AudioManager = Core.Sound.AudioManager;
 
 public class KillerEndingWidget : Widget
 {

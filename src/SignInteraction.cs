@@ -1,4 +1,3 @@
-using TrustYourDoctor.Core.InputSystem.InputReceivers;
 using TrustYourDoctor.Runtime.MedicineCard;
 using TrustYourDoctor.Runtime.UI;
 using UnityEngine;

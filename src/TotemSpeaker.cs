@@ -4,7 +4,6 @@ using TrustYourDoctor.Core.Dialogues;
 using TrustYourDoctor.CreaturesSystem;
 using TrustYourDoctor.Core.Utilities;
 using MiteZa.Extensions;
-using TrustYourDoctor.Core.Localization;
 using TrustYourDoctor.Core.Settings;
 using UnityEngine;
 using MiteZa.Core;

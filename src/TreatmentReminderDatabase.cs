@@ -1,3 +1,4 @@
+using TrustYourDoctor.Runtime.Dialogue;
 using UnityEngine;
 using UnityEngine.Serialization;
 

@@ -1,3 +1,4 @@
+using TrustYourDoctor.Runtime.Dialogue;
 using UnityEngine;
 
 [CreateAssetMenu(menuName = "TrustYourDoctor/Data/Dialogue/TreatmentResponsesDatabase", fileName = "TreatmentResponsesDatabase")]

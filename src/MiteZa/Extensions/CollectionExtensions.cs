@@ -557,6 +557,16 @@ namespace MiteZa.Extensions
          /// </summary>
          public static void Debug<T>(this IEnumerable<T> list, Func<T, string> ToString) => UnityEngine.Debug.Log(list.Aggregate("", (sum, t) => sum + ToString(t)));
 
+         /// <summary>
+         /// Logs a value and hands it on unchanged, so it can be dropped into an expression. Limited
+         /// to values, so collections still go to the item-listing overloads above.
+         /// </summary>
+         public static T Debug<T>(this T value) where T : struct
+         {
+             UnityEngine.Debug.Log(value);
+             return value;
+         }
+
          public static void ForEach<T>(this IEnumerable<T> ie, Action<T> action)
          {
              foreach (var i in ie)
@@ -598,6 +608,113 @@ namespace MiteZa.Extensions
              {
                  source.Push(value);
              }
+         }
+
+         /// <summary>
+         /// True for null and for a collection without items.
+         /// </summary>
+         public static bool IsNullOrEmpty<T>(this IEnumerable<T> source)
+         {
+             switch (source)
+             {
+                 case null:
+                     return true;
+                 case ICollection<T> collection:
+                     return collection.Count == 0;
+                 case IReadOnlyCollection<T> readOnlyCollection:
+                     return readOnlyCollection.Count == 0;
+                 default:
+                     return !source.Any();
+             }
+         }
+
+         /// <summary>
+         /// A uniformly random item. An empty source throws, like an out-of-range index.
+         /// </summary>
+         public static T RandomElement<T>(this IEnumerable<T> source)
+         {
+             var list = source as IList<T> ?? source.ToList();
+             if (list.Count == 0)
+                 throw new InvalidOperationException("RandomElement on an empty collection");
+
+             return list[UnityEngine.Random.Range(0, list.Count)];
+         }
+
+         /// <summary>
+         /// Like RandomElement, but an empty or null source gives default instead of throwing.
+         /// </summary>
+         public static T GetRandom<T>(this IEnumerable<T> source)
+         {
+             if (source == null)
+                 return default;
+
+             var list = source as IList<T> ?? source.ToList();
+             return list.Count == 0 ? default : list[UnityEngine.Random.Range(0, list.Count)];
+         }
+
+         /// <summary>
+         /// Tests the items in a random order and returns the first that matches, or default when
+         /// none does. The predicate is not called again after the match, so state it captures
+         /// belongs to the returned item.
+         /// </summary>
+         public static T RandomFirstOrDefault<T>(this IEnumerable<T> source, Func<T, bool> predicate)
+         {
+             foreach (var item in (source as IList<T> ?? source.ToList()).Shuffle())
+             {
+                 if (predicate(item))
+                     return item;
+             }
+
+             return default;
+         }
+
+         public static int RandomIndex<T>(this ICollection<T> source) => UnityEngine.Random.Range(0, source.Count);
+
+         /// <summary>
+         /// The last item; an empty list throws.
+         /// </summary>
+         public static T LastOf<T>(this IList<T> source) => source[source.Count - 1];
+
+         public static bool IndexInRange<T>(this IList<T> source, int index) => index >= 0 && index < source.Count;
+
+         /// <summary>
+         /// Fisher–Yates shuffle of the list itself, unlike Shuffle, which returns a copy.
+         /// </summary>
+         public static void ShuffleInPlace<T>(this IList<T> source)
+         {
+             for (int n = source.Count - 1; n > 0; n--)
+             {
+                 int k = UnityEngine.Random.Range(0, n + 1);
+                 (source[n], source[k]) = (source[k], source[n]);
+             }
+         }
+
+         /// <summary>
+         /// Logs the prefix followed by the items, comma-separated, in one line.
+         /// </summary>
+         public static void DebugCollection<T>(this IEnumerable<T> source, string prefix = "")
+         {
+             UnityEngine.Debug.Log(prefix + source.CollectionToString());
+         }
+
+         /// <summary>
+         /// The items in brackets, comma-separated, e.g. "[a, b, c]"; null gives "null".
+         /// </summary>
+         public static string CollectionToString<T>(this IEnumerable<T> source)
+         {
+             return source == null ? "null" : "[" + string.Join(", ", source) + "]";
+         }
+
+         public static int IndexOf<T>(this T[] source, T item) => Array.IndexOf(source, item);
+
+         public static int IndexOf<T>(this T[] source, Func<T, bool> match) => Array.FindIndex(source, item => match(item));
+
+         /// <summary>
+         /// A new queue in the same order with every occurrence of oldValue swapped for newValue.
+         /// </summary>
+         public static Queue<string> Replace(this Queue<string> source, string oldValue, string newValue)
+         {
+             return new Queue<string>(source.Select(item => item == oldValue ? newValue : item));
          }
     }
 }

@@ -43,7 +43,7 @@ namespace MiteZa.SaveSystem
 			modules.Clear();
 		}
 
-		public void AddModules<T>(IEnumerable<T> modules, bool @continue) where T : SaveModule
+		public void AddModules<T>(IEnumerable<T> modules, bool @continue = false) where T : SaveModule
 		{
 			foreach (var module in modules)
 			{

@@ -1,6 +1,5 @@
 using TrustYourDoctor.Core.PatientAcceptance;
 using MiteZa.TrustYourDoctor.Core.TreatmentGame;
-using MiteZa.Core.Database;
 using MiteZa.Core.Localization;
 using UnityEngine;
 

@@ -17,6 +17,7 @@ namespace TrustYourDoctor.Character
     public class CharacterModel : IVisitor
     {
         public readonly DialogueModel DialogueModel;
+        DialogueModel IVisitor.DialogueModel => DialogueModel;
         public readonly CharacterInfoObject CharacterInfo;
 
         public event Action OnArrive;

@@ -8,7 +8,6 @@ using TrustYourDoctor.Core.NewFishmanSystem;
 using TrustYourDoctor.Core.PatientAcceptance;
 using TrustYourDoctor.Core.Possession;
 using TrustYourDoctor.Core.Symptoms;
-using TrustYourDoctor.Core.TreatmentGame.PandemicView;
 using TrustYourDoctor.CreaturesSystem;
 using TrustYourDoctor.Runtime.Creatures;
 using TrustYourDoctor.Runtime.EventsBus;
@@ -22,7 +21,6 @@ namespace TrustYourDoctor.Character
     using System;
     using System.Collections;
     using System.Collections.Generic;
-    using Creatures;
     using MiteZa.Core;
     using MiteZa.GameModules;
     using MiteZa.TrustYourDoctor.Core.TreatmentGame;

@@ -5,7 +5,6 @@ using DG.Tweening;
 using Evdevel.Extensions;
 using TrustYourDoctor.Core.PatientAcceptance;
 using TrustYourDoctor.Core.Symptoms;
-using TrustYourDoctor.Core.TreatmentGame;
 using TrustYourDoctor.Runtime.Level;
 using Spine.Unity;
 using UnityEngine;
@@ -27,6 +26,8 @@ namespace TrustYourDoctor.Character
             Character,
             Naked,
             BackSilhouette,
+            Present = Character,
+            Hidden = None,
         }
 
         [Header("Components")]

@@ -5,7 +5,6 @@ using DG.Tweening;
 using TrustYourDoctor.Core.SanitySystem;
 using MiteZa.SaveSystem;
 using System.Linq;
-using TrustYourDoctor.Core.TutorialSystem;
 using UnityEngine;
 
 namespace TrustYourDoctor.CreaturesSystem

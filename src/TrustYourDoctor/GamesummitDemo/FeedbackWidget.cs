@@ -1,13 +1,11 @@
-using Jazz.Service;
-using TrustYourDoctor.TutorialModule;
 using MiteZa.Core.UI;
 using MiteZa.Extensions;
 using MiteZa.GameModules;
-using MiteZa.UI.Widgets;
 using MibeFen.com.MiteZa.Common.Miscellaneous;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using ToggleGroup = MiteZa.Core.UI.ToggleGroup;
 
 namespace TrustYourDoctor.GamesummitDemo
 {

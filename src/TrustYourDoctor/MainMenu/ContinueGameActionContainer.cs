@@ -30,7 +30,7 @@ namespace TrustYourDoctor.MainMenu
             AddAction(new LoadSceneAction(2, null, true));
             AddWaiter();
 
-            AddAction(new SetGameStateAction(new GameplayState(setupGameplay: true)));
+            AddAction(new SetGameStateAction(new GameplayState(isLoaded: true)));
 
             AddAction(new HideUIAction("Loading_widget"));
         }

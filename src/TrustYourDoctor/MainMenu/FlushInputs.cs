@@ -2,7 +2,6 @@ using Cysharp.Threading.Tasks;
 using MiteZa.GameModules;
 using MiteZa.SceneManagement;
 using TrustYourDoctor.Core.InputSystem;
-using TrustYourDoctor.Input2D;
 
 namespace TrustYourDoctor.MainMenu
 {

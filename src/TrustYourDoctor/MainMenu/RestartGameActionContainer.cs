@@ -1,7 +1,6 @@
 using MiteZa.GameModules;
 using Cysharp.Threading.Tasks;
 using MiteZa.SceneManagement;
-using TrustYourDoctor.Input2D;
 using TrustYourDoctor.Runtime.SaveMap;
 using TrustYourDoctor.SceneActions;
 using MiteZa.SaveSystem;

@@ -3,7 +3,6 @@ using Cysharp.Threading.Tasks;
 using MiteZa.SceneManagement;
 using MiteZa.AnalyticsModule;
 using UnityEngine;
-using TrustYourDoctor.Input2D;
 using TrustYourDoctor.SceneActions;
 using MiteZa.SaveSystem;
 using TrustYourDoctor.Runtime.UI;

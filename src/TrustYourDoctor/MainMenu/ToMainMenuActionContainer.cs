@@ -5,10 +5,8 @@ using MiteZa.SaveSystem;
 using TrustYourDoctor.Core.GameStates;
 using TrustYourDoctor.Runtime.UI;
 using TrustYourDoctor.SceneActions;
-using TrustYourDoctor.Input2D;
 using TrustYourDoctor.Runtime.SaveMap;
 using TrustYourDoctor.Runtime.SaveModules;
-using TrustYourDoctor.TutorialModule;
 
 namespace TrustYourDoctor.MainMenu
 {

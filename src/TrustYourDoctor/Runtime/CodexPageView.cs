@@ -1,8 +1,8 @@
 using System;
 using System.Collections;
-using MiteZa.Core.DevUtilities;
 using MiteZa.GameModules;
 using TrustYourDoctor.Core.Illnesses;
+using TrustYourDoctor.Runtime.UI;
 using UnityEngine;
 
 namespace TrustYourDoctor.Runtime

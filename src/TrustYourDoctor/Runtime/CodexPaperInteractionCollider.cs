@@ -1,6 +1,7 @@
 using MiteZa.Core.GameCursor;
 using MiteZa.GameModules;
 using TrustYourDoctor.Core.Illnesses;
+using TrustYourDoctor.Runtime.UI;
 using TrustYourDoctor.Core.InputSystem;
 using TrustYourDoctor.Core.InteractionSystem;
 using UnityEngine;

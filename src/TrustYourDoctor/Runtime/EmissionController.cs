@@ -1,6 +1,5 @@
 using System;
 using DG.Tweening;
-using NaughtyAttributes;
 using UnityEngine;
 
 namespace TrustYourDoctor.Runtime

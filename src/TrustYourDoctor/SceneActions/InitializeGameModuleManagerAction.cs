@@ -2,9 +2,7 @@ using MiteZa.GameModules;
 using MiteZa.SceneManagement;
 using UnityEngine;
 using Cysharp.Threading.Tasks;
-using Jazz.Core;
 using TrustYourDoctor.Runtime.SaveModules;
-using SceneEvent = TrustYourDoctor.Runtime.SaveModules.SceneEvent;
 
 namespace TrustYourDoctor.SceneActions
 {

@@ -13,7 +13,7 @@ namespace TrustYourDoctor.SceneActions
 		private float _progress;
 		private readonly bool isLoaded;
 
-		public SetGameplayStateAction(bool isLoaded)
+		public SetGameplayStateAction(bool isLoaded = false)
 		{
 			this.isLoaded = isLoaded;
 		}

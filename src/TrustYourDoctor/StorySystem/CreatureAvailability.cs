@@ -3,6 +3,7 @@ namespace TrustYourDoctor.StorySystem {
     /// Backed by a byte. Available is 0 and is the default.
     /// </summary>
     public enum CreatureAvailability : byte {
-        Available, Forced, Disabled
+        Available, Forced, Disabled,
+        Regular = Available
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using MiteZa.Extensions;
 using MiteZa.GameModules;
+using MiteZa.TrustYourDoctor.Core.Illnesses.EditorOnly;
 using TrustYourDoctor.Runtime.Weather;
 using TrustYourDoctor.StorySystem.Events;
 using TrustYourDoctor.Core.GameVariables;

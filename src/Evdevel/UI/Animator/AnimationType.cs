@@ -7,6 +7,7 @@ namespace Evdevel.UI.Animator
 	{
 		Single,
 		PingPong,
-		Loop
+		Loop,
+		OneShot = Single
 	}
 }

@@ -22,7 +22,7 @@ namespace MiteZa.Core.Localization
 		/// When a text setter is found on this object, all text goes through it instead of straight
 		/// into the TMP component.
 		/// </summary>
-		[NonSerialized] public TrustYourDoctor.TextSystem.ITextSetter textSetter;
+		[NonSerialized] public global::TrustYourDoctor.TextSystem.ITextSetter textSetter;
 
 		public TMP_Text TextComponent => textComponent;
 
@@ -128,12 +128,12 @@ namespace MiteZa.Core.Localization
 	/// <summary>
 	/// After updating, tells the enclosing codex page so it can adjust to the new text.
 	/// </summary>
-	public class CodexManipulatedText : TrustYourDoctor.TextSystem.ManipulatedText
+	public class CodexManipulatedText : global::TrustYourDoctor.TextSystem.ManipulatedText
 	{
 		protected override void UpdateText()
 		{
 			base.UpdateText();
-			var codexPageWidget = GetComponentInParent<TrustYourDoctor.Runtime.UI.CodexPageWidgets.CodexPageWidget>();
+			var codexPageWidget = GetComponentInParent<global::TrustYourDoctor.Runtime.UI.CodexPageWidgets.CodexPageWidget>();
 			if (codexPageWidget)
 				codexPageWidget.OnUpdate();
 		}

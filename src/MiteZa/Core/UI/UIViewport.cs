@@ -5,7 +5,6 @@ using System.Linq;
 using Evdevel.UI.Animator;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.WSA;
 using Object = UnityEngine.Object;
 
 namespace MiteZa.Core.UI

@@ -57,7 +57,7 @@ namespace MiteZa.Runtime.Achievements
             _processors.ForEach(x => x.StartProcessor());
         }
 
-        public (Achievement Achievement, bool Unlocked) GetAchievement(string argApiName)
+        public (Achievement Achievement, bool unlocked) GetAchievement(string argApiName)
         {
             // Unknown names and achievements with steamContains false both give (null, false).
             if (!achievements.TryGetValue(argApiName, out var data) || data.key is not {steamContains: true})

@@ -5,7 +5,6 @@ using MiteZa.Core.Localization;
 using MiteZa.GameModules;
 using MiteZa.SaveSystem;
 using TrustYourDoctor.Core.PriestGameplay;
-using TrustYourDoctor.Core.PriestGameplay.Papers;
 using TrustYourDoctor.Core.Symptoms;
 using TrustYourDoctor.Runtime.SaveModules;
 using Testing.GlobalTests.Priest;

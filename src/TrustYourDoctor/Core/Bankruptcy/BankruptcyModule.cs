@@ -2,7 +2,7 @@ namespace TrustYourDoctor.Core.Bankruptcy
 {
     using MiteZa.Core;
     using MiteZa.GameModules;
-    using MiteZa.Interface.VisualNovel;
+    using GameModules = MiteZa.GameModules;
     using System.Linq;
     using TrustYourDoctor.Core.DayConclusion;
     using TrustYourDoctor.Core.DayTime;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using MiteZa.Core.UI;
-using TrustYourDoctor.Runtime.CameraFollow;
 using UnityEngine;
 
 namespace TrustYourDoctor.Core.Cutscene

@@ -4,7 +4,6 @@ using MiteZa.Core.Localization;
 using MiteZa.Core.UI;
 using MiteZa.GameModules;
 using Evdevel.UI.Animator;
-using TrustYourDoctor.Runtime.CameraFollow;
 using TrustYourDoctor.Runtime.UI;
 using UnityEngine;
 using UnityEngine.UI;

@@ -6,7 +6,6 @@ using MiteZa.GameModules;
 using FMOD.Studio;
 using FMODUnity;
 using Evdevel.UI.Animator;
-using TrustYourDoctor.Runtime.CameraFollow;
 using TrustYourDoctor.Runtime.UI;
 using UnityEngine;
 using UnityEngine.Video;

@@ -26,7 +26,7 @@ namespace TrustYourDoctor.Core.DayConclusion
         /// <summary>
         /// Reports one kerosene unit and no events.
         /// </summary>
-        public override (int kerosene, int events) GetUsageInfo()
+        public override (int maxcount, int count) GetUsageInfo()
         {
             return (1, 0);
         }

@@ -12,7 +12,6 @@ using TrustYourDoctor.Core.GameItems;
 using TrustYourDoctor.Core.GameStates;
 using TrustYourDoctor.Core.GameVariables;
 using TrustYourDoctor.Core.PatientAcceptance;
-using TrustYourDoctor.Core.TalkingInterface;
 using TrustYourDoctor.Runtime.UI.Expenditures;
 using UnityEngine;
 

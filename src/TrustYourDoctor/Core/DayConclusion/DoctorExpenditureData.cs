@@ -4,7 +4,6 @@ using TrustYourDoctor.Runtime.UI.Expenditures;
 using UnityEngine;
 using TrustYourDoctor.Core.GameItems;
 using TrustYourDoctor.Core.GameVariables;
-using MiteZa.Achievements;
 using MiteZa.Core;
 using MiteZa.GameModules;
 using TrustYourDoctor.Core.DayTime;

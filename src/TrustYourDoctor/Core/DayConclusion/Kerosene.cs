@@ -22,7 +22,7 @@ namespace TrustYourDoctor.Core.DayConclusion
         {
             GameModulesHandler.GameModules.GetModule<LightingGameModule>().nextLightingType = LightingType.BasicLamp;
         }
-        public override (int kerosene, int events) GetUsageInfo()
+        public override (int maxcount, int count) GetUsageInfo()
         {
             return (1, 0);
         }

@@ -43,7 +43,7 @@ namespace TrustYourDoctor.Core.DayConclusion
         /// <summary>
         /// Reports one kerosene unit and no events, the same as the lighting supplies.
         /// </summary>
-        public override (int kerosene, int events) GetUsageInfo()
+        public override (int maxcount, int count) GetUsageInfo()
         {
             return (1, 0);
         }

@@ -11,7 +11,7 @@ using TrustYourDoctor.Core.Lighting;
 using TrustYourDoctor.Core.TimeModule;
 using TrustYourDoctor.Runtime.InputSystem;
 using TrustYourDoctor.Runtime.SaveMap;
-using TrustYourDoctor.Runtime.UI.DayConclusion;
+using TrustYourDoctor.Runtime.UI;
 using UnityEngine;
 
 namespace TrustYourDoctor.Core.DayTime

@@ -1,8 +1,6 @@
 using TrustYourDoctor.Core.DayConclusion;
 using TrustYourDoctor.Core.InputSystem;
-using TrustYourDoctor.Runtime.DataStructures;
 using TrustYourDoctor.Runtime.EventsBus;
-using TrustYourDoctor.Runtime.UI.Commons;
 using UnityEngine;
 using TrustYourDoctor.Runtime.InputSystem;
 using MiteZa.Core.Localization;

@@ -11,7 +11,6 @@ using TrustYourDoctor.Core.PatientAcceptance;
 using TrustYourDoctor.Core.TimeModule;
 using TrustYourDoctor.Runtime.EventsBus;
 using TrustYourDoctor.Runtime.SaveModules;
-using TrustYourDoctor.Runtime.Utils;
 using TrustYourDoctor.StorySystem;
 using TrustYourDoctor.StorySystem.Events;
 using TrustYourDoctor.StorySystem.Nodes;

@@ -8,7 +8,6 @@ using TrustYourDoctor.Runtime.EventsBus;
 using TrustYourDoctor.Runtime.Symptoms;
 using UnityEngine;
 using MiteZa.Core.Localization;
-using TrustYourDoctor.Runtime.Diagnosis.DialogueSelectors;
 using MiteZa.Extensions;
 using System.Linq;
 using Random = UnityEngine.Random;

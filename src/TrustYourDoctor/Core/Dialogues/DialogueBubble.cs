@@ -5,7 +5,6 @@ using DG.Tweening;
 using TMPro;
 using UnityEngine.UI;
 using MiteZa.GameModules;
-using MiteZa.Misc;
 using TrustYourDoctor.TextSystem;
 using FMODUnity;
 using FMOD.Studio;

@@ -1,5 +1,4 @@
 using System;
-using TrustYourDoctor.Core.Localization;
 using MiteZa.Core.Localization;
 using UnityEngine;
 

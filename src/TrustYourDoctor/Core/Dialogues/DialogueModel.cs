@@ -80,7 +80,7 @@ namespace TrustYourDoctor.Core.Dialogues
         /// Adds dialogue to the queue without invoking the AddDialogue event
         /// Can be used if you need a certain order or silent events
 		/// </summary>
-		public void AddEntrySilent(IDialogueEntry entry, string viewport)
+		public void AddEntrySilent(IDialogueEntry entry, string viewport = null)
         {
             DialogueContext context = new DialogueContext(viewport, entry);
             entries.Add(context);

@@ -5,7 +5,6 @@ using TrustYourDoctor.Character;
 using TrustYourDoctor.Core.Lighting;
 using TrustYourDoctor.Core.PatientAcceptance;
 using TrustYourDoctor.Runtime.EventsBus;
-using TrustYourDoctor.Runtime.UI.MuteDialogue.Light;
 using UnityEngine;
 using MiteZa.GameModules;
 

@@ -1,5 +1,4 @@
 using MiteZa.GameModules;
-using MiteZa.TrustYourDoctor.Core.Subroutines;
 using TrustYourDoctor.Core.PatientAcceptance;
 using TrustYourDoctor.Core.TimeModule;
 using TrustYourDoctor.GameConditions;

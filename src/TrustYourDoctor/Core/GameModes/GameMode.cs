@@ -1,9 +1,8 @@
 using MiteZa.GameModules;
 using MiteZa.SaveSystem;
-using MiteZa.SaveSystem.SaveNode;
+using static MiteZa.SaveSystem.SaveNode;
 using TrustYourDoctor.Core.Cutscene;
 using TrustYourDoctor.Core.DayTime;
-using MiteZa.TrustYourDoctor.Core.Reputation;
 using TrustYourDoctor.Core.Lighting;
 using UnityEngine;
 

@@ -4,13 +4,10 @@ using MiteZa.Core;
 using MiteZa.Core.GameCursor;
 using MiteZa.Core.UI;
 using MiteZa.GameModules;
-using MiteZa.TrustYourDoctor.Core.Reputation;
 using TrustYourDoctor.Core.Cutscene;
 using TrustYourDoctor.Core.InputSystem;
-using TrustYourDoctor.Core.Sound;
 using TrustYourDoctor.Core.Settings;
 using TrustYourDoctor.Runtime.UI;
-using Unity.VisualScripting;
 using UnityEngine;
 using UnityEngine.Playables;
 

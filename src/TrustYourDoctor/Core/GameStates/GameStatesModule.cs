@@ -1,6 +1,5 @@
 using System;
 using MiteZa.GameModules;
-using Unity.VisualScripting;
 using UnityEngine;
 
 namespace TrustYourDoctor.Core.GameStates

@@ -1,10 +1,8 @@
 using MiteZa.Core.GameCursor;
 using MiteZa.GameModules;
-using MiteZa.GameModules.GameModuleEventSystem;
 using TrustYourDoctor.Core.Cutscene;
 using TrustYourDoctor.Core.DayTime;
 using TrustYourDoctor.Core.Lighting;
-using TrustYourDoctor.Core.Sound;
 using TrustYourDoctor.Core.SessionInfo;
 using TrustYourDoctor.Core.Subroutines;
 using MiteZa.Runtime.Achievements;
@@ -13,7 +11,7 @@ using TrustYourDoctor.Runtime.SaveModules;
 using MiteZa.AnalyticsModule;
 using UnityEngine;
 using MiteZa.SaveSystem;
-using MiteZa.SaveSystem.SaveNode;
+using static MiteZa.SaveSystem.SaveNode;
 
 namespace TrustYourDoctor.Core.GameStates
 {

@@ -1,6 +1,5 @@
 using MiteZa.Core.UI;
 using MiteZa.GameModules;
-using TrustYourDoctor.Core.Sound;
 using TrustYourDoctor.Runtime.SaveMap;
 using UnityEngine;
 

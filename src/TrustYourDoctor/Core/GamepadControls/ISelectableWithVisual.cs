@@ -1,4 +1,3 @@
-using TrustYourDoctor.Core.GameController;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

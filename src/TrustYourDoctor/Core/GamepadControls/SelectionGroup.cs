@@ -1,7 +1,6 @@
 using MiteZa.Extensions;
 using System;
 using System.Collections.Generic;
-using TrustYourDoctor.Core.Controllers;
 using UnityEngine;
 
 

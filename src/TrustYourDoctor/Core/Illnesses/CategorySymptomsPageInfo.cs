@@ -2,7 +2,6 @@ using MiteZa.Core.UI;
 using MiteZa.GameModules;
 using MiteZa.TrustYourDoctor.Core.TreatmentGame;
 using UnityEngine;
-using MiteZa.Unity.Core;
 
 namespace TrustYourDoctor.Core.Illnesses
 {

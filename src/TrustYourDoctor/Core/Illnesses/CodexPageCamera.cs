@@ -1,6 +1,5 @@
 using MiteZa.Core.UI;
 using MiteZa.GameModules;
-using MiteZa.Unity.Core;
 using TrustYourDoctor.Core.InputSystem;
 using TrustYourDoctor.Runtime;
 using TrustYourDoctor.Runtime.EventsBus;

@@ -2,9 +2,7 @@ using System;
 using Cysharp.Threading.Tasks;
 using MiteZa.Core.UI;
 using MiteZa.GameModules;
-using MiteZa.Unity.Core;
 using TrustYourDoctor.Runtime.UI.CodexPageWidgets;
-using TrustYourDoctor.Runtime.UI.DataElementWidgets;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

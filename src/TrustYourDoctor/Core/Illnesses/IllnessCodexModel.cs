@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TrustYourDoctor.Core.Symptoms;
-using TrustYourDoctor.Core.TreatmentGame;
 using TrustYourDoctor.Runtime;
 using UnityEngine;
 using MiteZa.GameModules;
-using MiteZa.Unity.Core;
 
 namespace TrustYourDoctor.Core.Illnesses
 {

@@ -4,7 +4,6 @@ using TrustYourDoctor.Runtime.EventsBus;
 using TrustYourDoctor.Runtime.UI;
 using UnityEngine;
 using MiteZa.GameModules;
-using MiteZa.Unity.Core;
 
 namespace TrustYourDoctor.Core.Illnesses
 {

@@ -2,7 +2,6 @@ using MiteZa.Core.UI;
 using MiteZa.GameModules;
 using UnityEngine;
 using UnityEngine.UI;
-using MiteZa.Unity.Core;
 
 namespace TrustYourDoctor.Core.Illnesses
 {

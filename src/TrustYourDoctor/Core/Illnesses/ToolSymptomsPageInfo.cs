@@ -1,7 +1,6 @@
 using MiteZa.Core.UI;
 using MiteZa.GameModules;
 using UnityEngine;
-using MiteZa.Unity.Core;
 
 namespace TrustYourDoctor.Core.Illnesses
 {

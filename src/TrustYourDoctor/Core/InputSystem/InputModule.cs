@@ -201,7 +201,7 @@ namespace TrustYourDoctor.Core.InputSystem
         /// <summary>
         /// Only W, A, S and D are mapped; any other key logs an error and changes nothing.
         /// </summary>
-        public void ActivateNavigationButton(KeyCode keyCode, bool enable)
+        public void ActivateNavigationButton(KeyCode keyCode, bool enable = true)
         {
             switch (keyCode)
             {

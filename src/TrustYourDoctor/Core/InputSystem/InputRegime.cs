@@ -5,6 +5,7 @@ namespace TrustYourDoctor.Core.InputSystem {
     public enum InputRegime {
         NONE,
         Desktop,
-        Gamepad
+        Gamepad,
+        KeyboardAndMouse = Desktop
     }
 }

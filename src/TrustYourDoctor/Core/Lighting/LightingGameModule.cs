@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using MiteZa.GameModules;
 using MiteZa.SaveSystem;
-using Subtegral.QREditor;
 using TrustYourDoctor.Core.DayTime;
 using TrustYourDoctor.Core.Tutorial;
 using TrustYourDoctor.Runtime.EventsBus;

@@ -122,7 +122,7 @@ namespace TrustYourDoctor.Core.NewDialogueSystem
 
                     if (pharseEntries.IsNullOrEmpty() || pharseEntries.Count == 1)
                     {
-                        return new []{msg};
+                        return new List<string> { msg };
                     }
 
                     return pharseEntries;

@@ -5,6 +5,7 @@ namespace TrustYourDoctor.Core.NewFishmanSystem {
     public enum FishmanVisit {
         Allowed, 
         Forced, 
-        Disallowed
+        Disallowed,
+        None = Allowed
     }
 }

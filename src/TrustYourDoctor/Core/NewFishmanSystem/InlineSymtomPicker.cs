@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MiteZa.TrustYourDoctor.Core.TreatmentGame;
-using Debug;
 using TrustYourDoctor.Core.Symptoms;
 using TrustYourDoctor.Runtime.UI;
 using UnityEngine;

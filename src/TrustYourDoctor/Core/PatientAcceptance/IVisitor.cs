@@ -8,6 +8,7 @@ namespace TrustYourDoctor.Core.PatientAcceptance {
     /// Arrive and Leave are synchronous and return nothing.
     /// </summary>
     public interface IVisitor {
+        public Dialogues.DialogueModel DialogueModel { get; }
         public void Arrive();
         public void Leave();
     }

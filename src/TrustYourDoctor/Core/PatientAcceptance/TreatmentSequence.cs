@@ -4,9 +4,7 @@ using MiteZa.AnalyticsModule;
 using MiteZa.Core.Localization;
 using MiteZa.Extensions;
 using MiteZa.GameModules;
-using MiteZa.TrustYourDoctor.Core.Context;
 using MiteZa.TrustYourDoctor.Core.TreatmentGame;
-using MiteZa.TrustYourDoctor.Runtime.UI;
 using TrustYourDoctor.Core.Dialogues;
 using TrustYourDoctor.Core.GameItems;
 using TrustYourDoctor.Core.GameVariables;
@@ -118,7 +116,7 @@ namespace TrustYourDoctor.Core.PatientAcceptance
             DialogueModel dialogueModel = patient.DialogueModel;
             
             float treatmentTotalScore = patient.TreatmentModel.TreatmentScore;
-            GenericDialogueEntryDatabase templates = StaticData.StaticData.dialogueTemplates;
+            GenericDialogueEntryDatabase templates = Runtime.StaticData.StaticData.dialogueTemplates;
 
             // Healed patients get a healed goodbye; with no phrases available the sequence ends at
             // once.
@@ -150,7 +148,7 @@ namespace TrustYourDoctor.Core.PatientAcceptance
         public override IEnumerator E_Seq()
         {
             var dialogueModel = patientVisitProcess.Patient.DialogueModel;
-            var templates = StaticData.StaticData.dialogueTemplates;
+            var templates = Runtime.StaticData.StaticData.dialogueTemplates;
 
             bool spoken = false;
             Action onSpeak = () => { spoken = true; };

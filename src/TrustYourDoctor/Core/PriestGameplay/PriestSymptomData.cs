@@ -11,7 +11,6 @@ using MiteZa.SaveSystem;
 using TrustYourDoctor.Core.ListGiver;
 using TrustYourDoctor.Core.PatientAcceptance;
 using TrustYourDoctor.Runtime.EventsBus;
-using TrustYourDoctor.Utils;
 using UnityEngine;
 
 namespace TrustYourDoctor.Core.PriestGameplay
@@ -35,7 +34,7 @@ namespace TrustYourDoctor.Core.PriestGameplay
                 {
                     character = SaveUtils.SaveData.GetModule<CharactersSaveModule>().Characters.GetCharacterByID(characterId),
                     isComplete = isComplete,
-                    symptoms = symptoms.Select(s => StaticData.StaticData.symptomsDatabase.First(x => x.SymptomName.key == s)).ToArray()
+                    symptoms = symptoms.Select(s => Runtime.StaticData.StaticData.symptomsDatabase.First(x => x.SymptomName.key == s)).ToArray()
                 };
             }
         }

@@ -68,7 +68,7 @@ namespace TrustYourDoctor.Core.Reputation
 
             BankruptcyModule bankruptcy = GameModulesHandler.GameModules.GetModule<BankruptcyModule>();
             float bankruptcyDamage = 0;
-            if (bankruptcy.bankruptcyType != BankruptcyType.none)
+            if (bankruptcy.bankruptcyType != BankruptcyModule.BankruptcyType.None)
             {
                 // Damage grows with days since bankruptcy began; 2 damage per day over 3 days
                 // takes 6 reputation.

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using MiteZa.EventBusSystem;
 using TrustYourDoctor.Core.Creatures;
 using UnityEngine;
 

@@ -111,7 +111,7 @@ namespace TrustYourDoctor.Core.SanitySystem
             if (laudanumEffect != null)
                 return;
             
-            laudanumEffect = new LaudanumEffect(addHallucinations: true);
+            laudanumEffect = new LaudanumEffect(useEffectTimer: true);
             laudanumEffect.StartEffect();
         }
 

@@ -2,7 +2,6 @@ using MiteZa.Core;
 using MiteZa.Core.Localization;
 using MiteZa.GameModules;
 using MiteZa.SaveSystem;
-using MiteZa.SaveSystem.ProgressExample;
 using TrustYourDoctor.Runtime.SaveModules;
 using UnityEngine;
 

@@ -3,7 +3,6 @@ using System;
 using TrustYourDoctor.Core.PatientAcceptance;
 using TrustYourDoctor.Runtime.InterationSystem;
 using TrustYourDoctor.Runtime.Symptoms;
-using TrustYourDoctor.Shared.Tools.Extensions;
 using UnityEngine;
 
 namespace TrustYourDoctor.Core.Symptoms

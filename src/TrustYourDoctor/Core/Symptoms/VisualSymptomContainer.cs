@@ -8,7 +8,6 @@ using Evdevel.Extensions;
 using TrustYourDoctor.Core.GameItems;
 using TrustYourDoctor.Core.GameVariables;
 using TrustYourDoctor.Core.PatientAcceptance;
-using TrustYourDoctor.Core.WorkingTime;
 using TrustYourDoctor.Runtime.EventsBus;
 using TrustYourDoctor.Runtime.InterationSystem;
 using UnityEngine;

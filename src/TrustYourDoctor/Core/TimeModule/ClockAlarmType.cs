@@ -6,6 +6,9 @@ namespace TrustYourDoctor.Core.TimeModule {
         NONE,
         Bird,
         Pig,
-        AnomalyPig
+        AnomalyPig,
+        Off = NONE,
+        ClockAlarmAnomaly = NONE,
+        GearNightmareAlarmAnomaly = AnomalyPig
     }
 }

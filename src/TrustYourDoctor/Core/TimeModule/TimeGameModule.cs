@@ -40,7 +40,7 @@ namespace TrustYourDoctor.Core.TimeModule
         protected float ScaledClockDeltaTime => clockTimeScale * normalizedTimeScale * focusPointTimeScale;
 
         public float ElapsedGameSeconds => elapsedGameSeconds;
-        public (int, int) ElapsedGameTime => SecondsToTime(elapsedGameSeconds);
+        public (int hours, int minutes) ElapsedGameTime => SecondsToTime(elapsedGameSeconds);
         
         public override void Start() { }
 

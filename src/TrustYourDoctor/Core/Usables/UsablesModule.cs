@@ -1,4 +1,3 @@
-using MiteZa.Core.Functional;
 using MiteZa.GameModules;
 using System;
 using System.Collections;

@@ -2,13 +2,9 @@ using System.Collections;
 using MiteZa.Core;
 using MiteZa.GameModules;
 using TrustYourDoctor.Core.DayTime;
-using TrustYourDoctor.Integration;
-using MiteZa.LocalizationSystem;
 using TrustYourDoctor.Core.Illnesses;
 using TrustYourDoctor.Core.InputSystem;
 using MiteZa.Core.UI;
-using TrustYourDoctor.Core.Sounds;
-using TrustYourDoctor.Core.Zooming;
 using Cysharp.Threading.Tasks;
 
 namespace TrustYourDoctor.Core.Usables

@@ -11,7 +11,7 @@ namespace TrustYourDoctor.Core.Utilities
     /// </summary>
     public static class RandomUtility
     {
-        public static Illness RandomIllness(Difficulty argDifficulty)
+        public static Illness RandomIllness(this Difficulty argDifficulty)
         {
             var illnessGenerator = TreatmentUtils.GetIllnessGenerator(argDifficulty);
             return illnessGenerator.Generate();

@@ -1,7 +1,6 @@
 using IInteractable = TrustYourDoctor.Core.InteractionSystem.IInteractable;
 using CursorModule = MiteZa.Core.GameCursor.CursorModule;
 using MiteZa.GameModules;
-using MiteZa.InputSystem;
 using TrustYourDoctor.Core.InputSystem;
 using TrustYourDoctor.Core.InteractionSystem;
 using MiteZa.Core;

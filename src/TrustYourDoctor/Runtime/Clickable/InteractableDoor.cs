@@ -3,7 +3,6 @@ using TrustYourDoctor.Core.InteractionSystem;
 using TrustYourDoctor.Runtime.EventsBus;
 using UnityEngine;
 using System.Collections;
-using MiteZa.Audio;
 using DG.Tweening;
 using Unity.Mathematics;
 

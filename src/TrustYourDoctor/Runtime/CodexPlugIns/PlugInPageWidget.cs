@@ -1,9 +1,7 @@
 using MiteZa.Core.UI;
 using MiteZa.Extensions;
 using TrustYourDoctor.Core;
-using TrustYourDoctor.Core.Audio;
 using TrustYourDoctor.Core.DayTime;
-using TrustYourDoctor.Core.HowToPlay.HowToPlayWidget;
 using TrustYourDoctor.Core.InputSystem;
 using TrustYourDoctor.GameConditions;
 using UnityEngine;

@@ -3,7 +3,6 @@ using System.Linq;
 using MiteZa.Extensions;
 using MiteZa.GameModules;
 using MiteZa.SaveSystem;
-using MiteZa.Utilities.Encryption;
 using TrustYourDoctor.Core.PatientAcceptance;
 using TrustYourDoctor.Runtime.SaveModules;
 using TrustYourDoctor.Character;

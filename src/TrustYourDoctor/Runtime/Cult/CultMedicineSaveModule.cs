@@ -1,6 +1,5 @@
 using MiteZa.GameModules;
 using MiteZa.SaveSystem;
-using MiteZa.Utilities.Encryption;
 using TrustYourDoctor.Core.PatientAcceptance;
 using TrustYourDoctor.Character;
 

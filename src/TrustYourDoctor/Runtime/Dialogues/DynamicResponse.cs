@@ -1,6 +1,6 @@
 using System;
 using MiteZa.Extensions;
-using MiteZa.TrustYourDoctor.Core.Dialogues;
+using TrustYourDoctor.Runtime.Dialogue;
 using TrustYourDoctor.Core.Dialogues;
 using UnityEngine;
 

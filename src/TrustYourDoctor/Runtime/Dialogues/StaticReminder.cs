@@ -1,6 +1,5 @@
 using System;
 using MiteZa.Extensions;
-using MiteZa.TrustYourDoctor.Core.Dialogues;
 using TrustYourDoctor.Core.Dialogues;
 using UnityEngine;
 

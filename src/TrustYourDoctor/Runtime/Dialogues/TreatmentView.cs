@@ -4,14 +4,10 @@ using System.Collections.Generic;
 using MiteZa.Core;
 using MiteZa.Extensions;
 using MiteZa.GameModules;
-using MiteZa.UI.Animations;
 using DG.Tweening;
 using JetBrains.Annotations;
 using TrustYourDoctor.Core.Dialogues;
-using TrustYourDoctor.Core.MVP;
 using TrustYourDoctor.Core.NewDialogueSystem;
-using TrustYourDoctor.Core.UIServices;
-using TrustYourDoctor.Runtime.UIServices;
 using UnityEngine;
 
 namespace TrustYourDoctor.Runtime.Dialogues

@@ -25,7 +25,7 @@ namespace TrustYourDoctor.Runtime.EventsBus
 		public void InvokeBookmarkClicked(int argPage) => OnBookmarkClicked?.Invoke(argPage);
 		public void InvokePageUpdated(int argPage) => OnPageUpdated?.Invoke(argPage);
 		public void InvokeDynamicPageAdded() => OnDynamicPageAdded?.Invoke();
-		public void InvokeIndicatorChanged(string[] argIndicators) => OnIndicatorChanged?.Invoke(argIndicators);
+		public void InvokeIndicatorChanged(params string[] argIndicators) => OnIndicatorChanged?.Invoke(argIndicators);
 		public void InvokeHumorCircleScroll() => OnHumorCircleScroll?.Invoke();
 	}
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using MiteZa.Core;
 using MiteZa.Core.GameCursor;
 using MiteZa.GameModules;
 using TrustYourDoctor.Core.GameVariables;

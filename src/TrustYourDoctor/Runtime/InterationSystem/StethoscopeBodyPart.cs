@@ -1,9 +1,7 @@
 using Cysharp.Threading.Tasks;
 using MiteZa.GameModules;
-using MiteZa.Misc.Utils;
 using DG.Tweening;
 using TrustYourDoctor.Character;
-using TrustYourDoctor.Core.GameEvents;
 using TrustYourDoctor.Core.InteractionSystem;
 using TrustYourDoctor.Runtime.Minigames.Stethoscope;
 using TrustYourDoctor.Runtime.Symptoms;

@@ -2,11 +2,8 @@ using System;
 using System.Linq;
 using Cysharp.Threading.Tasks;
 using MiteZa.GameModules;
-using MiteZa.Misc.Utils;
 using DG.Tweening;
 using TrustYourDoctor.Character;
-using TrustYourDoctor.Character.YouTwoCharacter;
-using TrustYourDoctor.Core.GameEvents;
 using TrustYourDoctor.Core.InteractionSystem;
 using TrustYourDoctor.Core.Lighting;
 using TrustYourDoctor.Core.Minigames;
@@ -14,7 +11,6 @@ using TrustYourDoctor.Core.PatientAcceptance;
 using TrustYourDoctor.Core.Symptoms;
 using TrustYourDoctor.Runtime.EventsBus;
 using TrustYourDoctor.Runtime.Minigames.Stethoscope;
-using TrustYourDoctor.Runtime.MovableMagnifier;
 using UnityEngine;
 
 namespace TrustYourDoctor.Runtime.InterationSystem

@@ -5,7 +5,6 @@ using MiteZa.Core;
 using MiteZa.GameModules;
 using TrustYourDoctor.Core.Lighting;
 using TrustYourDoctor.Runtime.EventsBus;
-using TrustYourDoctor.Runtime.Misc;
 using UnityEngine;
 
 namespace TrustYourDoctor.Runtime.Level

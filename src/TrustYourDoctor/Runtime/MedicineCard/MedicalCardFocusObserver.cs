@@ -3,10 +3,8 @@ using MiteZa.Core.GameCursor;
 using MiteZa.GameModules;
 using DG.Tweening;
 using TrustYourDoctor.Core.InputSystem;
-using TrustYourDoctor.Runtime.CameraSystem;
 using TrustYourDoctor.Runtime.ListPaper;
 using UnityEngine;
-using Ray = MiteZa.Raycast.Ray;
 
 namespace TrustYourDoctor.Runtime.MedicineCard
 {

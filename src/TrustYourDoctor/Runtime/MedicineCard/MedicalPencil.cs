@@ -2,7 +2,6 @@ using MiteZa.Core;
 using MiteZa.Core.GameCursor;
 using MiteZa.GameModules;
 using DG.Tweening;
-using Evdevel.Signs;
 using TrustYourDoctor.Core.InputSystem;
 using TrustYourDoctor.Runtime.EventsBus;
 using UnityEngine;

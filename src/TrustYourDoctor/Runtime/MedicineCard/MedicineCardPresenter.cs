@@ -1,11 +1,7 @@
 using System;
 using MiteZa.GameModules;
-using MiteZa.Scheduler;
-using Evdevel.Signs;
 using TrustYourDoctor.Character;
-using TrustYourDoctor.Configurations;
 using TrustYourDoctor.Runtime.EventsBus;
-using UniRx;
 using UnityEngine;
 
 namespace TrustYourDoctor.Runtime.MedicineCard

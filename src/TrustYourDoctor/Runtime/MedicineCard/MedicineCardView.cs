@@ -4,9 +4,7 @@ using MiteZa.Core;
 using MiteZa.Core.GameCursor;
 using MiteZa.Core.Localization;
 using MiteZa.GameModules;
-using MiteZa.Repositories;
 using MiteZa.SaveSystem;
-using MiteZa.Scripts.Controllers;
 using MiteZa.TrustYourDoctor.Core.TreatmentGame;
 using DG.Tweening;
 using FMODUnity;
@@ -17,14 +15,13 @@ using TrustYourDoctor.Core.GameVariables;
 using TrustYourDoctor.Core.InputSystem;
 using TrustYourDoctor.Core.InteractionSystem;
 using TrustYourDoctor.Core.PatientAcceptance;
-using TrustYourDoctor.Runtime.Data;
 using TrustYourDoctor.Runtime.EventsBus;
 using TrustYourDoctor.Runtime.SanitySystem;
 using TrustYourDoctor.Runtime.SaveModules;
 using UnityEngine;
-using _Scripts.Infascructure.SaveSystem;
 using TMPro;
 using UnityEngine.UI;
+using Sequence = DG.Tweening.Sequence;
 
 namespace TrustYourDoctor.Runtime.MedicineCard
 {

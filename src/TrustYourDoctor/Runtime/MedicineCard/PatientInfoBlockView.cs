@@ -1,8 +1,6 @@
 using MiteZa.Core.Localization;
 using MiteZa.GameModules;
 using TrustYourDoctor.Character;
-using TrustYourDoctor.Runtime.PatientAcceptance;
-using TrustYourDoctor.Runtime.Utilities;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

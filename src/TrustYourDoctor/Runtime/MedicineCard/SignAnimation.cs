@@ -3,12 +3,8 @@ using MiteZa.GameModules;
 using DG.Tweening;
 using Evdevel.Extensions;
 using TrustYourDoctor.Character;
-using TrustYourDoctor.Core.Doctor.EyeBags;
 using TrustYourDoctor.Runtime.EventsBus;
-using TrustYourDoctor.Runtime.Input;
 using TrustYourDoctor.Runtime.Level;
-using TrustYourDoctor.Runtime.PatientAcceptance;
-using TrustYourDoctor.Runtime.Utilities;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -22,7 +22,6 @@ using TrustYourDoctor.Core.Possession;
 using TrustYourDoctor.Core.SanitySystem;
 using TrustYourDoctor.Core.TimeModule;
 using TrustYourDoctor.Runtime.Achievements;
-using TrustYourDoctor.Runtime.Data;
 using TrustYourDoctor.TextSystem;
 using TrustYourDoctor.Runtime.EventsBus;
 using TrustYourDoctor.Runtime.NewFishmanSystem;

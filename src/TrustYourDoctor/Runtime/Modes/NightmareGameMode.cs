@@ -24,7 +24,6 @@ using TrustYourDoctor.Runtime.EventsBus;
 using TrustYourDoctor.CreaturesSystem;
 using TrustYourDoctor.Core.Illnesses;
 using TrustYourDoctor.Core.Usables;
-using TrustYourDoctor.Runtime.GameModes;
 using TrustYourDoctor.Runtime.NewFishmanSystem;
 using TrustYourDoctor.Runtime.Pet;
 using TrustYourDoctor.Runtime.SaveModules;

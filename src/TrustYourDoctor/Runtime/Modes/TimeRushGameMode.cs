@@ -27,7 +27,6 @@ using UnityEngine;
 using TrustYourDoctor.Core.DayTime;
 using TrustYourDoctor.Core.GameStates;
 using TrustYourDoctor.Core.Lighting;
-using TrustYourDoctor.Runtime.GameModes;
 using TrustYourDoctor.Runtime.Pet;
 using TrustYourDoctor.Core.Usables;
 using UnityEngine;

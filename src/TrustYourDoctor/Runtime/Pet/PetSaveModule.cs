@@ -1,6 +1,5 @@
 using MiteZa.GameModules;
 using MiteZa.SaveSystem;
-using TrustYourDoctor.Runtime.SaveSystem;
 
 namespace TrustYourDoctor.Runtime.Pet
 {

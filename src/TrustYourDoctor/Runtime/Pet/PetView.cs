@@ -6,7 +6,6 @@ using MiteZa.GameModules;
 using PathCreation;
 using Spine;
 using Spine.Unity;
-using Sirenix.OdinInspector;
 using TrustYourDoctor.Core.DayTime;
 using TrustYourDoctor.GameConditions;
 using TrustYourDoctor.Runtime.EventsBus;

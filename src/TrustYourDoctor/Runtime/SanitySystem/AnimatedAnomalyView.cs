@@ -1,4 +1,3 @@
-using MiteZa.Trigger;
 using UnityEngine;
 
 namespace TrustYourDoctor.Runtime.SanitySystem

@@ -3,7 +3,6 @@ using MiteZa.GameModules;
 using TrustYourDoctor.Character;
 using TrustYourDoctor.Core;
 using TrustYourDoctor.Core.SanitySystem;
-using TrustYourDoctor.Runtime.electricInteraction;
 using UnityEngine;
 
 namespace TrustYourDoctor.Runtime.SanitySystem

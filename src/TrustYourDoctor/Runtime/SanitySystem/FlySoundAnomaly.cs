@@ -1,5 +1,4 @@
 using MiteZa.GameModules;
-using TrustYourDoctor.Core.Audio;
 using TrustYourDoctor.Core.SanitySystem;
 using UnityEngine;
 

@@ -4,7 +4,6 @@ using MiteZa.Core;
 using MiteZa.GameModules;
 using UnityEngine;
 using TrustYourDoctor.Core.SanitySystem;
-using TrustYourDoctor.Utility;
 
 namespace TrustYourDoctor.Runtime.SanitySystem
 {

@@ -1,4 +1,5 @@
 using System.Collections;
+using TrustYourDoctor.Core.SanitySystem;
 using UnityEngine;
 
 namespace TrustYourDoctor.Runtime.SanitySystem

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using DG.Tweening;
 using TrustYourDoctor.CreaturesSystem;
+using TrustYourDoctor.Core.SanitySystem;
 using UnityEngine;
 
 namespace TrustYourDoctor.Runtime.SanitySystem

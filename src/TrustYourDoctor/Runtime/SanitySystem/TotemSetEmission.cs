@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using DG.Tweening;
 using FMODUnity;
+using TrustYourDoctor.Core.SanitySystem;
 using UnityEngine;
 
 namespace TrustYourDoctor.Runtime.SanitySystem

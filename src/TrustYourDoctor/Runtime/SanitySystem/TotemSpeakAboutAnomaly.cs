@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using TrustYourDoctor.Core.SanitySystem;
 using UnityEngine;
 
 namespace TrustYourDoctor.Runtime.SanitySystem

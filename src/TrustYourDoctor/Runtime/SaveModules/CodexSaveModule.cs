@@ -1,8 +1,6 @@
 using MiteZa.GameModules;
 using MiteZa.SaveSystem;
 using TrustYourDoctor.Core.Illnesses;
-using TrustYourDoctor.Core.Localization;
-using TrustYourDoctor.Runtime.Illnesses;
 using UnityEngine.Video;
 
 namespace TrustYourDoctor.Runtime.SaveModules

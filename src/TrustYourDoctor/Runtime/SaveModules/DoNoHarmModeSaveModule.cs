@@ -3,9 +3,7 @@ using MiteZa.SaveSystem;
 using TrustYourDoctor.Core.Countdown;
 using TrustYourDoctor.Core.PatientAcceptance;
 using TrustYourDoctor.Core.TimeModule;
-using TrustYourDoctor.Runtime.Illnesses;
 using TrustYourDoctor.Runtime.Modes;
-using TrustYourDoctor.Runtime.Patients;
 using UnityEngine;
 using UnityEngine.Serialization;
 

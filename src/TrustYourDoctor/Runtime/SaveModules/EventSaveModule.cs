@@ -2,7 +2,6 @@ using MiteZa.Extensions;
 using MiteZa.GameModules;
 using MiteZa.SaveSystem;
 using System.Collections.Generic;
-using TrustYourDoctor.Core.Calendar;
 using UnityEngine;
 
 namespace TrustYourDoctor.Runtime.SaveModules

@@ -1,7 +1,6 @@
 using System;
 using MiteZa.GameModules;
 using MiteZa.SaveSystem;
-using MiteZa.TrustYourDoctor.Core.Modes;
 using TrustYourDoctor.Core.GameVariables;
 using TrustYourDoctor.Core.Reputation;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using MiteZa.Core.Localization;
 using MiteZa.GameModules;
-using TrustYourDoctor.Core.Localization;
 using TrustYourDoctor.Core.Settings;
 using UnityEngine;
 

@@ -1,6 +1,4 @@
 using FMODUnity;
-using TrustYourDoctor.Audio;
-using TrustYourDoctor.Core.Configuration;
 using TrustYourDoctor.Core.Symptoms;
 using UnityEngine;
 

@@ -3,9 +3,7 @@ using System.Linq;
 using MiteZa;
 using MiteZa.Extensions;
 using MiteZa.GameModules;
-using MiteZa.TrustYourDoctor.Core.GameModules;
 using MiteZa.TrustYourDoctor.Core.TreatmentGame;
-using MiteZa.TrustYourDoctor.Core.TreatmentGame.TreatmentInspections;
 using TrustYourDoctor.Core.GameVariables;
 using UnityEngine;
 namespace TrustYourDoctor.Runtime.TreatmentGame

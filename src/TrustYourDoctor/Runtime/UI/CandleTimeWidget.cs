@@ -1,7 +1,5 @@
 using MiteZa.Extensions;
 using MiteZa.GameModules;
-using MiteZa.GameModules.Modules;
-using MiteZa.Utils;
 using Evdevel.UI.Animator;
 using TMPro;
 using TrustYourDoctor.Runtime.EventsBus;

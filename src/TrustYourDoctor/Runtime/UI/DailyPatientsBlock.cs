@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using com.MiteZa.Misc;
 using MiteZa.GameModules;
-using MiteZa.GameModules.Modules;
 using TMPro;
 using TrustYourDoctor.Core.DayConclusion;
 using TrustYourDoctor.Core.PatientAcceptance;

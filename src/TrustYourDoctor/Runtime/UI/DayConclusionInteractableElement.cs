@@ -1,6 +1,5 @@
 using MiteZa.Core.GameCursor;
 using MiteZa.GameModules;
-using MiteZa.GameModules.Modules;
 using TrustYourDoctor.Core.InteractionSystem;
 using UnityEngine;
 using UnityEngine.EventSystems;

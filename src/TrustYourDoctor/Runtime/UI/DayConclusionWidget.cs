@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Linq;
-using MiteZa.Core.InputSystem;
 using MiteZa.Core.Localization;
 using MiteZa.Core.UI;
 using MiteZa.Extensions;

@@ -1,9 +1,7 @@
-using MiteZa.Core.InputSystem;
 using MiteZa.Core.UI;
 using MiteZa.Core.Localization;
 using MiteZa.GameModules;
 using MiteZa.SaveSystem;
-using MiteZa.Utils;
 using FMODUnity;
 using Evdevel.UI.Animator;
 using TMPro;

@@ -4,7 +4,7 @@ using System.Linq;
 using com.MiteZa.Misc;
 
 using MiteZa.Core.Localization;
-using MiteZa.SaveSystem.SaveNode;
+using static MiteZa.SaveSystem.SaveNode;
 
 using UnityEngine;
 using UnityEngine.EventSystems;

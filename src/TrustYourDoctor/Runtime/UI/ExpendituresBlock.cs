@@ -11,6 +11,7 @@ using TrustYourDoctor.Core.GameVariables;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.UI;
+using ToggleGroup = MiteZa.Core.UI.ToggleGroup;
 using Object = UnityEngine.Object;
 
 

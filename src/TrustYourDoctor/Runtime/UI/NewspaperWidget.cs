@@ -12,7 +12,7 @@ using TrustYourDoctor.Core.Newspaper;
 using TrustYourDoctor.Core.GameVariables;
 using UnityEngine;
 using UnityEngine.UI;
-using PolymorphList = MibeFen.com.MiteZa.Common.Miscellaneous.PolymorphList<TrustYourDoctor.Runtime.UI.ArticleField>;
+using PolymorphList = global::PolymorphList<TrustYourDoctor.Runtime.UI.ArticleField>;
 using TrustYourDoctor.Runtime.Weather;
 
 namespace TrustYourDoctor.Runtime.UI

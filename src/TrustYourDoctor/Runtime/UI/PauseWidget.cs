@@ -3,14 +3,12 @@ using MiteZa.Core.UI;
 using MiteZa.GameModules;
 using MiteZa.TrustYourDoctor.Core.TreatmentGame;
 using MibeFen.com.MiteZa.Common.Miscellaneous;
-using TrustYourDoctor.Core.DialogueSystem;
 using TrustYourDoctor.Core.InputSystem;
 using TrustYourDoctor.Core.Settings;
 using TrustYourDoctor.Core.UI;
 using TrustYourDoctor.MainMenu;
 using TrustYourDoctor.Runtime.EventsBus;
 using TrustYourDoctor.Runtime.InputSystem;
-using TrustYourDoctor.Runtime.OnDemandDialogueSystem;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -52,7 +50,7 @@ namespace TrustYourDoctor.Runtime.UI
             settingsButton.onClick.AddListener(() =>
             {
                 SettingsModel model = GameModulesHandler.GlobalModules.GetModule<SettingsGameModule>().Model;
-                _ = GameModulesHandler.GlobalModules.GetModule<UIModule>().widgetCommand.Execute(
+                GameModulesHandler.GlobalModules.GetModule<UIModule>().widgetCommand.Execute(
                     new Argument("Settings", "Untitled"),
                     new Argument(model, "Untitled"));
             });
@@ -60,7 +58,7 @@ namespace TrustYourDoctor.Runtime.UI
             quitButton.onClick.RemoveAllListeners();
             quitButton.onClick.AddListener(() =>
             {
-                _ = GameModulesHandler.GlobalModules.GetModule<UIModule>()
+                GameModulesHandler.GlobalModules.GetModule<UIModule>()
                                .widgetCommand.Execute(new Argument("AreYouSure", "Untitled"));
             });
 
@@ -70,7 +68,7 @@ namespace TrustYourDoctor.Runtime.UI
                 ondemandDialogueEditorButton.onClick.RemoveAllListeners();
                 ondemandDialogueEditorButton.onClick.AddListener(() =>
                 {
-	                _ = GameModulesHandler.GlobalModules.GetModule<UIModule>().widgetCommand.Execute(
+	                GameModulesHandler.GlobalModules.GetModule<UIModule>().widgetCommand.Execute(
 	                                          new Argument("_dialogueEditor", "Untitled"));
                 });
             }

@@ -10,7 +10,6 @@ using MiteZa.SaveSystem;
 using TrustYourDoctor.Core.InputSystem;
 using TrustYourDoctor.Core.Settings;
 using TrustYourDoctor.Core.UI;
-using TrustYourDoctor.Core.WidgetContext;
 using TrustYourDoctor.UI.Settings;
 using UnityEngine;
 using UnityEngine.UI;

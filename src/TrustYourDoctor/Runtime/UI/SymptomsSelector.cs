@@ -38,7 +38,7 @@ namespace TrustYourDoctor.Runtime.UI
             }
         }
 
-        private static SymptomDtoForUI[] CreateArray(List<Symptom> argSymptoms, MiteZa.TrustYourDoctor.Core.TreatmentGame.IllnessCategory category)
+        private static SymptomDtoForUI[] CreateArray(IEnumerable<Symptom> argSymptoms, MiteZa.TrustYourDoctor.Core.TreatmentGame.IllnessCategory category)
         {
             List<SymptomDtoForUI> result = new();
 

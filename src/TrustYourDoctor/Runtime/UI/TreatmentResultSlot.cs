@@ -2,8 +2,6 @@ using com.MiteZa.Misc;
 using MiteZa.Core.Localization;
 using TMPro;
 using TrustYourDoctor.Core.DayConclusion;
-using TrustYourDoctor.Core.Expenditures;
-using TrustYourDoctor.Core.Results;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -4,7 +4,6 @@ using MiteZa.Core.UI;
 using MiteZa.GameModules;
 using TrustYourDoctor.Core.InputSystem;
 using TrustYourDoctor.Core.UI;
-using TrustYourDoctor.Core.WidgetContext;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using MiteZa.GameModules;
 using DG.Tweening;
 using Evdevel.Extensions;
-using PixelCrushers;
-using TrustYourDoctor.Core.HelpersSystem;
 using UnityEngine;
 using UnityEngine.Playables;
 

@@ -1,6 +1,5 @@
 using MiteZa.GameModules;
 using Evdevel.Extensions;
-using PixelCrushers;
 using UnityEngine;
 
 namespace TrustYourDoctor.Runtime.UsableItems

@@ -1,6 +1,5 @@
 using MiteZa.GameModules;
 using MibeFen.com.MiteZa.Common.Miscellaneous;
-using PixelCrushers;
 using TrustYourDoctor.Runtime.EventsBus;
 using UnityEngine;
 

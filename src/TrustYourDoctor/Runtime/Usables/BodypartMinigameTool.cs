@@ -3,7 +3,6 @@ using MiteZa.Extensions;
 using MiteZa.GameModules;
 using TrustYourDoctor.Core.InteractionSystem;
 using TrustYourDoctor.Core.Minigames;
-using TrustYourDoctor.Runtime.OpenedBodySystem;
 using UnityEngine;
 
 namespace TrustYourDoctor.Runtime.Usables

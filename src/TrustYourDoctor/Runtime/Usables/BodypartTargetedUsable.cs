@@ -1,3 +1,4 @@
+using MiteZa.TrustYourDoctor.Core.Usables;
 using TrustYourDoctor.Core.InteractionSystem;
 using TrustYourDoctor.Core.Usables;
 

@@ -1,7 +1,6 @@
 using System;
 using MiteZa.Extensions;
 using MiteZa.GameModules;
-using MiteZa.ResourceLoading;
 using UnityEngine;
 using TrustYourDoctor.Core.GameVariables;
 

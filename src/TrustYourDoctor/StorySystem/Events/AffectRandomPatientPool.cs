@@ -1,12 +1,10 @@
 using MiteZa.GameModules;
 using TrustYourDoctor.Character;
-using TrustYourDoctor.Core.LanguageSystem;
 using TrustYourDoctor.Core.PatientAcceptance;
 using TrustYourDoctor.Runtime.SaveModules;
 using MiteZa.Extensions;
 using MiteZa.SaveSystem;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 
 namespace TrustYourDoctor.StorySystem.Events
 {

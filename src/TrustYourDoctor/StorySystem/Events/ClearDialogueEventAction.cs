@@ -1,6 +1,5 @@
 using TrustYourDoctor.Character;
 using MiteZa.GameModules;
-using TrustYourDoctor.Core.LanguageSystem;
 using TrustYourDoctor.Core.NewDialogueSystem;
 
 using TrustYourDoctor.Core.PatientAcceptance;

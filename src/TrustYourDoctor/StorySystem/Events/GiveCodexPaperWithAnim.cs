@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using MiteZa.Core.UI;
 using MiteZa.GameModules;
-using MiteZa.TrustYourDoctor.Core.Popup;
 using TrustYourDoctor.Core.Dialogues;
 using TrustYourDoctor.Core.Illnesses;
 using TrustYourDoctor.Core.InputSystem;

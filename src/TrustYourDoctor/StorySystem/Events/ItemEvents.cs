@@ -5,7 +5,6 @@ using UnityEngine;
 using MiteZa.Core;
 using MiteZa.Extensions;
 using MiteZa.GameModules;
-using MiteZa.TrustYourDoctor.Core.TreatmentGame.ModifyService;
 using TrustYourDoctor.Core.Lighting;
 using TrustYourDoctor.Runtime.EventsBus;
 using Object = UnityEngine.Object;

@@ -3,14 +3,12 @@ using TrustYourDoctor.Character;
 using TrustYourDoctor.Core.Dialogues;
 using TrustYourDoctor.Core.NewFishmanSystem;
 using TrustYourDoctor.Core.PatientAcceptance;
-using TrustYourDoctor.Core.TreatmentGame;
 using TrustYourDoctor.Core.Utilities;
 using TrustYourDoctor.Runtime.SaveModules;
 using MiteZa.Extensions;
 using MiteZa.GameModules;
 using MiteZa.SaveSystem;
 using MiteZa.TrustYourDoctor.Core.TreatmentGame;
-using MiteZa.TrustYourDoctor.Core.TreatmentGame.ModifyService;
 using TrustYourDoctor.StorySystem.FlowRules;
 using UnityEngine;
 

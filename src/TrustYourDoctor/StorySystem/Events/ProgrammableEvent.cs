@@ -6,7 +6,6 @@ using TrustYourDoctor.Core.Utilities;
 using MiteZa.Extensions;
 using MiteZa.GameModules;
 using MiteZa.TrustYourDoctor.Core.TreatmentGame;
-using MiteZa.TrustYourDoctor.Core.TreatmentGame.ModifyService;
 using TrustYourDoctor.StorySystem.FlowRules;
 using UnityEngine;
 

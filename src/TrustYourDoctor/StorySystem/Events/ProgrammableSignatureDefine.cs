@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using MiteZa.GameModules;
 using MiteZa.SaveSystem;
-using MiteZa.TrustYourDoctor.Core.InteractableSystem;
-using TrustYourDoctor.Core.InteractableSystem;
 using TrustYourDoctor.Runtime.EventsBus;
 using TrustYourDoctor.Runtime.SaveModules;
 using UnityEngine;

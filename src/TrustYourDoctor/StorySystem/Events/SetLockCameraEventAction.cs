@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using MiteZa.GameModules;
-using MiteZa.TrustYourDoctor.Core.TreatmentGame.ModifyService;
 
 namespace TrustYourDoctor.StorySystem.Events
 {

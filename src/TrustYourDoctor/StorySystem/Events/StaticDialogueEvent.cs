@@ -5,7 +5,6 @@ using MiteZa.Core.Localization;
 using UnityEngine;
 using TrustYourDoctor.Character;
 using TMPro;
-using MiteZa.Core.SerializedDictionary;
 
 namespace TrustYourDoctor.StorySystem.Events
 {

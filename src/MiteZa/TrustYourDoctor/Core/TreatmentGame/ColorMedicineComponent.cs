@@ -1,7 +1,6 @@
 using MiteZa.GameModules;
-using MiteZa.GameModules.Coroutines;
-using MiteZa.TrustYourDoctor.Core.PatientAcceptance;
 using DG.Tweening;
+using TrustYourDoctor.Gadgets;
 using TrustYourDoctor.Runtime.EventsBus;
 using TrustYourDoctor.Core.PatientAcceptance;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using MiteZa.Extensions;
 using MiteZa.GameModules;
 using MiteZa.Runtime;
-using MiteZa.Runtime.Generation;
 using MiteZa.TrustYourDoctor.Core.TreatmentGame;
 using UnityEngine;
 
@@ -15,5 +14,11 @@ namespace MiteZa.TrustYourDoctor.Core.TreatmentGame
     public class GenerationParameters : ScriptableObject
     {
         public List<SymptomsGeneration> symptomsGenerations = new();
+
+        /// <summary>
+        /// The usable sets nearest to the difficulty, as SymptomsGenerationModule picks them.
+        /// </summary>
+        public List<SymptomsGeneration> GetClosestGenerations(Difficulty argDifficulty) =>
+            SymptomsGenerationModule.GetClosestGenerations(this, argDifficulty);
     }
 }

@@ -1,9 +1,9 @@
+using System.Linq;
 using UnityEngine;
 using MiteZa.Core.Localization;
 using MiteZa.Extensions;
 using MiteZa.GameModules;
 using MiteZa.TrustYourDoctor.Core.TreatmentGame;
-using MiteZa.TrustYourDoctor.Runtime.GameSettings;
 using UnityEngine.Serialization;
 
 namespace MiteZa.TrustYourDoctor.Core.TreatmentGame
@@ -32,6 +32,13 @@ namespace MiteZa.TrustYourDoctor.Core.TreatmentGame
         public Color color;
 
         public LocalizedField itemName;
+
+        /// <summary>
+        /// The choleric humor's category asset, found among the loaded categories by its asset
+        /// name; null when it is not loaded.
+        /// </summary>
+        public static IllnessCategory Choleric => Resources.LoadAll<IllnessCategory>(string.Empty).FirstOrDefault(c => c.name == nameof(Choleric));
+
         public override string ToString()
         {
             return itemName.GetTranslation();

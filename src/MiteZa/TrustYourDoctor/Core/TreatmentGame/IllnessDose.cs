@@ -7,5 +7,6 @@ namespace MiteZa.TrustYourDoctor.Core.TreatmentGame
 	{
 		Low,
 		High,
+		CureDose = Low,
 	}
 }

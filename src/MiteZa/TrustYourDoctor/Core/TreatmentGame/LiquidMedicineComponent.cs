@@ -1,11 +1,8 @@
 using MiteZa.Core;
 using MiteZa.GameModules;
-using MiteZa.TrustYourDoctor.Core.GameItems;
-using MiteZa.TrustYourDoctor.Runtime.EventsBus;
 using TrustYourDoctor.Core.GameItems;
 using TrustYourDoctor.Core.GameVariables;
 using TrustYourDoctor.Core.PatientAcceptance;
-using TrustYourDoctor.Runtime.StageManagement;
 using UnityEngine;
 
 namespace MiteZa.TrustYourDoctor.Core.TreatmentGame

@@ -1,4 +1,3 @@
-using MiteZa.TrustYourDoctor.Core.PatientAcceptance;
 using UnityEngine;
 
 namespace MiteZa.TrustYourDoctor.Core.TreatmentGame

@@ -1,12 +1,9 @@
 using System;
-using Cult.Gameplay.Phrases;
 using MiteZa.Extensions;
 using MiteZa.GameModules;
-using MiteZa.TrustYourDoctor.Core.GameItems;
 using TrustYourDoctor.Character;
 using TrustYourDoctor.Core.GameItems;
 using TrustYourDoctor.Core.PatientAcceptance;
-using TrustYourDoctor.Core.TreatmentStory;
 using UnityEngine;
 using Evdevel.Extensions;
 using UnityEngine.Serialization;

@@ -1,5 +1,6 @@
 using MiteZa.GameModules;
 using TrustYourDoctor.Core.PatientAcceptance;
+using TrustYourDoctor.Gadgets;
 using TrustYourDoctor.Runtime.EventsBus;
 using UnityEngine;
 
@@ -36,7 +37,7 @@ namespace MiteZa.TrustYourDoctor.Core.TreatmentGame
                         return;
                     }
                     
-                    patient.TreatmentModel.UseMedicine(new ParityMedicine(medicineDose), dontAffectScore: false);
+                    patient.TreatmentModel.UseMedicine(new ParityMedicine(medicineDose), false);
                 };
             }
         }

@@ -2,7 +2,6 @@ using System;
 using MiteZa.Extensions;
 using MiteZa.GameModules;
 using MiteZa.Runtime;
-using MiteZa.Runtime.Generation;
 using MiteZa.TrustYourDoctor.Core.TreatmentGame;
 using TrustYourDoctor.Core.GameVariables;
 using TrustYourDoctor.Core.Symptoms;

@@ -7,7 +7,6 @@ using DG.Tweening;
 using TrustYourDoctor.Core.GameItems;
 using TrustYourDoctor.Core.GameVariables;
 using TrustYourDoctor.Core.PatientAcceptance;
-using TrustYourDoctor.Core.StaffItems;
 using TrustYourDoctor.Runtime.EventsBus;
 using UnityEngine;
 

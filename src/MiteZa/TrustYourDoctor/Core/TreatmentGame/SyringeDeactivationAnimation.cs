@@ -4,7 +4,6 @@ using MiteZa.GameModules;
 using DG.Tweening;
 using TrustYourDoctor.Core.GameItems;
 using TrustYourDoctor.Core.PatientAcceptance;
-using TrustYourDoctor.Core.StaffItems;
 using TrustYourDoctor.Runtime.EventsBus;
 using UnityEngine;
 

@@ -2,7 +2,7 @@ using System.Linq;
 using MiteZa.Extensions;
 using MiteZa.GameModules;
 using MiteZa.SaveSystem;
-using MiteZa.TrustYourDoctor.Character;
+using TrustYourDoctor.Character;
 using Evdevel.Extensions;
 using TrustYourDoctor.Core.GameModes;
 using TrustYourDoctor.Core.GameVariables;

@@ -10,7 +10,7 @@ namespace MiteZa.TrustYourDoctor.Core.TreatmentGame
         /// <summary>
         /// Returns false both when the process is null and when its visitor is not a patient.
         /// </summary>
-        public static bool IsPatient(VisitorProcess argProcess, out PatientModel outPatientModel)
+        public static bool IsPatient(this VisitorProcess argProcess, out PatientModel outPatientModel)
         {
             if (argProcess != null)
             {

@@ -3,7 +3,6 @@ using MiteZa.Core.GameCursor;
 using MiteZa.GameModules;
 using TrustYourDoctor.Core.DayTime;
 using TrustYourDoctor.Core.InteractionSystem;
-using MiteZa.TrustYourDoctor.Core.InputSystem;
 using TrustYourDoctor.Core.InputSystem;
 using TrustYourDoctor.Core.Usables;
 using UnityEngine;
@@ -14,7 +13,7 @@ namespace MiteZa.TrustYourDoctor.Core.Usables
     /// Base for usables. It registers with UsablesModule on Awake and is removed on destroy, so
     /// overrides of Awake and OnDestroy must call base.
     /// </summary>
-    public abstract class UsableObject : MonoBehaviour, IUsable
+    public abstract class UsableObject : MonoBehaviour, IUsable, IInteractable
     {
         [SerializeField] InteractionType interactionType;
         public InteractionType InteractionType => interactionType;

@@ -1,7 +1,5 @@
 using Evdevel;
-using Evdevel.UI.Window;
 using TrustYourDoctor.Core.Body;
-using TrustYourDoctor.Core.Extensions;
 using TrustYourDoctor.Core.Minigames;
 using TrustYourDoctor.Runtime.DiagnosisTools;
 using TrustYourDoctor.Runtime.Symptoms;

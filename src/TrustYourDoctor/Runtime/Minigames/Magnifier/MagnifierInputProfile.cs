@@ -4,7 +4,6 @@ using TrustYourDoctor.Core.InputSystem;
 using TrustYourDoctor.Core.Minigames;
 using UnityEngine;
 using UnityEngine.InputSystem;
-using Ray = MiteZa.Raycast.Ray;
 
 namespace TrustYourDoctor.Runtime.Minigames.Magnifier
 {

@@ -1,6 +1,5 @@
 using System;
 using MiteZa.Core.UI;
-using MiteZa.Raycast;
 using TrustYourDoctor.Core.InputSystem;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using System;
-using MiteZa.Raycast;
 using TrustYourDoctor.Core.InputSystem;
 using UnityEngine;
 

@@ -6,7 +6,6 @@ using TrustYourDoctor.Core.DayTime;
 using TrustYourDoctor.Core.Possession;
 using TrustYourDoctor.Core.TimeModule;
 using TrustYourDoctor.Runtime.EventsBus;
-using TrustYourDoctor.Runtime.MainMenu.Saving;
 using TrustYourDoctor.Runtime.ScriptableScheduleEvents;
 
 namespace TrustYourDoctor.Runtime.SanitySystem.Glitches

@@ -1,5 +1,4 @@
 using MiteZa.Core;
-using MiteZa.TrustYourDoctor.Core.TreatmentGame.IllnessCodex;
 using UnityEngine;
 
 namespace TrustYourDoctor.Runtime.UI.CodexPageWidgets

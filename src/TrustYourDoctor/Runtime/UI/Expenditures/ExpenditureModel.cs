@@ -5,7 +5,7 @@ using MiteZa.Core.Localization;
 using MiteZa.GameModules;
 using MiteZa.Runtime.Achievements;
 using TrustYourDoctor.Core.DayConclusion;
-using TrustYourDoctor.Core.DayConclusion.DoctorExpenditureData;
+using static TrustYourDoctor.Core.DayConclusion.DoctorExpenditureData;
 using TrustYourDoctor.Core.GameVariables;
 using UnityEngine;
 

@@ -1,5 +1,5 @@
 using System;
-using TrustYourDoctor.Core.DayConclusion.DoctorExpenditureData;
+using static TrustYourDoctor.Core.DayConclusion.DoctorExpenditureData;
 using UnityEngine;
 
 namespace TrustYourDoctor.Runtime.UI.Expenditures

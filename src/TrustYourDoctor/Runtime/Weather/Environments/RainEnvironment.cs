@@ -3,7 +3,6 @@ using System.Collections;
 using MiteZa.Extensions;
 using MiteZa.GameModules;
 using Evdevel.Extensions;
-using NaughtyAttributes;
 using UnityEngine;
 
 namespace TrustYourDoctor.Runtime.Weather.Environments

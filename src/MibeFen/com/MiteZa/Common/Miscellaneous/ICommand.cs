@@ -5,7 +5,7 @@ namespace MibeFen.com.MiteZa.Common.Miscellaneous
     /// </summary>
     public interface ICommand
     {
-        void Execute(Argument[] argArguments);
+        void Execute(params Argument[] argArguments);
         void Redo();
         void Undo();
     }

@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
-using MiteZa.Core.Filters;
-using MiteZa.Core.Sciptables;
 using MiteZa.Extensions;
 using MiteZa.GameModules;
-using TrustYourDoctor.Core.DialogueEditor;
 using TrustYourDoctor.Core.Dialogues;
 using TrustYourDoctor.Runtime.Symptoms;
 using UnityEngine;

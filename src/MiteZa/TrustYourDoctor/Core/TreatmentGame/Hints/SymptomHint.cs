@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using TrustYourDoctor.Core.DialogueEditor;
 using TrustYourDoctor.Core.Dialogues;
 using TrustYourDoctor.Core.Symptoms;
 using TrustYourDoctor.Runtime.Symptoms;

@@ -1,0 +1,8 @@
+// Stand-in for the Unity engine's assertions (UnityEngine.Assertions), written for this project's scripts.
+namespace UnityEngine.Assertions
+{
+    public static class Assert
+    {
+        public static void IsTrue(bool condition, string message = null) { if (!condition) Debug.LogError("Assertion failed. " + message); }
+    }
+}

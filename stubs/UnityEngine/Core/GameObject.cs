@@ -1,0 +1,151 @@
+// Stand-in for the Unity engine's game object (UnityEngine.GameObject), written for this project's scripts.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> components = new List<Component>();
+        internal bool isAsset;        // a loaded prefab template: never active, not in a scene
+        internal int sceneHandle;
+        bool active = true;
+
+        public GameObject() : this("New Game Object") { }
+        public GameObject(string name) : this(name, false) { }
+        public GameObject(string name, params Type[] components) : this(name, false, components) { }
+
+        internal GameObject(string name, bool asset, params Type[] types)
+        {
+            this.name = name;
+            isAsset = asset;
+            EngineHost.EnsureStarted();
+            if (!asset)
+            {
+                sceneHandle = SceneManager.ActiveHandle;
+                EngineHost.gameObjects.Add(this);
+            }
+            var t = types != null && types.Any(x => typeof(RectTransform).IsAssignableFrom(x)) ? new RectTransform() : new Transform();
+            Attach(t);
+            if (types != null)
+                foreach (var type in types)
+                    if (!typeof(Transform).IsAssignableFrom(type)) AddComponent(type);
+        }
+
+        internal void Attach(Component c)
+        {
+            c.go = this;
+            components.Add(c);
+            if (!isAsset && c is MonoBehaviour mb) EngineHost.behaviours.Add(mb);
+        }
+
+        public GameObject gameObject => this;
+        public Transform transform => (Transform)components[0];
+        public string tag { get; set; } = "Untagged";
+        public int layer { get; set; }
+        public bool isStatic { get; set; }
+        public bool CompareTag(string tag) => this.tag == tag;
+        public Scene scene => new Scene(transform.root.gameObject.sceneHandle);
+
+        public bool activeSelf => active;
+        internal void SetActiveRaw(bool value) => active = value;
+        public bool activeInHierarchy => !destroyed && ActiveInTree && !transform.root.gameObject.isAsset;
+        internal bool ActiveInTree => active && (transform.parent == null || transform.parent.gameObject.ActiveInTree);   // a prefab template counts as active here
+
+        public void SetActive(bool value)
+        {
+            if (active == value || destroyed) return;
+            bool before = activeInHierarchy;
+            active = value;
+            if (activeInHierarchy != before) Lifecycle.HierarchyActiveChanged(this, !before);
+        }
+
+        public Component AddComponent(Type componentType)
+        {
+            if (typeof(Transform).IsAssignableFrom(componentType))
+            {
+                if (componentType == typeof(RectTransform) && !(transform is RectTransform))
+                {
+                    var old = transform;
+                    var rt = new RectTransform();
+                    rt.go = this;
+                    rt.CopyFrom(old);
+                    components[0] = rt;
+                    old.destroyed = true;
+                    return rt;
+                }
+                return transform;
+            }
+            var c = (Component)Activator.CreateInstance(componentType, true);
+            Attach(c);
+            foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (var rt in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                    if (rt != null && !rt.IsAbstract && GetComponent(rt) == null) AddComponent(rt);
+            if (activeInHierarchy) Lifecycle.Activate(c);
+            return c;
+        }
+        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+
+        IEnumerable<Component> Live(Type type) => components.Where(c => !c.destroyed && type.IsInstanceOfType(c));
+
+        public Component GetComponent(Type type) => Live(type).FirstOrDefault();
+        public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
+        public Component GetComponent(string type) => components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type);
+        public bool TryGetComponent(Type type, out Component component) => (component = GetComponent(type)) != null;
+        public bool TryGetComponent<T>(out T component)
+        {
+            var c = GetComponent(typeof(T));
+            component = c != null ? (T)(object)c : default;
+            return c != null;
+        }
+        public Component[] GetComponents(Type type) => Live(type).ToArray();
+        public T[] GetComponents<T>() => Live(typeof(T)).Cast<T>().ToArray();
+        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(Live(typeof(T)).Cast<T>()); }
+
+        internal IEnumerable<GameObject> SelfAndDescendants(bool includeInactive)
+        {
+            if (!includeInactive && !ActiveInTree) yield break;
+            yield return this;
+            foreach (var child in transform.children.ToArray())
+                foreach (var g in child.gameObject.SelfAndDescendants(includeInactive)) yield return g;
+        }
+
+        public Component GetComponentInChildren(Type type, bool includeInactive = false) => SelfAndDescendants(includeInactive).SelectMany(g => g.Live(type)).FirstOrDefault();
+        public T GetComponentInChildren<T>(bool includeInactive = false) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => SelfAndDescendants(includeInactive).SelectMany(g => g.Live(type)).ToArray();
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { result.Clear(); result.AddRange(GetComponentsInChildren<T>(includeInactive)); }
+        public void GetComponentsInChildren<T>(List<T> result) => GetComponentsInChildren(false, result);
+
+        IEnumerable<GameObject> SelfAndAncestors(bool includeInactive)
+        {
+            for (var t = transform; t != null; t = t.parent)
+                if (includeInactive || t.gameObject.ActiveInTree) yield return t.gameObject;
+        }
+        public Component GetComponentInParent(Type type, bool includeInactive = false) => SelfAndAncestors(includeInactive).SelectMany(g => g.Live(type)).FirstOrDefault();
+        public T GetComponentInParent<T>(bool includeInactive = false) => (T)(object)GetComponentInParent(typeof(T), includeInactive);
+        public Component[] GetComponentsInParent(Type type, bool includeInactive = false) => SelfAndAncestors(includeInactive).SelectMany(g => g.Live(type)).ToArray();
+        public T[] GetComponentsInParent<T>(bool includeInactive = false) => GetComponentsInParent(typeof(T), includeInactive).Cast<T>().ToArray();
+
+        public static GameObject Find(string name)
+        {
+            if (name.Contains('/'))
+            {
+                var parts = name.TrimStart('/');
+                var first = parts.Split('/')[0];
+                foreach (var root in EngineHost.gameObjects.Where(g => !g.destroyed && g.transform.parent == null && g.name == first && g.activeInHierarchy))
+                {
+                    var t = parts.Length > first.Length ? root.transform.Find(parts.Substring(first.Length + 1)) : root.transform;
+                    if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+                }
+                return null;
+            }
+            return EngineHost.gameObjects.FirstOrDefault(g => !g.destroyed && g.activeInHierarchy && g.name == name);
+        }
+        public static GameObject FindWithTag(string tag) => EngineHost.gameObjects.FirstOrDefault(g => !g.destroyed && g.activeInHierarchy && g.tag == tag);
+        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
+        public static GameObject[] FindGameObjectsWithTag(string tag) => EngineHost.gameObjects.Where(g => !g.destroyed && g.activeInHierarchy && g.tag == tag).ToArray();
+    }
+}

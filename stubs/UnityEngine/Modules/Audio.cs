@@ -1,0 +1,9 @@
+// Stand-in for the Unity engine's audio clip asset (UnityEngine), written for this project's scripts.
+namespace UnityEngine
+{
+    public class AudioClip : Object
+    {
+        [SerializeField] float m_Length;
+        public float length => m_Length;
+    }
+}

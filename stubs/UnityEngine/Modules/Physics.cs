@@ -1,0 +1,34 @@
+// Stand-in for the Unity engine's physics queries and colliders (UnityEngine), written for this project's scripts: there is no physics world, so queries hit nothing.
+namespace UnityEngine
+{
+    public class Collider : Component
+    {
+        public bool enabled { get; set; } = true;
+        public virtual Bounds bounds => new Bounds(transform ? transform.position : Vector3.zero, Vector3.zero);
+    }
+
+    public class MeshCollider : Collider { }
+
+    public struct RaycastHit
+    {
+        public Vector3 point { get; set; }
+        public Vector3 normal { get; set; }
+        public float distance { get; set; }
+        public Vector2 textureCoord { get; set; }
+        public Collider collider { get; set; }
+        public Transform transform => collider ? collider.transform : null;
+    }
+
+    public static class Physics
+    {
+        public const int DefaultRaycastLayers = -5;
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo) => Raycast(ray, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask = DefaultRaycastLayers) { hitInfo = default; return false; }
+    }
+
+    public static class Gizmos
+    {
+        public static Color color { get; set; } = Color.white;
+        public static void DrawLine(Vector3 from, Vector3 to) { }
+    }
+}

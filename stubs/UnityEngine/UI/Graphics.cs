@@ -1,0 +1,193 @@
+// Stand-in for the Unity engine's UI graphics (UnityEngine.UI: Graphic, Image, Text, raycaster, scaler…), written for this project's scripts.
+using System.Collections.Generic;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    [RequireComponent(typeof(RectTransform))]
+    public abstract class Graphic : UIBehaviour
+    {
+        [SerializeField] protected Color m_Color = new Color(1f, 1f, 1f, 1f);
+        [SerializeField] private bool m_RaycastTarget = true;
+        [SerializeField] protected Material m_Material;
+        private CanvasRenderer m_CanvasRenderer;
+
+        public virtual Color color { get => m_Color; set { m_Color = value; SetVerticesDirty(); } }
+        public virtual bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
+        public virtual Material material { get => m_Material; set { m_Material = value; SetMaterialDirty(); } }
+        public virtual Texture mainTexture => null;
+        public RectTransform rectTransform => transform as RectTransform;
+        public Canvas canvas => GetComponentInParent<Canvas>();
+        public CanvasRenderer canvasRenderer
+        {
+            get
+            {
+                if (m_CanvasRenderer == null && (m_CanvasRenderer = GetComponent<CanvasRenderer>()) == null)
+                    m_CanvasRenderer = gameObject.AddComponent<CanvasRenderer>();
+                return m_CanvasRenderer;
+            }
+        }
+
+        public virtual void SetAllDirty() { SetLayoutDirty(); SetVerticesDirty(); SetMaterialDirty(); }
+        public virtual void SetLayoutDirty() { }
+        public virtual void SetVerticesDirty() { }
+        public virtual void SetMaterialDirty() { }
+
+        public virtual bool Raycast(Vector2 sp, Camera eventCamera)
+        {
+            if (!isActiveAndEnabled) return false;
+            for (var t = transform; t != null; t = t.parent)
+            {
+                bool stop = false;
+                foreach (var group in t.GetComponents<CanvasGroup>())
+                {
+                    if (!group.enabled) continue;
+                    if (!group.blocksRaycasts) return false;
+                    if (group.ignoreParentGroups) stop = true;
+                }
+                if (stop) break;
+            }
+            return true;
+        }
+    }
+
+    public abstract class MaskableGraphic : Graphic
+    {
+        [SerializeField] private bool m_Maskable = true;
+        public bool maskable { get => m_Maskable; set => m_Maskable = value; }
+        public virtual Material GetModifiedMaterial(Material baseMaterial) => baseMaterial;
+    }
+
+    public class Image : MaskableGraphic
+    {
+        public enum Type { Simple, Sliced, Tiled, Filled }
+        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
+
+        [SerializeField] private Sprite m_Sprite;
+        [SerializeField] private Type m_Type;
+        [SerializeField] private FillMethod m_FillMethod = FillMethod.Radial360;
+        [SerializeField] private float m_FillAmount = 1f;
+        [SerializeField] private bool m_PreserveAspect;
+
+        public Sprite sprite { get => m_Sprite; set { m_Sprite = value; SetAllDirty(); } }
+        public Type type { get => m_Type; set => m_Type = value; }
+        public FillMethod fillMethod { get => m_FillMethod; set => m_FillMethod = value; }
+        public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
+        public bool preserveAspect { get => m_PreserveAspect; set => m_PreserveAspect = value; }
+        public float alphaHitTestMinimumThreshold { get; set; }
+    }
+
+    public class RawImage : MaskableGraphic
+    {
+        [SerializeField] private Texture m_Texture;
+        [SerializeField] private Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
+        public Texture texture { get => m_Texture; set { m_Texture = value; SetMaterialDirty(); } }
+        public Rect uvRect { get => m_UVRect; set => m_UVRect = value; }
+        public override Texture mainTexture => m_Texture;
+    }
+
+    public class Text : MaskableGraphic
+    {
+        [SerializeField] protected string m_Text = string.Empty;
+        [SerializeField] private Font m_Font;
+        [SerializeField] private int m_FontSize = 14;
+        [SerializeField] private FontStyle m_FontStyle;
+        [SerializeField] private TextAnchor m_Alignment;
+
+        public virtual string text { get => m_Text; set { m_Text = value ?? string.Empty; SetVerticesDirty(); } }
+        public Font font { get => m_Font; set => m_Font = value; }
+        public int fontSize { get => m_FontSize; set => m_FontSize = value; }
+        public FontStyle fontStyle { get => m_FontStyle; set => m_FontStyle = value; }
+        public TextAnchor alignment { get => m_Alignment; set => m_Alignment = value; }
+    }
+
+    [RequireComponent(typeof(Canvas))]
+    public class GraphicRaycaster : BaseRaycaster
+    {
+        public enum BlockingObjects { None = 0, TwoD = 1, ThreeD = 2, All = 3 }
+
+        public bool ignoreReversedGraphics = true;
+        public BlockingObjects blockingObjects = BlockingObjects.None;
+        [SerializeField] private LayerMask m_BlockingMask;
+        public LayerMask blockingMask { get => m_BlockingMask; set => m_BlockingMask = value; }
+
+        private Canvas m_Canvas;
+        private Canvas canvas => m_Canvas != null ? m_Canvas : (m_Canvas = GetComponent<Canvas>());
+
+        public override Camera eventCamera
+        {
+            get
+            {
+                var c = canvas;
+                if (c == null || c.renderMode == RenderMode.ScreenSpaceOverlay) return null;
+                return c.worldCamera;
+            }
+        }
+
+        public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
+        {
+            var c = canvas;
+            if (c == null) return;
+            var cam = eventCamera;
+            var graphics = GetComponentsInChildren<Graphic>();
+            var hits = new List<RaycastResult>();
+            for (int i = 0; i < graphics.Length; i++)
+            {
+                var g = graphics[i];
+                if (!g.raycastTarget || g.rectTransform == null) continue;
+                if (!RectTransformUtility.RectangleContainsScreenPoint(g.rectTransform, eventData.position, cam)) continue;
+                if (!g.Raycast(eventData.position, cam)) continue;
+                hits.Add(new RaycastResult
+                {
+                    gameObject = g.gameObject, module = this, depth = i, sortingOrder = c.sortingOrder,
+                    screenPosition = eventData.position, worldPosition = g.transform.position
+                });
+            }
+            hits.Sort((a, b) => b.depth.CompareTo(a.depth));
+            resultAppendList.AddRange(hits);
+        }
+    }
+
+    [RequireComponent(typeof(Canvas))]
+    public class CanvasScaler : UIBehaviour
+    {
+        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
+        public enum ScreenMatchMode { MatchWidthOrHeight = 0, Expand = 1, Shrink = 2 }
+
+        [SerializeField] private ScaleMode m_UiScaleMode = ScaleMode.ConstantPixelSize;
+        [SerializeField] private float m_ScaleFactor = 1f;
+        [SerializeField] private Vector2 m_ReferenceResolution = new Vector2(800f, 600f);
+        [SerializeField] private ScreenMatchMode m_ScreenMatchMode = ScreenMatchMode.MatchWidthOrHeight;
+        [SerializeField] private float m_MatchWidthOrHeight;
+        [SerializeField] private float m_ReferencePixelsPerUnit = 100f;
+
+        public ScaleMode uiScaleMode { get => m_UiScaleMode; set { m_UiScaleMode = value; Handle(); } }
+        public float scaleFactor { get => m_ScaleFactor; set { m_ScaleFactor = Mathf.Max(0.01f, value); Handle(); } }
+        public Vector2 referenceResolution { get => m_ReferenceResolution; set { m_ReferenceResolution = value; Handle(); } }
+        public ScreenMatchMode screenMatchMode { get => m_ScreenMatchMode; set { m_ScreenMatchMode = value; Handle(); } }
+        public float matchWidthOrHeight { get => m_MatchWidthOrHeight; set { m_MatchWidthOrHeight = value; Handle(); } }
+        public float referencePixelsPerUnit { get => m_ReferencePixelsPerUnit; set { m_ReferencePixelsPerUnit = value; Handle(); } }
+
+        protected override void OnEnable() { base.OnEnable(); Handle(); }
+        protected virtual void Update() => Handle();
+
+        protected virtual void Handle()
+        {
+            var canvas = GetComponent<Canvas>();
+            if (canvas == null) return;
+            float factor = m_ScaleFactor;
+            if (m_UiScaleMode == ScaleMode.ScaleWithScreenSize && m_ReferenceResolution.x > 0f && m_ReferenceResolution.y > 0f)
+            {
+                float w = Screen.width / m_ReferenceResolution.x, h = Screen.height / m_ReferenceResolution.y;
+                factor = m_ScreenMatchMode switch
+                {
+                    ScreenMatchMode.Expand => Mathf.Min(w, h),
+                    ScreenMatchMode.Shrink => Mathf.Max(w, h),
+                    _ => Mathf.Pow(2f, Mathf.Lerp(Mathf.Log(w, 2f), Mathf.Log(h, 2f), m_MatchWidthOrHeight)),
+                };
+            }
+            canvas.scaleFactor = factor;
+            canvas.referencePixelsPerUnit = m_ReferencePixelsPerUnit;
+        }
+    }
+}
