@@ -40,6 +40,8 @@ namespace MiteZa.TrustYourDoctor.Core.TreatmentGame
             if (!global::TrustYourDoctor.Core.GameItems.GameInventories.Instance.TryGetGameItem("big_syringe", out _))
                 maxSlots = 1;
         }
+        public IReadOnlyList<TreatmentSlot> Slots => treatmentSlots;
+
         public bool HasFreeSlots() => treatmentSlots.Count < maxSlots;
 
         public TreatmentSlot GetSlot(int argIndex) => treatmentSlots[argIndex];
