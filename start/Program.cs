@@ -5,4 +5,5 @@ using UnityEngine;
 var boot = new GameObject("Boostrap");
 boot.AddComponent<SteamManager>();
 boot.AddComponent<BoostrapComponent>();
+EngineHost.RealTime = true;
 EngineHost.Run();

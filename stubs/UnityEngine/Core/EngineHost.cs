@@ -158,10 +158,18 @@ namespace UnityEngine
             return condition();
         }
 
+        // set by the start program: Run then paces its frames to real time instead of running them at full speed
+        public static bool RealTime { get; set; }
+
         public static void Run(int maxFrames = int.MaxValue)
         {
             EnsureStarted();
-            for (int i = 0; i < maxFrames && !quitRequested; i++) Step();
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            for (int i = 0; i < maxFrames && !quitRequested; i++)
+            {
+                Step();
+                if (RealTime && (i + 1) * (double)Time.Step * 1000 - clock.ElapsedMilliseconds is var ahead && ahead >= 1) Thread.Sleep((int)ahead);
+            }
         }
 
         public static void Reset()
