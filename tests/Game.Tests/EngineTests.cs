@@ -6,28 +6,14 @@ using MiteZa.GameModules;
 using MiteZa.SaveSystem;
 using TrustYourDoctor.Runtime.SaveModules;
 using TrustYourDoctor.SceneActions;
-using UnityEngine.SceneManagement;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
 {
     public class EngineTests
     {
-        public class CountingModule : GameModule
-        {
-            public int ticks;
-            public float resumedAt = -1;
-
-            public override void Tick() => ticks++;
-
-            public IEnumerator Wait(float seconds)
-            {
-                yield return new WaitForSeconds(seconds);
-                resumedAt = Time.time;
-            }
-        }
-
         public class BaseModule : GameModule
         {
             public int ticks, ends;
@@ -37,6 +23,17 @@ namespace Game.Tests
 
         public class DerivedModule : BaseModule
         {
+        }
+
+        public class CountingModule : BaseModule
+        {
+            public float resumedAt = -1;
+
+            public IEnumerator Wait(float seconds)
+            {
+                yield return new WaitForSeconds(seconds);
+                resumedAt = Time.time;
+            }
         }
 
         [Fact]

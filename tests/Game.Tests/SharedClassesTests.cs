@@ -1,3 +1,4 @@
+using System.Collections;
 using Evdevel.UI.Animator;
 using MiteZa.GameModules;
 using MiteZa.SaveSystem;
@@ -84,7 +85,7 @@ namespace Game.Tests
                 key = "show",
                 tweenNodes =
                 {
-                    new TweenNode { duration = 0.5f, tween = new FadeTween { startAlpha = 0, endAlpha = 1 } },
+                    Fade(0, 1, 0.5f).tweenNodes[0],
                     new TweenNode
                     {
                         startTime = 0.25f, duration = 0.5f, channel = 1,
@@ -107,6 +108,49 @@ namespace Game.Tests
             Assert.False(animator.IsPlaying);
             Assert.Equal(1f, panel.GetComponent<CanvasGroup>().alpha);
             Assert.Equal(new Vector2(100, 0), ((RectTransform)icon.transform).anchoredPosition);
+        }
+
+        private static UIAnimation Fade(float from, float to, float duration, string key = "", AnimationType type = AnimationType.Single)
+        {
+            var node = new TweenNode { duration = duration, tween = new FadeTween { startAlpha = from, endAlpha = to } };
+            return new UIAnimation { key = key, animationType = type, tweenNodes = { node } };
+        }
+
+        private static IEnumerator AwaitAnimator(UIAnimator animator, System.Action resumed)
+        {
+            yield return UiAnimatorAwaiter.Await(animator);
+            resumed();
+        }
+
+        [Fact]
+        public void UIAnimatorLoopsAndPingPongsUntilCutAndIsAwaitedToTheEnd()
+        {
+            Fixture.Reset();
+            var panel = new GameObject("Widget", typeof(RectTransform), typeof(CanvasGroup), typeof(UIAnimator));
+            var group = panel.GetComponent<CanvasGroup>();
+            var animator = panel.GetComponent<UIAnimator>();
+            animator.animations.AddRange(new[]
+            {
+                Fade(0, 1, 0.5f, "pulse", AnimationType.Loop), Fade(0, 1, 0.5f, "wave", AnimationType.PingPong), Fade(1, 0, 0.25f, "Hide")
+            });
+            int ends = 0;
+            animator.onAnimationEnd = () => ends++;
+
+            animator.Play("pulse");
+            EngineHost.RunFrames(36);
+            Assert.InRange(group.alpha, 0.15f, 0.25f);
+            animator.Play("wave");
+            EngineHost.RunFrames(36);
+            Assert.InRange(group.alpha, 0.75f, 0.85f);
+            Assert.True(animator.IsPlaying);
+            Assert.Equal(0, ends);
+
+            float resumedAt = -1, start = Time.time;
+            animator.Play("Hide");
+            animator.StartCoroutine(AwaitAnimator(animator, () => resumedAt = Time.time));
+            Assert.True(EngineHost.RunUntil(() => resumedAt >= 0, 60));
+            Assert.InRange(resumedAt - start, 0.24f, 0.25f + 1.5f / 60);
+            Assert.Equal((1, 0f), (ends, group.alpha));
         }
 
         [Fact]
