@@ -73,7 +73,7 @@ namespace MiteZa.SaveSystem
 		/// </summary>
 		public T AddModule<T>(T argSaveModule, bool @continue = false) where T : SaveModule
 		{
-			if (@continue && HasModule(out T result))
+			if (@continue && modules.FirstOrDefault(argSaveModule.GetType().IsInstanceOfType) is T result)
 				return result;
 
 			modules.Add(argSaveModule);

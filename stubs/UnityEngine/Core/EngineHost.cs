@@ -51,6 +51,8 @@ namespace UnityEngine
             SceneManager.Init();
             if (initMethodsRun) return;
             initMethodsRun = true;
+            // the engine's module assemblies (UnityEngine.*Module), named in the scripts' reflection, are this one
+            AppDomain.CurrentDomain.AssemblyResolve += (_, e) => e.Name.StartsWith("UnityEngine.") ? typeof(EngineHost).Assembly : null;
             var methods = new List<(MethodInfo m, RuntimeInitializeLoadType t)>();
             var stubs = typeof(EngineHost).Assembly;
             foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())

@@ -48,6 +48,7 @@ namespace UnityEngine
                 MetadataPropertyHandling = MetadataPropertyHandling.ReadAhead,
                 ObjectCreationHandling = ObjectCreationHandling.Replace,
                 ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
+                DateParseHandling = DateParseHandling.None,
                 Formatting = pretty ? Formatting.Indented : Formatting.None,
             };
         }

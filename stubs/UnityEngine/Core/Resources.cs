@@ -85,12 +85,13 @@ namespace UnityEngine
             {
                 if (json["components"] != null || json["children"] != null) return BuildPrefab(path, json, name);
                 var type = json["type"] != null ? UnityJson.FindType((string)json["type"]) : requested;
-                if (type == null || !typeof(ScriptableObject).IsAssignableFrom(type)) { Debug.LogError("Resources: unknown asset type in " + file); return null; }
-                var so = (ScriptableObject)SerializedFields.NewInstance(type);
+                // a ScriptableObject, or a plain asset such as a blank render texture
+                if (type == null || !typeof(Object).IsAssignableFrom(type) || typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject)) { Debug.LogError("Resources: unknown asset type in " + file); return null; }
+                var so = (Object)SerializedFields.NewInstance(type);
                 so.name = name;
                 cache[path] = so;
                 if (json["data"] is JObject data) Populate(data, so, null);
-                Lifecycle.AwakeAsset(so);
+                if (so is ScriptableObject asset) Lifecycle.AwakeAsset(asset);
                 return so;
             }
             catch (Exception e)

@@ -26,6 +26,13 @@ namespace UnityEngine
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask = DefaultRaycastLayers) { hitInfo = default; return false; }
     }
 
+    // the engine's internal camera raycasts, found by name through reflection: no physics world, so they hit nothing
+    static class CameraRaycastHelper
+    {
+        static GameObject RaycastTry_Injected(Camera cam, ref Ray ray, float distance, int layerMask) => null;
+        static GameObject RaycastTry2D_Injected(Camera cam, ref Ray ray, float distance, int layerMask) => null;
+    }
+
     public static class Gizmos
     {
         public static Color color { get; set; } = Color.white;

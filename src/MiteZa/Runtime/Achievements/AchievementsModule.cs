@@ -53,8 +53,7 @@ namespace MiteZa.Runtime.Achievements
 
         public override void End()
         {
-            // Processors are started again here, not ended.
-            _processors.ForEach(x => x.StartProcessor());
+            _processors.ForEach(x => x.EndProcessor());
         }
 
         public (Achievement Achievement, bool unlocked) GetAchievement(string argApiName)
@@ -142,7 +141,7 @@ namespace MiteZa.Runtime.Achievements
         private readonly List<AchievementProcessor> _processors = new List<AchievementProcessor>();
         
         /// <summary>
-        /// Starts the processor at once; LazyAddProcessor defers that to StartProcessors or End.
+        /// Starts the processor at once; LazyAddProcessor defers that to StartProcessors.
         /// </summary>
         public void AddProcessor(AchievementProcessor processor)
         {

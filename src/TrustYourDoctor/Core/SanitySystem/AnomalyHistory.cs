@@ -16,8 +16,8 @@ namespace TrustYourDoctor.Core.SanitySystem
         
         public bool AnomalyRepeats(AnomalyProvider argAnomalyType)
         {
-            // IndexOf finds the first occurrence, not the most recent one.
-            var index = anomaliesHistory.IndexOf(argAnomalyType);
+            // The most recent showing counts.
+            var index = anomaliesHistory.LastIndexOf(argAnomalyType);
             if (index < 0)
             {
                 return false;

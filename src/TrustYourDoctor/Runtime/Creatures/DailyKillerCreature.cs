@@ -114,11 +114,8 @@ namespace TrustYourDoctor.Runtime.Creatures
             Debug.Log("Killer deactivated");
             killerValue = 0;
             InvokeOnValueChanged(killerValue);
-            // Only OnLightSwitch is unsubscribed here, so after a deactivation the light state
-            // stops updating until OnEnable runs again.
             if (GameModulesHandler.GameModules.TryGetModule(out EventGameModule gameModule))
             {
-                gameModule.LightingEventBus.OnLightSwitch -= OnLightSwitch;
                 RemoveSound();
             }
             var timeModule = GameModulesHandler.GameModules.GetModule<TimeGameModule>();

@@ -49,7 +49,7 @@ namespace TrustYourDoctor.Runtime.InputSystem
             var inputModule = GameModulesHandler.GlobalModules.GetModule<InputModule>();
             GameModulesHandler.GameModules.AddModule(typeof(MouseNavigationModule)).Start();
             inputModule.Raycaster.SetCamera(GameModulesHandler.GameModules.GetModule<CameraModule>().Camera);
-            // Passing null here leaves the raycaster's mouse input and state providers unset.
+            // Passing null here gives the raycaster its default mouse input and state providers.
             inputModule.Raycaster.SetMouseInputProvider(null);
             inputModule.Raycaster.SetMouseStateProvider(null);
             inputModule.Raycaster.SetActive(true);

@@ -62,6 +62,8 @@ namespace TrustYourDoctor.Runtime.UI
                     itemView.SetupModel(expenditureModel);
                     // Each change in a view recomputes the remaining money shown.
                     itemView.OnChange += UpdateRemainedMoney;
+                    expenditureModel.OnSwitchSuccess += OnSwitchSuccess;
+                    expenditureModel.OnSwitchFailed += OnSwitchFailed;
                 }
             }
     

@@ -206,7 +206,7 @@ namespace TrustYourDoctor.Runtime.UI
 
         public void LockCircle(bool locked)
         {
-            GameModulesHandler.GameModules.GetModule<IllnessCodexGameModule>().isHumorsCircleInteractable = true;
+            GameModulesHandler.GameModules.GetModule<IllnessCodexGameModule>().isHumorsCircleInteractable = !locked;
         }
         
         #endregion

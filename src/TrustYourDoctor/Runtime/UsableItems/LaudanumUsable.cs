@@ -21,7 +21,7 @@ namespace TrustYourDoctor.Runtime.UsableItems
 		{
 			var creaturesEventBus = GameModulesHandler.GameModules.GetModule<EventGameModule>().CreaturesEventBus;
 			creaturesEventBus.OnCreatureActivated += OnCreatureActivated;
-			creaturesEventBus.OnCreatureRemoved += OnCreatureDeactivated;
+			creaturesEventBus.OnCreatureDectivated += OnCreatureDeactivated;
 		}
 		
 		private void OnCreatureDeactivated(TrustYourDoctor.CreaturesSystem.Creature argCreature)

@@ -36,7 +36,7 @@ namespace TrustYourDoctor.StorySystem.Events
                     complete = true;
                     foreach (var allChoice in choices)
                     {
-                        characterModel.DialogueModel.UnregisterButton(allChoice.label);
+                        characterModel.DialogueModel.UnregisterButton(allChoice.label.key, viewport);
                     }
                     foreach (var ev in argChoice.actions)
                     {

@@ -107,9 +107,8 @@ namespace TrustYourDoctor.StorySystem.Events
                     IsFishman = isFishman
                 };
 
-                // The treatment model takes the serialized difficulty even when a random one was
-                // drawn; the random one goes only to the process.
-                patientModel.TreatmentModel = new TreatmentModel(illness, patientModel, difficulty, null,
+                // The treatment model and the process share the difficulty drawn above.
+                patientModel.TreatmentModel = new TreatmentModel(illness, patientModel, temporaryDifficulty, null,
                     hasPredefinedState ? predefinedState : null);
 
                 // Medicine used before the visit applies only when there is no predefined state.
@@ -117,7 +116,7 @@ namespace TrustYourDoctor.StorySystem.Events
                     GameModulesHandler.GameModules.GetModule<TreatmentModule>().MedicineUsedBeforeCome(patientModel,
                         out var medicine))
                 {
-                    patientModel.TreatmentModel.UseMedicine(medicine);
+                    patientModel.TreatmentModel.UseMedicine(medicine, true);
                 }
 
                 // Queue changes apply only to a fixed character who is not a fishman; when both

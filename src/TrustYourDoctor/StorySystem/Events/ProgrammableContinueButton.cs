@@ -41,9 +41,7 @@ namespace TrustYourDoctor.StorySystem.Events
 
 
             bool onComplete = false;
-            // The viewport field is not passed here, so the button uses RegisterButton's default
-            // placement.
-            characterModel.DialogueModel.RegisterButton(requestText, () => onComplete = true);
+            characterModel.DialogueModel.RegisterButton(requestText, () => onComplete = true, viewport);
             
             // Waits with no timeout, so the step only ends when the button callback runs.
             yield return new WaitUntil(() => onComplete);

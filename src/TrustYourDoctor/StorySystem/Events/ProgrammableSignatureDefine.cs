@@ -35,7 +35,7 @@ namespace TrustYourDoctor.StorySystem.Events
             // Each handler unsubscribes itself so that it fires at most once per run.
             void OnDefine(string argSign)
             {
-                eventGameModule.InteractableEventBus.OnSignDefineEnd -= OnDefine;
+                eventGameModule.InteractableEventBus.OnSignDefineApply -= OnDefine;
                 isDefined = true;
 
                 signName = argSign;

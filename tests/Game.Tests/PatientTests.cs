@@ -1,0 +1,494 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using MiteZa.AnalyticsModule;
+using MiteZa.Core;
+using MiteZa.Core.GameCursor;
+using MiteZa.Core.Localization;
+using MiteZa.GameModules;
+using MiteZa.SaveSystem;
+using MiteZa.TrustYourDoctor.Core.TreatmentGame;
+using MiteZa.TrustYourDoctor.Core.TreatmentGame.Hints;
+using MiteZa.TrustYourDoctor.Core.TreatmentGame.Overrides;
+using TMPro;
+using TrustYourDoctor.Character;
+using TrustYourDoctor.Core.Dialogues;
+using TrustYourDoctor.Core.GameItems;
+using TrustYourDoctor.Core.GameStates;
+using TrustYourDoctor.Core.GameVariables;
+using TrustYourDoctor.Core.Lighting;
+using TrustYourDoctor.Core.NewFishmanSystem;
+using TrustYourDoctor.Core.PatientAcceptance;
+using TrustYourDoctor.Core.Symptoms;
+using TrustYourDoctor.Core.TimeModule;
+using TrustYourDoctor.CreaturesSystem;
+using TrustYourDoctor.Runtime.Clickable;
+using TrustYourDoctor.Runtime.EventsBus;
+using TrustYourDoctor.Runtime.Level;
+using TrustYourDoctor.Runtime.MedicineCard;
+using TrustYourDoctor.Runtime.SaveModules;
+using TrustYourDoctor.Runtime.Symptoms;
+using TrustYourDoctor.Runtime.TreatmentGame;
+using TrustYourDoctor.StorySystem.Events;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class PatientTests
+    {
+        private static GameModuleContainer Game => GameModulesHandler.GameModules;
+        private static EventGameModule Events => Game.GetModule<EventGameModule>();
+
+        // ---- the office scene, made the way the scene and the game mode would hold it ----
+
+        /// <summary>An object made inactive, given its serialized fields, then woken the way a loaded scene wakes it.</summary>
+        private static T Make<T>(string name, Transform parent, params (string field, object value)[] fields) where T : Component
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            if (parent) go.transform.SetParent(parent);
+            var component = go.AddComponent<T>();
+            foreach (var (field, value) in fields) Fixture.Set(component, field, value);
+            go.SetActive(true);
+            return component;
+        }
+
+        private static Transform Child(string name, Transform parent)
+        {
+            var transform = new GameObject(name).transform;
+            transform.SetParent(parent);
+            return transform;
+        }
+
+        private static LiquidWobbleController Liquid(Transform parent)
+        {
+            var renderer = Make<MeshRenderer>("liquid", parent);
+            renderer.sharedMaterial = new Material(Shader.Find("Liquid"));
+            return Make<LiquidWobbleController>("wobble", parent, ("liquidRenderer", renderer));
+        }
+
+        private sealed class Office
+        {
+            public IllnessCategory[] categories;
+            public TreatmentParameter parameters;
+            public MainMedicineComponent[] medicines;
+            public Syringe syringe;
+            public Button signButton;
+            public CharacterInfoObject character;
+        }
+
+        private static Office BuildOffice()
+        {
+            Fixture.Reset();
+            var office = new Office();
+            // global pieces the bootstrap made
+            var states = GameModulesHandler.GlobalModules.AddModule<GameStatesModule>();
+            states.gameStateMachine = new GameObject("GameStateMachine").AddComponent<GameStateMachine>();
+            GameModulesHandler.GlobalModules.AddModule<AnalyticsGameModule>();
+            GameModulesHandler.GlobalModules.AddModule<LocalizationModule>();
+            GameModulesHandler.GlobalModules.AddModule<CursorModule>();
+            var audioObject = new GameObject("Audio Manager");
+            audioObject.SetActive(false);
+            var audio = audioObject.AddComponent<AudioManager>();
+            typeof(AudioManager).GetProperty("instance").SetValue(null, audio);
+            typeof(AudioManager).GetProperty("references").SetValue(audio, Resources.Load<FMODEventReference>("FMODEventReferenceDatabase"));
+            typeof(AudioManager).GetProperty("TransitionManager").SetValue(audio, new AudioTransitionManager());
+
+            // the save of a run on day 1 with a named doctor
+            SaveUtils.SaveData.AddModule(new GlobalVariablesSaveModule());
+            SaveUtils.SaveData.AddModule(new PlayerSaveModule { doctorName = "House" });
+            var charactersSave = new CharactersSaveModule();
+            SaveUtils.SaveData.AddModule(charactersSave);
+
+            // the game modules, as the game mode lists them
+            new GameObject("GameModuleManager").AddComponent<GameModuleManager>();
+            Game.AddModule<EventGameModule>().Start();
+            Game.AddModule<ClassicModeGameTimeModule>();
+            var camera = Game.AddModule<CameraModule>();
+            Game.AddModule<LightingGameModule>();
+            Game.AddModule<CreaturesModule>();
+            Game.AddModule<ClassicFishmanModule>();
+            var variables = Game.AddModule<GlobalGameVariablesModule>();
+            variables.Start();
+            Game.AddModule<SyringeModule>();
+            Game.AddModule<VisitorModule>().Start();
+            Game.AddModule<DailyRecordsGameModule>().Start();
+            var hints = Game.AddModule<HintsModule>();
+            hints.Start();
+
+            var categories = office.categories = new IllnessCategory[3];
+            for (var i = 0; i < 3; i++)
+            {
+                categories[i] = ScriptableObject.CreateInstance<IllnessCategory>();
+                categories[i].Id = i;
+                categories[i].name = "Category" + i;
+                categories[i].itemName = new LocalizedField { key = "Medicine/Category" + i };
+            }
+            var parameters = office.parameters = ScriptableObject.CreateInstance<TreatmentParameter>();
+            parameters.maxSymptomValue = 10;
+            parameters.medicineCategories = categories;
+            parameters.mainMedicineScores = new[]
+            {
+                new LiquidMedicineScore { minValueDistance = 0, maxValueDistance = 1, score = 2 },
+                new LiquidMedicineScore { minValueDistance = 1, maxValueDistance = 3, score = 0.5f },
+                new LiquidMedicineScore { minValueDistance = 3, maxValueDistance = 16, score = -1.5f },
+            };
+            parameters.treatmentCapacityByDifficulty = ((Difficulty[])Enum.GetValues(typeof(Difficulty)))
+                .Select(d => new TreatmentCapacityByDifficulty { difficulty = d, medicinesCount = 5 }).ToArray();
+            parameters.valuesByDifficulty = new[] { new ValueByDifficulty { difficulty = Difficulty.Easy, min = 4, max = 4 } };
+            parameters.rewards = new[] { new TreatmentReward { minScore = 0, maxScore = 3, minMoneyReward = 5, maxMoneyReward = 5 } };
+            var treatment = Game.AddModule<TreatmentModule>();
+            Fixture.Set(treatment, "_treatmentParameters", parameters);
+            Fixture.Set(treatment, "_difficultyProvider", ScriptableObject.CreateInstance<DayDifficultyGenerator>());
+            Fixture.Set(treatment, "saveModule", charactersSave);
+            // every illness shows a dialogue symptom of its category
+            var symptom = ScriptableObject.CreateInstance<DialogueSymptom>();
+            var symptoms = ScriptableObject.CreateInstance<SymptomsDatabase>();
+            symptoms.illnessCategorySymptoms = categories.Select(c => new IllnessCategorySymptom { argIllnessCategory = c, symptoms = new List<Symptom> { symptom } }).ToArray();
+            Fixture.Set(treatment, "_symptomsDatabase", symptoms);
+            var rule = ScriptableObject.CreateInstance<GenerationRule>();
+            rule.symptomPickers.Add(new CategorySymptomPicker());
+            var generation = ScriptableObject.CreateInstance<GenerationParameters>();
+            generation.symptomsGenerations.Add(new SymptomsGeneration { difficulty = Difficulty.Easy, generationRules = new[] { rule } });
+            Fixture.Set(Game.AddModule<SymptomsGenerationModule>(), "_generationParameters", generation);
+
+            // camera focus points of the office
+            Make<CameraFocusPoint>("Desk", null, ("cameraFocusType", FixedCamera.FocusPointsType.Default), ("point", Child("desk point", null)));
+            var table = Make<TrustYourDoctor.Runtime.ListPaper.MultiObjectsFocusPoint>("Table", null, ("cameraFocusType", FixedCamera.FocusPointsType.OnTable), ("point", Child("table point", null)));
+            Fixture.Set(camera, "gameCamera", Make<FixedCamera>("GameCamera", null));
+            camera.CurrentFocusPoint = camera.GetFocusPoint(FixedCamera.FocusPointsType.Default);
+
+            // the path from the door to the desk
+            var door = Make<InteractableDoor>("Door", null, ("door", new GameObject("door leaf")));
+            var wayPoints = new Transform[4];
+            for (var i = 0; i < 4; i++)
+            {
+                wayPoints[i] = Child("waypoint" + i, null);
+                wayPoints[i].position = new Vector3(i, 0, 0);
+            }
+            Make<CharacterComePath>("CharacterComePath", null, ("door", door), ("wayPoints", wayPoints));
+
+            // the desk: the syringe on its shelf and the medicine bottles
+            var syringeInfo = ScriptableObject.CreateInstance<GameItemInfo>();
+            syringeInfo.itemKey = "big_syringe";
+            var syringeRoot = Child("Syringe", null);
+            var colliders = new SyringeFillCollider[10];
+            for (var i = 0; i < 10; i++)
+                colliders[i] = Make<SyringeFillCollider>("fill" + i, syringeRoot, ("valueIndex", i), ("liquidValue", i / 10f));
+            var liquidPrefab = Make<SyringeLiquid>("SyringeLiquid", null, ("liquidWobbleController", Liquid(null)));
+            var pool = new com.MiteZa.Misc.Pool<SyringeLiquid>();
+            Fixture.Set(pool, "poolInfo", new com.MiteZa.Misc.Pool<SyringeLiquid>.PoolInfo(liquidPrefab, syringeRoot));
+            var factory = new LiquidFactory();
+            Fixture.Set(factory, "liquidsPool", pool);
+            syringeRoot.gameObject.SetActive(false);
+            var syringe = office.syringe = syringeRoot.gameObject.AddComponent<Syringe>();
+            syringe.gameItemInfo = syringeInfo;
+            syringe.syringeFillColliders = colliders;
+            syringe.handleTransform = Child("handle", syringeRoot);
+            syringe.canMixMedicines = true;
+            Fixture.Set(syringe, "liquidFactory", factory);
+            var controller = syringeRoot.gameObject.AddComponent<DoTweenAnimationController>();
+            Fixture.Set(controller, "animations", new List<DoTweenAnimationController.KeyedAnimation>
+            {
+                new() { key = "activation", animation = syringeRoot.gameObject.AddComponent<SyringeActivationAnimation>() },
+                new() { key = "inject", animation = syringeRoot.gameObject.AddComponent<SyringeInjectAnimation>() },
+                new() { key = "deactivation", animation = syringeRoot.gameObject.AddComponent<DoTweenAnimation>() },
+            });
+            syringe.animationController = controller;
+            syringeRoot.gameObject.SetActive(true);
+            var syringePoint = Make<GameItemPoint>("SyringePoint", null, ("itemFilter", syringeInfo));
+            syringePoint.PlaceItem(syringe);
+            var shelf = Make<GameItemsContainer>("DoctorItems", null, ("gameItemPoints", new[] { syringePoint }));
+
+            office.medicines = categories.Select(c =>
+            {
+                var bottle = Child("Bottle " + c.name, null);
+                bottle.gameObject.SetActive(false);
+                var medicine = bottle.gameObject.AddComponent<MainMedicineComponent>();
+                medicine.illnessCategory = c;
+                medicine.liquid = Liquid(bottle);
+                medicine.syringeComePoint = Child("come point", bottle);
+                medicine.isMixable = true;
+                Fixture.Set(medicine, "syringeToUse", new[] { "big_syringe" });
+                Fixture.Set(medicine, "maxCount", 9);
+                bottle.gameObject.AddComponent<TrustYourDoctor.Runtime.Level.VileEffect.VileObject>();
+                bottle.gameObject.SetActive(true);
+                medicine.Refill();
+                return medicine;
+            }).ToArray();
+            var medicines = Make<TreatmentMedicines>("Medicines", null, ("medicineComponents", office.medicines.Cast<MedicineComponent>().ToList()));
+            Make<GameInventories>("GameInventories", null, ("doctorItems", shelf), ("medicines", medicines));
+
+            // the medical card on the desk
+            office.signButton = Make<Button>("SignButton", null);
+            var signArea = Make<SignArea>("SignArea", null, ("signButton", office.signButton),
+                ("signInputField", Make<TMP_InputField>("SignInput", null)), ("signText", Make<TextMeshProUGUI>("SignText", null)));
+            var slotPrefab = Make<TreatmentStorySlotView>("Slot", null, ("effectText", Make<TextMeshProUGUI>("effect", null)),
+                ("indexText", Make<TextMeshProUGUI>("index", null)), ("fillImage", Make<Image>("fill", null)), ("colorByScore", new Gradient()),
+                ("container", Make<RectTransform>("container", null)), ("medicineUsageJustText", Make<LocalizedText>("text", null)),
+                ("medicineUsageWithIcon", Make<MedicineUsageWithIcon>("usage", null, ("icon", Make<Image>("icon", null)), ("doseText", Make<TextMeshProUGUI>("dose", null)))));
+            var slots = new com.MiteZa.Misc.Pool<TreatmentStorySlotView>();
+            Fixture.Set(slots, "poolInfo", new com.MiteZa.Misc.Pool<TreatmentStorySlotView>.PoolInfo(slotPrefab));
+            var story = Make<TreatmentStoryView>("Story", null, ("treatmentStorySlotPool", slots));
+            var info = Make<PatientInfoBlockView>("PatientInfo", null, ("characterImage", Make<Image>("photo", null)),
+                ("nameText", Make<LocalizedText>("name", null)), ("genderText", Make<LocalizedText>("gender", null)),
+                ("ageText", Make<TextMeshProUGUI>("age", null)), ("allergiesText", Make<TextMeshProUGUI>("allergies", null)));
+            var pencil = Child("Pencil", null);
+            var observer = Make<MedicalCardFocusObserver>("CardFocus", null, ("medicalPencil", pencil.gameObject.AddComponent<MedicalPencil>()),
+                ("medicalPencilObject", pencil.gameObject), ("pencilFocusPoint", Child("pencil focus", null)), ("pencilUnFocusPoint", Child("pencil rest", null)),
+                ("canvasGroup", Make<CanvasGroup>("canvas", null)));
+            var card = Make<MedicineCardView>("MedicineCard", table.transform, ("focusObserver", observer), ("patientInfoBlockView", info),
+                ("treatmentStoryView", story), ("canvasGroup", Make<CanvasGroup>("card canvas", null)), ("signArea", signArea),
+                ("dayText", Make<TextMeshProUGUI>("day", null)));
+            Fixture.Set(observer, "view", card);
+            var mask = Make<Image>("mask", null);
+            mask.fillAmount = 0;
+            Make<SignAnimation>("SignAnimation", null, ("signMask", mask), ("canvasGroup", Make<CanvasGroup>("sign canvas", null)),
+                ("view", card), ("medCardTransform", card.transform), ("pencil", pencil), ("pencilRenderer", Make<MeshRenderer>("pencil mesh", null)),
+                ("pencilPlacedTransform", Child("pencil placed", null)), ("initialSignTransform", Child("sign start", null)),
+                ("signAnimationDuration", 0.2f), ("bringAnimationDuration", 0.2f), ("givingDuration", 0.3f));
+
+            // one villager in the visitor queue, with the view prefab the character asset names
+            var view = Make<CharacterView>("Villager view", null, ("mainPatientAnimator", Make<Animator>("body", null)),
+                ("silhouetteEyes", new GameObject("eyes")), ("spineMaterials", new[] { new Material(Shader.Find("Spine")) }));
+            view.symptomContainers = new SymptomContainer[0];
+            view.syringePoint = Child("arm", view.transform);
+            office.character = ScriptableObject.CreateInstance<CharacterInfoObject>();
+            office.character.Id = 7;
+            office.character.viewPrefab = view;
+            office.character.characterName = new LocalizedField { key = "Villager" };
+            office.character.allergyContainer = new AllergyContainer();
+            var queue = new Characters();
+            Fixture.Set(queue, "characters", new Dictionary<int, CharacterInfoObject> { [7] = office.character });
+            Fixture.Set(queue, "characterIDs", new List<int> { 7 });
+            Fixture.Set(queue, "_initd", true);
+            Fixture.Set(charactersSave, "_characters", queue);
+            return office;
+        }
+
+        /// <summary>The work-time state picks the next patient; the visit runs until the patient stands at the desk.</summary>
+        private static PatientVisitProcess PatientArrives()
+        {
+            var visitors = Game.GetModule<VisitorModule>();
+            IVisitor arrived = null;
+            Events.VisitorEventBus.VisitorArrived += v => arrived = v;
+            visitors.PickRandomPatientProcess();
+            Assert.True(EngineHost.RunUntil(() => arrived != null, 60 * 10));
+            Assert.True(visitors.TryGetInsideProcess(out PatientVisitProcess process));
+            Assert.Same(process.Patient, arrived);
+            // the medical card lands on the desk; only then are the medicines usable
+            Assert.True(EngineHost.RunUntil(() => MedicineCardView.Instance.IsPlaced, 60 * 5));
+            return process;
+        }
+
+        /// <summary>The doctor focuses a bottle (the syringe comes to it) and presses a number key for the dose.</summary>
+        private static void Draw(MainMedicineComponent medicine, int dose)
+        {
+            Game.GetModule<SyringeModule>().StartUseSyringe(medicine);
+            EngineHost.RunFrames(60);
+            Events.InputsEventBus.InvokeNumberDown(dose);
+            EngineHost.RunFrames(30);
+        }
+
+        [Fact]
+        public void PatientVisitGoesFromTheDoorThroughAnInjectionAndTheSignedCardToLeaving()
+        {
+            var office = BuildOffice();
+            var process = PatientArrives();
+            var patient = process.Patient;
+            Assert.Same(office.character, patient.CharacterInfo);
+            Assert.Equal(4, patient.TreatmentModel.Illness.Value);
+            Assert.IsType<DialogueSymptom>(Assert.Single(patient.TreatmentModel.Illness.symptoms));
+            var path = CharacterComePath.Instance;
+            Assert.Equal(new Vector3(3, 0, 0), path.CurrentCharacter.transform.position);
+            Assert.True(Singleton<GameInventories>.Instance.medicines.CanUseMedicines);
+
+            // the right medicine at the right dose
+            var medicine = office.medicines[patient.TreatmentModel.Illness.Category.Id];
+            Draw(medicine, 4);
+            Assert.Equal(5, medicine.Count);
+            Assert.True(Game.GetModule<SyringeModule>().CanInject());
+            medicine.Use();
+            Assert.True(EngineHost.RunUntil(() => patient.TreatmentModel.TreatmentScore != 0, 60 * 5));
+            Assert.Equal(2, patient.TreatmentModel.TreatmentScore);
+            var slot = Assert.Single(patient.TreatmentModel.treatmentStoryModel.Slots);
+            Assert.True(new MainMedicine(medicine.illnessCategory, 4).MedicineEquals(slot.medicine));
+
+            // the doctor looks at the card and signs it; the patient takes it and leaves
+            TreatmentModel ended = null;
+            IVisitor left = null;
+            Events.VisitorEventBus.OnTreatmentEnd += t => ended = t;
+            Events.VisitorEventBus.VisitorLeft += v => left = v;
+            var camera = Game.GetModule<CameraModule>();
+            camera.FocusCamera(FixedCamera.FocusPointsType.OnTable);
+            EngineHost.RunFrames(5);
+            office.signButton.onClick.Invoke();
+            Assert.True(EngineHost.RunUntil(() => left != null, 60 * 20));
+            Assert.Same(patient.TreatmentModel, ended);
+            Assert.Same(patient, left);
+            Assert.Null(path.CurrentCharacter);
+            Assert.False(Game.GetModule<VisitorModule>().HasInsideProcess());
+            Assert.Equal(ProcessPlaceState.Left, process.ProcessPlaceState);
+            // the day's record and the fee
+            var record = Assert.Single(Game.GetModule<DailyRecordsGameModule>().DailyRecords);
+            Assert.Equal((2, 5), (record.result, record.baseIncome));
+            Assert.Equal(5, Game.GetModule<GlobalGameVariablesModule>().GetCoins());
+        }
+
+        [Fact]
+        public void SyringeMixesLayersOnlyWithTheFlagSumsEachCategoryAndStopsAtNineDoses()
+        {
+            var office = BuildOffice();
+            // the patient's hints: three lines about the dose
+            var hints = Game.GetModule<HintsModule>();
+            var lines = new[] { "A", "B", "C" }.Select(k => JsonUtility.FromJson<DialogueEntry>("{'messageLocalized':{'key':'" + k + "'}}")).ToList();
+            hints.HintsDatabase.doseHints = new[] { new DoseHints { dose = IllnessDose.Low, dialogueEntries = lines } };
+            var combo = new HintCombo();
+            combo.hints.Add(new Dose());
+            hints.HintCombos.combos = new[] { combo };
+            var patient = PatientArrives().Patient;
+            var spoken = new List<IDialogueEntry>();
+            patient.DialogueModel.OnDialogueAdded += c => spoken.Add(c.dialogueContext.dialogueEntry);
+            var illness = patient.TreatmentModel.Illness.Category.Id;
+            var same = office.medicines[illness];
+            var other = office.medicines[(illness + 1) % 3];
+            var syringe = office.syringe;
+
+            Draw(same, 2);
+            syringe.ToggleMixMode(); // mixing is not unlocked yet
+            Assert.IsType<CategorySyringeMedicine>(syringe.SyringeMedicine);
+            Game.GetModule<GlobalGameVariablesModule>().AddFlags("mix_medicine");
+            syringe.ToggleMixMode();
+            Assert.IsType<MixedSyringeMedicine>(syringe.SyringeMedicine);
+            Draw(other, 3);
+            Draw(same, 9); // a new layer of the first bottle, capped by the 9 doses the syringe holds
+            Assert.Equal(9, syringe.SyringeMedicine.TotalDose);
+            Assert.Equal((3, 6), (same.Count, other.Count));
+            Assert.Equal(6, syringe.SyringeMedicine.DosageOf(same));
+
+            same.Use();
+            // the first hint is still being said: starting the injection puts the rest up at once, unspoken
+            Assert.Empty(spoken);
+            Assert.Equal(lines, patient.DialogueModel.Entries.Select(e => e.dialogueEntry));
+            Assert.True(EngineHost.RunUntil(() => patient.TreatmentModel.TreatmentScore != 0, 60 * 5));
+            var mix = Assert.IsType<MixedMedicine>(patient.TreatmentModel.treatmentStoryModel.GetSlot(0).medicine);
+            Assert.Equal(new[] { (illness, 6), ((illness + 1) % 3, 3) }, mix.medicines.Select(m => (m.illnessCategory.Id, m.value)));
+            Assert.Equal(0.5f - 1.5f, patient.TreatmentModel.TreatmentScore);
+            EngineHost.RunFrames(60);
+            Assert.Null(syringe.SyringeMedicine);
+        }
+
+        [Fact]
+        public void StoryOverridesBendTheScoreAndADeadPatientIsCarriedOutWithoutPay()
+        {
+            BuildOffice();
+            var process = PatientArrives();
+            var model = process.Patient.TreatmentModel;
+            var wrong = new MainMedicine(Game.GetModule<TreatmentModule>().TreatmentParameters.medicineCategories[(model.Illness.Category.Id + 1) % 3], 3);
+            void Override(ITreatmentOverrideProvider provider)
+            {
+                var action = new SetTreatmentOverrideAction();
+                Fixture.Set(action, "overrideProvider", provider);
+                action.ProcessAction();
+            }
+
+            Override(new UndyingPatientProvider());
+            model.UseMedicine(wrong);
+            model.UseMedicine(wrong);
+            model.UseMedicine(wrong);
+            Assert.Equal(-2, model.TreatmentScore);
+            Override(new NoEffectTreatmentProvider());
+            model.UseMedicine(new PanaceaMedicine(1));
+            Assert.Equal(-2, model.TreatmentScore);
+            Assert.Equal((0, 0), model.GetTreatmentIncome());
+
+            var dead = 0;
+            Events.VisitorEventBus.OnVisitorDead += () => dead++;
+            Override(new MarianneEverythingAllergyProvider());
+            model.UseMedicine(new ColorMedicine(model.Illness.HealthType));
+            Assert.True(model.IsDead);
+            var view = process.CharacterView;
+            // the death animation plays out and its end event fires
+            Assert.True(EngineHost.RunUntil(() => !MedicineCardView.Instance.gameObject.activeSelf, 120));
+            view.CharacterAnimator.GetComponent<AnimationEventPropagation>().DoSendEvent();
+            Assert.True(EngineHost.RunUntil(() => process.ProcessPlaceState == ProcessPlaceState.Left, 60 * 5));
+            Assert.Equal(1, dead);
+            Assert.True(view == null);
+            var record = Assert.Single(Game.GetModule<DailyRecordsGameModule>().DailyRecords);
+            Assert.Equal((-3, 0), (record.result, record.baseIncome));
+        }
+
+        [Fact]
+        public void SymptomsComeFromTheNearestDifficultyAndToolSymptomsNeedTheirFlag()
+        {
+            var office = BuildOffice();
+            var c = office.categories;
+            T Symptom<T>() where T : Symptom => ScriptableObject.CreateInstance<T>();
+            var (talk, lowSpots, spots, heart, eye) = (Symptom<DialogueSymptom>(), Symptom<PhysicalSymptom>(), Symptom<PhysicalSymptom>(), Symptom<StethoscopeSymptom>(), Symptom<MagnifiedViewSymptom>());
+            var database = Game.GetModule<TreatmentModule>().SymptomsDatabase;
+            database.illnessCategorySymptoms[1].symptoms = new List<Symptom> { talk };
+            database.physicalSymptoms = new[]
+            {
+                new PhysicalSymptoms { minValue = 1, maxValue = 5, symptoms = new List<Symptom> { lowSpots } },
+                new PhysicalSymptoms { minValue = 4, maxValue = 10, symptoms = new List<Symptom> { spots } },
+            };
+            database.toolSymptoms = new[]
+            {
+                new ToolSymptoms { symptoms = new List<Symptom> { eye, heart }, toolMedicine = new ToolSymptoms.CategoryToolMedicine { illnessCategory = c[1] } },
+                new ToolSymptoms { symptoms = new List<Symptom> { heart }, toolMedicine = new ToolSymptoms.DoseToolMedicine { dose = IllnessDose.High } },
+            };
+            GenerationRule Rule(params SymptomPicker[] pickers)
+            {
+                var rule = ScriptableObject.CreateInstance<GenerationRule>();
+                foreach (var picker in pickers) rule.symptomPickers.Add(picker);
+                return rule;
+            }
+            var generation = ScriptableObject.CreateInstance<GenerationParameters>();
+            generation.symptomsGenerations.Add(new SymptomsGeneration { difficulty = Difficulty.Easy, generationRules = new[] { Rule(new CategorySymptomPicker()) } });
+            generation.symptomsGenerations.Add(new SymptomsGeneration { difficulty = Difficulty.Medium_2, generationRules = new[] { Rule(new PhysicalSymptomPicker(), new ToolSymptomPicker()) } });
+            // the hardest set offers only tool symptoms: it stays out until a tool is unlocked
+            generation.symptomsGenerations.Add(new SymptomsGeneration { difficulty = Difficulty.Hard_2, generationRules = new[] { Rule(new ToolSymptomPicker()) } });
+            Fixture.Set(Game.GetModule<SymptomsGenerationModule>(), "_generationParameters", generation);
+
+            List<Symptom> Symptoms(Difficulty difficulty, int value) =>
+                new TreatmentModel(new Illness(c[1], value), new PatientModel(office.character), difficulty).Illness.symptoms;
+            Assert.Equal(new Symptom[] { talk }, Symptoms(Difficulty.Medium_1, 4));
+            Assert.Equal(new Symptom[] { lowSpots }, Symptoms(Difficulty.Hard_1, 4));
+            Assert.Equal(new Symptom[] { lowSpots }, Symptoms(Difficulty.Hard_2, 4));
+            Game.GetModule<GlobalGameVariablesModule>().AddFlags("StethoscopeSymptoms");
+            Assert.Equal(new Symptom[] { heart }, Symptoms(Difficulty.Hard_2, 2));
+            Assert.Equal(new Symptom[] { spots, heart }, Symptoms(Difficulty.Medium_2, 7));
+        }
+
+        [Fact]
+        public void LaudanumOnTheShelfIsDrunkOnceThroughTheUsablesModuleAndLeavesItsPoint()
+        {
+            var office = BuildOffice();
+            Game.AddModule<TrustYourDoctor.Core.Usables.UsablesModule>();
+            var info = ScriptableObject.CreateInstance<TrustYourDoctor.Core.GameItems.UsableItems.UsableItemInfo>();
+            info.itemKey = "Laudanum";
+            info.useItemCommand = new TrustYourDoctor.Runtime.UsableItems.LaudanumUseCommand();
+            var point = Make<GameItemPoint>("LaudanumPoint", null, ("itemFilter", info));
+            var bottle = Make<TrustYourDoctor.Runtime.UsableItems.LaudanumUsable>("Laudanum", null);
+            bottle.gameItemInfo = info;
+            point.PlaceItem(bottle);
+            EngineHost.RunFrames(1);
+            var drunk = 0;
+            Events.InteractableEventBus.OnDrankLaudanum += () => drunk++;
+
+            bottle.SetBlock(true);
+            Assert.False(bottle.CanInteract());
+            bottle.SetBlock(false);
+            Assert.True(bottle.CanInteract());
+            bottle.StartUseItem();
+            bottle.StartUseItem(); // a use in progress cannot be interrupted
+            EngineHost.RunFrames(3);
+            Assert.Equal(1, drunk);
+            Assert.True(point.IsFree);
+            Assert.True(bottle == null);
+            Assert.Null(Game.GetModule<TrustYourDoctor.Core.Usables.UsablesModule>().Current);
+        }
+    }
+}
