@@ -110,8 +110,28 @@ namespace UnityEngine
                 var serializer = JsonSerializer.Create(UnityJson.Settings(target.GetType(), true, false));
                 using var reader = data.CreateReader();
                 serializer.Populate(reader, target);
+                FillDefaults(target, 0);
             }
             finally { ObjectRefConverter.currentPrefab = prev; }
+        }
+
+        // the engine's loaded data has no null serialized strings, lists, arrays or serializable class fields
+        static void FillDefaults(object target, int depth)
+        {
+            if (target == null || depth > 7) return;
+            foreach (var f in SerializedFields.Get(target.GetType(), depth == 0))
+            {
+                var t = f.FieldType;
+                var value = f.GetValue(target);
+                if (value == null && !SerializedFields.IsSerializeReference(f))
+                {
+                    if (t == typeof(string)) value = "";
+                    else if (t.IsArray) value = Array.CreateInstance(t.GetElementType(), 0);
+                    else if (SerializedFields.IsList(t) || SerializedFields.IsComposite(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null) value = Activator.CreateInstance(t);
+                    if (value != null) f.SetValue(target, value);
+                }
+                if (value != null && !t.IsValueType && SerializedFields.IsComposite(t)) FillDefaults(value, depth + 1);
+            }
         }
 
         static GameObject BuildPrefab(string path, JObject json, string fileName)
