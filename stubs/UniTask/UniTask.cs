@@ -188,6 +188,8 @@ namespace Cysharp.Threading.Tasks
             items.Add(step);
             EngineHost.FrameUpdate -= Run;
             EngineHost.FrameUpdate += Run;
+            EngineHost.Resetting -= items.Clear;
+            EngineHost.Resetting += items.Clear;
         }
 
         private static void Run()

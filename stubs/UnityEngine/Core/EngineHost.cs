@@ -174,8 +174,12 @@ namespace UnityEngine
             }
         }
 
+        // raised first thing in Reset, so the libraries running on the frame loop drop their pending work
+        public static event Action Resetting;
+
         public static void Reset()
         {
+            Resetting?.Invoke();
             foreach (var go in gameObjects.ToArray())
                 if (!go.destroyed && go.transform.parent == null) Lifecycle.DestroyNow(go);
             gameObjects.Clear();

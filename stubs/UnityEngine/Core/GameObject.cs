@@ -72,6 +72,10 @@ namespace UnityEngine
                     var rt = new RectTransform();
                     rt.go = this;
                     rt.CopyFrom(old);
+                    // converted in place: same parent, sibling index and children
+                    rt.parentT = old.parentT;
+                    if (old.parentT != null) old.parentT.children[old.parentT.children.IndexOf(old)] = rt;
+                    foreach (var child in old.children) { child.parentT = rt; rt.children.Add(child); }
                     components[0] = rt;
                     old.destroyed = true;
                     return rt;

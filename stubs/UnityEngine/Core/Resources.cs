@@ -131,6 +131,8 @@ namespace UnityEngine
                     if (value != null) f.SetValue(target, value);
                 }
                 if (value != null && !t.IsValueType && SerializedFields.IsComposite(t)) FillDefaults(value, depth + 1);
+                else if (value is System.Collections.IList items)
+                    foreach (var item in items) if (item != null && SerializedFields.IsComposite(item.GetType())) FillDefaults(item, depth + 1);
             }
         }
 

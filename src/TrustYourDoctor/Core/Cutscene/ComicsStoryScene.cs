@@ -78,7 +78,8 @@ namespace TrustYourDoctor.Core.Cutscene
             // Cuts the sound at once when the scene is stopped early.
             audioInstance.stop(STOP_MODE.IMMEDIATE);
             audioInstance.release();
-            yield return new WaitWhile(() => comicsCutsceneWidget.uiAnimator.IsPlaying);
+            // A skip held into the closing fade finds the widget already gone.
+            if (comicsCutsceneWidget) yield return new WaitWhile(() => comicsCutsceneWidget.uiAnimator.IsPlaying);
         }
 
         [Serializable]

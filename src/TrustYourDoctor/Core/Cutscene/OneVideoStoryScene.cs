@@ -55,7 +55,8 @@ namespace TrustYourDoctor.Core.Cutscene
             uiModule.HideWidgetAtOnce("Cutscene_subtitle");
             audioInstance.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
             audioInstance.release();
-            yield return new WaitWhile(() => videoCutsceneWidget.uiAnimator.IsPlaying);
+            // A skip held into the closing fade finds the widget already gone.
+            if (videoCutsceneWidget) yield return new WaitWhile(() => videoCutsceneWidget.uiAnimator.IsPlaying);
         }
 
         [Serializable]

@@ -122,10 +122,7 @@ namespace TrustYourDoctor.Core.Gravedigger
                 this.earnings = earnings;
             }
 
-            /// <summary>
-            /// The sprite passed to the constructor is stored but never returned.
-            /// </summary>
-            public Sprite Icon => null;
+            public Sprite Icon => sprite;
             
             public LocalizedField Header => new LocalizedField
             {

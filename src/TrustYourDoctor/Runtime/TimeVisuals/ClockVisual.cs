@@ -94,9 +94,9 @@ namespace TrustYourDoctor.Runtime.TimeVisuals
             // advanceDuration.
             var delta = Mathf.Abs(targetTime - currentTime) / advanceDuration;
 
-            // Any gap larger than 20 seconds makes the hands jump straight to the target, so the
-            // smooth move only covers tiny gaps.
-            if (targetTime - currentTime > 20)
+            // Only a gap under 20 seconds makes the hands jump straight to the target; larger ones
+            // are moved over advanceDuration.
+            if (targetTime - currentTime < 20)
                 currentTime = targetTime;
 
             do
@@ -158,15 +158,15 @@ namespace TrustYourDoctor.Runtime.TimeVisuals
         }
 
         /// <summary>
-        /// Reads the time back from the hand angles. Both hands add their share, so this depends on
-        /// how TimeToSeconds combines fractional hours with minutes.
+        /// Reads the time back from the hand angles. The hour hand also carries the minutes, so the
+        /// minute hand's share is taken out of it before both are added.
         /// </summary>
         private float CurrentSecondsOnClock()
         {
             var hrAngle = hourArrow.GetAngle();
             var minAngle = minuteArrow.GetAngle();
 
-            var hr = hrAngle / 30f;
+            var hr = (hrAngle - minAngle / 12f) / 30f;
             var min = minAngle / 6;
             return TimeGameModule.TimeToSeconds(hr, min);
         }

@@ -1,0 +1,324 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using MiteZa.Core.UI;
+using MiteZa.GameModules;
+using MiteZa.SaveSystem;
+using MiteZa.TrustYourDoctor.Boostrap;
+using MiteZa.TrustYourDoctor.Core.TreatmentGame;
+using TMPro;
+using TrustYourDoctor.Core.Countdown;
+using TrustYourDoctor.Core.DayTime;
+using TrustYourDoctor.Core.EndlessMode;
+using TrustYourDoctor.Core.GameItems;
+using TrustYourDoctor.Core.GameStates;
+using TrustYourDoctor.Core.PatientAcceptance;
+using TrustYourDoctor.Core.Subroutines;
+using TrustYourDoctor.GameConditions;
+using TrustYourDoctor.MainMenu.UI;
+using TrustYourDoctor.Runtime.Clickable;
+using TrustYourDoctor.Runtime.EndlessMode;
+using TrustYourDoctor.Runtime.EventsBus;
+using TrustYourDoctor.Runtime.Level;
+using TrustYourDoctor.Runtime.Modes;
+using TrustYourDoctor.Runtime.SaveMap;
+using TrustYourDoctor.Runtime.SaveModules;
+using TrustYourDoctor.Runtime.UI;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class EndlessTests : IDisposable
+    {
+        public void Dispose()
+        {
+            InputSystem.Reset();
+            SceneManager.sceneLoaded -= MakeSceneObjects;
+        }
+
+        private static GameModuleContainer Game => GameModulesHandler.GameModules;
+        private static GameStateMachine Machine => GameModulesHandler.GlobalModules.GetModule<GameStatesModule>().gameStateMachine;
+        private static DayStateMachine Day => Game.GetModule<DayFlowGameModule>().DayStateMachine;
+
+        private static T Field<T>(object target, string field)
+        {
+            for (var type = target.GetType(); type != null; type = type.BaseType)
+            {
+                var info = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                if (info != null) return (T)info.GetValue(target);
+            }
+            throw new MissingFieldException(field);
+        }
+
+        private static T Make<T>(string name, params (string field, object value)[] fields) where T : Component
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            var component = go.AddComponent<T>();
+            foreach (var (field, value) in fields) Fixture.Set(component, field, value);
+            go.SetActive(true);
+            return component;
+        }
+
+        private static T With<T>(T target, params (string field, object value)[] fields)
+        {
+            foreach (var (field, value) in fields) Fixture.Set(target, field, value);
+            return target;
+        }
+
+        // scenes are not written: each holds an event system; the office its default camera point, the door with the
+        // path from it to the desk and the two shelves
+        private static void MakeSceneObjects(Scene scene, LoadSceneMode mode)
+        {
+            new GameObject("EventSystem", typeof(EventSystem));
+            if (scene.buildIndex != 2) return;
+            var focus = new GameObject("DefaultFocus").AddComponent<CameraFocusPoint>();
+            focus.point = focus.transform;
+            var door = Make<InteractableDoor>("Door", ("door", new GameObject("Door leaf")), ("knockPrefab", Resources.Load<KnockAnimation>("Prefabs/DoorKnock")));
+            Make<CharacterComePath>("CharacterComePath", ("door", door), ("wayPoints", Enumerable.Range(0, 4).Select(i => new GameObject("Waypoint " + i).transform).ToArray()));
+            Make<GameInventories>("GameInventories",
+                ("medicines", Make<TreatmentMedicines>("Medicines", ("medicineComponents", new List<MedicineComponent>()))),
+                ("doctorItems", Make<GameItemsContainer>("DoctorItems", ("gameItemPoints", new GameItemPoint[0]))));
+        }
+
+        private static string Errors(System.Action run)
+        {
+            var errors = new StringWriter();
+            var stderr = Console.Error;
+            Console.SetError(errors);
+            try { run(); }
+            finally { Console.SetError(stderr); }
+            return errors.ToString();
+        }
+
+        // bootstrap → main menu → the endless modes' button of the mode → signature → the door opened at the first knock;
+        // returns the UI and the visits started. The first patient is called and walks in for about three seconds:
+        // the tests end their run before he reaches the desk (the desk's medical card is not in this scene).
+        private static (UIModule ui, List<VisitorProcess> visits) StartRun(int mode)
+        {
+            Fixture.Reset();
+            InputSystem.Reset();
+            SceneManager.sceneLoaded -= MakeSceneObjects;
+            SceneManager.sceneLoaded += MakeSceneObjects;
+            var boot = new GameObject("Boostrap");
+            boot.AddComponent<SteamManager>();
+            boot.AddComponent<BoostrapComponent>();
+            UIModule ui = null;
+            MainMenuUIWidget menu = null;
+            Assert.True(EngineHost.RunUntil(() =>
+                GameModulesHandler.GlobalModules.TryGetModule(out GameStatesModule states) &&
+                states.gameStateMachine.CurrentState is MainMenuState &&
+                (ui = GameModulesHandler.GlobalModules.GetModule<UIModule>()).GetWidget("MainMenuUI", out menu), 60 * 20));
+            EngineHost.RunFrames(2);
+
+            var group = Field<MainMenuUIWidget.GameModeSelectionGroup>(menu, "endlessModesGroup");
+            group.newGameButton.onClick.Invoke();
+            Field<Button>(Field<Array>(group, "modeButtons").GetValue(mode), "button").onClick.Invoke();
+            DefineSignatureWidget sign = null;
+            Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState && ui.GetWidget("EndlessDefineSignature", out sign), 60 * 10));
+            Assert.False(Field<Button>(sign, "startButton").interactable);
+            Field<TMP_InputField>(sign, "signInputField").text = "  Ann ";
+            Field<Button>(sign, "startButton").onClick.Invoke();
+
+            var visits = new List<VisitorProcess>();
+            Game.GetModule<EventGameModule>().ProcessGenerationEventBus.OnProcessStart += visits.Add;
+            var door = UnityEngine.Object.FindObjectOfType<InteractableDoor>();
+            Assert.True(EngineHost.RunUntil(() =>
+            {
+                if (door.IsInteractable) door.MouseDown();
+                return Day != null && Day.CurrentState is IWorkingState;
+            }, 60 * 20));
+            return (ui, visits);
+        }
+
+        [Fact]
+        public void EachEndlessModeButtonStartsItsSignedRunWhoseOpenedDoorCallsTheFirstPatient()
+        {
+            var modes = new[]
+            {
+                (typeof(TimeRushGameMode), typeof(TimeRushModule), "TimeRushUI", typeof(TimeRushWorkState)),
+                (typeof(InfinityGameMode), typeof(InfinityModule), "InfinityUI", typeof(InfinityWorkState)),
+                (typeof(DoNoHarmGameMode), typeof(DoNoHarmModule), "DoNoHarmModeUI", typeof(DoNoHarmWorkState)),
+                (typeof(NightmareGameMode), typeof(NightmareModule), "NightmareModeUI", typeof(NightmareWorkState)),
+            };
+            for (var i = 0; i < modes.Length; i++)
+            {
+                var (gameMode, module, hud, work) = modes[i];
+                (UIModule ui, List<VisitorProcess> visits) run = default;
+                var errors = Errors(() => run = StartRun(i));
+                Assert.DoesNotContain("Exception", errors);
+
+                Assert.IsType(gameMode, GameModulesHandler.GlobalModules.GetModule<SavesMapGameModule>().CurrentGameMode);
+                Assert.Contains(Game.modules, m => m.GetType() == module);
+                Assert.True(run.ui.HasWidget(hud));
+                Assert.False(run.ui.HasWidget("EndlessDefineSignature"));
+                Assert.Equal("Ann", SaveUtils.SaveData.GetModule<PlayerSaveModule>().doctorName);
+                Assert.IsType(work, Day.CurrentState);
+                Assert.IsType<PatientVisitProcess>(Assert.Single(run.visits));
+            }
+        }
+
+        [Fact]
+        public void TimeRushCountdownRunsDownAPenaltyCutsItAndAtZeroTheGameOverMenuButtonReturnsToTheMainMenu()
+        {
+            var (ui, _) = StartRun(0);
+            var countdown = Game.GetModule<CountdownModule>();
+            Assert.True(ui.GetWidget("TimeRushUI", out CountdownWidget hud));
+            EngineHost.RunFrames(30);
+            Assert.InRange(countdown.Time, 59.45f, 59.55f);
+            Assert.Equal("00:59", Field<TextMeshProUGUI>(hud, "timerText").text);
+
+            // an endless event's penalty: under fifteen seconds the clock ticks, under two it rings
+            With(new AddTimeToCountdown(), ("timeIncrease", -58f)).ProcessAction();
+            var bonus = Field<TextMeshProUGUI>(hud, "timeBonusText");
+            Assert.Equal("-00:58", bonus.text);
+            Assert.True(bonus.gameObject.activeSelf);
+            EngineHost.Step();
+            Assert.False(bonus.gameObject.activeSelf);
+            Assert.Equal("00:01", Field<TextMeshProUGUI>(hud, "timerText").text);
+            var audio = AudioManager.instance;
+            Assert.True(audio.TransitionManager.TryGetSound(audio.references.timeRushClockRing, out var ring));
+            ring.audioInstance.getPlaybackState(out var state);
+            Assert.Equal(FMOD.Studio.PLAYBACK_STATE.PLAYING, state);
+
+            GameOverWidget over = null;
+            Assert.True(EngineHost.RunUntil(() => ui.GetWidget("EndlessGameOver", out over), 60 * 2));
+            Assert.IsType<EndlessGameOverState>(Day.CurrentState);
+            Assert.Equal(0f, countdown.Time);
+
+            Assert.DoesNotContain("Exception", Errors(() =>
+            {
+                Field<Button>(over, "menuButton").onClick.Invoke();
+                Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is MainMenuState && ui.HasWidget("MainMenuUI"), 60 * 10));
+                EngineHost.RunFrames(5);
+            }));
+            Assert.Empty(Game.modules);
+            Assert.False(ui.HasWidget("EndlessGameOver") || ui.HasWidget("TimeRushUI"));
+        }
+
+        [Fact]
+        public void InfinityPointsStartFromTheParameterShowEachChangeAndTheRunEndsWhenTheyRunOut()
+        {
+            var (ui, _) = StartRun(1);
+            var infinity = Game.GetModule<InfinityModule>();
+            Assert.True(ui.GetWidget("InfinityUI", out InfinityWidget hud));
+            Assert.Equal(10f, infinity.CurrentPoints);
+            Assert.Equal("10", Field<TextMeshProUGUI>(hud, "pointsText").text);
+
+            // an endless event's reward; a countdown change does nothing in this mode
+            With(new AddPoints(), ("scoreDelta", 5f)).ProcessAction();
+            With(new AddTimeToCountdown(), ("timeIncrease", -60f)).ProcessAction();
+            Assert.Equal("15", Field<TextMeshProUGUI>(hud, "pointsText").text);
+            Assert.Equal("5", Field<TextMeshProUGUI>(hud, "bonusText").text);
+            Assert.IsType<InfinityWorkState>(Day.CurrentState);
+
+            With(new AddPoints(), ("scoreDelta", -15f)).ProcessAction();
+            Assert.IsType<EndlessGameOverState>(Day.CurrentState);
+            GameOverWidget over = null;
+            Assert.True(EngineHost.RunUntil(() => ui.GetWidget("EndlessGameOver", out over), 10));
+
+            // replay starts a new run of the same mode, asking for the signature again, with fresh points
+            var errors = Errors(() =>
+            {
+                Field<Button>(over, "replayButton").onClick.Invoke();
+                Assert.True(EngineHost.RunUntil(() => !ui.HasWidget("EndlessGameOver") && ui.HasWidget("EndlessDefineSignature") &&
+                                                      Game.TryGetModule(out InfinityModule again) && again != infinity, 60 * 10));
+            });
+            Assert.DoesNotContain("Exception", errors);
+            Assert.IsType<GameplayState>(Machine.CurrentState);
+            Assert.Equal(10f, Game.GetModule<InfinityModule>().CurrentPoints);
+        }
+
+        [Fact]
+        public void DoNoHarmScoresAHealedPatientButAPatientLeavingUnhealedEndsTheRunUncounted()
+        {
+            var (ui, visits) = StartRun(2);
+            var endless = Game.GetModule<DoNoHarmModule>();
+            var patient = ((PatientVisitProcess)visits[0]).Patient;
+            Assert.NotNull(patient.TreatmentModel.treatmentOverride);
+            Assert.True(ui.GetWidget("DoNoHarmModeUI", out Widget hud));
+            var bus = Game.GetModule<EventGameModule>().VisitorEventBus;
+
+            // a patient's score counts whole points only, at most three
+            Fixture.Set(patient.TreatmentModel, "_treatmentScore", 2.7f);
+            bus.InvokeVisitorLeave(patient);
+            Assert.Equal((2, 1), (endless.Score, endless.TotalPatients));
+            Assert.Equal("2", hud.GetComponentsInChildren<TextMeshProUGUI>().First(t => t.name == "Score").text);
+            Assert.Equal("1", hud.GetComponentsInChildren<TextMeshProUGUI>().First(t => t.name == "Patients").text);
+            Assert.IsType<DoNoHarmWorkState>(Day.CurrentState);
+
+            Fixture.Set(patient.TreatmentModel, "_treatmentScore", 0f);
+            bus.InvokeVisitorLeave(patient);
+            Assert.Equal((2, 1), (endless.Score, endless.TotalPatients));
+            Assert.IsType<EndlessGameOverState>(Day.CurrentState);
+            GameOverWidget over = null;
+            Assert.True(EngineHost.RunUntil(() => ui.GetWidget("EndlessGameOver", out over), 10));
+            Assert.Equal(new object[] { 2 }, Field<object[]>(Field<MiteZa.Core.Localization.LocalizedText>(over, "scoreText"), "_formatting"));
+            Assert.Equal(new object[] { 1 }, Field<object[]>(Field<MiteZa.Core.Localization.LocalizedText>(over, "patientsCountText"), "_formatting"));
+        }
+
+        private class LoggedEvent : SubroutineBase
+        {
+            public List<string> log;
+            public override IEnumerator BeginSubroutine(SubroutineContext context = null)
+            {
+                log.Add(name);
+                yield return null;
+            }
+        }
+
+        private static EndlessEventData Event(string title, List<string> log, ICondition[] conditions, ICondition[] removal = null)
+        {
+            var run = ScriptableObject.CreateInstance<LoggedEvent>();
+            run.name = title;
+            run.log = log;
+            var list = new PolymorphList<ICondition>();
+            foreach (var c in conditions) list.Add(c);
+            var removalList = new PolymorphList<ICondition>();
+            foreach (var c in removal ?? new ICondition[0]) removalList.Add(c);
+            return With(new EndlessEventData(), ("title", title), ("conditions", list), ("removalConditions", removalList),
+                ("subroutines", new List<SubroutineBase> { run }));
+        }
+
+        [Fact]
+        public void AfterEachVisitTheEventsWhoseConditionsHoldRunInOrderAndAnEventRemovedByItsCountRunsNoMore()
+        {
+            var (_, visits) = StartRun(3);
+            var log = new List<string>();
+            var database = ScriptableObject.CreateInstance<EndlessEventsDatabase>();
+            database.morningEvents = new SubroutineBase[0];
+            database.treatmentEvents = new EndlessEventData[0];
+            database.events = new[]
+            {
+                Event("no patients yet", log, new ICondition[] { With(new PatientsCountCondition(), ("minPatientsCount", 0), ("maxPatientCount", 0)) }),
+                Event("once", log, new ICondition[0], new ICondition[] { With(new EventUseCountCondition(), ("count", 1)) }),
+                Event("after a minute", log, new ICondition[] { With(new RunTimeCondition(), ("fromSeconds", 60f)) }),
+                Event("healed patient", log, new ICondition[] { With(new LatestPatientScoreCondition(), ("minScore", 1f), ("maxScore", 3f)) }),
+            };
+            var events = Game.GetModule<EndlessEventsModule>();
+            events.Setup(database);
+            var bus = Game.GetModule<EventGameModule>().ProcessGenerationEventBus;
+            var work = (IWorkingState)Day.CurrentState;
+
+            bus.InvokeProcessEnd(visits[0]);
+            Assert.True(work.IsProcessingLocked);
+            Assert.True(EngineHost.RunUntil(() => !work.IsProcessingLocked, 10));
+            Assert.Equal(new[] { "no patients yet", "once" }, log);
+            Assert.Null(events.lastVisitorProcess);
+
+            bus.InvokeProcessEnd(visits[0]);
+            Assert.True(EngineHost.RunUntil(() => !work.IsProcessingLocked, 10));
+            Assert.Equal(new[] { "no patients yet", "once", "no patients yet" }, log);
+            Assert.Equal(1, SaveUtils.SaveData.GetModule<EndlessBaseSaveModule>().GetEventSaveData("once").eventCount);
+            Assert.Equal(2, SaveUtils.SaveData.GetModule<EndlessBaseSaveModule>().GetEventSaveData("no patients yet").eventCount);
+        }
+    }
+}
