@@ -14,16 +14,13 @@ public class DistortedSineWave
 
     private float noiseOffset;
 
-    /// <summary>
-    /// The copy keeps noiseScale and noiseStrength at their defaults rather than this instance's
-    /// values.
-    /// </summary>
     public DistortedSineWave Randomize()
     {
         return new()
         {
             frequency = frequency.RandomAround(),
             amplitude = amplitude.RandomAround(),
+            noiseScale = noiseScale, noiseStrength = noiseStrength,
             noiseOffset = Random.Range(0f, 1000f)
         };
     }

@@ -13,44 +13,27 @@ using TrustYourDoctor.Runtime.TimeVisuals;
 using MiteZa.Extensions;
 using TrustYourDoctor.Runtime.SaveModules;
 using MiteZa.GameModules;
-using MiteZa.TrustYourDoctor.Boostrap;
 using TrustYourDoctor.Core.DayTime;
 using TrustYourDoctor.Core.GameStates;
 using TrustYourDoctor.MainMenu.UI;
 using TrustYourDoctor.Runtime.EventsBus;
 using TrustYourDoctor.Runtime.UI;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.Fixture;
+using static Game.Tests.Scenes;
 
 namespace Game.Tests
 {
     public class AudioVisualTests : IDisposable
     {
-        public void Dispose()
-        {
-            InputSystem.Reset();
-            SceneManager.sceneLoaded -= SceneObjects;
-        }
-
-        private static T Field<T>(object target, string field) =>
-            (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+        public void Dispose() => EndBoot(EventSystemAndCameraPoint);
 
         private static GameModuleContainer Game => GameModulesHandler.GameModules;
         private static GameModuleContainer Global => GameModulesHandler.GlobalModules;
-        private static GameStateMachine Machine => Global.GetModule<GameStatesModule>().gameStateMachine;
-
-        // the scenes' own objects: an event system in each, the office's default camera point
-        private static void SceneObjects(Scene scene, LoadSceneMode mode)
-        {
-            new GameObject("EventSystem", typeof(EventSystem));
-            if (scene.buildIndex != 2) return;
-            var focus = new GameObject("DefaultFocus").AddComponent<CameraFocusPoint>();
-            focus.point = focus.transform;
-        }
 
         // ---- music and ambience ----
 
@@ -68,22 +51,13 @@ namespace Game.Tests
         [Fact]
         public void MenuMusicHandsOverToTheAmbienceWhichPlaysThroughThePauseUntilTheMenuAgain()
         {
-            Fixture.Reset();
-            InputSystem.Reset();
-            SceneManager.sceneLoaded += SceneObjects;
-            var boot = new GameObject("Boostrap");
-            boot.AddComponent<SteamManager>();
-            boot.AddComponent<BoostrapComponent>();
-            MainMenuUIWidget menu = null;
-            Assert.True(EngineHost.RunUntil(() => Global.TryGetModule(out UIModule ui) && ui.GetWidget("MainMenuUI", out menu), 60 * 20));
-            EngineHost.RunFrames(2);
+            var (_, menu) = BootToMainMenu(EventSystemAndCameraPoint);
             var refs = AudioManager.instance.references;
             var (music, ambience, day, night) = (refs.mainMenuMusic.Guid, AudioManager.AmbientSoundGuid, refs.dayAmbiance.Guid, refs.nightAmbiance.Guid);
             Assert.Equal("PLAYING", State(music));
 
             // a new classic game: its opening cutscene (of no music) stops the menu music, and a held skip ends it
-            var modes = Field<Array>(Field<MainMenuUIWidget.GameModeSelectionGroup>(menu, "newGameGroup"), "modeButtons");
-            Field<Button>(modes.GetValue(0), "button").onClick.Invoke();
+            ModeButton(menu, 0).onClick.Invoke();
             Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is CutsceneState, 60 * 10));
             EngineHost.RunFrames(5);
             Assert.Equal("STOPPED", State(music));
@@ -110,10 +84,7 @@ namespace Game.Tests
         private static void Globals()
         {
             InputSystem.Reset();
-            UnityEngine.Object.DontDestroyOnLoad(new GameObject("Game Modules Manager", typeof(GameModuleManager)));
-            GameModulesHandler.AddGlobalModules();
-            Global.Start();
-            UnityEngine.Object.Instantiate(Resources.Load<AudioManager>("Prefabs/Audio Manager"));
+            StartGlobals();
         }
 
         // a run's game modules: the event module and the given ones
@@ -308,9 +279,8 @@ namespace Game.Tests
             var zoom = new GameObject("CameraZoom");
             zoom.SetActive(false);
             var zoomer = zoom.AddComponent<CameraZoom>();
-            foreach (var (field, value) in new (string, object)[] { ("extents", new Vector2(2, 1)), ("deadzoneFraction", new Vector2(0.2f, 0.2f)),
-                         ("bordersFraction", new Vector2(0.8f, 0.8f)), ("depth", 1f), ("zoomDuration", 0.25f) })
-                Fixture.Set(zoomer, field, value);
+            With(zoomer, ("extents", new Vector2(2, 1)), ("deadzoneFraction", new Vector2(0.2f, 0.2f)),
+                ("bordersFraction", new Vector2(0.8f, 0.8f)), ("depth", 1f), ("zoomDuration", 0.25f));
             zoom.SetActive(true);
             var input = Global.GetModule<InputModule>();
             input.SetInputProfileToDefault();
@@ -371,8 +341,7 @@ namespace Game.Tests
             surface.SetActive(false);
             surface.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
             var glow = surface.AddComponent<LightDepEmission>();
-            foreach (var (field, value) in new (string, object)[] { ("prop", "_EmissionColor"), ("valueLightOn", Color.white), ("valueLightOff", Color.black) })
-                Fixture.Set(glow, field, value);
+            With(glow, ("prop", "_EmissionColor"), ("valueLightOn", Color.white), ("valueLightOff", Color.black));
             surface.SetActive(true);
             EngineHost.Step();
 
@@ -423,9 +392,7 @@ namespace Game.Tests
             var bird = new GameObject("Bird", typeof(Animator)).AddComponent<Bird>();
             Fixture.Set(bird, "_animator", bird.GetComponent<Animator>());
             var visual = clock.AddComponent<ClockVisual>();
-            foreach (var (field, value) in new (string, object)[] { ("hourArrow", hour), ("minuteArrow", minute),
-                         ("defaultTime", new TimeRange(6, 30)), ("clockAnimations", new ClockAnimalAnimation[] { bird }) })
-                Fixture.Set(visual, field, value);
+            With(visual, ("hourArrow", hour), ("minuteArrow", minute), ("defaultTime", new TimeRange(6, 30)), ("clockAnimations", new ClockAnimalAnimation[] { bird }));
             clock.SetActive(true);
             EngineHost.Step();
             (float, float) Hands() => ((float)Math.Round(hour.GetAngle(), 1), (float)Math.Round(minute.GetAngle(), 1));
@@ -468,12 +435,8 @@ namespace Game.Tests
     
         // ---- skins ----
 
-        private static TrustYourDoctor.Runtime.Skin.SkinInfo Skin(string key, int priority, params TrustYourDoctor.GameConditions.ICondition[] conditions)
-        {
-            var info = new TrustYourDoctor.Runtime.Skin.SkinInfo { key = key, priority = priority, skinConditions = new PolymorphList<TrustYourDoctor.GameConditions.ICondition>() };
-            foreach (var condition in conditions) info.skinConditions.Add(condition);
-            return info;
-        }
+        private static TrustYourDoctor.Runtime.Skin.SkinInfo Skin(string key, int priority, params TrustYourDoctor.GameConditions.ICondition[] conditions) =>
+            new TrustYourDoctor.Runtime.Skin.SkinInfo { key = key, priority = priority, skinConditions = List(conditions) };
 
         // the pet as its prefab is made, wearing the skin its selector picks when it starts
         private static string PetSkin(params TrustYourDoctor.Runtime.Skin.SkinInfo[] skins)

@@ -1,102 +1,51 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using MiteZa.Core.UI;
 using MiteZa.GameModules;
 using MiteZa.SaveSystem;
-using MiteZa.TrustYourDoctor.Boostrap;
 using MiteZa.TrustYourDoctor.Core.TreatmentGame;
 using TMPro;
 using TrustYourDoctor.Core.Countdown;
 using TrustYourDoctor.Core.DayTime;
 using TrustYourDoctor.Core.EndlessMode;
-using TrustYourDoctor.Core.GameItems;
 using TrustYourDoctor.Core.GameStates;
 using TrustYourDoctor.Core.PatientAcceptance;
 using TrustYourDoctor.Core.Subroutines;
 using TrustYourDoctor.GameConditions;
 using TrustYourDoctor.MainMenu.UI;
-using TrustYourDoctor.Runtime.Clickable;
 using TrustYourDoctor.Runtime.EndlessMode;
 using TrustYourDoctor.Runtime.EventsBus;
-using TrustYourDoctor.Runtime.Level;
 using TrustYourDoctor.Runtime.Modes;
 using TrustYourDoctor.Runtime.SaveMap;
 using TrustYourDoctor.Runtime.SaveModules;
 using TrustYourDoctor.Runtime.UI;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.Fixture;
+using static Game.Tests.Scenes;
 
 namespace Game.Tests
 {
     public class EndlessTests : IDisposable
     {
-        public void Dispose()
-        {
-            InputSystem.Reset();
-            SceneManager.sceneLoaded -= MakeSceneObjects;
-        }
+        public void Dispose() => EndBoot(MakeSceneObjects);
 
         private static GameModuleContainer Game => GameModulesHandler.GameModules;
-        private static GameStateMachine Machine => GameModulesHandler.GlobalModules.GetModule<GameStatesModule>().gameStateMachine;
         private static DayStateMachine Day => Game.GetModule<DayFlowGameModule>().DayStateMachine;
-
-        private static T Field<T>(object target, string field)
-        {
-            for (var type = target.GetType(); type != null; type = type.BaseType)
-            {
-                var info = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-                if (info != null) return (T)info.GetValue(target);
-            }
-            throw new MissingFieldException(field);
-        }
-
-        private static T Make<T>(string name, params (string field, object value)[] fields) where T : Component
-        {
-            var go = new GameObject(name);
-            go.SetActive(false);
-            var component = go.AddComponent<T>();
-            foreach (var (field, value) in fields) Fixture.Set(component, field, value);
-            go.SetActive(true);
-            return component;
-        }
-
-        private static T With<T>(T target, params (string field, object value)[] fields)
-        {
-            foreach (var (field, value) in fields) Fixture.Set(target, field, value);
-            return target;
-        }
 
         // scenes are not written: each holds an event system; the office its default camera point, the door with the
         // path from it to the desk and the two shelves
         private static void MakeSceneObjects(Scene scene, LoadSceneMode mode)
         {
-            new GameObject("EventSystem", typeof(EventSystem));
+            EventSystemAndCameraPoint(scene, mode);
             if (scene.buildIndex != 2) return;
-            var focus = new GameObject("DefaultFocus").AddComponent<CameraFocusPoint>();
-            focus.point = focus.transform;
-            var door = Make<InteractableDoor>("Door", ("door", new GameObject("Door leaf")), ("knockPrefab", Resources.Load<KnockAnimation>("Prefabs/DoorKnock")));
-            Make<CharacterComePath>("CharacterComePath", ("door", door), ("wayPoints", Enumerable.Range(0, 4).Select(i => new GameObject("Waypoint " + i).transform).ToArray()));
-            Make<GameInventories>("GameInventories",
-                ("medicines", Make<TreatmentMedicines>("Medicines", ("medicineComponents", new List<MedicineComponent>()))),
-                ("doctorItems", Make<GameItemsContainer>("DoctorItems", ("gameItemPoints", new GameItemPoint[0]))));
-        }
-
-        private static string Errors(System.Action run)
-        {
-            var errors = new StringWriter();
-            var stderr = Console.Error;
-            Console.SetError(errors);
-            try { run(); }
-            finally { Console.SetError(stderr); }
-            return errors.ToString();
+            DoorAndPath();
+            Shelves();
         }
 
         // bootstrap → main menu → the endless modes' button of the mode → signature → the door opened at the first knock;
@@ -104,20 +53,7 @@ namespace Game.Tests
         // the tests end their run before he reaches the desk (the desk's medical card is not in this scene).
         private static (UIModule ui, List<VisitorProcess> visits) StartRun(int mode)
         {
-            Fixture.Reset();
-            InputSystem.Reset();
-            SceneManager.sceneLoaded -= MakeSceneObjects;
-            SceneManager.sceneLoaded += MakeSceneObjects;
-            var boot = new GameObject("Boostrap");
-            boot.AddComponent<SteamManager>();
-            boot.AddComponent<BoostrapComponent>();
-            UIModule ui = null;
-            MainMenuUIWidget menu = null;
-            Assert.True(EngineHost.RunUntil(() =>
-                GameModulesHandler.GlobalModules.TryGetModule(out GameStatesModule states) &&
-                states.gameStateMachine.CurrentState is MainMenuState &&
-                (ui = GameModulesHandler.GlobalModules.GetModule<UIModule>()).GetWidget("MainMenuUI", out menu), 60 * 20));
-            EngineHost.RunFrames(2);
+            var (ui, menu) = BootToMainMenu(MakeSceneObjects);
 
             var group = Field<MainMenuUIWidget.GameModeSelectionGroup>(menu, "endlessModesGroup");
             group.newGameButton.onClick.Invoke();
@@ -130,12 +66,7 @@ namespace Game.Tests
 
             var visits = new List<VisitorProcess>();
             Game.GetModule<EventGameModule>().ProcessGenerationEventBus.OnProcessStart += visits.Add;
-            var door = UnityEngine.Object.FindObjectOfType<InteractableDoor>();
-            Assert.True(EngineHost.RunUntil(() =>
-            {
-                if (door.IsInteractable) door.MouseDown();
-                return Day != null && Day.CurrentState is IWorkingState;
-            }, 60 * 20));
+            Assert.True(AnswerTheDoorUntil(() => Day != null && Day.CurrentState is IWorkingState, 60 * 20));
             return (ui, visits);
         }
 
@@ -280,11 +211,7 @@ namespace Game.Tests
             var run = ScriptableObject.CreateInstance<LoggedEvent>();
             run.name = title;
             run.log = log;
-            var list = new PolymorphList<ICondition>();
-            foreach (var c in conditions) list.Add(c);
-            var removalList = new PolymorphList<ICondition>();
-            foreach (var c in removal ?? new ICondition[0]) removalList.Add(c);
-            return With(new EndlessEventData(), ("title", title), ("conditions", list), ("removalConditions", removalList),
+            return With(new EndlessEventData(), ("title", title), ("conditions", List(conditions)), ("removalConditions", List(removal ?? new ICondition[0])),
                 ("subroutines", new List<SubroutineBase> { run }));
         }
 

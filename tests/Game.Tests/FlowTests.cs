@@ -1,15 +1,12 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
-using System.Reflection;
 using Cysharp.Threading.Tasks;
 using MibeFen.com.MiteZa.Common.Miscellaneous;
 using MiteZa.Core.UI;
 using MiteZa.GameModules;
 using MiteZa.SaveSystem;
 using MiteZa.SceneManagement;
-using MiteZa.TrustYourDoctor.Boostrap;
 using TrustYourDoctor.Core.Cutscene;
 using TrustYourDoctor.Core.GameStates;
 using TrustYourDoctor.Core.Settings;
@@ -20,69 +17,19 @@ using TrustYourDoctor.Runtime.SaveMap;
 using TrustYourDoctor.Runtime.SaveModules;
 using TrustYourDoctor.Runtime.UI;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using Action = MiteZa.SceneManagement.Action;
+using static Game.Tests.Fixture;
+using static Game.Tests.Scenes;
 
 namespace Game.Tests
 {
     public class FlowTests : IDisposable
     {
-        // actions left enabled would still answer devices driven by later tests; later scenes get no objects from here
-        public void Dispose()
-        {
-            InputSystem.Reset();
-            SceneManager.sceneLoaded -= MakeSceneObjects;
-        }
-
-        private static T Field<T>(object target, string field) =>
-            (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
-
-        private static GameStateMachine Machine => GameModulesHandler.GlobalModules.GetModule<GameStatesModule>().gameStateMachine;
-
-        // scenes are not written: the menu and gameplay scenes each hold an event system, the gameplay scene a
-        // default camera point
-        private static void MakeSceneObjects(Scene scene, LoadSceneMode mode)
-        {
-            new GameObject("EventSystem", typeof(EventSystem));
-            if (scene.buildIndex != 2) return;
-            var focus = new GameObject("DefaultFocus").AddComponent<CameraFocusPoint>();
-            focus.point = focus.transform;
-        }
-
-        // bootstrap → main menu, as the start program runs it
-        private static (UIModule ui, MainMenuUIWidget menu) BootToMainMenu()
-        {
-            Fixture.Reset();
-            InputSystem.Reset();
-            SceneManager.sceneLoaded -= MakeSceneObjects;
-            SceneManager.sceneLoaded += MakeSceneObjects;
-            var boot = new GameObject("Boostrap");
-            boot.AddComponent<SteamManager>();
-            boot.AddComponent<BoostrapComponent>();
-            UIModule ui = null;
-            MainMenuUIWidget menu = null;
-            Assert.True(EngineHost.RunUntil(() =>
-                GameModulesHandler.GlobalModules.TryGetModule(out GameStatesModule states) &&
-                states.gameStateMachine.CurrentState is MainMenuState &&
-                (ui = GameModulesHandler.GlobalModules.GetModule<UIModule>()).GetWidget("MainMenuUI", out menu), 60 * 20));
-            EngineHost.RunFrames(2);   // the menu takes the input at the end of its first frame
-            return (ui, menu);
-        }
-
-        // runs a part of a job and returns what the game logged as errors/exceptions meanwhile
-        private static string Errors(System.Action run)
-        {
-            var errors = new StringWriter();
-            var stderr = Console.Error;
-            Console.SetError(errors);
-            try { run(); }
-            finally { Console.SetError(stderr); }
-            return errors.ToString();
-        }
+        public void Dispose() => EndBoot(EventSystemAndCameraPoint);
 
         private static T Open<T>(UIModule ui, Button button, string key) where T : Widget
         {
@@ -97,9 +44,6 @@ namespace Game.Tests
             close.onClick.Invoke();
             Assert.True(EngineHost.RunUntil(() => !ui.HasWidget(key), 10));
         }
-
-        private static Button ModeButton(MainMenuUIWidget menu, int index) =>
-            Field<Button>(Field<Array>(Field<MainMenuUIWidget.GameModeSelectionGroup>(menu, "newGameGroup"), "modeButtons").GetValue(index), "button");
 
         private static GameplayState RunToGameplay()
         {
@@ -125,7 +69,7 @@ namespace Game.Tests
         [Fact]
         public void MainMenuOpensSettingsAndCreditsWhoseCloseButtonsUndoThem()
         {
-            var (ui, menu) = BootToMainMenu();
+            var (ui, menu) = BootToMainMenu(EventSystemAndCameraPoint);
 
             var settings = Open<SettingsWidget>(ui, Field<Button>(menu, "settingsButton"), "Settings");
             Assert.Same(GameModulesHandler.GlobalModules.GetModule<SettingsGameModule>().Model, settings.ContextObject);
@@ -140,7 +84,7 @@ namespace Game.Tests
         [Fact]
         public void NewGameUnfoldsItsModesAndBackOrEscapeFoldsThemAgain()
         {
-            var (_, menu) = BootToMainMenu();
+            var (_, menu) = BootToMainMenu(EventSystemAndCameraPoint);
             var group = Field<MainMenuUIWidget.GameModeSelectionGroup>(menu, "newGameGroup");
             var modes = group.selectionContainer;
             foreach (Transform row in modes) ((RectTransform)row).sizeDelta = new Vector2(300, 60);
@@ -170,7 +114,7 @@ namespace Game.Tests
         [Fact]
         public void ClassicModeButtonStartsANewGameThroughToTheGameplayState()
         {
-            var (ui, menu) = BootToMainMenu();
+            var (ui, menu) = BootToMainMenu(EventSystemAndCameraPoint);
             Assert.Equal("", Errors(() =>
             {
                 ModeButton(menu, 0).onClick.Invoke();
@@ -184,7 +128,7 @@ namespace Game.Tests
         [Fact]
         public void AfterAnEndingAMainModeAsksToSkipTutorialsAndYesStartsTheRunWithoutThem()
         {
-            var (ui, menu) = BootToMainMenu();
+            var (ui, menu) = BootToMainMenu(EventSystemAndCameraPoint);
             SaveUtils.GlobalSave.GetModule<AnalyticsSaveModule>().ReachedAnEnding();
 
             ModeButton(menu, 0).onClick.Invoke();
@@ -201,7 +145,7 @@ namespace Game.Tests
         [Fact]
         public void PauseMainMenuButtonEndsTheRunAndReturnsToTheMainMenu()
         {
-            var (ui, menu) = BootToMainMenu();
+            var (ui, menu) = BootToMainMenu(EventSystemAndCameraPoint);
             ModeButton(menu, 0).onClick.Invoke();
             var gameplay = RunToGameplay();
 
@@ -250,7 +194,7 @@ namespace Game.Tests
         [Fact]
         public void ContinueListsTheSavedSlotAndItsPlayButtonLoadsItIntoGameplay()
         {
-            var (ui, menu) = BootToMainMenu();
+            var (ui, menu) = BootToMainMenu(EventSystemAndCameraPoint);
             var node = AddSave("ClassicMode");
             var (_, slot) = OpenSlots(ui, menu);
             Assert.Equal("Dr. Ann | 7£", Field<TMPro.TMP_Text>(slot, "doctorInfoText").text);
@@ -269,7 +213,7 @@ namespace Game.Tests
         [Fact]
         public void DeletingTheLastSaveClosesTheSlotsAndTurnsContinueOff()
         {
-            var (ui, menu) = BootToMainMenu();
+            var (ui, menu) = BootToMainMenu(EventSystemAndCameraPoint);
             AddSave("ChillMode");
             var continueButton = Field<Button>(menu, "continueButton");
             var (_, slot) = OpenSlots(ui, menu);
@@ -301,10 +245,8 @@ namespace Game.Tests
         public void GameStatesSwitchExitFirstTickOnlyWhenModulesRunAndExitWhenTheModulesEnd()
         {
             Fixture.Reset();
-            new GameObject("Game Modules Manager").AddComponent<GameModuleManager>();
-            var module = (GameStatesModule)GameModulesHandler.AddGlobalModule(typeof(GameStatesModule));
-            GameModulesHandler.GlobalModules.Start();
-            var machine = module.gameStateMachine;
+            StartGlobalModules(typeof(GameStatesModule));
+            var machine = Machine;
             var log = new List<string>();
             machine.OnStateMachineStart += () => log.Add("machine start");
             machine.OnStateMachineEnd += () => log.Add("machine end");
@@ -369,7 +311,7 @@ namespace Game.Tests
         [Fact]
         public void CutsceneFreezesTheGameAndHoldingSkipForTwoSecondsEndsIt()
         {
-            var (ui, _) = BootToMainMenu();
+            var (ui, _) = BootToMainMenu(EventSystemAndCameraPoint);
             var info = ScriptableObject.CreateInstance<CutsceneInfo>();
             var scene = new EndlessScene();
             info.storyScenes.Add(scene);

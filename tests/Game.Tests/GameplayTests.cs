@@ -231,15 +231,7 @@ namespace Game.Tests
                 categories[i] = ScriptableObject.CreateInstance<IllnessCategory>();
                 categories[i].Id = i;
             }
-            var parameters = ScriptableObject.CreateInstance<TreatmentParameter>();
-            parameters.maxSymptomValue = 10;
-            parameters.medicineCategories = categories;
-            parameters.mainMedicineScores = new[]
-            {
-                new LiquidMedicineScore { minValueDistance = 0, maxValueDistance = 1, score = 2 },
-                new LiquidMedicineScore { minValueDistance = 1, maxValueDistance = 3, score = 0.5f },
-                new LiquidMedicineScore { minValueDistance = 3, maxValueDistance = 16, score = -1.5f },
-            };
+            var parameters = Scenes.TreatmentParameters(categories);
             parameters.colorCorrectScore = 0.25f;
             parameters.colorWrongScore = -0.5f;
             parameters.treatmentCapacityByDifficulty = new[] { new TreatmentCapacityByDifficulty { difficulty = Difficulty.Easy, medicinesCount = capacity } };

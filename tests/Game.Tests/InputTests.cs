@@ -22,11 +22,9 @@ namespace Game.Tests
         {
             Fixture.Reset();
             InputSystem.Reset();
-            new GameObject("Game Modules Manager").AddComponent<GameModuleManager>();
-            var input = (InputModule)GameModulesHandler.AddGlobalModule(typeof(InputModule));
-            ui = (UIModule)GameModulesHandler.AddGlobalModule(typeof(UIModule));
-            GameModulesHandler.GlobalModules.Start();
-            return input;
+            Fixture.StartGlobalModules(typeof(InputModule), typeof(UIModule));
+            ui = GameModulesHandler.GlobalModules.GetModule<UIModule>();
+            return GameModulesHandler.GlobalModules.GetModule<InputModule>();
         }
 
         private static void Tap(Key key)

@@ -112,8 +112,7 @@ namespace Game.Tests
 
         private static void Process(ProgrammableEventAction action, params (string field, object value)[] fields)
         {
-            foreach (var (field, value) in fields) Fixture.Set(action, field, value);
-            action.ProcessAction();
+            Fixture.With(action, fields).ProcessAction();
         }
 
         /// <summary>The game is saved and loaded: the save module is written and read back in place of the old one.</summary>

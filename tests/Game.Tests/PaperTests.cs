@@ -43,6 +43,7 @@ using UnityEngine.InputSystem;
 using UnityEngine.UI;
 using UnityEngine.Video;
 using Xunit;
+using static Game.Tests.Fixture;
 using Object = UnityEngine.Object;
 
 namespace Game.Tests
@@ -56,12 +57,6 @@ namespace Game.Tests
         private static UIModule UI => Global.GetModule<UIModule>();
         private static InputModule Input => Global.GetModule<InputModule>();
 
-        private static T With<T>(T target, params (string field, object value)[] values)
-        {
-            foreach (var (field, value) in values) Fixture.Set(target, field, value);
-            return target;
-        }
-
         private static string Text(Component widget, string child) => widget.transform.Find(child).GetComponent<TMP_Text>().text;
 
         private static string Missing(string key) => Global.GetModule<LocalizationModule>().GetTranslation(key);
@@ -71,9 +66,7 @@ namespace Game.Tests
         {
             Fixture.Reset();
             InputSystem.Reset();
-            Object.DontDestroyOnLoad(new GameObject("Game Modules Manager", typeof(GameModuleManager)));
-            GameModulesHandler.AddGlobalModules();
-            Global.Start();
+            StartAllGlobalModules();
             SaveUtils.SaveData.AddModule(new GlobalVariablesSaveModule());
             SaveUtils.SaveData.AddModule(new EventSaveModule(), true);
             var variables = Game.AddModule<GlobalGameVariablesModule>();
@@ -117,17 +110,10 @@ namespace Game.Tests
 
         private static NewsInfo News(int priority, params ICondition[] conditions)
         {
-            var news = With(ScriptableObject.CreateInstance<NewsInfo>(), ("conditions", Conditions(conditions)));
+            var news = With(ScriptableObject.CreateInstance<NewsInfo>(), ("conditions", List(conditions)));
             news.template = "Newspaper";
             news.priority = priority;
             return news;
-        }
-
-        private static PolymorphList<ICondition> Conditions(params ICondition[] conditions)
-        {
-            var list = new PolymorphList<ICondition>();
-            foreach (var condition in conditions) list.Add(condition);
-            return list;
         }
 
         private static Sprite Picture() => Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
@@ -304,7 +290,7 @@ namespace Game.Tests
             creatures.Start();
             var prefabs = new GameObject("Prefabs");
             prefabs.SetActive(false);
-            var info = With(ScriptableObject.CreateInstance<CreatureInfo>(), ("spawnConditions", Conditions()));
+            var info = With(ScriptableObject.CreateInstance<CreatureInfo>(), ("spawnConditions", new PolymorphList<ICondition>()));
             info.creatureKey = "Killer";
             info.creaturePrefab = With(Child(prefabs, "Killer", typeof(DailyKillerCreature)).GetComponent<DailyKillerCreature>(),
                 ("increaseSpeed", 4f), ("minActivationRate", 1), ("maxActivationRate", 2));
@@ -488,7 +474,7 @@ namespace Game.Tests
 
         private static EndingInfo Ending(string key, EndingInfo.EndingCallType callType, int priority, params ICondition[] conditions)
             => With(ScriptableObject.CreateInstance<EndingInfo>(), ("key", key), ("endingCallType", callType), ("priority", priority),
-                ("conditions", Conditions(conditions)), ("cutsceneInfo", ScriptableObject.CreateInstance<CutsceneInfo>()));
+                ("conditions", List(conditions)), ("cutsceneInfo", ScriptableObject.CreateInstance<CutsceneInfo>()));
 
         [Fact]
         public void NightPlaysTheTopPriorityEndingThatHoldsAndCountsItInTheGlobalSave()

@@ -126,15 +126,7 @@ namespace Game.Tests
                 categories[i].name = "Category" + i;
                 categories[i].itemName = new LocalizedField { key = "Medicine/Category" + i };
             }
-            var parameters = office.parameters = ScriptableObject.CreateInstance<TreatmentParameter>();
-            parameters.maxSymptomValue = 10;
-            parameters.medicineCategories = categories;
-            parameters.mainMedicineScores = new[]
-            {
-                new LiquidMedicineScore { minValueDistance = 0, maxValueDistance = 1, score = 2 },
-                new LiquidMedicineScore { minValueDistance = 1, maxValueDistance = 3, score = 0.5f },
-                new LiquidMedicineScore { minValueDistance = 3, maxValueDistance = 16, score = -1.5f },
-            };
+            var parameters = office.parameters = Scenes.TreatmentParameters(categories);
             parameters.treatmentCapacityByDifficulty = ((Difficulty[])Enum.GetValues(typeof(Difficulty)))
                 .Select(d => new TreatmentCapacityByDifficulty { difficulty = d, medicinesCount = 5 }).ToArray();
             parameters.valuesByDifficulty = new[] { new ValueByDifficulty { difficulty = Difficulty.Easy, min = 4, max = 4 } };

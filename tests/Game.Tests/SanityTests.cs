@@ -37,6 +37,7 @@ using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Fixture;
 
 namespace Game.Tests
 {
@@ -46,12 +47,6 @@ namespace Game.Tests
         private static GameModuleContainer Global => GameModulesHandler.GlobalModules;
         private static EventGameModule Events => Game.GetModule<EventGameModule>();
         private static T New<T>() where T : ScriptableObject => ScriptableObject.CreateInstance<T>();
-
-        private static T With<T>(T target, params (string field, object value)[] values)
-        {
-            foreach (var (field, value) in values) Fixture.Set(target, field, value);
-            return target;
-        }
 
         // A prefab: kept under an inactive root, out of the running scene.
         private static GameObject Template(string name)
@@ -316,9 +311,7 @@ namespace Game.Tests
         {
             var creature = Template(key).AddComponent<EndlessFishmanCreature>();
             var info = Info(key, creature);
-            var spawnConditions = new PolymorphList<ICondition>();
-            foreach (var condition in conditions) spawnConditions.Add(condition);
-            return With(info, ("spawnConditions", spawnConditions));
+            return With(info, ("spawnConditions", List(conditions)));
         }
 
         private static SanityValueCondition SanityAbove(float target) => With(new SanityValueCondition(), ("greater", true), ("target", target));

@@ -29,6 +29,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Version = MiteZa.Common.Miscellaneous.Version.Version;
+using static Game.Tests.Fixture;
 
 namespace Game.Tests
 {
@@ -39,15 +40,6 @@ namespace Game.Tests
         private static SavesMapGameModule Saves => Global.GetModule<SavesMapGameModule>();
 
         // ---- the start, as the bootstrap runs it ----
-
-        /// <summary>The module manager, the global modules (InitializeGlobalGameModules) and the audio manager.</summary>
-        private static void StartGlobals()
-        {
-            UnityEngine.Object.DontDestroyOnLoad(new GameObject("Game Modules Manager", typeof(GameModuleManager)));
-            GameModulesHandler.AddGlobalModules();
-            Global.Start();
-            UnityEngine.Object.Instantiate(Resources.Load<AudioManager>("Prefabs/Audio Manager"));
-        }
 
         /// <summary>The program quits and starts again on the same data folder, with the monitor's own screen mode.</summary>
         private static void Restart()

@@ -75,11 +75,7 @@ namespace Game.Tests
         public void UIAnimatorPlaysItsTweensToTheirEndValues()
         {
             Fixture.Reset();
-            var panel = new GameObject("Panel", typeof(RectTransform), typeof(CanvasGroup), typeof(UIAnimator));
-            var icon = new GameObject("Icon", typeof(RectTransform));
-            icon.transform.SetParent(panel.transform);
-            var animator = panel.GetComponent<UIAnimator>();
-            animator.bindings.Add(new Binding { key = "icon", bindObject = new Binding.BindingObject(icon) });
+            var (panel, icon, animator) = Scenes.AnimatedPanel();
             animator.animations.Add(new UIAnimation
             {
                 key = "show",

@@ -40,6 +40,7 @@ using TrustYourDoctor.StorySystem.Nodes;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using Xunit;
+using static Game.Tests.Fixture;
 
 namespace Game.Tests
 {
@@ -79,13 +80,6 @@ namespace Game.Tests
         private static ProgrammableEventAction Flags(params string[] flags) => Action<AddFlagsPEAction>("flags", flags);
 
         private static ICondition Has(params string[] flags) => new HasFlagCondition { requiredFlags = flags };
-
-        private static PolymorphList<T> List<T>(params T[] items) where T : class
-        {
-            var list = new PolymorphList<T>();
-            foreach (var item in items) list.Add(item);
-            return list;
-        }
 
         /// <summary>A calendar node for the event; the node's result actions add the given flags.</summary>
         private static EventFlowNode Node(ProgrammableEvent storyEvent, bool story, params string[] resultFlags)

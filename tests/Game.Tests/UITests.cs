@@ -61,10 +61,8 @@ namespace Game.Tests
         private static UIModule StartUI()
         {
             Fixture.Reset();
-            new GameObject("Game Modules Manager").AddComponent<GameModuleManager>();
-            var ui = (UIModule)GameModulesHandler.AddGlobalModule(typeof(UIModule));
-            GameModulesHandler.GlobalModules.Start();
-            return ui;
+            Fixture.StartGlobalModules(typeof(UIModule));
+            return GameModulesHandler.GlobalModules.GetModule<UIModule>();
         }
 
         private static LogWidget Prefab(string name, bool animated)
@@ -151,13 +149,9 @@ namespace Game.Tests
         public void AnimatorChannelsHoldTheirLastNodeAndCurvesShapeTheTiming()
         {
             Fixture.Reset();
-            var panel = new GameObject("Panel", typeof(RectTransform), typeof(CanvasGroup), typeof(UIAnimator));
-            var icon = new GameObject("Icon", typeof(RectTransform));
-            icon.transform.SetParent(panel.transform);
+            var (panel, icon, animator) = Scenes.AnimatedPanel();
             var iconRect = (RectTransform)icon.transform;
             iconRect.anchoredPosition = new Vector2(5, 5);
-            var animator = panel.GetComponent<UIAnimator>();
-            animator.bindings.Add(new Binding { key = "icon", bindObject = new Binding.BindingObject(icon) });
             // The curve reaches its end halfway through the node.
             var slide = new AnchoredPositionViaCurve { bindingKey = "icon" };
             Fixture.Set(slide, "endPosition", new Vector2(0, 100));
@@ -213,9 +207,8 @@ namespace Game.Tests
             Fixture.Reset();
             InputSystem.Reset();
             var pad = InputSystem.AddDevice<Gamepad>();
-            new GameObject("Game Modules Manager").AddComponent<GameModuleManager>();
-            var input = (InputModule)GameModulesHandler.AddGlobalModule(typeof(InputModule));
-            GameModulesHandler.GlobalModules.Start();
+            Fixture.StartGlobalModules(typeof(InputModule));
+            var input = GameModulesHandler.GlobalModules.GetModule<InputModule>();
             GameModulesHandler.GameModules.AddModule<EventGameModule>().Start();
             var camera = GameModulesHandler.GameModules.AddModule<CameraModule>();
 
@@ -327,9 +320,8 @@ namespace Game.Tests
         {
             Fixture.Reset();
             InputSystem.Reset();
-            new GameObject("Game Modules Manager").AddComponent<GameModuleManager>();
-            var input = (InputModule)GameModulesHandler.AddGlobalModule(typeof(InputModule));
-            GameModulesHandler.GlobalModules.Start();
+            Fixture.StartGlobalModules(typeof(InputModule));
+            var input = GameModulesHandler.GlobalModules.GetModule<InputModule>();
             var cursor = (CursorModule)GameModulesHandler.AddGlobalModule(typeof(CursorModule));
             StartCodex(null);
             var codexEvents = GameModulesHandler.GameModules.GetModule<EventGameModule>().CodexBookEventBus;
@@ -409,9 +401,7 @@ namespace Game.Tests
         public void CodexBookOpensOnItsFirstSpreadAndTurnsPaperByPaperToAClickedBookmark()
         {
             Fixture.Reset();
-            new GameObject("Game Modules Manager").AddComponent<GameModuleManager>();
-            GameModulesHandler.AddGlobalModule(typeof(LocalizationModule));
-            GameModulesHandler.GlobalModules.Start();
+            Fixture.StartGlobalModules(typeof(LocalizationModule));
             Object.Instantiate(Resources.Load<AudioManager>("Prefabs/Audio Manager"));
             var codex = StartCodex(new SerializableDictionary<string, int> { { "ToolSymptomsPage", 7 } });
 
@@ -480,10 +470,9 @@ namespace Game.Tests
             Fixture.Reset();
             InputSystem.Reset();
             var mouse = new GameObject("Mouse").AddComponent<Mouse0>();
-            new GameObject("Game Modules Manager").AddComponent<GameModuleManager>();
-            var input = (InputModule)GameModulesHandler.AddGlobalModule(typeof(InputModule));
-            var ui = (UIModule)GameModulesHandler.AddGlobalModule(typeof(UIModule));
-            GameModulesHandler.GlobalModules.Start();
+            Fixture.StartGlobalModules(typeof(InputModule), typeof(UIModule));
+            var input = GameModulesHandler.GlobalModules.GetModule<InputModule>();
+            var ui = GameModulesHandler.GlobalModules.GetModule<UIModule>();
 
             ui.uiDatabase = ScriptableObject.CreateInstance<UIDatabase>();
             ui.uiDatabase.widgetInfos = new[]

@@ -68,7 +68,7 @@ namespace MiteZa.AnalyticsModule
         }
 
         /// <summary>
-        /// Collected events are not cleared here, so calling this twice sends them twice.
+        /// Sends the collected events once and clears them, so the next night sends only newer ones.
         /// </summary>
         public void TriggerCollectedEvents()
         {
@@ -76,6 +76,7 @@ namespace MiteZa.AnalyticsModule
             {
                 TriggerEvent(value);
             }
+            collectedEvents.Clear();
         }
     }
 

@@ -107,7 +107,7 @@ namespace TrustYourDoctor.Cheats
         
         public override void ExecuteCheat()
         {
-            Singleton<TotemsController>.Instance.RemoveTotem(creatureKey);
+            Singleton<TotemsController>.Instance.GiveTotem(creatureKey);
         }
     }
 

@@ -47,8 +47,7 @@ namespace TrustYourDoctor.Runtime.ScriptableScheduleEvents
         }
 
         /// <summary>
-        /// Once remindersDone reaches remindersToDo no new patient is tracked. remindersDone is
-        /// never increased in the shown code.
+        /// Once remindersDone (subtitles shown) reaches remindersToDo no new patient is tracked.
         /// </summary>
         protected override void OnVisitorArrive(IVisitor argVisitor)
         {
@@ -135,6 +134,7 @@ namespace TrustYourDoctor.Runtime.ScriptableScheduleEvents
             }
 
             uiModule.ShowWidgetAtOnce("TutorialSubtitles", subtitle);
+            remindersDone++;
             // The subtitle stays up for Duration (6 s), then hides and the cooldown starts again.
             // One cycle takes 18 s.
             timerRoutine = GameModuleManager.Instance.DoAfterTime(Duration, () => { EndSubtitle(); BeginSubtitleRoutine(); });

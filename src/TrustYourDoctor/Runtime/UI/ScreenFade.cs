@@ -54,9 +54,7 @@ namespace TrustYourDoctor.Runtime.UI
         public void FadeOut(float fadeDuration, Action onComplete)
         {
             fadedScreenImage.gameObject.SetActive(true);
-            // SetAlpha gets 255 here. It is still fully opaque as long as colour alpha is clamped
-            // to 1.
-            fadedScreenImage.color = fadedScreenImage.color.SetAlpha(255);
+            fadedScreenImage.color = fadedScreenImage.color.SetAlpha(1f);
             fadedScreenImage.DOFade(0f, fadeDuration).OnComplete(() =>
             {
                 fadedScreenImage.gameObject.SetActive(false);

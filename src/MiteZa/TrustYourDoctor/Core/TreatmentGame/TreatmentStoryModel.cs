@@ -59,8 +59,8 @@ namespace MiteZa.TrustYourDoctor.Core.TreatmentGame
                 return;
             }
             
-            // The score is read before the new medicine is applied elsewhere, so the slot stores
-            // the pre-dose score alongside the given delta.
+            // UseMedicine has already applied the dose, so the slot stores the post-dose score
+            // alongside the given delta.
             float score = argTreatmentModel.TreatmentScore;
             float delta = argScoreDelta;
             TreatmentSlot slot = new TreatmentSlot(argMedicine, delta, score, argUsedByPatient);
