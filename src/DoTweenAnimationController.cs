@@ -29,13 +29,10 @@ public class DoTweenAnimationController : MonoBehaviour
     public void Play(string key, DoTweenAnimationCallback callback = default)
     {
         DoTweenAnimation animation = GetAnimation(key);
-        if (animation == null)
+        if (animation != null)
         {
-            Debug.LogWarning($"DoTweenAnimationController on {name} has no animation \"{key}\"");
-            return;
+            animation.PlayAnimation(callback.startAction, callback.endAction);
         }
-
-        animation.PlayAnimation(callback.startAction, callback.endAction);
     }
 
     /// <summary>
@@ -46,7 +43,6 @@ public class DoTweenAnimationController : MonoBehaviour
         DoTweenAnimation animation = GetAnimation(key);
         if (animation == null)
         {
-            Debug.LogWarning($"DoTweenAnimationController on {name} has no animation \"{key}\"");
             return;
         }
 
@@ -56,6 +52,12 @@ public class DoTweenAnimationController : MonoBehaviour
 
     private DoTweenAnimation GetAnimation(string key)
     {
-        return animations.Find(x => x.key == key)?.animation;
+        DoTweenAnimation animation = animations.Find(x => x.key == key)?.animation;
+        if (animation == null)
+        {
+            Debug.LogWarning($"DoTweenAnimationController on {name} has no animation \"{key}\"");
+        }
+
+        return animation;
     }
 }

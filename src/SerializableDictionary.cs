@@ -6,8 +6,8 @@ using UnityEngine;
 /// <summary>
 /// A dictionary that survives JsonUtility: its entries are kept in two parallel serialized lists,
 /// keys[i] belonging to values[i]. Every change made through this class is written to both the
-/// lists and the lookup dictionary; after the lists were filled by deserialization, the lookup is
-/// rebuilt from them on the next access.
+/// lists and the lookup dictionary; after deserialization the lookup is rebuilt from the lists on
+/// the next access.
 /// </summary>
 [Serializable]
 public class SerializableDictionary<TKey, TValue> : IDictionary<TKey, TValue>, ISerializationCallbackReceiver
@@ -16,9 +16,6 @@ public class SerializableDictionary<TKey, TValue> : IDictionary<TKey, TValue>, I
     [SerializeField] private List<TValue> values = new List<TValue>();
 
     [NonSerialized] private Dictionary<TKey, TValue> data;
-    [NonSerialized] private List<TKey> syncedKeys;
-    [NonSerialized] private List<TValue> syncedValues;
-    [NonSerialized] private int syncedCount;
 
     public SerializableDictionary()
     {
@@ -40,8 +37,7 @@ public class SerializableDictionary<TKey, TValue> : IDictionary<TKey, TValue>, I
     {
         get
         {
-            if (data == null || !ReferenceEquals(keys, syncedKeys) || !ReferenceEquals(values, syncedValues)
-                || keys.Count != syncedCount || values.Count != syncedCount)
+            if (data == null)
             {
                 Rebuild();
             }
@@ -71,10 +67,6 @@ public class SerializableDictionary<TKey, TValue> : IDictionary<TKey, TValue>, I
             keys = new List<TKey>(data.Keys);
             values = new List<TValue>(data.Values);
         }
-
-        syncedKeys = keys;
-        syncedValues = values;
-        syncedCount = data.Count;
     }
 
     /// <summary>
@@ -83,7 +75,7 @@ public class SerializableDictionary<TKey, TValue> : IDictionary<TKey, TValue>, I
     void ISerializationCallbackReceiver.OnBeforeSerialize()
     {
         // Lists that no lookup has been built from yet are already the newest state.
-        if (data == null || !ReferenceEquals(keys, syncedKeys) || !ReferenceEquals(values, syncedValues))
+        if (data == null)
         {
             return;
         }
@@ -92,7 +84,6 @@ public class SerializableDictionary<TKey, TValue> : IDictionary<TKey, TValue>, I
         keys.AddRange(data.Keys);
         values.Clear();
         values.AddRange(data.Values);
-        syncedCount = data.Count;
     }
 
     void ISerializationCallbackReceiver.OnAfterDeserialize()
@@ -131,7 +122,6 @@ public class SerializableDictionary<TKey, TValue> : IDictionary<TKey, TValue>, I
         Data.Add(key, value);
         keys.Add(key);
         values.Add(value);
-        syncedCount = keys.Count;
     }
 
     public bool Remove(TKey key)
@@ -146,7 +136,6 @@ public class SerializableDictionary<TKey, TValue> : IDictionary<TKey, TValue>, I
         {
             keys.RemoveAt(index);
             values.RemoveAt(index);
-            syncedCount = keys.Count;
         }
 
         return true;
@@ -161,12 +150,9 @@ public class SerializableDictionary<TKey, TValue> : IDictionary<TKey, TValue>, I
         Data.Clear();
         keys.Clear();
         values.Clear();
-        syncedCount = 0;
     }
 
-    public Dictionary<TKey, TValue>.Enumerator GetEnumerator() => Data.GetEnumerator();
-
-    IEnumerator<KeyValuePair<TKey, TValue>> IEnumerable<KeyValuePair<TKey, TValue>>.GetEnumerator() => Data.GetEnumerator();
+    public IEnumerator<KeyValuePair<TKey, TValue>> GetEnumerator() => Data.GetEnumerator();
 
     IEnumerator IEnumerable.GetEnumerator() => Data.GetEnumerator();
 

@@ -53,7 +53,6 @@ namespace FMOD
     public struct ATTRIBUTES_3D
     {
         public VECTOR position;
-        public VECTOR velocity;
         public VECTOR forward;
         public VECTOR up;
     }
@@ -71,8 +70,6 @@ namespace FMOD.Studio
     {
         internal GUID id;
         internal bool valid;
-
-        public RESULT getID(out GUID guid) { guid = id; return valid ? RESULT.OK : RESULT.ERR_INVALID_HANDLE; }
         public RESULT getLength(out int length) { length = 0; return valid ? RESULT.OK : RESULT.ERR_INVALID_HANDLE; }
         public RESULT isOneshot(out bool oneshot) { oneshot = false; return valid ? RESULT.OK : RESULT.ERR_INVALID_HANDLE; }
     }
@@ -84,7 +81,6 @@ namespace FMOD.Studio
         public bool paused;
         public bool released;
         public bool destroyed;
-        public float volume = 1f;
         public ATTRIBUTES_3D attributes;
         public readonly Dictionary<string, float> parameters = new();
         public readonly Dictionary<string, string> labels = new();
@@ -139,8 +135,6 @@ namespace FMOD.Studio
 
         public RESULT setPaused(bool paused) { if (!Alive) return RESULT.ERR_INVALID_HANDLE; s.paused = paused; return RESULT.OK; }
         public RESULT getPaused(out bool paused) { paused = Alive && s.paused; return Alive ? RESULT.OK : RESULT.ERR_INVALID_HANDLE; }
-        public RESULT setVolume(float volume) { if (!Alive) return RESULT.ERR_INVALID_HANDLE; s.volume = volume; return RESULT.OK; }
-        public RESULT getVolume(out float volume) { volume = Alive ? s.volume : 0f; return Alive ? RESULT.OK : RESULT.ERR_INVALID_HANDLE; }
         public RESULT set3DAttributes(ATTRIBUTES_3D attributes) { if (!Alive) return RESULT.ERR_INVALID_HANDLE; s.attributes = attributes; return RESULT.OK; }
 
         public RESULT setParameterByName(string name, float value, bool ignoreseekspeed = false)
@@ -156,13 +150,6 @@ namespace FMOD.Studio
             if (!Alive) return RESULT.ERR_INVALID_HANDLE;
             s.labels[name] = label;
             return RESULT.OK;
-        }
-
-        public RESULT getParameterByName(string name, out float value)
-        {
-            value = 0f;
-            if (!Alive) return RESULT.ERR_INVALID_HANDLE;
-            return s.parameters.TryGetValue(name, out value) ? RESULT.OK : RESULT.ERR_EVENT_NOTFOUND;
         }
     }
 

@@ -67,15 +67,6 @@ namespace FMODUnity
 
         public static EventInstance CreateInstance(EventReference eventReference) => CreateInstance(eventReference.Guid);
 
-        // A one-shot starts and is released at once; with nothing to play it leaves no trace.
-        public static void PlayOneShot(EventReference eventReference, Vector3 position = default)
-        {
-            var instance = CreateInstance(eventReference);
-            instance.set3DAttributes(RuntimeUtils.To3DAttributes(position));
-            instance.start();
-            instance.release();
-        }
-
         public static VCA GetVCA(string path)
         {
             if (!vcas.TryGetValue(path, out var vca))

@@ -93,7 +93,6 @@ namespace Spine
         public float Delay { get; set; }
         public float MixDuration { get; set; }
         public float AnimationEnd => Animation?.Duration ?? 0f;
-        public bool IsComplete => TrackTime >= AnimationEnd;
 
         public event AnimationState.TrackEntryDelegate Start;
         public event AnimationState.TrackEntryDelegate End;

@@ -90,8 +90,6 @@ namespace Spine.Unity
         private SkeletonHost Host => host ??= new SkeletonHost(this, () => skeletonDataAsset) { Tick = Update };
 
         public SkeletonDataAsset SkeletonDataAsset => skeletonDataAsset;
-        public SkeletonData SkeletonData => Host.Data;
-        public Skeleton Skeleton => Host.Skeleton;
         public AnimationState AnimationState => Host.State;
 
         public void Update(float deltaTime) => AnimationState.Update(deltaTime * timeScale);
@@ -103,8 +101,6 @@ namespace Spine.Unity
         private SkeletonHost host;
 
         private SkeletonHost Host => host ??= new SkeletonHost(this, () => skeletonDataAsset) { Tick = Update };
-
-        public SkeletonDataAsset SkeletonDataAsset => skeletonDataAsset;
         public Skeleton Skeleton => Host.Skeleton;
 
         // Driven by the object's Animator: there is no animation state of its own to advance.
@@ -119,8 +115,6 @@ namespace Spine.Unity
         private SkeletonHost host;
 
         private SkeletonHost Host => host ??= new SkeletonHost(this, () => skeletonDataAsset) { Tick = Update };
-
-        public SkeletonDataAsset SkeletonDataAsset => skeletonDataAsset;
         public SkeletonData SkeletonData => Host.Data;
         public Skeleton Skeleton => Host.Skeleton;
         public AnimationState AnimationState => Host.State;

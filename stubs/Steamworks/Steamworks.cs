@@ -6,7 +6,6 @@ namespace Steamworks
     public struct AppId_t : IEquatable<AppId_t>
     {
         public uint m_AppId;
-        public AppId_t(uint value) { m_AppId = value; }
         public bool Equals(AppId_t other) => m_AppId == other.m_AppId;
         public override bool Equals(object obj) => obj is AppId_t other && Equals(other);
         public override int GetHashCode() => m_AppId.GetHashCode();
@@ -16,7 +15,6 @@ namespace Steamworks
     public struct CSteamID : IEquatable<CSteamID>
     {
         public ulong m_SteamID;
-        public CSteamID(ulong id) { m_SteamID = id; }
         public bool Equals(CSteamID other) => m_SteamID == other.m_SteamID;
         public override bool Equals(object obj) => obj is CSteamID other && Equals(other);
         public override int GetHashCode() => m_SteamID.GetHashCode();

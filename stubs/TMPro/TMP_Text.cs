@@ -72,8 +72,6 @@ namespace TMPro
             }
         }
 
-        public void SetText(string sourceText) => text = sourceText;
-
         public TMP_FontAsset font { get => m_fontAsset; set { m_fontAsset = value; dirty = true; } }
         public FontStyles fontStyle { get => m_fontStyle; set { m_fontStyle = value; dirty = true; } }
         public float fontSize { get => m_fontSize; set { m_fontSize = value; dirty = true; } }

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 
 namespace MiteZa.Extensions
@@ -44,18 +45,8 @@ namespace MiteZa.Extensions
         /// </summary>
         public static int[] RandomIndices(this int count)
         {
-            var indices = new int[Mathf.Max(0, count)];
-            for (int i = 0; i < indices.Length; i++)
-            {
-                indices[i] = i;
-            }
-
-            for (int n = indices.Length - 1; n > 0; n--)
-            {
-                int k = Random.Range(0, n + 1);
-                (indices[n], indices[k]) = (indices[k], indices[n]);
-            }
-
+            var indices = Enumerable.Range(0, Mathf.Max(0, count)).ToArray();
+            indices.ShuffleInPlace();
             return indices;
         }
     }

@@ -54,12 +54,7 @@ namespace MiteZa.Extensions
         public static string ShuffleWord(this string word)
         {
             var chars = word.ToCharArray();
-            for (int n = chars.Length - 1; n > 0; n--)
-            {
-                int k = UnityEngine.Random.Range(0, n + 1);
-                (chars[n], chars[k]) = (chars[k], chars[n]);
-            }
-
+            chars.ShuffleInPlace();
             return new string(chars);
         }
 

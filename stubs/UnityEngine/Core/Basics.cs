@@ -13,15 +13,7 @@ namespace UnityEngine
         public static float unscaledTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; } = Step;
         public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get; set; } = Step;
-        public static float fixedTime { get; internal set; }
-        public static float fixedUnscaledDeltaTime => Step;
-        public static float smoothDeltaTime => deltaTime;
-        public static int frameCount => EngineHost.Frame;
         public static float realtimeSinceStartup => unscaledTime;
-        public static double realtimeSinceStartupAsDouble => unscaledTime;
-        public static float timeSinceLevelLoad => time - levelLoadTime;
-        internal static float levelLoadTime;
 
         internal static void Advance()
         {
@@ -29,9 +21,8 @@ namespace UnityEngine
             unscaledTime += Step;
             deltaTime = Step * timeScale;
             time += deltaTime;
-            fixedTime = time;
         }
-        internal static void Reset() { time = unscaledTime = fixedTime = levelLoadTime = 0; deltaTime = unscaledDeltaTime = Step; timeScale = 1; }
+        internal static void Reset() { time = unscaledTime = 0; deltaTime = unscaledDeltaTime = Step; timeScale = 1; }
     }
 
     public enum SystemLanguage
@@ -47,18 +38,12 @@ namespace UnityEngine
     {
         static string dataDir;
         public static event Action quitting;
-        public static bool isPlaying => true;
-        public static bool isEditor => false;
         public static bool isMobilePlatform => false;
         public static bool isConsolePlatform => false;
-        public static bool isFocused => true;
         public static string version => "1.0";
         public static string productName => "TrustYourDoctor";
         public static string companyName => "MiteZa";
-        public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
-        public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
         public static string persistentDataPath
         {
             get
@@ -91,21 +76,14 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild => true;
         static string Ctx(Object context) => context is null ? "" : " (" + context.name + ")";
         public static void Log(object message) => Console.WriteLine(message);
         public static void Log(object message, Object context) => Console.WriteLine(message + Ctx(context));
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
-        public static void LogWarning(object message, Object context) => Console.WriteLine("Warning: " + message + Ctx(context));
-        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
         public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
         public static void LogError(object message, Object context) => Console.Error.WriteLine("Error: " + message + Ctx(context));
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception exception) => Console.Error.WriteLine("Exception: " + exception);
         public static void LogException(Exception exception, Object context) => Console.Error.WriteLine("Exception" + Ctx(context) + ": " + exception);
-        public static void Assert(bool condition) { if (!condition) LogError("Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) LogError("Assertion failed: " + message); }
     }
 
     public class ScriptableObject : Object

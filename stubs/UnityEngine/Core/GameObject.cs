@@ -45,9 +45,7 @@ namespace UnityEngine
         public Transform transform => (Transform)components[0];
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
-        public bool isStatic { get; set; }
         public bool CompareTag(string tag) => this.tag == tag;
-        public Scene scene => new Scene(transform.root.gameObject.sceneHandle);
 
         public bool activeSelf => active;
         internal void SetActiveRaw(bool value) => active = value;
@@ -96,17 +94,13 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) => Live(type).FirstOrDefault();
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-        public Component GetComponent(string type) => components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type);
-        public bool TryGetComponent(Type type, out Component component) => (component = GetComponent(type)) != null;
         public bool TryGetComponent<T>(out T component)
         {
             var c = GetComponent(typeof(T));
             component = c != null ? (T)(object)c : default;
             return c != null;
         }
-        public Component[] GetComponents(Type type) => Live(type).ToArray();
         public T[] GetComponents<T>() => Live(typeof(T)).Cast<T>().ToArray();
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(Live(typeof(T)).Cast<T>()); }
 
         internal IEnumerable<GameObject> SelfAndDescendants(bool includeInactive)
         {
@@ -120,8 +114,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive = false) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => SelfAndDescendants(includeInactive).SelectMany(g => g.Live(type)).ToArray();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { result.Clear(); result.AddRange(GetComponentsInChildren<T>(includeInactive)); }
-        public void GetComponentsInChildren<T>(List<T> result) => GetComponentsInChildren(false, result);
 
         IEnumerable<GameObject> SelfAndAncestors(bool includeInactive)
         {
@@ -130,26 +122,5 @@ namespace UnityEngine
         }
         public Component GetComponentInParent(Type type, bool includeInactive = false) => SelfAndAncestors(includeInactive).SelectMany(g => g.Live(type)).FirstOrDefault();
         public T GetComponentInParent<T>(bool includeInactive = false) => (T)(object)GetComponentInParent(typeof(T), includeInactive);
-        public Component[] GetComponentsInParent(Type type, bool includeInactive = false) => SelfAndAncestors(includeInactive).SelectMany(g => g.Live(type)).ToArray();
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => GetComponentsInParent(typeof(T), includeInactive).Cast<T>().ToArray();
-
-        public static GameObject Find(string name)
-        {
-            if (name.Contains('/'))
-            {
-                var parts = name.TrimStart('/');
-                var first = parts.Split('/')[0];
-                foreach (var root in EngineHost.gameObjects.Where(g => !g.destroyed && g.transform.parent == null && g.name == first && g.activeInHierarchy))
-                {
-                    var t = parts.Length > first.Length ? root.transform.Find(parts.Substring(first.Length + 1)) : root.transform;
-                    if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-                }
-                return null;
-            }
-            return EngineHost.gameObjects.FirstOrDefault(g => !g.destroyed && g.activeInHierarchy && g.name == name);
-        }
-        public static GameObject FindWithTag(string tag) => EngineHost.gameObjects.FirstOrDefault(g => !g.destroyed && g.activeInHierarchy && g.tag == tag);
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => EngineHost.gameObjects.Where(g => !g.destroyed && g.activeInHierarchy && g.tag == tag).ToArray();
     }
 }

@@ -16,7 +16,6 @@ namespace UnityEngine
         internal static void ClearCache() => cache.Clear();
 
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-        public static Object Load(string path) => Load(path, typeof(Object));
         public static Object Load(string path, Type systemTypeInstance)
         {
             var asset = LoadAsset(Normalize(path), systemTypeInstance);
@@ -24,7 +23,6 @@ namespace UnityEngine
         }
 
         public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
-        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
         public static Object[] LoadAll(string path, Type systemTypeInstance)
         {
             var dir = FindPath(Path.Combine(RootDir, Normalize(path)), true);
@@ -41,8 +39,6 @@ namespace UnityEngine
             if (single != null && !result.Contains(single)) result.Add(single);
             return result.ToArray();
         }
-
-        public static void UnloadAsset(Object assetToUnload) { }
 
         static string Normalize(string path) => (path ?? "").Replace('\\', '/').Trim('/');
 
@@ -209,9 +205,6 @@ namespace UnityEngine
         public static int GetInt(string key, int defaultValue = 0) => S.ints.TryGetValue(key, out var v) ? v : defaultValue;
         public static float GetFloat(string key, float defaultValue = 0f) => S.floats.TryGetValue(key, out var v) ? v : defaultValue;
         public static string GetString(string key, string defaultValue = "") => S.strings.TryGetValue(key, out var v) ? v : defaultValue;
-        public static bool HasKey(string key) => S.ints.ContainsKey(key) || S.floats.ContainsKey(key) || S.strings.ContainsKey(key);
-        public static void DeleteKey(string key) { S.ints.Remove(key); S.floats.Remove(key); S.strings.Remove(key); Save(); }
-        public static void DeleteAll() { store = new Store(); Save(); }
         public static void Save() => File.WriteAllText(FilePath, JsonConvert.SerializeObject(S, Formatting.Indented));
         internal static void Reload() => store = null;
     }

@@ -19,9 +19,7 @@ namespace UnityEngine.SceneManagement
         public string name => Info?.name;
         public string path => Info?.path;
         public int buildIndex => Info?.buildIndex ?? -1;
-        public bool isLoaded => Info?.loaded ?? false;
         public bool IsValid() => Info != null;
-        public int rootCount => GetRootGameObjects().Length;
         public GameObject[] GetRootGameObjects()
         {
             int h = handleValue;
@@ -30,8 +28,6 @@ namespace UnityEngine.SceneManagement
         public bool Equals(Scene other) => handleValue == other.handleValue;
         public override bool Equals(object obj) => obj is Scene s && Equals(s);
         public override int GetHashCode() => handleValue;
-        public static bool operator ==(Scene a, Scene b) => a.handleValue == b.handleValue;
-        public static bool operator !=(Scene a, Scene b) => a.handleValue != b.handleValue;
     }
 
     public static class SceneManager
@@ -75,8 +71,6 @@ namespace UnityEngine.SceneManagement
             scenes.Add(info);
             return info;
         }
-
-        public static int sceneCount => scenes.Count(s => s.loaded && s.handle != DontDestroyHandle);
         public static Scene GetActiveScene() => new Scene(ActiveHandle);
         public static bool SetActiveScene(Scene scene)
         {
@@ -86,10 +80,8 @@ namespace UnityEngine.SceneManagement
             activeSceneChanged?.Invoke(old, scene);
             return true;
         }
-        public static Scene GetSceneAt(int index) => new Scene(scenes.Where(s => s.loaded && s.handle != DontDestroyHandle).ElementAt(index).handle);
         public static Scene GetSceneByName(string name) => new Scene(scenes.FirstOrDefault(s => s.loaded && s.handle != DontDestroyHandle && s.name == name)?.handle ?? 0);
         public static Scene GetSceneByPath(string path) => new Scene(scenes.FirstOrDefault(s => s.loaded && s.handle != DontDestroyHandle && s.path == path)?.handle ?? 0);
-        public static Scene GetSceneByBuildIndex(int buildIndex) => new Scene(scenes.FirstOrDefault(s => s.loaded && s.handle != DontDestroyHandle && s.buildIndex == buildIndex)?.handle ?? 0);
 
         internal static void AnnounceBootScene() => sceneLoaded?.Invoke(GetActiveScene(), LoadSceneMode.Single);
 
@@ -103,7 +95,6 @@ namespace UnityEngine.SceneManagement
             {
                 var old = GetActiveScene();
                 ActiveHandle = info.handle;
-                Time.levelLoadTime = Time.time;
                 activeSceneChanged?.Invoke(old, scene);
             }
             sceneLoaded?.Invoke(scene, mode);
@@ -130,21 +121,17 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Schedule(() => DoLoad(BuildIndexOf(sceneName), sceneName, mode), 0);
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Schedule(() => DoLoad(sceneBuildIndex, null, mode), 2);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Schedule(() => DoLoad(BuildIndexOf(sceneName), sceneName, mode), 2);
-
-        public static AsyncOperation UnloadSceneAsync(Scene scene) => UnloadSceneAsync(scene, UnloadSceneOptions.None);
         public static AsyncOperation UnloadSceneAsync(Scene scene, UnloadSceneOptions options)
         {
             var info = scene.Info;
             if (info == null) return null;
             return Schedule(() => { if (info.loaded) Unload(info); }, 1);
         }
-        public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(sceneName, UnloadSceneOptions.None);
         public static AsyncOperation UnloadSceneAsync(string sceneName, UnloadSceneOptions options)
         {
             var s = GetSceneByPath(sceneName);
             if (!s.IsValid()) s = GetSceneByName(Path.GetFileNameWithoutExtension(sceneName));
             return UnloadSceneAsync(s, options);
         }
-        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) => UnloadSceneAsync(GetSceneByBuildIndex(sceneBuildIndex), UnloadSceneOptions.None);
     }
 }

@@ -17,8 +17,6 @@ namespace UnityEngine
         internal Transform() { }
 
         internal virtual void CopyFrom(Transform o) { lpos = o.localPosition; lrot = o.lrot; lscale = o.lscale; }
-
-        public bool hasChanged { get; set; }
         public virtual Vector3 localPosition { get => lpos; set => lpos = value; }
         public Quaternion localRotation { get => lrot; set => lrot = value; }
         public Vector3 localScale { get => lscale; set => lscale = value; }
@@ -34,7 +32,6 @@ namespace UnityEngine
             get => parentT == null ? lrot : TMath.Mul(parentT.rotation, lrot);
             set => lrot = parentT == null ? value : TMath.Mul(TMath.Inv(parentT.rotation), value);
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => parentT == null ? lscale : TMath.Scale(parentT.lossyScale, lscale);
         public Vector3 forward { get => TMath.Rot(rotation, new Vector3(0, 0, 1)); set => rotation = TMath.LookRotation(value, new Vector3(0, 1, 0)); }
         public Vector3 right => TMath.Rot(rotation, new Vector3(1, 0, 0));
@@ -48,7 +45,6 @@ namespace UnityEngine
             var v = TMath.Add(localPosition, TMath.Rot(lrot, TMath.Scale(lscale, p)));
             return parentT == null ? v : parentT.TransformPoint(v);
         }
-        public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             var v = parentT == null ? p : parentT.InverseTransformPoint(p);
@@ -56,12 +52,7 @@ namespace UnityEngine
             return new Vector3(Div(v.x, lscale.x), Div(v.y, lscale.y), Div(v.z, lscale.z));
         }
         static float Div(float a, float b) => b == 0 ? 0 : a / b;
-        public Vector3 TransformDirection(Vector3 d) => TMath.Rot(rotation, d);
-        public Vector3 InverseTransformDirection(Vector3 d) => TMath.Rot(TMath.Inv(rotation), d);
-
-        public void LookAt(Transform target) => LookAt(target.position, new Vector3(0, 1, 0));
         public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);
-        public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, new Vector3(0, 1, 0));
         public void LookAt(Vector3 worldPosition, Vector3 worldUp)
         {
             var d = TMath.Sub(worldPosition, position);
@@ -119,14 +110,11 @@ namespace UnityEngine
             list.Insert(Math.Clamp(index, 0, list.Count), this);
         }
         public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null); }
     }
 
     public sealed class RectTransform : Transform
     {
         public enum Axis { Horizontal = 0, Vertical = 1 }
-        public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
 
         Vector2 anchored;
         float z;
@@ -152,7 +140,6 @@ namespace UnityEngine
         }
 
         public Vector2 anchoredPosition { get => anchored; set => anchored = value; }
-        public Vector3 anchoredPosition3D { get => new Vector3(anchored.x, anchored.y, z); set { anchored = new Vector2(value.x, value.y); z = value.z; } }
         public override Vector3 localPosition
         {
             get { var a = AnchorReference(); return new Vector3(a.x + anchored.x, a.y + anchored.y, z); }
@@ -210,7 +197,6 @@ namespace UnityEngine
             GetLocalCorners(corners);
             for (int i = 0; i < 4; i++) corners[i] = TransformPoint(corners[i]);
         }
-        public void ForceUpdateRectTransforms() { }
     }
 
     static class TMath

@@ -76,7 +76,6 @@ namespace UnityEngine
         public bool isDone => isDoneValue;
         public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed
         {
             add { if (isDoneValue) value?.Invoke(this); else completedHandlers += value; }
@@ -100,11 +99,5 @@ namespace UnityEngine
             var h = completedHandlers; completedHandlers = null;
             try { h?.Invoke(this); } catch (Exception e) { Debug.LogException(e); }
         }
-    }
-
-    public class ResourceRequest : AsyncOperation
-    {
-        internal Object loaded;
-        public Object asset => loaded;
     }
 }

@@ -44,7 +44,6 @@ namespace UnityEngine.InputSystem
         public string name { get; }
         public InputActionType type { get; }
         public InputActionMap actionMap { get; internal set; }
-        public IReadOnlyList<InputBinding> bindings => m_Bindings;
         public bool enabled { get; private set; }
         public InputActionPhase phase { get; private set; }
         public InputControl activeControl { get; private set; }
@@ -176,27 +175,20 @@ namespace UnityEngine.InputSystem
             readonly InputAction m_Action;
             readonly InputControl m_Control;
             readonly InputActionPhase m_Phase;
-            readonly double m_Time;
 
             internal CallbackContext(InputAction action, InputControl control, InputActionPhase phase)
             {
                 m_Action = action;
                 m_Control = control;
                 m_Phase = phase;
-                m_Time = Time.realtimeSinceStartupAsDouble;
             }
 
             public InputAction action => m_Action;
             public InputControl control => m_Control;
-            public InputActionPhase phase => m_Phase;
-            public double time => m_Time;
-            public bool started => m_Phase == InputActionPhase.Started;
-            public bool performed => m_Phase == InputActionPhase.Performed;
             public bool canceled => m_Phase == InputActionPhase.Canceled;
 
             public object ReadValueAsObject() => canceled ? null : m_Control?.ReadValueAsObject();
             public TValue ReadValue<TValue>() where TValue : struct => ReadValueAsObject() is TValue v ? v : default;
-            public bool ReadValueAsButton() => !canceled && m_Control != null && m_Control.EvaluateMagnitude() >= Controls.ButtonControl.PressPoint;
         }
     }
 
@@ -205,8 +197,6 @@ namespace UnityEngine.InputSystem
         readonly List<InputAction> m_Actions = new List<InputAction>();
 
         public string name { get; }
-        public IReadOnlyList<InputAction> actions => m_Actions;
-        public bool enabled => m_Actions.Any(a => a.enabled);
 
         public InputActionMap(string name = null) { this.name = name; }
 
@@ -216,9 +206,6 @@ namespace UnityEngine.InputSystem
             m_Actions.Add(action);
             return action;
         }
-
-        public InputAction FindAction(string nameOrId) =>
-            m_Actions.FirstOrDefault(a => string.Equals(a.name, nameOrId, StringComparison.OrdinalIgnoreCase));
 
         public void Enable() { foreach (var a in m_Actions) a.Enable(); }
         public void Disable() { foreach (var a in m_Actions) a.Disable(); }
@@ -230,12 +217,5 @@ namespace UnityEngine.InputSystem
     public class InputActionReference : ScriptableObject
     {
         public InputAction action { get; private set; }
-
-        public static InputActionReference Create(InputAction action)
-        {
-            var reference = CreateInstance<InputActionReference>();
-            reference.action = action;
-            return reference;
-        }
     }
 }

@@ -54,7 +54,6 @@ namespace UnityEngine.InputSystem.Controls
     public class ButtonControl : AxisControl
     {
         public const float PressPoint = 0.5f;
-        public bool isPressed => ReadValue() >= PressPoint;
         public void Press() => SetValue(1f);
         public void Release() => SetValue(0f);
     }

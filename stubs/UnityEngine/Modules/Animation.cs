@@ -37,13 +37,11 @@ namespace UnityEngine
         public float length { get; internal set; }
         public float speed { get; internal set; }
         public bool loop { get; internal set; }
-        public bool IsName(string name) => Animator.StringToHash(name) == shortNameHash || Animator.StringToHash("Base Layer." + name) == fullPathHash;
     }
 
     public class Animator : Behaviour
     {
         readonly Dictionary<int, float> floats = new Dictionary<int, float>();
-        readonly Dictionary<int, int> ints = new Dictionary<int, int>();
         readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
         readonly HashSet<int> triggers = new HashSet<int>();
         RuntimeAnimatorController.State state;
@@ -66,27 +64,19 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value) => floats[StringToHash(name)] = value;
         public void SetFloat(int id, float value) => floats[id] = value;
-        public float GetFloat(string name) => GetFloat(StringToHash(name));
         public float GetFloat(int id) => floats.TryGetValue(id, out var v) ? v : 0f;
-        public void SetInteger(string name, int value) => ints[StringToHash(name)] = value;
-        public void SetInteger(int id, int value) => ints[id] = value;
-        public int GetInteger(string name) => ints.TryGetValue(StringToHash(name), out var v) ? v : 0;
         public void SetBool(string name, bool value) => bools[StringToHash(name)] = value;
         public void SetBool(int id, bool value) => bools[id] = value;
         public bool GetBool(string name) => GetBool(StringToHash(name));
         public bool GetBool(int id) => bools.TryGetValue(id, out var v) && v;
         public void SetTrigger(string name) => triggers.Add(StringToHash(name));
         public void SetTrigger(int id) => triggers.Add(id);
-        public void ResetTrigger(string name) => triggers.Remove(StringToHash(name));
-        public void ResetTrigger(int id) => triggers.Remove(id);
 
         public bool HasState(int layerIndex, int stateID) => runtimeAnimatorController && runtimeAnimatorController.Find(stateID) != null;
 
         public void Play(string stateName) => Play(StringToHash(stateName), -1, float.NegativeInfinity);
         public void Play(string stateName, int layer) => Play(StringToHash(stateName), layer, float.NegativeInfinity);
         public void Play(string stateName, int layer, float normalizedTime) => Play(StringToHash(stateName), layer, normalizedTime);
-        public void Play(int stateNameHash) => Play(stateNameHash, -1, float.NegativeInfinity);
-        public void Play(int stateNameHash, int layer) => Play(stateNameHash, layer, float.NegativeInfinity);
         public void Play(int stateNameHash, int layer, float normalizedTime)
         {
             var next = runtimeAnimatorController ? runtimeAnimatorController.Find(stateNameHash) : null;
@@ -126,7 +116,6 @@ namespace UnityEngine
     }
 
     public enum ParticleSystemStopAction { None = 0, Disable = 1, Destroy = 2, Callback = 3 }
-    public enum ParticleSystemStopBehavior { StopEmittingAndClear = 0, StopEmitting = 1 }
 
     public class ParticleSystem : Component
     {
@@ -142,21 +131,9 @@ namespace UnityEngine
         {
             readonly ParticleSystem ps;
             internal EmissionModule(ParticleSystem ps) { this.ps = ps; }
-            public bool enabled { get => ps.emissionEnabled; set => ps.emissionEnabled = value; }
             public MinMaxCurve rateOverTime { get => ps.rateOverTime; set => ps.rateOverTime = value; }
         }
 
-        public struct MainModule
-        {
-            readonly ParticleSystem ps;
-            internal MainModule(ParticleSystem ps) { this.ps = ps; }
-            public float duration { get => ps.duration; set => ps.duration = value; }
-            public bool loop { get => ps.loop; set => ps.loop = value; }
-            public MinMaxCurve startLifetime { get => ps.startLifetime; set => ps.startLifetime = value; }
-            public ParticleSystemStopAction stopAction { get => ps.stopAction; set => ps.stopAction = value; }
-        }
-
-        [SerializeField] bool emissionEnabled = true;
         [SerializeField] MinMaxCurve rateOverTime = 10f;
         [SerializeField] float duration = 5f;
         [SerializeField] bool loop = true;
@@ -166,7 +143,6 @@ namespace UnityEngine
         bool playing, emitting, hooked;
 
         public EmissionModule emission => new EmissionModule(this);
-        public MainModule main => new MainModule(this);
         public bool isPlaying => playing;
 
         public void Play() => Play(true);
@@ -176,16 +152,6 @@ namespace UnityEngine
             playing = emitting = true;
             if (!hooked) { hooked = true; EngineHost.FrameUpdate += Tick; }
         }
-        public void Stop() => Stop(true, ParticleSystemStopBehavior.StopEmitting);
-        public void Stop(bool withChildren) => Stop(withChildren, ParticleSystemStopBehavior.StopEmitting);
-        public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior)
-        {
-            if (!playing) return;
-            emitting = false;
-            if (stopBehavior == ParticleSystemStopBehavior.StopEmittingAndClear) Finish(); else elapsed = Math.Max(elapsed, duration);
-        }
-        public void Clear() => Clear(true);
-        public void Clear(bool withChildren) { if (playing && !emitting) Finish(); }
 
         void Tick()
         {

@@ -3,7 +3,5 @@ namespace UnityEngine
 {
     public class AudioClip : Object
     {
-        [SerializeField] float m_Length;
-        public float length => m_Length;
     }
 }

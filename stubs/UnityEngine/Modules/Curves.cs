@@ -26,17 +26,6 @@ namespace UnityEngine
             get => (Keyframe[])m_Curve.Clone();
             set { m_Curve = value == null ? Array.Empty<Keyframe>() : (Keyframe[])value.Clone(); Array.Sort(m_Curve, (a, b) => a.time.CompareTo(b.time)); }
         }
-        public int length => m_Curve.Length;
-        public Keyframe this[int index] => m_Curve[index];
-        public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-        public int AddKey(Keyframe key)
-        {
-            foreach (var k in m_Curve) if (k.time == key.time) return -1;
-            var list = new System.Collections.Generic.List<Keyframe>(m_Curve) { key };
-            keys = list.ToArray();
-            return Array.FindIndex(m_Curve, k => k.time == key.time);
-        }
-        public void RemoveKey(int index) { var list = new System.Collections.Generic.List<Keyframe>(m_Curve); list.RemoveAt(index); m_Curve = list.ToArray(); }
 
         public float Evaluate(float time)
         {
@@ -61,9 +50,6 @@ namespace UnityEngine
             var s = (valueEnd - valueStart) / (timeEnd - timeStart);
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, s), new Keyframe(timeEnd, valueEnd, s, 0f));
         }
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) =>
-            timeStart == timeEnd ? new AnimationCurve(new Keyframe(timeStart, valueStart)) : new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value) => Linear(timeStart, value, timeEnd, value);
     }
 
     public enum GradientMode { Blend = 0, Fixed = 1, PerceptualBlend = 2 }
@@ -90,7 +76,6 @@ namespace UnityEngine
         [SerializeField] GradientMode m_Mode;
         public GradientColorKey[] colorKeys { get => m_ColorKeys; set => m_ColorKeys = Sorted(value, k => k.time); }
         public GradientAlphaKey[] alphaKeys { get => m_AlphaKeys; set => m_AlphaKeys = Sorted(value, k => k.time); }
-        public GradientMode mode { get => m_Mode; set => m_Mode = value; }
         public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys) { this.colorKeys = colorKeys; this.alphaKeys = alphaKeys; }
         static T[] Sorted<T>(T[] a, Func<T, float> time) { var c = (T[])(a ?? Array.Empty<T>()).Clone(); Array.Sort(c, (x, y) => time(x).CompareTo(time(y))); return c; }
 

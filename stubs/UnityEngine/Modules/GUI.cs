@@ -4,7 +4,6 @@ namespace UnityEngine
     public class GUIStyle
     {
         public GUIStyle() { }
-        public GUIStyle(GUIStyle other) { name = other?.name; }
         public string name { get; set; }
     }
 
@@ -12,8 +11,6 @@ namespace UnityEngine
     {
         public GUIStyle box { get; set; } = new GUIStyle { name = "box" };
         public GUIStyle textField { get; set; } = new GUIStyle { name = "textfield" };
-        public GUIStyle label { get; set; } = new GUIStyle { name = "label" };
-        public GUIStyle button { get; set; } = new GUIStyle { name = "button" };
     }
 
     public static class GUI

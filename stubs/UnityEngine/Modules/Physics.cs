@@ -4,7 +4,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public virtual Bounds bounds => new Bounds(transform ? transform.position : Vector3.zero, Vector3.zero);
     }
 
     public class MeshCollider : Collider { }
@@ -12,11 +11,8 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
-        public float distance { get; set; }
         public Vector2 textureCoord { get; set; }
         public Collider collider { get; set; }
-        public Transform transform => collider ? collider.transform : null;
     }
 
     public static class Physics

@@ -27,7 +27,6 @@ namespace UnityEngine.Rendering
         public VolumeParameter(T value = default, bool overrideState = false) { m_Value = value; this.overrideState = overrideState; }
         public virtual T value { get => m_Value; set => m_Value = value; }
         public void Override(T x) { overrideState = true; value = x; }
-        public static implicit operator T(VolumeParameter<T> prop) => prop.m_Value;
     }
 
     [Serializable]
@@ -62,8 +61,6 @@ namespace UnityEngine.Rendering
     public class Volume : MonoBehaviour
     {
         public float weight = 1f;
-        public bool isGlobal = true;
-        public float priority;
         public VolumeProfile sharedProfile;
         VolumeProfile instanced;
         public VolumeProfile profile

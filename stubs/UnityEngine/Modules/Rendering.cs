@@ -5,30 +5,21 @@ using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-
     public class Texture : Object
     {
         [SerializeField] protected int m_Width, m_Height;
         public virtual int width { get => m_Width; set => m_Width = value; }
         public virtual int height { get => m_Height; set => m_Height = value; }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
     }
 
     public class Texture2D : Texture
     {
         public Texture2D() { }
         public Texture2D(int width, int height) { m_Width = width; m_Height = height; }
-        public void Apply() { }
     }
 
     public class RenderTexture : Texture
     {
-        public RenderTexture() { }
-        public RenderTexture(int width, int height, int depth) { m_Width = width; m_Height = height; }
-        public bool IsCreated() => !destroyed;
-        public bool Create() => true;
-        public void Release() { }
     }
 
     public class Shader : Object
@@ -62,27 +53,18 @@ namespace UnityEngine
         public Color color { get => GetColor(ColorId); set => SetColor(ColorId, value); }
         public Texture mainTexture { get => GetTexture(MainTexId); set => SetTexture(MainTexId, value); }
         T Get<T>(int id, T fallback) => props.TryGetValue(id, out var v) && v is T t ? t : fallback;
-        public bool HasProperty(string name) => props.ContainsKey(Shader.PropertyToID(name));
-        public bool HasProperty(int id) => props.ContainsKey(id);
         public void SetFloat(string name, float value) => props[Shader.PropertyToID(name)] = value;
         public void SetFloat(int id, float value) => props[id] = value;
         public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
         public float GetFloat(int id) => Get(id, 0f);
-        public void SetInt(string name, int value) => SetFloat(name, value);
-        public void SetInt(int id, int value) => SetFloat(id, value);
-        public int GetInt(string name) => (int)GetFloat(name);
-        public int GetInt(int id) => (int)GetFloat(id);
         public void SetColor(string name, Color value) => props[Shader.PropertyToID(name)] = value;
         public void SetColor(int id, Color value) => props[id] = value;
         public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
         public Color GetColor(int id) => props.TryGetValue(id, out var v) ? v is Color c ? c : v is Vector4 w ? (Color)w : default : id == ColorId ? Color.white : default;
-        public void SetVector(string name, Vector4 value) => props[Shader.PropertyToID(name)] = value;
         public void SetVector(int id, Vector4 value) => props[id] = value;
-        public Vector4 GetVector(string name) => GetVector(Shader.PropertyToID(name));
         public Vector4 GetVector(int id) => props.TryGetValue(id, out var v) ? v is Vector4 w ? w : v is Color c ? (Vector4)c : default : default;
         public void SetTexture(string name, Texture value) => props[Shader.PropertyToID(name)] = value;
         public void SetTexture(int id, Texture value) => props[id] = value;
-        public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));
         public Texture GetTexture(int id) => Get<Texture>(id, null);
         public void EnableKeyword(string keyword) => keywords.Add(keyword);
         public void DisableKeyword(string keyword) => keywords.Remove(keyword);
@@ -96,8 +78,6 @@ namespace UnityEngine
         [SerializeField] float m_PixelsPerUnit = 100f;
         public Texture2D texture => m_Texture;
         public Rect rect => m_Rect;
-        public Vector2 pivot => m_Pivot;
-        public float pixelsPerUnit => m_PixelsPerUnit;
         public Bounds bounds => new Bounds(new Vector3((m_Rect.width / 2f - m_Pivot.x) / m_PixelsPerUnit, (m_Rect.height / 2f - m_Pivot.y) / m_PixelsPerUnit, 0f), new Vector3(m_Rect.width / m_PixelsPerUnit, m_Rect.height / m_PixelsPerUnit, 0f));
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) =>
             new Sprite { m_Texture = texture, m_Rect = rect, m_Pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), m_PixelsPerUnit = pixelsPerUnit };
@@ -105,11 +85,8 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        bool enabledSelf = true;
         Material[] shared = Array.Empty<Material>();
         bool instanced;
-        public bool enabled { get => enabledSelf; set => enabledSelf = value; }
-        public int sortingOrder { get; set; }
         public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
         public virtual Bounds bounds => new Bounds(transform ? transform.position : Vector3.zero, Vector3.zero);
         public Material sharedMaterial { get => shared.Length > 0 ? shared[0] : null; set { shared = new[] { value }; instanced = false; } }
@@ -154,11 +131,8 @@ namespace UnityEngine
         }
     }
 
-
     public class Light : Behaviour
     {
         public float intensity { get; set; } = 1f;
-        public Color color { get; set; } = Color.white;
-        public float range { get; set; } = 10f;
     }
 }

@@ -12,6 +12,5 @@ namespace UnityEngine.VFX
     public class VisualEffect : Behaviour
     {
         public event Action<VFXOutputEventArgs> outputEventReceived;
-        public void SendOutputEvent(string eventName) => outputEventReceived?.Invoke(new VFXOutputEventArgs(Shader.PropertyToID(eventName)));
     }
 }

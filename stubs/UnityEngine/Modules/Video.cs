@@ -21,7 +21,6 @@ namespace UnityEngine.Video
         public VideoClip clip { get => clipValue; set { if (clipValue != value) { clipValue = value; isPrepared = false; isPlaying = false; time = 0; } } }
         public RenderTexture targetTexture { get; set; }
         public bool isLooping { get; set; }
-        public bool playOnAwake { get; set; } = true;
         public float playbackSpeed { get; set; } = 1f;
         public bool isPrepared { get; private set; }
         public bool isPlaying { get; private set; }
@@ -44,9 +43,6 @@ namespace UnityEngine.Video
             if (!hooked) { hooked = true; EngineHost.FrameUpdate += Tick; }
             started?.Invoke(this);
         }
-
-        public void Pause() { if (isPlaying) { isPlaying = false; isPaused = true; } }
-        public void Stop() { isPlaying = false; isPaused = false; isPrepared = false; time = 0; }
 
         void Tick()
         {

@@ -10,10 +10,6 @@ namespace UnityEngine
 
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-
-    public class Font : Object { }
-
     [RequireComponent(typeof(RectTransform))]
     public class Canvas : Behaviour
     {
@@ -39,9 +35,6 @@ namespace UnityEngine
     public class CanvasRenderer : Component
     {
         private Color m_Color = new Color(1f, 1f, 1f, 1f);
-        public Color GetColor() => m_Color;
-        public void SetColor(Color color) => m_Color = color;
-        public float GetAlpha() => m_Color.a;
         public void SetAlpha(float alpha) => m_Color = new Color(m_Color.r, m_Color.g, m_Color.b, alpha);
     }
 

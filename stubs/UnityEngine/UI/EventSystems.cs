@@ -29,8 +29,6 @@ namespace UnityEngine.EventSystems
     public abstract class AbstractEventData
     {
         protected bool m_Used;
-        public virtual void Reset() => m_Used = false;
-        public virtual void Use() => m_Used = true;
         public virtual bool used => m_Used;
     }
 
@@ -48,7 +46,6 @@ namespace UnityEngine.EventSystems
     public class AxisEventData : BaseEventData
     {
         public AxisEventData(EventSystem eventSystem) : base(eventSystem) { }
-        public Vector2 moveVector { get; set; }
         public MoveDirection moveDir { get; set; } = MoveDirection.None;
     }
 
@@ -80,7 +77,6 @@ namespace UnityEngine.EventSystems
         private GameObject m_GameObject;
         public GameObject gameObject { get => m_GameObject; set => m_GameObject = value; }
         public BaseRaycaster module;
-        public float distance;
         public int depth;
         public int sortingOrder;
         public Vector3 worldPosition;
@@ -89,11 +85,9 @@ namespace UnityEngine.EventSystems
 
     public class UIBehaviour : MonoBehaviour
     {
-        protected virtual void Awake() { }
         protected virtual void OnEnable() { }
         protected virtual void Start() { }
         protected virtual void OnDisable() { }
-        protected virtual void OnDestroy() { }
         public virtual bool IsActive() => isActiveAndEnabled;
     }
 
@@ -200,7 +194,6 @@ namespace UnityEngine.EventSystems
             }
             return handlers.Count > 0 && eventData != null && !eventData.used;
         }
-
     }
 
     public abstract class BaseRaycaster : UIBehaviour

@@ -15,9 +15,7 @@ namespace UnityEngine.UI
         public virtual Color color { get => m_Color; set { m_Color = value; SetVerticesDirty(); } }
         public virtual bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
         public virtual Material material { get => m_Material; set { m_Material = value; SetMaterialDirty(); } }
-        public virtual Texture mainTexture => null;
         public RectTransform rectTransform => transform as RectTransform;
-        public Canvas canvas => GetComponentInParent<Canvas>();
         public CanvasRenderer canvasRenderer
         {
             get
@@ -53,25 +51,15 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        [SerializeField] private bool m_Maskable = true;
-        public bool maskable { get => m_Maskable; set => m_Maskable = value; }
-        public virtual Material GetModifiedMaterial(Material baseMaterial) => baseMaterial;
     }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
-
         [SerializeField] private Sprite m_Sprite;
-        [SerializeField] private Type m_Type;
-        [SerializeField] private FillMethod m_FillMethod = FillMethod.Radial360;
         [SerializeField] private float m_FillAmount = 1f;
         [SerializeField] private bool m_PreserveAspect;
 
         public Sprite sprite { get => m_Sprite; set { m_Sprite = value; SetAllDirty(); } }
-        public Type type { get => m_Type; set => m_Type = value; }
-        public FillMethod fillMethod { get => m_FillMethod; set => m_FillMethod = value; }
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
         public bool preserveAspect { get => m_PreserveAspect; set => m_PreserveAspect = value; }
         public float alphaHitTestMinimumThreshold { get; set; }
@@ -80,25 +68,14 @@ namespace UnityEngine.UI
     public class RawImage : MaskableGraphic
     {
         [SerializeField] private Texture m_Texture;
-        [SerializeField] private Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
         public Texture texture { get => m_Texture; set { m_Texture = value; SetMaterialDirty(); } }
-        public Rect uvRect { get => m_UVRect; set => m_UVRect = value; }
-        public override Texture mainTexture => m_Texture;
     }
 
     public class Text : MaskableGraphic
     {
         [SerializeField] protected string m_Text = string.Empty;
-        [SerializeField] private Font m_Font;
-        [SerializeField] private int m_FontSize = 14;
-        [SerializeField] private FontStyle m_FontStyle;
-        [SerializeField] private TextAnchor m_Alignment;
 
         public virtual string text { get => m_Text; set { m_Text = value ?? string.Empty; SetVerticesDirty(); } }
-        public Font font { get => m_Font; set => m_Font = value; }
-        public int fontSize { get => m_FontSize; set => m_FontSize = value; }
-        public FontStyle fontStyle { get => m_FontStyle; set => m_FontStyle = value; }
-        public TextAnchor alignment { get => m_Alignment; set => m_Alignment = value; }
     }
 
     [RequireComponent(typeof(Canvas))]
@@ -162,7 +139,6 @@ namespace UnityEngine.UI
         [SerializeField] private float m_ReferencePixelsPerUnit = 100f;
 
         public ScaleMode uiScaleMode { get => m_UiScaleMode; set { m_UiScaleMode = value; Handle(); } }
-        public float scaleFactor { get => m_ScaleFactor; set { m_ScaleFactor = Mathf.Max(0.01f, value); Handle(); } }
         public Vector2 referenceResolution { get => m_ReferenceResolution; set { m_ReferenceResolution = value; Handle(); } }
         public ScreenMatchMode screenMatchMode { get => m_ScreenMatchMode; set { m_ScreenMatchMode = value; Handle(); } }
         public float matchWidthOrHeight { get => m_MatchWidthOrHeight; set { m_MatchWidthOrHeight = value; Handle(); } }

@@ -7,9 +7,7 @@ namespace UnityEngine.UI
     public abstract class LayoutGroup : UIBehaviour
     {
         [SerializeField] protected RectOffset m_Padding = new RectOffset();
-        [SerializeField] protected TextAnchor m_ChildAlignment = TextAnchor.UpperLeft;
         public RectOffset padding { get => m_Padding; set => m_Padding = value; }
-        public TextAnchor childAlignment { get => m_ChildAlignment; set => m_ChildAlignment = value; }
     }
 
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
@@ -18,19 +16,9 @@ namespace UnityEngine.UI
         public float spacing { get => m_Spacing; set => m_Spacing = value; }
     }
 
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-
     [RequireComponent(typeof(RectTransform))]
     public class ContentSizeFitter : UIBehaviour
     {
-        public enum FitMode { Unconstrained, MinSize, PreferredSize }
-
-        [SerializeField] protected FitMode m_HorizontalFit = FitMode.Unconstrained;
-        [SerializeField] protected FitMode m_VerticalFit = FitMode.Unconstrained;
-        public FitMode horizontalFit { get => m_HorizontalFit; set => m_HorizontalFit = value; }
-        public FitMode verticalFit { get => m_VerticalFit; set => m_VerticalFit = value; }
-
         public virtual void SetLayoutHorizontal() { }
         public virtual void SetLayoutVertical() { }
     }

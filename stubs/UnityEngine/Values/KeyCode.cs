@@ -25,8 +25,6 @@ namespace UnityEngine
     public struct LayerMask
     {
         [SerializeField] int m_Mask;
-        public int value { get => m_Mask; set => m_Mask = value; }
-        public static implicit operator int(LayerMask m) => m.m_Mask;
         public static implicit operator LayerMask(int i) => new LayerMask { m_Mask = i };
         static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI" };
         public static int NameToLayer(string layerName) => Array.IndexOf(names, layerName);

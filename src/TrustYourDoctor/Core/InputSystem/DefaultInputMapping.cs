@@ -15,10 +15,8 @@ public class DefaultInputMapping : IDisposable
             map = new InputActionMap(name);
         }
 
-        public bool enabled => map.enabled;
         public void Enable() => map.Enable();
         public void Disable() => map.Disable();
-        public static implicit operator InputActionMap(ActionMap actions) => actions.map;
 
         protected InputAction Button(string name, params string[] paths) => Add(name, InputActionType.Button, paths);
         protected InputAction Value(string name, params string[] paths) => Add(name, InputActionType.Value, paths);
