@@ -1,0 +1,226 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using MiteZa.GameModules;
+using TrustYourDoctor.Core.InputSystem;
+using TrustYourDoctor.Character;
+using TrustYourDoctor.Core.GameStates;
+using TrustYourDoctor.Core.InteractionSystem;
+using TrustYourDoctor.Core.Lighting;
+using TrustYourDoctor.GameConditions;
+using TrustYourDoctor.Runtime.EventsBus;
+using TrustYourDoctor.Runtime.Pet;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+    public class InteractionTests : IDisposable
+    {
+        private static GameModuleContainer Game => GameModulesHandler.GameModules;
+        private static GameModuleContainer Global => GameModulesHandler.GlobalModules;
+        private static GameObject hovered;
+        private static GameObject Raycast(Camera camera, ref Ray ray, float distance, int layerMask) => hovered;
+        private Action restore;
+        private MouseButtonState edge;
+        private Vector2 mouse;
+
+        public void Dispose()
+        {
+            restore?.Invoke();
+            hovered = null;
+            Input.SetKey(KeyCode.Mouse0, false);
+            UnityEngine.InputSystem.InputSystem.Reset();
+        }
+
+        // the input module and the game's camera, with the engine's raycast finding whatever the test points at
+        private Camera Pointer(params Type[] globals)
+        {
+            Fixture.Reset();
+            UnityEngine.InputSystem.InputSystem.Reset();
+            Fixture.StartGlobalModules(globals.Prepend(typeof(InputModule)).ToArray());
+            foreach (var name in new[] { "Int_RaycastThreeD", "Int_RaycastTwoD" })
+            {
+                var field = typeof(DGRaycaster).GetField(name, BindingFlags.Static | BindingFlags.NonPublic);
+                var engine = field.GetValue(null);
+                restore += () => field.SetValue(null, engine);
+                field.SetValue(null, Delegate.CreateDelegate(field.FieldType, typeof(InteractionTests), nameof(Raycast), false, true));
+            }
+            Game.AddModule<EventGameModule>();
+            var cameraModule = Game.AddModule<CameraModule>();
+            var fixedCamera = new GameObject("GameCamera").AddComponent<FixedCamera>();
+            fixedCamera.unityCamera = fixedCamera.gameObject.AddComponent<Camera>();
+            Fixture.Set(cameraModule, "gameCamera", fixedCamera);
+            var raycaster = Global.GetModule<InputModule>().Raycaster;
+            raycaster.SetCamera(fixedCamera.unityCamera);
+            raycaster.SetActive(true);
+            mouse = fixedCamera.unityCamera.pixelRect.center;
+            raycaster.SetMouseInputProvider(() => new MouseInput { MousePosition = mouse });
+            raycaster.SetMouseStateProvider(_ => new MouseState { MouseButtonDownOrUp = edge, MouseButton = Input.GetMouseButton(0) });
+            return fixedCamera.unityCamera;
+        }
+
+        private void Press(bool down)
+        {
+            Input.SetKey(KeyCode.Mouse0, down);
+            edge = down ? MouseButtonState.Down : MouseButtonState.Up;
+            EngineHost.Step();
+            edge = MouseButtonState.None;
+        }
+
+        private class Item : MonoBehaviour, IDragEventReceiver
+        {
+            public readonly List<string> calls = new();
+            public void OnBeginDrag() => calls.Add("begin");
+            public void OnDrag() { if (calls.Last() != "drag") calls.Add("drag"); }
+            public void OnDropFailed() => calls.Add("failed");
+            public void OnDrop(DropTarget target) => calls.Add("drop on " + target.name);
+        }
+
+        [Fact]
+        public void DraggedItemFollowsThePointerIsDroppedOnTheTargetUnderItAndReturnsWhenDroppedOutside()
+        {
+            Pointer();
+            var dnd = Game.AddModule<DragAndDropModule>();
+            Game.Start();
+            var completed = new List<DropTarget>();
+            dnd.OnDropCompleted += (_, target) => completed.Add(target);
+
+            // a medicine on the table in front of the camera and the patient's tray beside it
+            var medicine = new GameObject("Medicine", typeof(MeshCollider), typeof(Item));
+            medicine.transform.position = new Vector3(0, 0, 5);
+            medicine.AddComponent<DragTarget>();
+            var tray = new GameObject("Tray", typeof(MeshCollider)).AddComponent<DropTarget>();
+            EngineHost.Step();
+            var item = medicine.GetComponent<Item>();
+            var collider = medicine.GetComponent<MeshCollider>();
+
+            hovered = medicine;
+            Press(true);
+            Assert.True(dnd.Dragging);
+            Assert.False(collider.enabled);   // the rays reach what lies beneath
+            mouse += new Vector2(200, 0);
+            hovered = tray.gameObject;
+            EngineHost.RunFrames(2);
+            Assert.True(medicine.transform.position.x > 0.1f);
+            Assert.Equal(5f, medicine.transform.position.z, 3);
+            Assert.Same(tray, dnd.currentDropTarget);
+            Press(false);
+            Assert.Equal(new[] { "begin", "drag", "drop on Tray" }, item.calls);
+            Assert.Equal(new[] { tray }, completed);
+            Assert.Equal(new Vector3(0, 0, 5), medicine.transform.position);
+            Assert.True(collider.enabled);
+            Assert.False(dnd.Dragging);
+
+            // dropped over nothing, it fails and comes back
+            item.calls.Clear();
+            mouse -= new Vector2(200, 0);
+            hovered = medicine;
+            Press(true);
+            mouse += new Vector2(0, 150);
+            hovered = null;
+            EngineHost.RunFrames(2);
+            Assert.True(medicine.transform.position.y > 0.1f);
+            Press(false);
+            Assert.Equal(new[] { "begin", "drag", "failed" }, item.calls);
+            Assert.Single(completed);
+            Assert.Equal(new Vector3(0, 0, 5), medicine.transform.position);
+            Assert.Null(dnd.currentDropTarget);
+        }
+
+        [Fact]
+        public void PettingTheOwlHoldsItsHandUntilReleaseAndEachQuickPetPlaysAnotherReaction()
+        {
+            Pointer(typeof(GameStatesModule));
+            Game.Start();
+            var audio = new GameObject("Audio Manager").AddComponent<AudioManager>();
+            foreach (var (property, value) in new (string, object)[] { ("instance", audio), ("TransitionManager", new AudioTransitionManager()),
+                         ("references", Resources.Load<FMODEventReference>("FMODEventReferenceDatabase")) })
+                typeof(AudioManager).GetProperty(property).SetValue(audio, value);
+            var interacted = 0;
+            Game.GetModule<EventGameModule>().InteractableEventBus.OnPetInteracted += () => interacted++;
+
+            // the owl as its prefab holds it: the view, its idle animations and the petting collider on its body
+            var owl = new GameObject("Owl");
+            owl.SetActive(false);
+            var animator = owl.AddComponent<Animator>();
+            var body = new GameObject("Body", typeof(MeshCollider));
+            body.transform.SetParent(owl.transform);
+            var petting = Fixture.With(body.AddComponent<PettingInteraction>(), ("anchor", owl.transform), ("animator", animator));
+            var animations = Fixture.With(owl.AddComponent<PetAnimations>(), ("animations", new[] { "Blink", "Hoot" }), ("animator", animator));
+            var view = Fixture.With(owl.AddComponent<PetView>(), ("petAnimations", animations), ("pettingInteraction", petting),
+                ("nightStateLeaveConditions", Fixture.List<ICondition>()));
+            owl.SetActive(true);
+            var model = new PetModel { petState = PetState.Inside };
+            view.Initialize(model, Object.Instantiate(Resources.Load<PetComePath>("Pet/OwlComePath")));
+            EngineHost.Step();
+
+            hovered = body;
+            Press(true);
+            EngineHost.RunFrames(30);
+            Assert.True(animator.GetBool(PettingInteraction.IsPetting));
+            Assert.Equal(0, interacted);
+            // released away from the owl: no raycast release, the owl sees the button up itself
+            hovered = null;
+            Input.SetKey(KeyCode.Mouse0, false);
+            EngineHost.RunFrames(2);
+            Assert.False(animator.GetBool(PettingInteraction.IsPetting));
+            Assert.Equal(1, interacted);
+
+            // the gamepad's quick pet plays one reaction after the other
+            var played = new List<int>();
+            for (var i = 0; i < 2; i++)
+            {
+                model.QuickPet();
+                played.Add(animator.GetCurrentAnimatorStateInfo(0).shortNameHash);
+            }
+            Assert.Equal(new[] { "Blink", "Hoot" }.Select(Animator.StringToHash).OrderBy(h => h), played.OrderBy(h => h));
+        }
+
+        [Fact]
+        public void VisitorSwitchesToItsAlternateBodyAtOnceAndFadesBackToItsOwnReusingTheSameAlternate()
+        {
+            Fixture.Reset();
+            new GameObject("GameModuleManager").AddComponent<GameModuleManager>();
+            Game.AddModule<EventGameModule>();
+            Game.Start();
+            Game.AddModule<LightingGameModule>().CurrentLighting = new BasicLamp();
+            var view = Object.Instantiate(Resources.Load<CharacterView>("Prefabs/VillagerView"));
+            var visitor = new CharacterModel(ScriptableObject.CreateInstance<CharacterInfoObject>());
+            view.InitializeCharacter(visitor);
+            visitor.SetVisibilityState(CharacterView.VisibilityState.Present);
+            var body = view.GetCharacterDefinition().animator;
+
+            // the anomaly's alternate look, as its prefab holds it
+            var alternate = new GameObject("Creature").AddComponent<CharacterDefinitionComponent>();
+            var creatureBody = new GameObject("Creature body", typeof(Animator), typeof(MeshRenderer));
+            creatureBody.transform.SetParent(alternate.transform);
+            creatureBody.SetActive(false);
+            alternate.characterDefinition = new CharacterDefinition { animator = creatureBody.GetComponent<Animator>(), eyes = new GameObject("Creature eyes") };
+            var switcher = new CharacterSwitcher(view, alternate);
+
+            switcher.SetCharacterDefAlternate();
+            var shown = view.GetCharacterDefinition().animator;
+            Assert.NotSame(creatureBody.GetComponent<Animator>(), shown);
+            Assert.Equal("Creature body", shown.name);
+            Assert.Same(view.transform, shown.transform.parent.parent);
+            Assert.True(shown.gameObject.activeSelf);
+            Assert.False(body.gameObject.activeSelf);
+
+            var back = false;
+            switcher.SetCharacterDefOriginal(() => back = true);
+            Assert.True(body.gameObject.activeSelf);
+            EngineHost.RunFrames(30);
+            Assert.False(back);
+            Assert.True(EngineHost.RunUntil(() => back, 60));
+            Assert.Same(body, view.GetCharacterDefinition().animator);
+            Assert.False(shown.gameObject.activeSelf);
+
+            switcher.SetCharacterDefAlternate();
+            Assert.Same(shown, view.GetCharacterDefinition().animator);
+            Assert.Single(view.GetComponentsInChildren<CharacterDefinitionComponent>());
+        }
+    }
+}
