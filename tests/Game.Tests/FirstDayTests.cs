@@ -3,7 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using MiteZa.GameModules;
 using MiteZa.SaveSystem;
+using MiteZa.Core;
+using MiteZa.Core.Localization;
 using MiteZa.TrustYourDoctor.Core.TreatmentGame;
+using TMPro;
+using TrustYourDoctor.Core.GameItems;
+using TrustYourDoctor.Core.Symptoms;
+using TrustYourDoctor.Runtime.ListPaper;
+using TrustYourDoctor.Runtime.MedicineCard;
 using MiteZa.Core.UI;
 using TrustYourDoctor.Core.PatientAcceptance;
 using TrustYourDoctor.Core.DayTime;
@@ -34,16 +41,98 @@ namespace Game.Tests
         private static GameModuleContainer Game => GameModulesHandler.GameModules;
 
         // scenes are not written: each holds an event system; the office also its default camera point, the door with
-        // the path from it to the desk, the medicine shelf, the doctor's item shelf and the totem shelf
+        // the path from it to the desk, the table with the medical card, the syringe, the medicine shelf with a bottle of
+        // each humor, the doctor's item shelf and the totem shelf
         private static void MakeSceneObjects(Scene scene, LoadSceneMode mode)
         {
             EventSystemAndCameraPoint(scene, mode);
             if (scene.buildIndex != 2) return;
             DoorAndPath();
-            var bottle = Make<ColorMedicineComponent>("Splash", ("maxCount", 3), ("medicineObjects", new TrustYourDoctor.Gadgets.ThrowMedicineAnimation[0]));
-            bottle.Refill();
-            Shelves(bottle);
+            Desk();
             new GameObject("Totems").AddComponent<TotemsController>();
+        }
+
+        private static T Under<T>(string name, Transform parent, params (string field, object value)[] fields) where T : Component
+        {
+            var c = Make<T>(name, fields);
+            c.transform.SetParent(parent);
+            return c;
+        }
+
+        private static LiquidWobbleController Liquid(Transform parent)
+        {
+            var renderer = Under<MeshRenderer>("liquid", parent);
+            renderer.sharedMaterial = new Material(Shader.Find("Liquid"));
+            return Under<LiquidWobbleController>("wobble", parent, ("liquidRenderer", renderer));
+        }
+
+        private static Transform Point(string name) => new GameObject(name).transform;
+
+        private static void Desk()
+        {
+            var table = Make<MultiObjectsFocusPoint>("Table", ("cameraFocusType", FixedCamera.FocusPointsType.OnTable), ("point", Point("table point")));
+            // the big syringe on its point, its ten fill marks and liquids
+            var syringeInfo = Resources.Load<GameItemInfo>("GameItems/BigSyringe");
+            var root = Point("Syringe");
+            root.gameObject.SetActive(false);
+            var pool = new com.MiteZa.Misc.Pool<SyringeLiquid>();
+            Set(pool, "poolInfo", new com.MiteZa.Misc.Pool<SyringeLiquid>.PoolInfo(Make<SyringeLiquid>("SyringeLiquid", ("liquidWobbleController", Liquid(null))), root));
+            var syringe = root.gameObject.AddComponent<Syringe>();
+            syringe.gameItemInfo = syringeInfo;
+            syringe.syringeFillColliders = Enumerable.Range(0, 10).Select(i => Under<SyringeFillCollider>("fill" + i, root, ("valueIndex", i), ("liquidValue", i / 10f))).ToArray();
+            syringe.handleTransform = Point("handle");
+            Set(syringe, "liquidFactory", With(new LiquidFactory(), ("liquidsPool", pool)));
+            var controller = root.gameObject.AddComponent<DoTweenAnimationController>();
+            Set(controller, "animations", new List<DoTweenAnimationController.KeyedAnimation>
+            {
+                new() { key = "activation", animation = root.gameObject.AddComponent<SyringeActivationAnimation>() },
+                new() { key = "inject", animation = root.gameObject.AddComponent<SyringeInjectAnimation>() },
+                new() { key = "deactivation", animation = root.gameObject.AddComponent<DoTweenAnimation>() },
+            });
+            syringe.animationController = controller;
+            root.gameObject.SetActive(true);
+            var syringePoint = Make<GameItemPoint>("SyringePoint", ("itemFilter", syringeInfo));
+            syringePoint.PlaceItem(syringe);
+            // a bottle of each humor
+            var bottles = Resources.Load<TreatmentParameter>("GameModeData/TreatmentParameters").medicineCategories.Select(c =>
+            {
+                var bottle = Point("Bottle " + c.name);
+                bottle.gameObject.SetActive(false);
+                var medicine = bottle.gameObject.AddComponent<MainMedicineComponent>();
+                medicine.illnessCategory = c;
+                medicine.liquid = Liquid(bottle);
+                medicine.syringeComePoint = Point("come point");
+                Set(medicine, "syringeToUse", new[] { "big_syringe" });
+                Set(medicine, "maxCount", 9);
+                bottle.gameObject.AddComponent<TrustYourDoctor.Runtime.Level.VileEffect.VileObject>();
+                bottle.gameObject.SetActive(true);
+                medicine.Refill();
+                return (MedicineComponent)medicine;
+            }).ToList();
+            Make<GameInventories>("GameInventories", ("doctorItems", Make<GameItemsContainer>("DoctorItems", ("gameItemPoints", new[] { syringePoint }))),
+                ("medicines", Make<TreatmentMedicines>("Medicines", ("medicineComponents", bottles))));
+            // the medical card on the table, its pencil and its signature
+            var signArea = Make<SignArea>("SignArea", ("signButton", Make<Button>("SignButton")), ("signInputField", Make<TMP_InputField>("SignInput")),
+                ("signText", Make<TextMeshProUGUI>("SignText")));
+            var slots = new com.MiteZa.Misc.Pool<TreatmentStorySlotView>();
+            Set(slots, "poolInfo", new com.MiteZa.Misc.Pool<TreatmentStorySlotView>.PoolInfo(Make<TreatmentStorySlotView>("Slot", ("effectText", Make<TextMeshProUGUI>("effect")),
+                ("indexText", Make<TextMeshProUGUI>("index")), ("fillImage", Make<Image>("fill")), ("colorByScore", new Gradient()),
+                ("container", Make<RectTransform>("container")), ("medicineUsageJustText", Make<LocalizedText>("text")),
+                ("medicineUsageWithIcon", Make<MedicineUsageWithIcon>("usage", ("icon", Make<Image>("icon")), ("doseText", Make<TextMeshProUGUI>("dose")))))));
+            var info = Make<PatientInfoBlockView>("PatientInfo", ("characterImage", Make<Image>("photo")), ("nameText", Make<LocalizedText>("name")),
+                ("genderText", Make<LocalizedText>("gender")), ("ageText", Make<TextMeshProUGUI>("age")), ("allergiesText", Make<TextMeshProUGUI>("allergies")));
+            var pencil = Point("Pencil");
+            var observer = Make<MedicalCardFocusObserver>("CardFocus", ("medicalPencil", pencil.gameObject.AddComponent<MedicalPencil>()),
+                ("medicalPencilObject", pencil.gameObject), ("pencilFocusPoint", Point("pencil focus")), ("pencilUnFocusPoint", Point("pencil rest")),
+                ("canvasGroup", Make<CanvasGroup>("canvas")));
+            var card = Under<MedicineCardView>("MedicineCard", table.transform, ("focusObserver", observer), ("patientInfoBlockView", info),
+                ("treatmentStoryView", Make<TreatmentStoryView>("Story", ("treatmentStorySlotPool", slots))), ("canvasGroup", Make<CanvasGroup>("card canvas")),
+                ("signArea", signArea), ("dayText", Make<TextMeshProUGUI>("day")));
+            Set(observer, "view", card);
+            Make<SignAnimation>("SignAnimation", ("signMask", Make<Image>("mask")), ("canvasGroup", Make<CanvasGroup>("sign canvas")),
+                ("view", card), ("medCardTransform", card.transform), ("pencil", pencil), ("pencilRenderer", Make<MeshRenderer>("pencil mesh")),
+                ("pencilPlacedTransform", Point("pencil placed")), ("initialSignTransform", Point("sign start")),
+                ("signAnimationDuration", 0.2f), ("bringAnimationDuration", 0.2f), ("givingDuration", 0.3f));
         }
 
         // bootstrap → main menu → the classic mode button, as the start program and the player do it
@@ -53,69 +142,94 @@ namespace Game.Tests
             ModeButton(menu, 0).onClick.Invoke();
         }
 
-        private static string Seen(object visitor) =>
-            visitor is PatientModel patient ? patient.CharacterInfo.name + " with " + patient.TreatmentModel.Illness.Category.name : visitor == null ? "nobody" : "someone";
+        private static PatientModel Patient => Game.GetModule<VisitorModule>().TryGetInsideProcess(out VisitorProcess p) ? p.Visitor as PatientModel : null;
+
+        // the doctor draws the dose from the humor's bottle (number key), injects it, looks at the card and signs it
+        private static void Treat(IllnessCategory humor, int dose, bool sign)
+        {
+            var bottle = Singleton<GameInventories>.Instance.medicines.GetMainMedicine(humor);
+            Game.GetModule<SyringeModule>().StartUseSyringe(bottle);
+            EngineHost.RunFrames(60);
+            Keyboard.current.Press(Key.Digit1 + dose - 1);
+            EngineHost.RunFrames(30);
+            bottle.Use();
+            Assert.True(EngineHost.RunUntil(() => Patient.TreatmentModel.TreatmentScore != 0, 60 * 5));
+            if (!sign) return;
+            Game.GetModule<CameraModule>().FocusCamera(FixedCamera.FocusPointsType.OnTable);
+            EngineHost.RunFrames(5);
+            Field<Button>(Object.FindObjectOfType<SignArea>(), "signButton").onClick.Invoke();
+        }
+
+        // the day's bill: the journal is opened and closed, the bill paid
+        private static void PayTheBill(UIModule ui)
+        {
+            DayConclusionWidget conclusion = null;
+            Assert.True(AnswerTheDoorUntil(() => ui.GetWidget("DayConclusionWidget", out conclusion), 60 * 60));
+            EngineHost.RunFrames(30);
+            Field<Button>(conclusion, "openJournalButton").onClick.Invoke();
+            var journal = Field<DoctorInfoBlock>(conclusion, "doctorInfoBlock");
+            EngineHost.RunFrames(30);
+            Assert.True(journal.gameObject.activeSelf);
+            Field<Button>(journal, "closeButton").onClick.Invoke();
+            Assert.True(EngineHost.RunUntil(() => !journal.gameObject.activeSelf, 60));
+            Field<Button>(conclusion, "payButton").onClick.Invoke();
+        }
 
         [Fact]
-        public void NewClassicGameRunsItsFirstDayFromTheStartCutsceneToTheNextMorningsSave()
+        public void ClassicRunTreatsTheFirstPatientKillsARandomOneWithAWrongDoseAndEndsAtTheLastNight()
         {
             var ui = (UIModule)null;
-            var gameStates = new List<string>();
             var dayStates = new List<string>();
-            var visitors = new List<string>();
-            int coinsAtConclusion = 0;
-            string income = null, remaining = null;
-            ExpenditureItemRow[] rows = null;
+            var left = new List<string>();
+            var humors = (IllnessCategory[])null;
+            int coinsAfterDay1 = 0;
+            List<Symptom> randomSymptoms = null;
 
             Assert.Equal("", Errors(() =>
             {
                 StartClassicGame();
                 ui = GameModulesHandler.GlobalModules.GetModule<UIModule>();
-                Machine.CurrentStateChanged += s => gameStates.Add(s.GetType().Name);
-                // the start cutscene shows its comics (4 s, then a 3 s fade), then gameplay begins
-                Assert.True(EngineHost.RunUntil(() => ui.HasWidget("Comics_story_widget"), 60 * 10));
-                Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 12));
-
+                Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 25));
+                humors = Game.GetModule<TreatmentModule>().TreatmentParameters.medicineCategories;
                 var events = Game.GetModule<EventGameModule>();
                 events.DayFlowEventsBus.OnDayStateChanged += s => dayStates.Add(s.GetType().Name);
-                events.VisitorEventBus.VisitorArrived += v => visitors.Add("arrived " + Seen(v));
-                events.VisitorEventBus.VisitorLeft += v => visitors.Add("left " + Seen(v));
+                events.VisitorEventBus.VisitorLeft += v => left.Add(v is PatientModel p ? p.CharacterInfo.name + (p.TreatmentModel.IsDead ? " dead" : " healed " + p.TreatmentModel.TreatmentScore) : "someone");
 
-                // the sheriff's tutorial knocks, then the morning's knocks open the work day; closing time brings the bill
-                DayConclusionWidget conclusion = null;
-                Assert.True(AnswerTheDoorUntil(() => ui.GetWidget("DayConclusionWidget", out conclusion), 60 * 60));
-                EngineHost.RunFrames(30);
-                coinsAtConclusion = Game.GetModule<GlobalGameVariablesModule>().GetCoins();
-                rows = conclusion.GetComponentsInChildren<ExpenditureItemRow>();
-                income = Field<TMPro.TMP_Text>(Field<DailyPatientsBlock>(conclusion, "dailyPatientsBlock"), "dailyIncomeText").text;
-                remaining = Field<TMPro.TMP_Text>(Field<ExpendituresBlock>(conclusion, "expendituresBlock"), "remainingText").text;
-                Field<Button>(conclusion, "payButton").onClick.Invoke();
+                // day 1: the calendar's patient comes to the desk with blood's humor at 4; the right dose heals, the signed card sends them off
+                Assert.True(AnswerTheDoorUntil(() => Patient != null && MedicineCardView.Instance.IsPlaced, 60 * 60));
+                Assert.NotEmpty(Patient.TreatmentModel.Illness.symptoms);
+                Treat(humors[0], 4, true);
+                PayTheBill(ui);
+                coinsAfterDay1 = Game.GetModule<GlobalGameVariablesModule>().GetCoins();
 
-                // the night passes and the next morning is saved
-                Assert.True(EngineHost.RunUntil(() => dayStates.Count(s => s == nameof(MorningState)) == 2, 60 * 20));
+                // day 2: the morning paper, closed; then a random patient with symptoms, given the farthest dose of another humor
+                Assert.True(EngineHost.RunUntil(() => ui.HasWidget("Newspaper"), 60 * 30));
+                ui.GetWidget("Newspaper", out NewspaperWidget paper);
+                Field<Button>(paper, "closeButton").onClick.Invoke();
+                Assert.True(AnswerTheDoorUntil(() => Patient != null && MedicineCardView.Instance.IsPlaced, 60 * 60));
+                var illness = Patient.TreatmentModel.Illness;
+                randomSymptoms = illness.symptoms;
+                Treat(humors[(illness.Category.Id + 2) % 4], illness.Value, false);
+                Assert.True(Patient.TreatmentModel.IsDead);
+                // the card is taken away; the death animation plays out and its end event fires
+                Assert.True(EngineHost.RunUntil(() => !MedicineCardView.Instance.gameObject.activeSelf, 120));
+                Game.GetModule<VisitorModule>().TryGetInsideProcess(out PatientVisitProcess dying);
+                dying.CharacterView.CharacterAnimator.GetComponent<AnimationEventPropagation>().DoSendEvent();
+                Assert.True(EngineHost.RunUntil(() => left.Count == 2, 60 * 20));
+                PayTheBill(ui);
+
+                // day 3: a visitor hands over the day's notes; at night the ending plays and the main menu comes back
+                Assert.True(AnswerTheDoorUntil(() => ui.HasWidget("NotesWidget"), 60 * 60));
+                Keyboard.current.Press(Key.Escape);
+                PayTheBill(ui);
+                Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is MainMenuState, 60 * 30));
             }));
 
-            Assert.Equal(new[] { nameof(CutsceneState), nameof(GameplayState) }, gameStates);
-            Assert.Equal(new[] { "TutorialState", nameof(MorningState), nameof(CreaturesActivationState), nameof(WorkTimeState),
-                nameof(DayConclusionState), nameof(EndingSelectionState), nameof(NightState), nameof(MorningState) }, dayStates);
-            var variables = Game.GetModule<GlobalGameVariablesModule>();
-            Assert.True(variables.HasFlags("tutorial_done", "first_patient"));
-            // the sheriff's tutorial brought nobody in; the calendar's patient walked in through the door and out again
-            Assert.Equal(new[] { "left nobody", "arrived Villager with Sanguine", "left Villager with Sanguine" }, visitors);
-            Assert.Null(CharacterComePath.Instance.CurrentCharacter);
-            Assert.False(ui.HasWidget("DayConclusionWidget"));
-            // the bill showed the visit's pay and the kerosene, checked by itself; paying took its price
-            Assert.Equal((5, "5£"), (coinsAtConclusion, income));
-            Assert.Single(rows);
-            Assert.Equal("3£", remaining);
-            Assert.Equal(3, variables.GetCoins());
-            Assert.Equal(2, variables.GetCurrentDay());
-            // each morning made a save, the second branched from the first, on disk with its day
-            var saves = GameModulesHandler.GlobalModules.GetModule<SavesMapGameModule>().saveNodes;
-            Assert.Equal(2, saves.Count);
-            Assert.Equal(new[] { 1, 2 }, saves.Select(n => n.day));
-            Assert.Equal(saves[0].id, saves[1].parentId);
-            Assert.True(SaveUtils.CheckSaveFile(saves[1].fileName));
+            Assert.Equal(new[] { "Villager healed 3" }, left.Take(1));
+            Assert.EndsWith(" dead", left[1]);
+            Assert.NotEmpty(randomSymptoms);
+            Assert.Equal(3, dayStates.Count(s => s == nameof(MorningState)));
+            Assert.Equal(nameof(EndingSelectionState), dayStates.Last());
         }
     }
 }

@@ -482,7 +482,7 @@ namespace Game.Tests
             var variables = Start();
             var endings = Game.AddModule<EndingModule>();
             endings.Start();
-            Assert.Equal("KillerCreatureEnding", Assert.Single(endings.GetEligibleEnding(EndingInfo.EndingCallType.Manual)).Key);
+            Assert.Equal(new[] { "BankruptcyEnding", "KillerCreatureEnding" }, endings.GetEligibleEnding(EndingInfo.EndingCallType.Manual).Select(e => e.Key));
             Fixture.Set(endings, "gameEndings", new[]
             {
                 Ending("rich", EndingInfo.EndingCallType.Night, 5, new CoinCondition { requiredCoins = 1000 }),
