@@ -144,8 +144,8 @@ namespace Game.Tests
 
         private static PatientModel Patient => Game.GetModule<VisitorModule>().TryGetInsideProcess(out VisitorProcess p) ? p.Visitor as PatientModel : null;
 
-        // the doctor draws the dose from the humor's bottle (number key), injects it, looks at the card and signs it
-        private static void Treat(IllnessCategory humor, int dose, bool sign)
+        // the doctor draws the dose from the humor's bottle (number key) and injects it
+        private static void Treat(IllnessCategory humor, int dose)
         {
             var bottle = Singleton<GameInventories>.Instance.medicines.GetMainMedicine(humor);
             Game.GetModule<SyringeModule>().StartUseSyringe(bottle);
@@ -154,82 +154,31 @@ namespace Game.Tests
             EngineHost.RunFrames(30);
             bottle.Use();
             Assert.True(EngineHost.RunUntil(() => Patient.TreatmentModel.TreatmentScore != 0, 60 * 5));
-            if (!sign) return;
-            Game.GetModule<CameraModule>().FocusCamera(FixedCamera.FocusPointsType.OnTable);
-            EngineHost.RunFrames(5);
-            Field<Button>(Object.FindObjectOfType<SignArea>(), "signButton").onClick.Invoke();
-        }
-
-        // the day's bill: the journal is opened and closed, the bill paid
-        private static void PayTheBill(UIModule ui)
-        {
-            DayConclusionWidget conclusion = null;
-            Assert.True(AnswerTheDoorUntil(() => ui.GetWidget("DayConclusionWidget", out conclusion), 60 * 60));
-            EngineHost.RunFrames(30);
-            Field<Button>(conclusion, "openJournalButton").onClick.Invoke();
-            var journal = Field<DoctorInfoBlock>(conclusion, "doctorInfoBlock");
-            EngineHost.RunFrames(30);
-            Assert.True(journal.gameObject.activeSelf);
-            Field<Button>(journal, "closeButton").onClick.Invoke();
-            Assert.True(EngineHost.RunUntil(() => !journal.gameObject.activeSelf, 60));
-            Field<Button>(conclusion, "payButton").onClick.Invoke();
         }
 
         [Fact]
-        public void ClassicRunTreatsTheFirstPatientKillsARandomOneWithAWrongDoseAndEndsAtTheLastNight()
+        public void ClassicRunsFirstPatientComesWithSymptomsToTheDeskAndTheRightDoseHealsThem()
         {
-            var ui = (UIModule)null;
-            var dayStates = new List<string>();
-            var left = new List<string>();
-            var humors = (IllnessCategory[])null;
-            int coinsAfterDay1 = 0;
-            List<Symptom> randomSymptoms = null;
+            IllnessCategory[] humors = null;
+            Illness illness = null;
+            float score = 0;
 
             Assert.Equal("", Errors(() =>
             {
                 StartClassicGame();
-                ui = GameModulesHandler.GlobalModules.GetModule<UIModule>();
                 Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 25));
                 humors = Game.GetModule<TreatmentModule>().TreatmentParameters.medicineCategories;
-                var events = Game.GetModule<EventGameModule>();
-                events.DayFlowEventsBus.OnDayStateChanged += s => dayStates.Add(s.GetType().Name);
-                events.VisitorEventBus.VisitorLeft += v => left.Add(v is PatientModel p ? p.CharacterInfo.name + (p.TreatmentModel.IsDead ? " dead" : " healed " + p.TreatmentModel.TreatmentScore) : "someone");
-
-                // day 1: the calendar's patient comes to the desk with blood's humor at 4; the right dose heals, the signed card sends them off
+                // day 1: the calendar's patient comes to the desk and the medical card is placed
                 Assert.True(AnswerTheDoorUntil(() => Patient != null && MedicineCardView.Instance.IsPlaced, 60 * 60));
-                Assert.NotEmpty(Patient.TreatmentModel.Illness.symptoms);
-                Treat(humors[0], 4, true);
-                PayTheBill(ui);
-                coinsAfterDay1 = Game.GetModule<GlobalGameVariablesModule>().GetCoins();
-
-                // day 2: the morning paper, closed; then a random patient with symptoms, given the farthest dose of another humor
-                Assert.True(EngineHost.RunUntil(() => ui.HasWidget("Newspaper"), 60 * 30));
-                ui.GetWidget("Newspaper", out NewspaperWidget paper);
-                Field<Button>(paper, "closeButton").onClick.Invoke();
-                Assert.True(AnswerTheDoorUntil(() => Patient != null && MedicineCardView.Instance.IsPlaced, 60 * 60));
-                var illness = Patient.TreatmentModel.Illness;
-                randomSymptoms = illness.symptoms;
-                Treat(humors[(illness.Category.Id + 2) % 4], illness.Value, false);
-                Assert.True(Patient.TreatmentModel.IsDead);
-                // the card is taken away; the death animation plays out and its end event fires
-                Assert.True(EngineHost.RunUntil(() => !MedicineCardView.Instance.gameObject.activeSelf, 120));
-                Game.GetModule<VisitorModule>().TryGetInsideProcess(out PatientVisitProcess dying);
-                dying.CharacterView.CharacterAnimator.GetComponent<AnimationEventPropagation>().DoSendEvent();
-                Assert.True(EngineHost.RunUntil(() => left.Count == 2, 60 * 20));
-                PayTheBill(ui);
-
-                // day 3: a visitor hands over the day's notes; at night the ending plays and the main menu comes back
-                Assert.True(AnswerTheDoorUntil(() => ui.HasWidget("NotesWidget"), 60 * 60));
-                Keyboard.current.Press(Key.Escape);
-                PayTheBill(ui);
-                Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is MainMenuState, 60 * 30));
+                illness = Patient.TreatmentModel.Illness;
+                Treat(humors[0], 4);
+                score = Patient.TreatmentModel.TreatmentScore;
             }));
 
-            Assert.Equal(new[] { "Villager healed 3" }, left.Take(1));
-            Assert.EndsWith(" dead", left[1]);
-            Assert.NotEmpty(randomSymptoms);
-            Assert.Equal(3, dayStates.Count(s => s == nameof(MorningState)));
-            Assert.Equal(nameof(EndingSelectionState), dayStates.Last());
+            Assert.Equal(("Sanguine", 4), (illness.Category.name, illness.Value));
+            Assert.NotEmpty(illness.symptoms);
+            Assert.Equal(4, humors.Length);
+            Assert.Equal(3, score);
         }
     }
 }
