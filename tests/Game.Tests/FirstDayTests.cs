@@ -195,6 +195,16 @@ namespace Game.Tests
                 nameInput.onEndEdit.Invoke(nameInput.text);
                 var patient = Patient;
                 Assert.True(EngineHost.RunUntil(() => Patient == null, 60 * 30));
+                var ui = GameModulesHandler.GlobalModules.GetModule<UIModule>();
+                var events = Game.GetModule<EventGameModule>();
+                events.DayFlowEventsBus.OnDayStateChanged += s => Console.WriteLine("PROBE day state " + s.GetType().Name + " day " + Game.GetModule<GlobalGameVariablesModule>().GetCurrentDay());
+                DayConclusionWidget conclusion = null;
+                Assert.True(AnswerTheDoorUntil(() => ui.GetWidget("DayConclusionWidget", out conclusion), 60 * 60));
+                EngineHost.RunFrames(30);
+                Console.WriteLine("PROBE coins " + Game.GetModule<GlobalGameVariablesModule>().GetCoins() + " income " + Field<TMPro.TMP_Text>(Field<DailyPatientsBlock>(conclusion, "dailyPatientsBlock"), "dailyIncomeText").text);
+                Field<Button>(conclusion, "payButton").onClick.Invoke();
+                Assert.True(AnswerTheDoorUntil(() => Patient != null && MedicineCardView.Instance.IsPlaced, 60 * 60));
+                Console.WriteLine("PROBE patient2 " + Patient.TreatmentModel.Illness.Category.name + " " + Patient.TreatmentModel.Illness.Value + " " + string.Join(",", Patient.TreatmentModel.Illness.symptoms.Select(x => x.name)));
             }));
 
             Assert.Equal(("Sanguine", 4), (illness.Category.name, illness.Value));
