@@ -102,6 +102,15 @@ namespace Game.Tests
             Assert.Equal(0, modes.sizeDelta.y, 3);
             Assert.True(group.newGameButton.interactable);
 
+            // the pointer on a mode shows its description, and leaving it hides it
+            var trigger = ModeButton(menu, 0).GetComponent<UnityEngine.EventSystems.EventTrigger>();
+            trigger.OnPointerEnter(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+            Assert.True(group.descriptionText.gameObject.activeSelf);
+            Assert.Equal(GameModulesHandler.GlobalModules.GetModule<MiteZa.Core.Localization.LocalizationModule>().GetTranslation("UI/MainMenu/Classic_Description"),
+                group.descriptionText.TextComponent.text);
+            trigger.OnPointerExit(null);
+            Assert.False(group.descriptionText.gameObject.activeSelf);
+
             // back folds it too
             group.newGameButton.onClick.Invoke();
             EngineHost.RunFrames(30);
@@ -199,6 +208,10 @@ namespace Game.Tests
             var (_, slot) = OpenSlots(ui, menu);
             Assert.Equal("Dr. Ann | 7£", Field<TMPro.TMP_Text>(slot, "doctorInfoText").text);
             Assert.Equal("05/03/2024    14:07", Field<TMPro.TMP_Text>(slot, "savedDateText").text);
+            // the day and mode labels write their texts (whatever the shipped language says for their keys)
+            var language = GameModulesHandler.GlobalModules.GetModule<MiteZa.Core.Localization.LocalizationModule>();
+            Assert.Equal(string.Format(language.GetTranslation("UI/SaveSlot_Day"), 3), Field<MiteZa.Core.Localization.LocalizedText>(slot, "dayText").TextComponent.text);
+            Assert.Equal(language.GetTranslation("UI/ClassicMode_Title"), Field<MiteZa.Core.Localization.LocalizedText>(slot, "gameModeText").TextComponent.text);
 
             Assert.Equal("", Errors(() =>
             {
