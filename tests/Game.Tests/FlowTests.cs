@@ -67,7 +67,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void MainMenuOpensSettingsAndCreditsWhoseCloseButtonsUndoThem()
+        public void MainMenuOpensSettingsWhoseCloseUndoesThemAndCreditsThatListTheirPeopleAndScrollAway()
         {
             var (ui, menu) = BootToMainMenu(EventSystemAndCameraPoint);
 
@@ -75,8 +75,14 @@ namespace Game.Tests
             Assert.Same(GameModulesHandler.GlobalModules.GetModule<SettingsGameModule>().Model, settings.ContextObject);
             Closes(ui, Field<Button>(settings, "closeButton"), "Settings");
 
-            var credits = Open<CreditsWidget>(ui, Field<Button>(menu, "creditsButton"), "Credits");
-            Closes(ui, Field<Button>(credits, "closeButton"), "Credits");
+            // the credits list each category of their data with its people, and scroll up until they close
+            var credits = Open<com.MiteZa.TrustYourDoctor._Scripts.Runtime.UI.CreditsWidget>(ui, Field<Button>(menu, "creditsButton"), "Credits");
+            var content = Field<RectTransform>(credits, "container");
+            Assert.Equal(new[] { "Design", "Placeholder Designer", "Programming", "Placeholder Programmer", "Second Placeholder Programmer" },
+                System.Linq.Enumerable.Select(content.GetComponentsInChildren<TMPro.TMP_Text>(), t => t.text));
+            EngineHost.RunFrames(10);
+            Assert.True(content.anchoredPosition.y > 0);
+            Assert.True(EngineHost.RunUntil(() => !ui.HasWidget("Credits"), 60 * 5));
             // without saves there is nothing to continue
             Assert.False(Field<Button>(menu, "continueButton").interactable);
         }
