@@ -41,13 +41,7 @@ namespace Game.Tests
             Fixture.Reset();
             UnityEngine.InputSystem.InputSystem.Reset();
             Fixture.StartGlobalModules(globals.Prepend(typeof(InputModule)).ToArray());
-            foreach (var name in new[] { "Int_RaycastThreeD", "Int_RaycastTwoD" })
-            {
-                var field = typeof(DGRaycaster).GetField(name, BindingFlags.Static | BindingFlags.NonPublic);
-                var engine = field.GetValue(null);
-                restore += () => field.SetValue(null, engine);
-                field.SetValue(null, Delegate.CreateDelegate(field.FieldType, typeof(InteractionTests), nameof(Raycast), false, true));
-            }
+            RaycastHitsHovered();
             Game.AddModule<EventGameModule>();
             var cameraModule = Game.AddModule<CameraModule>();
             var fixedCamera = new GameObject("GameCamera").AddComponent<FixedCamera>();
@@ -60,6 +54,60 @@ namespace Game.Tests
             raycaster.SetMouseInputProvider(() => new MouseInput { MousePosition = mouse });
             raycaster.SetMouseStateProvider(_ => new MouseState { MouseButtonDownOrUp = edge, MouseButton = Input.GetMouseButton(0) });
             return fixedCamera.unityCamera;
+        }
+
+        private void RaycastHitsHovered()
+        {
+            foreach (var name in new[] { "Int_RaycastThreeD", "Int_RaycastTwoD" })
+            {
+                var field = typeof(DGRaycaster).GetField(name, BindingFlags.Static | BindingFlags.NonPublic);
+                var engine = field.GetValue(null);
+                restore += () => field.SetValue(null, engine);
+                field.SetValue(null, Delegate.CreateDelegate(field.FieldType, typeof(InteractionTests), nameof(Raycast), false, true));
+            }
+        }
+
+        // the legacy mouse button as the engine samples it at the start of a frame, before the game's updates
+        private class LegacyMouse : MonoBehaviour
+        {
+            public bool pressed;
+            private void FixedUpdate() => Input.SetKey(KeyCode.Mouse0, pressed);
+        }
+
+        // each scene's event system; the office's camera point, door and path, and its (empty) shelves
+        private static void Office(UnityEngine.SceneManagement.Scene scene, UnityEngine.SceneManagement.LoadSceneMode mode)
+        {
+            Scenes.EventSystemAndCameraPoint(scene, mode);
+            if (scene.buildIndex != 2) return;
+            Scenes.DoorAndPath();
+            Scenes.Shelves();
+        }
+
+        [Fact]
+        public void TheOwlInTheOfficeOfANewClassicGameIsPettedByThePointer()
+        {
+            var (_, menu) = Fixture.BootToMainMenu(Office);
+            restore += () => Fixture.EndBoot(Office);
+            Fixture.ModeButton(menu, 0).onClick.Invoke();
+            // past the start cutscene, the first day's tutorial hands the office to the gameplay input
+            Assert.True(EngineHost.RunUntil(() => Global.GetModule<InputModule>().ActiveInputProfile is TrustYourDoctor.Runtime.InputSystem.GameStateInputProfile, 60 * 20));
+            var owl = Object.FindObjectOfType<PettingInteraction>();
+            var animator = Fixture.Field<Animator>(owl, "animator");
+            var interacted = 0;
+            Game.GetModule<EventGameModule>().InteractableEventBus.OnPetInteracted += () => interacted++;
+
+            // the engine's raycast finds the owl under the pointer (the stand-in's raycasts hit nothing)
+            RaycastHitsHovered();
+            hovered = owl.gameObject;
+            UnityEngine.InputSystem.Mouse.current.Move(Game.GetModule<CameraModule>().Camera.pixelRect.center);
+            var mouse = new GameObject("Mouse").AddComponent<LegacyMouse>();
+            mouse.pressed = true;
+            EngineHost.RunFrames(10);
+            Assert.True(animator.GetBool(PettingInteraction.IsPetting));
+            mouse.pressed = false;
+            EngineHost.RunFrames(2);
+            Assert.False(animator.GetBool(PettingInteraction.IsPetting));
+            Assert.Equal(1, interacted);
         }
 
         private void Press(bool down)
