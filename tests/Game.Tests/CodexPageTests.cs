@@ -245,5 +245,58 @@ namespace Game.Tests
             controller.Hide();
             Assert.Same(normal, Fixture.Field<Image>(shown, "image").sprite);
         }
+
+        // the office (its event system, camera point, door, path and shelves) and its book: the view with its paper prefab and bookmarks
+        private static void OfficeWithBook(UnityEngine.SceneManagement.Scene scene, UnityEngine.SceneManagement.LoadSceneMode mode)
+        {
+            Scenes.EventSystemAndCameraPoint(scene, mode);
+            if (scene.buildIndex != 2) return;
+            Scenes.DoorAndPath();
+            Scenes.Shelves();
+            var paper = new GameObject("Paper", typeof(Animator)).AddComponent<CodexPageView>();
+            var mesh = new GameObject("Mesh").AddComponent<SkinnedMeshRenderer>();
+            mesh.transform.SetParent(paper.transform);
+            mesh.sharedMaterials = new[] { "Edge", "Front", "Back" }.Select(n => new Material(Shader.Find(n))).ToArray();
+            Fixture.With(paper, ("animator", paper.GetComponent<Animator>()), ("meshRenderer", mesh));
+            var book = new GameObject("Book");
+            book.SetActive(false);
+            var (view, bookmarks) = (book.AddComponent<IllnessCodexView>(), book.AddComponent<BookmarksController>());
+            Fixture.With(view, ("paperPrefab", paper), ("papersContainer", book.transform), ("changePageTime", 0.1f), ("bookmarksController", bookmarks));
+            Fixture.Set(bookmarks, "codexView", view);
+            book.SetActive(true);
+        }
+
+        [Fact]
+        public void InANewClassicGameTheContentsPageTurnsToAClickedPageWhoseSymptomFilterNarrowsTheBookToItsIllnesses()
+        {
+            var (_, menu) = Fixture.BootToMainMenu(OfficeWithBook);
+            Fixture.ModeButton(menu, 0).onClick.Invoke();
+            Assert.True(EngineHost.RunUntil(() => Fixture.Machine.CurrentState is TrustYourDoctor.Core.GameStates.GameplayState, 60 * 10));
+            EngineHost.RunFrames(5);
+            var codex = Game.GetModule<IllnessCodexGameModule>();
+            var view = Object.FindObjectOfType<IllnessCodexView>();
+
+            // the contents page lists the pages after it; its line of page 5 turns the book to the spread (4, 5)
+            var lines = codex.GetPage(2).View.GetComponentsInChildren<ContentPageButton>();
+            Assert.Equal(new[] { 3, 4, 5, 6 }, lines.Select(l => l.Page));
+            Assert.Contains("Codex/Pages/VitalMedicineSymptomsPage", Fixture.Field<LocalizedText>(lines[1], "title").TextComponent.text);
+            Click(Fixture.Field<Button>(lines[2], "button"));
+            EngineHost.RunFrames(60);
+            Assert.Equal(new Vector2Int(4, 5), view.CurrentPages);
+            // the humors page turned past holds the wheel of the four humors' nine doses
+            Assert.Equal(36, codex.GetPage(3).View.GetComponentsInChildren<HumorsCircleDoseButton>().Length);
+
+            // the illnesses of both symptom pages, each listing its symptoms as filter buttons
+            var illnesses = new[] { 4, 5 }.SelectMany(p => codex.GetPage(p).View.GetComponentsInChildren<CategorySymptomsListView>()).ToArray();
+            string Shown() => string.Join(" ", illnesses.Where(i => i.gameObject.activeSelf).Select(i => i.IllnessCategory.name));
+            Assert.Equal("Sanguine Phlegmatic Choleric Melancholic", Shown());
+            var redCheeks = illnesses[0].GetComponentsInChildren<SymptomCodexFilterButton>().Single();
+            Assert.Contains("Symptoms/RedCheeks", Fixture.Field<TMP_Text>(redCheeks, "symptomNameText").text);
+
+            Click(Fixture.Field<Button>(redCheeks, "button"));
+            Assert.Equal("Sanguine", Shown());
+            Click(Fixture.Field<Button>(redCheeks, "button"));
+            Assert.Equal("Sanguine Phlegmatic Choleric Melancholic", Shown());
+        }
     }
 }

@@ -120,6 +120,7 @@ namespace TrustYourDoctor.Core.Illnesses
         
         private void FilterChanged()
         {
+            OnFilterChanged?.Invoke();
         }
     }
 }

@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using MiteZa.TrustYourDoctor.Core.TreatmentGame;
 using TrustYourDoctor.Runtime;
 using TrustYourDoctor.Runtime.EventsBus;
 using TrustYourDoctor.Runtime.UI;
@@ -57,8 +59,17 @@ namespace TrustYourDoctor.Core.Illnesses
             GameModulesHandler.GameModules.GetModule<EventGameModule>().CodexBookEventBus.OnBookmarkClicked -= OnBookmarkClicked;
         }
 
+        /// <summary>
+        /// An illness matches when its symptoms hold every filtered symptom, so an empty filter
+        /// shows them all.
+        /// </summary>
         private void OnFilterChanged()
         {
+            var illnesses = GameModulesHandler.GameModules.GetModule<TreatmentModule>().SymptomsDatabase.illnessCategorySymptoms
+                .Where(x => _model.filteredSymptoms.All(x.symptoms.Contains))
+                .Select(x => x.argIllnessCategory)
+                .ToArray();
+            _view.ShowIllnesses(illnesses);
         }
         
         private void HandlePageSet(Vector2Int argPages)

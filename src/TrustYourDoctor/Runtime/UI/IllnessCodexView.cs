@@ -11,6 +11,7 @@ using TrustYourDoctor.Core.Illnesses;
 using TrustYourDoctor.Core.InteractionSystem;
 using TrustYourDoctor.Core.Symptoms;
 using TrustYourDoctor.Runtime.EventsBus;
+using TrustYourDoctor.Runtime.UI.CodexPageWidgets;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -279,6 +280,16 @@ namespace TrustYourDoctor.Runtime.UI
             paperChangeCoroutine = null;
 
             _presenter.EndAnimation();
+        }
+
+        /// <summary>
+        /// Shows the illness lists of the given illnesses on every page made so far and hides the
+        /// others.
+        /// </summary>
+        public void ShowIllnesses(IllnessCategory[] argIllnesses)
+        {
+            foreach (var illnessList in FindObjectsOfType<CategorySymptomsListView>(true))
+                illnessList.SetShown(System.Array.IndexOf(argIllnesses, illnessList.IllnessCategory) >= 0);
         }
 
         public void Focus()

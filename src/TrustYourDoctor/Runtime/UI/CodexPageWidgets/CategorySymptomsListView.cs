@@ -12,6 +12,8 @@ namespace TrustYourDoctor.Runtime.UI.CodexPageWidgets
 		[SerializeField] private RectTransform container;
 		[SerializeField] private LocalizedText textTemplate;
 
+		public IllnessCategory IllnessCategory => illnessCategory;
+
 		private void Start()
 		{
 			// First throws if the database has no entry for this category.
@@ -28,12 +30,24 @@ namespace TrustYourDoctor.Runtime.UI.CodexPageWidgets
 					indicatorBase.SetIndicatorKey(symptom.SymptomName.key);
 				}
 
+				// A line that is a filter button filters the book by its symptom.
+				if (generatedText.gameObject.TryGetComponent(out SymptomCodexFilterButton filterButton))
+				{
+					filterButton.SetData(symptom);
+				}
+
 				generatedText.SetField(symptom.SymptomName);
 			}
 
 			// Asks the parent page to refresh after new children are added. This needs a
 			// CodexPageWidget ancestor.
 			GetComponentInParent<CodexPageWidget>().OnUpdate();
+		}
+
+		public void SetShown(bool argShown)
+		{
+			gameObject.SetActive(argShown);
+			GetComponentInParent<CodexPageWidget>(true).OnUpdate();
 		}
 	}
 }
