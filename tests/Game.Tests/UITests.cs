@@ -402,6 +402,7 @@ namespace Game.Tests
         {
             Fixture.Reset();
             Fixture.StartGlobalModules(typeof(LocalizationModule));
+            GameModulesHandler.GlobalModules.GetModule<LocalizationModule>().SetLanguage(0);   // as the settings apply it
             Object.Instantiate(Resources.Load<AudioManager>("Prefabs/Audio Manager"));
             var codex = StartCodex(new SerializableDictionary<string, int> { { "ToolSymptomsPage", 7 } });
 
