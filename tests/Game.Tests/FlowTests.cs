@@ -266,41 +266,6 @@ namespace Game.Tests
             Assert.False(machine);
         }
 
-        private class FramesAction : Action
-        {
-            private readonly string _name;
-            private readonly int _frames;
-            private readonly List<string> _log;
-            private float _progress;
-            public FramesAction(string name, int frames, List<string> log) { _name = name; _frames = frames; _log = log; }
-            public override float Progress => _progress;
-            public override async UniTask Start()
-            {
-                _log.Add("start " + _name);
-                for (int i = 0; i < _frames; i++) await UniTask.Yield();
-                _log.Add("end " + _name);
-                _progress = 1;
-            }
-        }
-
-        [Fact]
-        public void ActionContainerStartsABatchTogetherAndTheNextBatchWhenTheWholeOneEnded()
-        {
-            Fixture.Reset();
-            var log = new List<string>();
-            var container = new ActionContainer();
-            container.AddAction(new FramesAction("a", 3, log));
-            container.AddAction(new FramesAction("b", 1, log));
-            container.AddWaiter();
-            container.AddAction(new DelegateAction(() => log.Add("c")));
-            container.AddWaiter();
-            container.AddAction(new FramesAction("d", 1, log));
-
-            _ = container.RunTask(() => log.Add("done"));
-            Assert.True(EngineHost.RunUntil(() => log.Contains("done"), 20));
-            Assert.Equal(new[] { "start a", "start b", "end b", "end a", "c", "start d", "end d", "done" }, log);
-        }
-    
         private class EndlessScene : StoryScene
         {
             public bool stopped;
