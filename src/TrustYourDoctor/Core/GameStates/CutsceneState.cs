@@ -8,6 +8,7 @@ using TrustYourDoctor.Core.Cutscene;
 using TrustYourDoctor.Core.InputSystem;
 using TrustYourDoctor.Core.Settings;
 using TrustYourDoctor.Runtime.UI;
+using Unity.VisualScripting;
 using UnityEngine;
 using UnityEngine.Playables;
 

@@ -1,5 +1,6 @@
 using System;
 using MiteZa.GameModules;
+using Unity.VisualScripting;
 using UnityEngine;
 
 namespace TrustYourDoctor.Core.GameStates
