@@ -52,8 +52,6 @@ namespace UnityEngine
         }
     }
 
-    public enum GradientMode { Blend = 0, Fixed = 1, PerceptualBlend = 2 }
-
     [Serializable]
     public struct GradientColorKey
     {
@@ -73,11 +71,6 @@ namespace UnityEngine
     {
         [SerializeField] GradientColorKey[] m_ColorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
         [SerializeField] GradientAlphaKey[] m_AlphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
-        [SerializeField] GradientMode m_Mode;
-        public GradientColorKey[] colorKeys { get => m_ColorKeys; set => m_ColorKeys = Sorted(value, k => k.time); }
-        public GradientAlphaKey[] alphaKeys { get => m_AlphaKeys; set => m_AlphaKeys = Sorted(value, k => k.time); }
-        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys) { this.colorKeys = colorKeys; this.alphaKeys = alphaKeys; }
-        static T[] Sorted<T>(T[] a, Func<T, float> time) { var c = (T[])(a ?? Array.Empty<T>()).Clone(); Array.Sort(c, (x, y) => time(x).CompareTo(time(y))); return c; }
 
         public Color Evaluate(float time)
         {
@@ -96,7 +89,6 @@ namespace UnityEngine
                 float t0 = time(keys[i]), t1 = time(keys[i + 1]);
                 if (t <= t1)
                 {
-                    if (m_Mode == GradientMode.Fixed) return val(keys[i + 1]);
                     var f = t1 > t0 ? (t - t0) / (t1 - t0) : 1f;
                     return Vector4.Lerp(val(keys[i]), val(keys[i + 1]), f);
                 }

@@ -61,7 +61,6 @@ namespace UnityEngine
     {
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
         static readonly Dictionary<KeyCode, int> downFrame = new Dictionary<KeyCode, int>(), upFrame = new Dictionary<KeyCode, int>();
-        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
         public static Vector3 mousePosition { get; set; }
         public static Vector2 mouseScrollDelta { get; set; }
@@ -71,15 +70,13 @@ namespace UnityEngine
             if (pressed && held.Add(key)) downFrame[key] = EngineHost.Frame;
             else if (!pressed && held.Remove(key)) upFrame[key] = EngineHost.Frame;
         }
-        public static void SetAxis(string axisName, float value) => axes[axisName] = value;
 
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => downFrame.TryGetValue(key, out var f) && f == EngineHost.Frame;
-        public static bool GetKeyUp(KeyCode key) => upFrame.TryGetValue(key, out var f) && f == EngineHost.Frame;
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-        public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : axisName == "Mouse ScrollWheel" ? mouseScrollDelta.y : 0f;
+        public static bool GetMouseButtonUp(int button) => upFrame.TryGetValue(KeyCode.Mouse0 + button, out var f) && f == EngineHost.Frame;
+        public static float GetAxis(string axisName) => axisName == "Mouse ScrollWheel" ? mouseScrollDelta.y : 0f;
         public static float GetAxisRaw(string axisName) => GetAxis(axisName);
     }
 }
