@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's canvas types (UnityEngine: Canvas, CanvasGroup, CanvasRenderer, RectTransformUtility…), written for this project's scripts.
+// Stand-in for the Unity engine's canvas types (UnityEngine: Canvas, CanvasGroup, RectTransformUtility…), written for this project's scripts.
 using System;
 
 namespace UnityEngine
@@ -17,7 +17,6 @@ namespace UnityEngine
         public bool pixelPerfect { get; set; }
         public int sortingOrder { get; set; }
         public int targetDisplay { get; set; }
-        public Camera worldCamera { get; set; }
         public float scaleFactor { get; set; } = 1f;
         public float referencePixelsPerUnit { get; set; } = 100f;
         public AdditionalCanvasShaderChannels additionalShaderChannels { get; set; }
@@ -29,13 +28,6 @@ namespace UnityEngine
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
-        public bool ignoreParentGroups { get; set; }
-    }
-
-    public class CanvasRenderer : Component
-    {
-        private Color m_Color = new Color(1f, 1f, 1f, 1f);
-        public void SetAlpha(float alpha) => m_Color = new Color(m_Color.r, m_Color.g, m_Color.b, alpha);
     }
 
     public static class RectTransformUtility

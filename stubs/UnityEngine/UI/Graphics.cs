@@ -10,21 +10,11 @@ namespace UnityEngine.UI
         [SerializeField] protected Color m_Color = new Color(1f, 1f, 1f, 1f);
         [SerializeField] private bool m_RaycastTarget = true;
         [SerializeField] protected Material m_Material;
-        private CanvasRenderer m_CanvasRenderer;
 
         public virtual Color color { get => m_Color; set { m_Color = value; SetVerticesDirty(); } }
         public virtual bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
         public virtual Material material { get => m_Material; set { m_Material = value; SetMaterialDirty(); } }
         public RectTransform rectTransform => transform as RectTransform;
-        public CanvasRenderer canvasRenderer
-        {
-            get
-            {
-                if (m_CanvasRenderer == null && (m_CanvasRenderer = GetComponent<CanvasRenderer>()) == null)
-                    m_CanvasRenderer = gameObject.AddComponent<CanvasRenderer>();
-                return m_CanvasRenderer;
-            }
-        }
 
         public virtual void SetAllDirty() { SetLayoutDirty(); SetVerticesDirty(); SetMaterialDirty(); }
         public virtual void SetLayoutDirty() { }
@@ -35,16 +25,8 @@ namespace UnityEngine.UI
         {
             if (!isActiveAndEnabled) return false;
             for (var t = transform; t != null; t = t.parent)
-            {
-                bool stop = false;
                 foreach (var group in t.GetComponents<CanvasGroup>())
-                {
-                    if (!group.enabled) continue;
-                    if (!group.blocksRaycasts) return false;
-                    if (group.ignoreParentGroups) stop = true;
-                }
-                if (stop) break;
-            }
+                    if (group.enabled && !group.blocksRaycasts) return false;
             return true;
         }
     }
@@ -91,15 +73,7 @@ namespace UnityEngine.UI
         private Canvas m_Canvas;
         private Canvas canvas => m_Canvas != null ? m_Canvas : (m_Canvas = GetComponent<Canvas>());
 
-        public override Camera eventCamera
-        {
-            get
-            {
-                var c = canvas;
-                if (c == null || c.renderMode == RenderMode.ScreenSpaceOverlay) return null;
-                return c.worldCamera;
-            }
-        }
+        public override Camera eventCamera => null;
 
         public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
         {

@@ -38,16 +38,8 @@ namespace UnityEngine.UI
         {
             if (!m_Interactable) return false;
             for (var t = transform; t != null; t = t.parent)
-            {
-                bool stop = false;
                 foreach (var group in t.GetComponents<CanvasGroup>())
-                {
-                    if (!group.enabled) continue;
-                    if (!group.interactable) return false;
-                    if (group.ignoreParentGroups) stop = true;
-                }
-                if (stop) break;
-            }
+                    if (group.enabled && !group.interactable) return false;
             return true;
         }
 
@@ -123,7 +115,7 @@ namespace UnityEngine.UI
         public virtual void OnDeselect(BaseEventData eventData) => hasSelection = false;
     }
 
-    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Button : Selectable, IPointerClickHandler
     {
         [Serializable] public class ButtonClickedEvent : UnityEvent { }
 
@@ -145,11 +137,10 @@ namespace UnityEngine.UI
         public virtual void OnSubmit(BaseEventData eventData) => Press();
     }
 
-    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Toggle : Selectable, IPointerClickHandler
     {
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
 
-        public Graphic graphic;
         [SerializeField] private bool m_IsOn;
         public ToggleEvent onValueChanged = new ToggleEvent();
 
@@ -160,7 +151,6 @@ namespace UnityEngine.UI
         {
             if (m_IsOn == value) return;
             m_IsOn = value;
-            if (graphic != null) graphic.canvasRenderer.SetAlpha(m_IsOn ? 1f : 0f);
             if (sendCallback) onValueChanged.Invoke(m_IsOn);
         }
 
@@ -175,8 +165,6 @@ namespace UnityEngine.UI
             if (eventData.button != PointerEventData.InputButton.Left) return;
             InternalToggle();
         }
-
-        public virtual void OnSubmit(BaseEventData eventData) => InternalToggle();
     }
 
     public class Slider : Selectable
