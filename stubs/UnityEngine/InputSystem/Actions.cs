@@ -48,7 +48,6 @@ namespace UnityEngine.InputSystem
         public InputActionPhase phase { get; private set; }
         public InputControl activeControl { get; private set; }
 
-        public event Action<CallbackContext> started;
         public event Action<CallbackContext> performed;
         public event Action<CallbackContext> canceled;
 
@@ -119,8 +118,7 @@ namespace UnityEngine.InputSystem
                 if (phase == InputActionPhase.Waiting)
                 {
                     activeControl = control;
-                    Fire(InputActionPhase.Started, started);
-                    if (phase == InputActionPhase.Started) Fire(InputActionPhase.Performed, performed);
+                    Fire(InputActionPhase.Performed, performed);
                 }
                 else if (InProgress && type == InputActionType.Value &&
                          (control == activeControl || magnitude >= activeControl.EvaluateMagnitude()))
@@ -214,8 +212,5 @@ namespace UnityEngine.InputSystem
 
     public class InputActionAsset : ScriptableObject { }
 
-    public class InputActionReference : ScriptableObject
-    {
-        public InputAction action { get; private set; }
-    }
+    public class InputActionReference : ScriptableObject { }
 }

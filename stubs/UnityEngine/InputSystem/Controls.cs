@@ -95,8 +95,6 @@ namespace UnityEngine.InputSystem.Controls
         }
     }
 
-    public class DeltaControl : StickControl { }
-
     public class DpadControl : Vector2Control
     {
         public ButtonControl up { get; }

@@ -83,7 +83,6 @@ namespace UnityEngine.InputSystem
         public static Keyboard current { get { InputSystem.Init(); return s_Current; } }
 
         readonly Dictionary<Key, KeyControl> keys = new Dictionary<Key, KeyControl>();
-        public ButtonControl anyKey { get; }
 
         public Keyboard()
         {
@@ -94,10 +93,8 @@ namespace UnityEngine.InputSystem
                 n = n.StartsWith("Digit") ? n.Substring(5) : char.ToLowerInvariant(n[0]) + n.Substring(1);
                 keys[k] = Add(new KeyControl { keyCode = k }, n);
             }
-            anyKey = Add(new ButtonControl { source = () => keys.Values.Any(c => c.value >= ButtonControl.PressPoint) ? 1f : 0f }, "anyKey");
         }
 
-        public KeyControl this[Key key] => keys[key];
         public void Press(Key key) => keys[key].Press();
         public void Release(Key key) => keys[key].Release();
 
@@ -122,7 +119,6 @@ namespace UnityEngine.InputSystem
         public ButtonControl middleButton { get; }
         public ButtonControl forwardButton { get; }
         public ButtonControl backButton { get; }
-        public DeltaControl scroll { get; }
 
         public Mouse()
         {
@@ -131,7 +127,6 @@ namespace UnityEngine.InputSystem
             middleButton = Add(new ButtonControl(), "middleButton");
             forwardButton = Add(new ButtonControl(), "forwardButton");
             backButton = Add(new ButtonControl(), "backButton");
-            scroll = Add(new DeltaControl(), "scroll");
         }
 
         public ButtonControl this[MouseButton button] => button switch
@@ -142,13 +137,6 @@ namespace UnityEngine.InputSystem
         public void Press(MouseButton button) => this[button].Press();
         public void Release(MouseButton button) => this[button].Release();
 
-        // One wheel step: the scroll value is set, then goes back to zero, as a wheel does between frames.
-        public void Scroll(Vector2 delta)
-        {
-            scroll.SetValue(delta);
-            scroll.SetValue(Vector2.zero);
-        }
-
         public override void MakeCurrent() => s_Current = this;
         internal override void OnRemoved() { if (s_Current == this) s_Current = InputSystem.devices.OfType<Mouse>().LastOrDefault(); }
     }
@@ -157,7 +145,6 @@ namespace UnityEngine.InputSystem
     {
         static Gamepad s_Current;
         public static Gamepad current { get { InputSystem.Init(); return s_Current; } }
-        public static IReadOnlyList<Gamepad> all { get { InputSystem.Init(); return InputSystem.devices.OfType<Gamepad>().ToList(); } }
 
         public ButtonControl buttonSouth { get; }
         public ButtonControl buttonEast { get; }
