@@ -40,8 +40,6 @@ namespace UnityEngine.SceneManagement
         internal static int DontDestroyHandle;
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static event UnityAction<Scene> sceneUnloaded;
-        public static event UnityAction<Scene, Scene> activeSceneChanged;
 
         internal static SceneInfo Info(int handle) => scenes.FirstOrDefault(s => s.handle == handle && s.loaded);
 
@@ -75,9 +73,7 @@ namespace UnityEngine.SceneManagement
         public static bool SetActiveScene(Scene scene)
         {
             if (!scene.IsValid()) return false;
-            var old = GetActiveScene();
             ActiveHandle = scene.handle;
-            activeSceneChanged?.Invoke(old, scene);
             return true;
         }
         public static Scene GetSceneByName(string name) => new Scene(scenes.FirstOrDefault(s => s.loaded && s.handle != DontDestroyHandle && s.name == name)?.handle ?? 0);
@@ -91,23 +87,16 @@ namespace UnityEngine.SceneManagement
                 foreach (var s in scenes.Where(s => s.loaded && s.handle != DontDestroyHandle).ToList()) Unload(s);
             var info = Create(buildIndex, nameOrPath);
             var scene = new Scene(info.handle);
-            if (mode == LoadSceneMode.Single)
-            {
-                var old = GetActiveScene();
-                ActiveHandle = info.handle;
-                activeSceneChanged?.Invoke(old, scene);
-            }
+            if (mode == LoadSceneMode.Single) ActiveHandle = info.handle;
             sceneLoaded?.Invoke(scene, mode);
         }
 
         static void Unload(SceneInfo s)
         {
-            var scene = new Scene(s.handle);
-            foreach (var root in scene.GetRootGameObjects()) Lifecycle.DestroyNow(root);
+            foreach (var root in new Scene(s.handle).GetRootGameObjects()) Lifecycle.DestroyNow(root);
             s.loaded = false;
             if (ActiveHandle == s.handle)
                 ActiveHandle = scenes.FirstOrDefault(x => x.loaded && x.handle != DontDestroyHandle)?.handle ?? 0;
-            sceneUnloaded?.Invoke(scene);
         }
 
         static AsyncOperation Schedule(Action work, int frames)
