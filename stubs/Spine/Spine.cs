@@ -71,12 +71,11 @@ namespace Spine
         public AnimationStateData(SkeletonData skeletonData) { SkeletonData = skeletonData; }
 
         public SkeletonData SkeletonData { get; }
-        public float DefaultMix { get; set; }
 
         public void SetMix(Animation from, Animation to, float duration) => mixes[(from, to)] = duration;
 
         public float GetMix(Animation from, Animation to) =>
-            from != null && to != null && mixes.TryGetValue((from, to), out var d) ? d : DefaultMix;
+            from != null && to != null && mixes.TryGetValue((from, to), out var d) ? d : 0f;
     }
 
     public class TrackEntry
@@ -94,12 +93,8 @@ namespace Spine
         public float MixDuration { get; set; }
         public float AnimationEnd => Animation?.Duration ?? 0f;
 
-        public event AnimationState.TrackEntryDelegate Start;
-        public event AnimationState.TrackEntryDelegate End;
         public event AnimationState.TrackEntryDelegate Complete;
 
-        internal void OnStart() => Start?.Invoke(this);
-        internal void OnEnd() => End?.Invoke(this);
         internal void OnComplete() => Complete?.Invoke(this);
 
         public override string ToString() => Animation?.Name ?? "<none>";
@@ -107,7 +102,7 @@ namespace Spine
 
     // Each track plays one entry at a time; entries added behind it start when their delay has passed
     // on the current one's track time. Complete fires each time an entry reaches its animation's end
-    // (every loop for a looping one); End fires when an entry leaves its track.
+    // (every loop for a looping one).
     public class AnimationState
     {
         public delegate void TrackEntryDelegate(TrackEntry trackEntry);
@@ -117,10 +112,7 @@ namespace Spine
         public AnimationState(AnimationStateData data) { Data = data; }
 
         public AnimationStateData Data { get; }
-        public float TimeScale { get; set; } = 1f;
 
-        public event TrackEntryDelegate Start;
-        public event TrackEntryDelegate End;
         public event TrackEntryDelegate Complete;
 
         public TrackEntry GetCurrent(int trackIndex) => trackIndex >= 0 && trackIndex < tracks.Count ? tracks[trackIndex] : null;
@@ -159,7 +151,6 @@ namespace Spine
             if (current == null) return;
             tracks[trackIndex] = null;
             ClearQueue(current);
-            FireEnd(current);
         }
 
         public void ClearTracks()
@@ -169,7 +160,6 @@ namespace Spine
 
         public void Update(float delta)
         {
-            delta *= TimeScale;
             for (int i = 0; i < tracks.Count; i++)
             {
                 var entry = tracks[i];
@@ -234,20 +224,9 @@ namespace Spine
         private void SetCurrent(int trackIndex, TrackEntry entry)
         {
             while (tracks.Count <= trackIndex) tracks.Add(null);
-            var previous = tracks[trackIndex];
             tracks[trackIndex] = entry;
-            if (previous != null && previous != entry) FireEnd(previous);
-            entry.OnStart();
-            Start?.Invoke(entry);
         }
 
-        // Entries still waiting behind an entry never started, so they leave without events.
         private static void ClearQueue(TrackEntry entry) => entry.next = null;
-
-        private void FireEnd(TrackEntry entry)
-        {
-            entry.OnEnd();
-            End?.Invoke(entry);
-        }
     }
 }
