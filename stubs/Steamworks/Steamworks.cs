@@ -1,23 +1,16 @@
 // Stand-in for the Steamworks.NET store and sign-in service (namespace Steamworks): Steam is not running, nobody is signed in and no DLC is owned.
-using System;
 
 namespace Steamworks
 {
-    public struct AppId_t : IEquatable<AppId_t>
+    public struct AppId_t
     {
         public uint m_AppId;
-        public bool Equals(AppId_t other) => m_AppId == other.m_AppId;
-        public override bool Equals(object obj) => obj is AppId_t other && Equals(other);
-        public override int GetHashCode() => m_AppId.GetHashCode();
         public override string ToString() => m_AppId.ToString();
     }
 
-    public struct CSteamID : IEquatable<CSteamID>
+    public struct CSteamID
     {
         public ulong m_SteamID;
-        public bool Equals(CSteamID other) => m_SteamID == other.m_SteamID;
-        public override bool Equals(object obj) => obj is CSteamID other && Equals(other);
-        public override int GetHashCode() => m_SteamID.GetHashCode();
         public override string ToString() => m_SteamID.ToString();
     }
 
