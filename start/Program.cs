@@ -1,7 +1,12 @@
 // The host's part: what the engine does with the boot scene, then its frames until the game quits.
 using MiteZa.TrustYourDoctor.Boostrap;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.InputSystem.UI;
+using UnityEngine.SceneManagement;
 
+// scenes are not written: each scene loaded gets the event system, with its input module, that every scene of the game holds
+SceneManager.sceneLoaded += (_, _) => new GameObject("EventSystem", typeof(EventSystem), typeof(InputSystemUIInputModule));
 var boot = new GameObject("Boostrap");
 boot.AddComponent<SteamManager>();
 boot.AddComponent<BoostrapComponent>();

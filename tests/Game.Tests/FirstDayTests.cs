@@ -35,7 +35,7 @@ namespace Game.Tests
 
         // scenes are not written: each holds an event system; the office also its default camera point, the door with
         // the path from it to the desk, the medicine shelf, the doctor's item shelf and the totem shelf
-        private static void MakeSceneObjects(Scene scene, LoadSceneMode mode)
+        internal static void MakeSceneObjects(Scene scene, LoadSceneMode mode)
         {
             EventSystemAndCameraPoint(scene, mode);
             if (scene.buildIndex != 2) return;

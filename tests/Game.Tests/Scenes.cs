@@ -8,6 +8,7 @@ using TrustYourDoctor.Runtime.Clickable;
 using TrustYourDoctor.Runtime.Level;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.InputSystem.UI;
 using UnityEngine.SceneManagement;
 
 namespace Game.Tests
@@ -26,10 +27,11 @@ namespace Game.Tests
             return component;
         }
 
-        // the menu and gameplay scenes each hold an event system, the gameplay scene (the office) a default camera point
+        // every scene holds an event system with its input module, as the start program makes it; the gameplay scene (the
+        // office) a default camera point
         public static void EventSystemAndCameraPoint(Scene scene, LoadSceneMode mode)
         {
-            new GameObject("EventSystem", typeof(EventSystem));
+            new GameObject("EventSystem", typeof(EventSystem), typeof(InputSystemUIInputModule));
             if (scene.buildIndex != 2) return;
             var focus = new GameObject("DefaultFocus").AddComponent<CameraFocusPoint>();
             focus.point = focus.transform;

@@ -118,15 +118,15 @@ namespace UnityEngine
             context.Execute();
             try { FrameUpdate?.Invoke(); } catch (Exception ex) { Debug.LogException(ex); }
             Dispatch(all, m => m.LateUpdate);
-            Dispatch(all, m => m.OnGUI);
-            Coroutines.Tick(Coroutines.WaitEndOfFrame);
-
+            // the engine destroys the frame's objects before it renders (OnGUI), end-of-frame comes after rendering
             if (pendingDestroy.Count > 0)
             {
                 var due = pendingDestroy.Where(p => p.time <= Time.time).ToList();
                 pendingDestroy.RemoveAll(p => p.time <= Time.time);
                 foreach (var (obj, _) in due) Lifecycle.DestroyNow(obj);
             }
+            Dispatch(all, m => m.OnGUI);
+            Coroutines.Tick(Coroutines.WaitEndOfFrame);
 
             if (quitRequested && !quitHandled)
             {

@@ -1,5 +1,6 @@
 // Stand-in for the Unity Input System's UI input module (UnityEngine.InputSystem.UI), written for this project's scripts.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem.Controls;
 
@@ -13,10 +14,58 @@ namespace UnityEngine.InputSystem.UI
         PointerEventData m_Pointer;
         bool m_WasDown;
 
-        // The mouse pointer: raycasts through every active raycaster, then enter/exit, down, up and click on release
+        // the engine's default UI actions (the scene's action references carry none in this stand-in): navigate by
+        // d-pad, left stick, arrows and WASD; submit by Enter and pad South; cancel by Escape and pad East
+        InputAction[] m_Navigate;
+        InputAction m_Submit, m_Cancel;
+        MoveDirection m_Move = MoveDirection.None;
+        bool m_Submitted, m_Cancelled;
+
+        protected override void OnEnable()
+        {
+            base.OnEnable();
+            if (m_Navigate == null)
+            {
+                m_Navigate = new[] { ("left", "a"), ("up", "w"), ("right", "d"), ("down", "s") }.Select((d, i) =>
+                {
+                    var a = new InputAction("Navigate", InputActionType.Button, "<Gamepad>/dpad/" + d.Item1)
+                        .AddBinding("<Gamepad>/leftStick/" + d.Item1).AddBinding("<Keyboard>/" + d.Item1 + "Arrow").AddBinding("<Keyboard>/" + d.Item2);
+                    a.performed += _ => m_Move = (MoveDirection)i;
+                    return a;
+                }).ToArray();
+                m_Submit = new InputAction("Submit", InputActionType.Button, "<Keyboard>/enter").AddBinding("<Gamepad>/buttonSouth");
+                m_Submit.performed += _ => m_Submitted = true;
+                m_Cancel = new InputAction("Cancel", InputActionType.Button, "<Keyboard>/escape").AddBinding("<Gamepad>/buttonEast");
+                m_Cancel.performed += _ => m_Cancelled = true;
+            }
+            foreach (var a in m_Navigate.Append(m_Submit).Append(m_Cancel)) a.Enable();
+        }
+
+        protected override void OnDisable()
+        {
+            foreach (var a in m_Navigate.Append(m_Submit).Append(m_Cancel)) a.Disable();
+            base.OnDisable();
+        }
+
+        // Move, then cancel, then submit, pressed since the last frame, to the selected object.
+        void ProcessNavigation()
+        {
+            var (move, submit, cancel) = (m_Move, m_Submitted, m_Cancelled);
+            (m_Move, m_Submitted, m_Cancelled) = (MoveDirection.None, false, false);
+            var selected = eventSystem.currentSelectedGameObject;
+            if (!eventSystem.sendNavigationEvents || selected == null) return;
+            if (move != MoveDirection.None)
+                ExecuteEvents.Execute<IMoveHandler>(selected, new AxisEventData(eventSystem) { moveDir = move }, (h, d) => h.OnMove((AxisEventData)d));
+            var data = new BaseEventData(eventSystem);
+            if (cancel) ExecuteEvents.Execute<ICancelHandler>(eventSystem.currentSelectedGameObject, data, (h, d) => h.OnCancel(d));
+            if (submit && !data.used) ExecuteEvents.Execute<ISubmitHandler>(eventSystem.currentSelectedGameObject, data, (h, d) => h.OnSubmit(d));
+        }
+
+        // The selected object's navigation, then the mouse pointer: raycasts through every active raycaster, then enter/exit, down, up and click on release
         // over the pressed object.
         public override void Process()
         {
+            ProcessNavigation();
             var mouse = Mouse.current;
             if (mouse == null) return;
             var p = m_Pointer ??= new PointerEventData(eventSystem);

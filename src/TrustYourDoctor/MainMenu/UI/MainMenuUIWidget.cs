@@ -105,7 +105,8 @@ namespace TrustYourDoctor.MainMenu.UI
 			if (GameModulesHandler.GlobalModules.TryGetModule<InputModule>(out var inputModule))
 			{
 				inputModule.UINavigation.UnregisterNavigator(this);
-				inputModule.DeactivateInputProfile();
+				// The menu is destroyed at the end of the frame in which the next state set its own profile.
+				if (inputModule.ActiveInputProfile is UIInputProfile) inputModule.DeactivateInputProfile();
 			}
 			
 			GameModulesHandler.GlobalModules.GetModule<SavesMapGameModule>().OnSaveSlotDeleted -= OnSaveDeleted;
