@@ -115,7 +115,7 @@ namespace UnityEngine.UI
         public virtual void OnDeselect(BaseEventData eventData) => hasSelection = false;
     }
 
-    public class Button : Selectable, IPointerClickHandler
+    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
     {
         [Serializable] public class ButtonClickedEvent : UnityEvent { }
 
