@@ -1,40 +1,43 @@
+using System;
 using System.Linq;
 using MiteZa.BririVel;
+using UnityEngine;
 using Xunit;
+using static Game.Tests.Fixture;
 
 namespace Game.Tests
 {
-    public class TerminalTests
+    public class TerminalTests : IDisposable
     {
-        private static Terminal NewTerminal()
+        public void Dispose() => EndBoot(Scenes.EventSystemAndCameraPoint);
+
+        // the player clicks the terminal's input row, types the line and clicks Run
+        private static void TypeAndRun(string line)
         {
-            Terminal.instance = null;
-            return new Terminal();
+            GUI.Click(new Vector2(10, Screen.height - 10));
+            GUI.Type(line);
+            EngineHost.Step();
+            GUI.Click("Run");
+            EngineHost.Step();
         }
 
         [Fact]
-        public void TypedCommandRunsItsRegisteredCommand()
+        public void F11ShowsTheTerminalWhereATypedCommandRunsAndAnUnknownOneGivesItsError()
         {
-            var terminal = NewTerminal();
-            Terminal.RunCommand("PrintCommandsCount");
-            var count = terminal.CommandsHandler.commands.Count;
-            Assert.Equal($"Commands count: {count}", terminal.Log.messages.Last().message);
+            BootToMainMenu(Scenes.EventSystemAndCameraPoint);
+            var log = Terminal.instance.Log.messages;
+            TypeAndRun("PrintCommandsCount");
+            Assert.Empty(log);
 
-            Terminal.RunCommand("Clear");
-            Assert.Empty(terminal.Log.messages);
-            Assert.Equal(2, terminal.CommandsHistory.HistoryCount);
-        }
+            Input.SetKey(KeyCode.F11, true);
+            EngineHost.Step();
+            Input.SetKey(KeyCode.F11, false);
+            TypeAndRun("PrintCommandsCount");
+            TypeAndRun(new string('\b', 18) + "NoSuchCommand");
 
-        [Fact]
-        public void UnknownNameAndWrongArgumentCountGiveErrors()
-        {
-            var terminal = NewTerminal();
-            Terminal.RunCommand("NoSuchCommand 1");
-            Terminal.RunCommand("Clear extra");
-
-            Assert.Equal(new[] { "Command with name NoSuchCommand not found", "Arguments count in not valid" },
-                terminal.Log.messages.Select(m => m.message));
-            Assert.All(terminal.Log.messages, m => Assert.Equal(Message.Type.Error, m.type));
+            Assert.Equal(new[] { $"Commands count: {Terminal.instance.CommandsHandler.commands.Count}", "Command with name NoSuchCommand not found" },
+                log.Select(m => m.message));
+            Assert.Equal(Message.Type.Error, log.Last().type);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using MiteZa.AnalyticsModule;
+using MiteZa.BririVel;
 using MiteZa.Common;
 using MiteZa.Common.Profile;
 using MiteZa.Core.GameCursor;
@@ -34,6 +35,7 @@ namespace MiteZa.GameModules
             AddGlobalModule(typeof(global::TrustYourDoctor.Runtime.SaveMap.SavesMapGameModule));
             AddGlobalModule(typeof(DlcModule));
             AddGlobalModule(typeof(AchievementsModule));
+            AddGlobalModule(typeof(TerminalModule));
         }
         
         public static void AddModulesForGameplay()

@@ -15,6 +15,8 @@ namespace UnityEngine
         public static event Action FrameUpdate;
         public static int Frame { get; private set; }
         public static bool QuitRequested => quitRequested;
+        // while a frame runs: input given then is seen by this frame, input given between frames by the next
+        internal static bool InFrame { get; private set; }
 
         internal static bool quitRequested;
         static bool quitHandled, started, initMethodsRun;
@@ -98,6 +100,7 @@ namespace UnityEngine
                 if (afterSceneLoad != null) { var m = afterSceneLoad; afterSceneLoad = null; CallStatic(m); }
             }
             Frame++;
+            InFrame = true;
             Time.Advance();
             foreach (var op in operations.ToArray()) op.Tick();
 
@@ -137,6 +140,7 @@ namespace UnityEngine
                 foreach (var go in gameObjects.ToArray())
                     if (!go.destroyed && go.transform.parent == null) Lifecycle.DestroyNow(go);
             }
+            InFrame = false;
         }
 
         static void Dispatch(MonoBehaviour[] all, Func<Lifecycle.Messages, MethodInfo> pick)
@@ -191,6 +195,7 @@ namespace UnityEngine
             Resources.ClearCache();
             Time.Reset();
             Frame = 0;
+            InFrame = false;
             quitRequested = quitHandled = false;
             started = bootSceneAnnounced = false;
             Application.ResetState();

@@ -66,10 +66,12 @@ namespace UnityEngine
         public static Vector3 mousePosition { get; set; }
         public static Vector2 mouseScrollDelta { get; set; }
 
+        // a key pressed or released between frames is reported by the next frame, as the engine reads the devices at a frame's start
         public static void SetKey(KeyCode key, bool pressed)
         {
-            if (pressed && held.Add(key)) downFrame[key] = EngineHost.Frame;
-            else if (!pressed && held.Remove(key)) upFrame[key] = EngineHost.Frame;
+            var frame = EngineHost.InFrame ? EngineHost.Frame : EngineHost.Frame + 1;
+            if (pressed && held.Add(key)) downFrame[key] = frame;
+            else if (!pressed && held.Remove(key)) upFrame[key] = frame;
         }
         public static void SetAxis(string axisName, float value) => axes[axisName] = value;
 

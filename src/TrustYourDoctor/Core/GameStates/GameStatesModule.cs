@@ -1,5 +1,6 @@
 using System;
 using MiteZa.GameModules;
+using TrustYourDoctor.Core.Mods;
 using UnityEngine;
 
 namespace TrustYourDoctor.Core.GameStates
@@ -33,6 +34,7 @@ namespace TrustYourDoctor.Core.GameStates
         {
             GameObject go = new GameObject("Game state machine");
             gameStateMachine = go.AddComponent<GameStateMachine>();
+            gameStateMachine.CurrentStateChanged += _ => ModsContainer.ApplyMods();
             // The machine lives on its own object that survives scene loads; End destroys it
             // explicitly.
             UnityEngine.Object.DontDestroyOnLoad(gameStateMachine);

@@ -1,3 +1,5 @@
+using MiteZa.GameModules;
+using TrustYourDoctor.Cheats;
 using TrustYourDoctor.Core.GameStates;
 using TrustYourDoctor.Core.Mods;
 using System;
@@ -7,7 +9,7 @@ using UnityEngine;
 namespace TrustYourDoctor.Runtime.Mods
 {
     /// <summary>
-    /// Registers the "CheatsActive" identifier. Applying it changes nothing here.
+    /// Registers the "CheatsActive" identifier. Applying it adds the keyboard cheats to the game modules.
     /// </summary>
     public class CheatsMod : IModApplier
     {
@@ -17,6 +19,7 @@ namespace TrustYourDoctor.Runtime.Mods
 
         public void Apply(List<string> args)
         {
+            GameModulesHandler.GameModules.AddModule(typeof(KeyboardCheatsModule)).Start();
         }
 
         [RuntimeInitializeOnLoadMethod]

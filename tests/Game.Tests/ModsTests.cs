@@ -1,0 +1,63 @@
+using System;
+using System.IO;
+using System.Linq;
+using MiteZa.GameModules;
+using MiteZa.TrustYourDoctor.Shaders.DrunkEffect;
+using TrustYourDoctor.Core.GameStates;
+using TrustYourDoctor.Core.GameVariables;
+using TrustYourDoctor.CreaturesSystem;
+using TrustYourDoctor.Runtime.UI;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using static Game.Tests.Fixture;
+using static Game.Tests.Scenes;
+
+namespace Game.Tests
+{
+    public class ModsTests : IDisposable
+    {
+        private static readonly string folder = Path.Combine(Application.dataPath, "Mods");
+
+        public void Dispose()
+        {
+            Directory.Delete(folder, true);
+            EndBoot(MakeSceneObjects);
+        }
+
+        // the office's door with its path, its shelves and its totem shelf
+        private static void MakeSceneObjects(Scene scene, LoadSceneMode mode)
+        {
+            EventSystemAndCameraPoint(scene, mode);
+            if (scene.buildIndex != 2) return;
+            DoorAndPath();
+            Shelves();
+            new GameObject("Totems").AddComponent<TotemsController>();
+        }
+
+        private static void Press(KeyCode key)
+        {
+            Input.SetKey(key, true);
+            EngineHost.Step();
+            Input.SetKey(key, false);
+            EngineHost.Step();
+        }
+
+        [Fact]
+        public void ModsFileSetsTheCoinsAndTurnsOnTheCheatsInGameplaySkippingABadEntry()
+        {
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "Mods.dgsf"), "{\"mods\": [\"SetMoney_many\", \"SetMoney_17\", \"CheatsActive\"]}");
+            var (ui, menu) = BootToMainMenu(MakeSceneObjects);
+            ModeButton(menu, 0).onClick.Invoke();
+            Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 20));
+            Assert.Equal(17, GameModulesHandler.GameModules.GetModule<GlobalGameVariablesModule>().GetCoins());
+
+            Press(KeyCode.O);
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<DrunkEffectController>());
+            Press(KeyCode.BackQuote);
+            Assert.True(ui.GetWidget("_cheatsMenu", out CheatsWindowWidget cheats));
+            Assert.Contains("Set light to", string.Join(",", cheats.GetComponentsInChildren<CheatButton>().Select(b => b.label.text)));
+        }
+    }
+}
