@@ -1,8 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
+using MiteZa.Core;
 using MiteZa.GameModules;
 using MiteZa.TrustYourDoctor.Shaders.DrunkEffect;
+using TrustYourDoctor.Core.GameItems;
 using TrustYourDoctor.Core.GameStates;
 using TrustYourDoctor.Core.GameVariables;
 using TrustYourDoctor.CreaturesSystem;
@@ -19,22 +21,21 @@ namespace Game.Tests
     {
         private static readonly string folder = Path.Combine(Application.dataPath, "Mods");
 
-        public void Dispose()
-        {
-            Directory.Delete(folder, true);
-            EndBoot(MakeSceneObjects);
-        }
+        public void Dispose() => Directory.Delete(folder, true);
 
-        // the office's door with its path, its shelves and its totem shelf
+        // the office's door with its path, its shelves (the doctor's with a place for laudanum) and its totem shelf
         private static void MakeSceneObjects(Scene scene, LoadSceneMode mode)
         {
             EventSystemAndCameraPoint(scene, mode);
             if (scene.buildIndex != 2) return;
             DoorAndPath();
             Shelves();
+            Set(Singleton<GameInventories>.Instance.doctorItems, "gameItemPoints",
+                new[] { Make<GameItemPoint>("Laudanum point", ("itemFilter", Resources.Load<GameItemInfo>("GameItems/Laudanum"))) });
             new GameObject("Totems").AddComponent<TotemsController>();
         }
 
+        // a key pressed and released between frames, read by the legacy input
         private static void Press(KeyCode key)
         {
             Input.SetKey(key, true);
@@ -46,13 +47,16 @@ namespace Game.Tests
         [Fact]
         public void ModsFileSetsTheCoinsAndTurnsOnTheCheatsInGameplaySkippingABadEntry()
         {
+            // the first entry's money is no number: it is skipped, and the entries after it are applied
             Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "Mods.dgsf"), "{\"mods\": [\"SetMoney_many\", \"SetMoney_17\", \"CheatsActive\"]}");
+            File.WriteAllText(Path.Combine(folder, "Mods.dgsf"), "{\"mods\": [\"SetMoney_many\", \"SetMoney_17\", \"GiveItems_Laudanum\", \"CheatsActive\"]}");
             var (ui, menu) = BootToMainMenu(MakeSceneObjects);
             ModeButton(menu, 0).onClick.Invoke();
             Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 20));
             Assert.Equal(17, GameModulesHandler.GameModules.GetModule<GlobalGameVariablesModule>().GetCoins());
+            Assert.True(Singleton<GameInventories>.Instance.doctorItems.HasItem("Laudanum"));
 
+            // the cheats' keys: O starts the drunk effect, the backquote opens the cheats menu with its cheats
             Press(KeyCode.O);
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<DrunkEffectController>());
             Press(KeyCode.BackQuote);

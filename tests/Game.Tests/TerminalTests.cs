@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using MiteZa.BririVel;
 using UnityEngine;
@@ -7,10 +6,8 @@ using static Game.Tests.Fixture;
 
 namespace Game.Tests
 {
-    public class TerminalTests : IDisposable
+    public class TerminalTests
     {
-        public void Dispose() => EndBoot(Scenes.EventSystemAndCameraPoint);
-
         // the player clicks the terminal's input row, types the line and clicks Run
         private static void TypeAndRun(string line)
         {
