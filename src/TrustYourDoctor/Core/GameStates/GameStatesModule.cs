@@ -1,6 +1,7 @@
 using System;
 using MiteZa.GameModules;
 using TrustYourDoctor.Core.Mods;
+using Unity.VisualScripting;
 using UnityEngine;
 
 namespace TrustYourDoctor.Core.GameStates
