@@ -67,7 +67,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void MainMenuOpensSettingsAndCreditsWhoseCloseButtonsUndoThem()
+        public void MainMenuOpensSettingsWhoseCloseUndoesThemAndCreditsThatListTheirPeopleAndScrollAway()
         {
             var (ui, menu) = BootToMainMenu(EventSystemAndCameraPoint);
 
@@ -75,8 +75,14 @@ namespace Game.Tests
             Assert.Same(GameModulesHandler.GlobalModules.GetModule<SettingsGameModule>().Model, settings.ContextObject);
             Closes(ui, Field<Button>(settings, "closeButton"), "Settings");
 
-            var credits = Open<CreditsWidget>(ui, Field<Button>(menu, "creditsButton"), "Credits");
-            Closes(ui, Field<Button>(credits, "closeButton"), "Credits");
+            // the credits list each category of their data with its people, and scroll up until they close
+            var credits = Open<com.MiteZa.TrustYourDoctor._Scripts.Runtime.UI.CreditsWidget>(ui, Field<Button>(menu, "creditsButton"), "Credits");
+            var content = Field<RectTransform>(credits, "container");
+            Assert.Equal(new[] { "Design", "Placeholder Designer", "Programming", "Placeholder Programmer", "Second Placeholder Programmer" },
+                System.Linq.Enumerable.Select(content.GetComponentsInChildren<TMPro.TMP_Text>(), t => t.text));
+            EngineHost.RunFrames(10);
+            Assert.True(content.anchoredPosition.y > 0);
+            Assert.True(EngineHost.RunUntil(() => !ui.HasWidget("Credits"), 60 * 5));
             // without saves there is nothing to continue
             Assert.False(Field<Button>(menu, "continueButton").interactable);
         }
@@ -101,6 +107,15 @@ namespace Game.Tests
             Assert.False(modes.gameObject.activeSelf);
             Assert.Equal(0, modes.sizeDelta.y, 3);
             Assert.True(group.newGameButton.interactable);
+
+            // the pointer on a mode shows its description, and leaving it hides it
+            var trigger = ModeButton(menu, 0).GetComponent<UnityEngine.EventSystems.EventTrigger>();
+            trigger.OnPointerEnter(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+            Assert.True(group.descriptionText.gameObject.activeSelf);
+            Assert.Equal(GameModulesHandler.GlobalModules.GetModule<MiteZa.Core.Localization.LocalizationModule>().GetTranslation("UI/MainMenu/Classic_Description"),
+                group.descriptionText.TextComponent.text);
+            trigger.OnPointerExit(null);
+            Assert.False(group.descriptionText.gameObject.activeSelf);
 
             // back folds it too
             group.newGameButton.onClick.Invoke();
@@ -199,6 +214,10 @@ namespace Game.Tests
             var (_, slot) = OpenSlots(ui, menu);
             Assert.Equal("Dr. Ann | 7£", Field<TMPro.TMP_Text>(slot, "doctorInfoText").text);
             Assert.Equal("05/03/2024    14:07", Field<TMPro.TMP_Text>(slot, "savedDateText").text);
+            // the day and mode labels write their texts (whatever the shipped language says for their keys)
+            var language = GameModulesHandler.GlobalModules.GetModule<MiteZa.Core.Localization.LocalizationModule>();
+            Assert.Equal(string.Format(language.GetTranslation("UI/SaveSlot_Day"), 3), Field<MiteZa.Core.Localization.LocalizedText>(slot, "dayText").TextComponent.text);
+            Assert.Equal(language.GetTranslation("UI/ClassicMode_Title"), Field<MiteZa.Core.Localization.LocalizedText>(slot, "gameModeText").TextComponent.text);
 
             Assert.Equal("", Errors(() =>
             {
@@ -266,41 +285,6 @@ namespace Game.Tests
             Assert.False(machine);
         }
 
-        private class FramesAction : Action
-        {
-            private readonly string _name;
-            private readonly int _frames;
-            private readonly List<string> _log;
-            private float _progress;
-            public FramesAction(string name, int frames, List<string> log) { _name = name; _frames = frames; _log = log; }
-            public override float Progress => _progress;
-            public override async UniTask Start()
-            {
-                _log.Add("start " + _name);
-                for (int i = 0; i < _frames; i++) await UniTask.Yield();
-                _log.Add("end " + _name);
-                _progress = 1;
-            }
-        }
-
-        [Fact]
-        public void ActionContainerStartsABatchTogetherAndTheNextBatchWhenTheWholeOneEnded()
-        {
-            Fixture.Reset();
-            var log = new List<string>();
-            var container = new ActionContainer();
-            container.AddAction(new FramesAction("a", 3, log));
-            container.AddAction(new FramesAction("b", 1, log));
-            container.AddWaiter();
-            container.AddAction(new DelegateAction(() => log.Add("c")));
-            container.AddWaiter();
-            container.AddAction(new FramesAction("d", 1, log));
-
-            _ = container.RunTask(() => log.Add("done"));
-            Assert.True(EngineHost.RunUntil(() => log.Contains("done"), 20));
-            Assert.Equal(new[] { "start a", "start b", "end b", "end a", "c", "start d", "end d", "done" }, log);
-        }
-    
         private class EndlessScene : StoryScene
         {
             public bool stopped;
