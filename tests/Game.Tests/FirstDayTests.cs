@@ -146,71 +146,60 @@ namespace Game.Tests
             ModeButton(menu, 0).onClick.Invoke();
         }
 
-        private static PatientModel Patient => Game.GetModule<VisitorModule>().TryGetInsideProcess(out VisitorProcess p) ? p.Visitor as PatientModel : null;
+        private static GlobalGameVariablesModule Variables => Game.GetModule<GlobalGameVariablesModule>();
 
-        // the doctor draws the dose from the humor's bottle (number key) and injects it
-        private static void Treat(IllnessCategory humor, int dose)
+        // at closing time the day's bill opens with the journal over it; its close button (the first selected) takes
+        // the journal away with the submit key, and the pay button the bill; returns the day's income and whether the
+        // journal was shown then closed
+        private static (string income, bool journal) PayTheBill(UIModule ui)
         {
-            var bottle = Singleton<GameInventories>.Instance.medicines.GetMainMedicine(humor);
-            Game.GetModule<SyringeModule>().StartUseSyringe(bottle);
-            EngineHost.RunFrames(60);
-            Keyboard.current.Press(Key.Digit1 + dose - 1);
+            DayConclusionWidget bill = null;
+            Assert.True(AnswerTheDoorUntil(() => ui.GetWidget("DayConclusionWidget", out bill), 60 * 60));
+            var journal = bill.transform.Find("Journal").gameObject;
             EngineHost.RunFrames(30);
-            bottle.Use();
-            Assert.True(EngineHost.RunUntil(() => Patient.TreatmentModel.TreatmentScore != 0, 60 * 5));
-        }
-
-        private static void Tap(Key key)
-        {
-            Keyboard.current.Press(key);
-            EngineHost.Step();
-            Keyboard.current.Release(key);
-            EngineHost.Step();
+            var shown = journal.activeSelf;
+            Tap(Key.Enter);
+            EngineHost.RunFrames(30);
+            var income = Field<TMP_Text>(Field<DailyPatientsBlock>(bill, "dailyPatientsBlock"), "dailyIncomeText").text;
+            Field<Button>(bill, "payButton").onClick.Invoke();
+            Assert.True(EngineHost.RunUntil(() => !ui.HasWidget("DayConclusionWidget"), 60 * 10));
+            return (income, shown && !journal.activeSelf);
         }
 
         [Fact]
-        public void ClassicRunsFirstPatientComesWithSymptomsToTheDeskAndTheRightDoseHealsThem()
+        public void ClassicRunTreatsSignsAndIsPaidForItsPatientsDayByDayUntilTheLastNightsEndingReturnsToTheMainMenu()
         {
-            IllnessCategory[] humors = null;
-            Illness illness = null;
-            float score = 0;
+            var ui = (UIModule)null;
+            var days = new List<(Illness illness, float score, string income, bool journal)>();
+            var endings = new List<string>();
+            var newspaper = false;
 
             Assert.Equal("", Errors(() =>
             {
                 StartClassicGame();
+                ui = GameModulesHandler.GlobalModules.GetModule<UIModule>();
                 Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 25));
-                humors = Game.GetModule<TreatmentModule>().TreatmentParameters.medicineCategories;
-                // day 1: the calendar's patient comes to the desk and the medical card is placed
-                Assert.True(AnswerTheDoorUntil(() => Patient != null && MedicineCardView.Instance.IsPlaced, 60 * 60));
-                illness = Patient.TreatmentModel.Illness;
-                Treat(humors[0], 4);
-                score = Patient.TreatmentModel.TreatmentScore;
-                // the doctor looks down at the table and signs the card: a new doctor first writes their name
-                Tap(Key.S);
-                EngineHost.RunFrames(60);
-                Tap(Key.Enter);
-                var nameInput = Object.FindObjectOfType<TMP_InputField>();
-                Console.WriteLine($"PROBE cam={Game.GetModule<CameraModule>().CurrentFocusType} focused={MedicineCardView.Instance.IsFocused} input={nameInput != null}");
-                nameInput.text = "Smith";
-                nameInput.onEndEdit.Invoke(nameInput.text);
-                var patient = Patient;
-                Assert.True(EngineHost.RunUntil(() => Patient == null, 60 * 30));
-                var ui = GameModulesHandler.GlobalModules.GetModule<UIModule>();
-                var events = Game.GetModule<EventGameModule>();
-                events.DayFlowEventsBus.OnDayStateChanged += s => Console.WriteLine("PROBE day state " + s.GetType().Name + " day " + Game.GetModule<GlobalGameVariablesModule>().GetCurrentDay());
-                DayConclusionWidget conclusion = null;
-                Assert.True(AnswerTheDoorUntil(() => ui.GetWidget("DayConclusionWidget", out conclusion), 60 * 60));
-                EngineHost.RunFrames(30);
-                Console.WriteLine("PROBE coins " + Game.GetModule<GlobalGameVariablesModule>().GetCoins() + " income " + Field<TMPro.TMP_Text>(Field<DailyPatientsBlock>(conclusion, "dailyPatientsBlock"), "dailyIncomeText").text);
-                Field<Button>(conclusion, "payButton").onClick.Invoke();
-                Assert.True(AnswerTheDoorUntil(() => Patient != null && MedicineCardView.Instance.IsPlaced, 60 * 60));
-                Console.WriteLine("PROBE patient2 " + Patient.TreatmentModel.Illness.Category.name + " " + Patient.TreatmentModel.Illness.Value + " " + string.Join(",", Patient.TreatmentModel.Illness.symptoms.Select(x => x.name)));
+                // day 1 the calendar's patient, day 2 a random one, each comes to the desk, is healed and signed for
+                for (var day = 1; day <= 2; day++)
+                {
+                    // the second morning brings the newspaper, put away with the close key
+                    if (day == 2 && (newspaper = EngineHost.RunUntil(() => ui.HasWidget("Newspaper"), 60 * 10))) Tap(Key.Escape);
+                    Assert.True(AnswerTheDoorUntil(() => Patient != null && MedicineCardView.Instance.IsPlaced, 60 * 60));
+                    var illness = Patient.TreatmentModel.Illness;
+                    var score = HealAndSign();
+                    var (income, journal) = PayTheBill(ui);
+                    days.Add((illness, score, income, journal));
+                }
+                // day 3 a visitor brings the notes; the last night plays the ending, then the main menu shows
+                PayTheBill(ui);
+                Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is MainMenuState, 60 * 60));
             }));
 
-            Assert.Equal(("Sanguine", 4), (illness.Category.name, illness.Value));
-            Assert.NotEmpty(illness.symptoms);
-            Assert.Equal(4, humors.Length);
-            Assert.Equal(3, score);
+            Assert.Equal(("Sanguine", 4), (days[0].illness.Category.name, days[0].illness.Value));
+            Assert.All(days, d => Assert.NotEmpty(d.illness.symptoms));
+            Assert.All(days, d => Assert.Equal((3f, "15£", true), (d.score, d.income, d.journal)));
+            Assert.True(newspaper);
+            Assert.Equal("Smith", SaveUtils.SaveData.GetModule<TrustYourDoctor.Runtime.SaveModules.PlayerSaveModule>().doctorName);
         }
     }
 }
