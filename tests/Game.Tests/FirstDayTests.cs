@@ -148,9 +148,8 @@ namespace Game.Tests
 
         private static GlobalGameVariablesModule Variables => Game.GetModule<GlobalGameVariablesModule>();
 
-        // at closing time the day's bill opens with the journal over it; its close button (the first selected) takes
-        // the journal away with the submit key, and the pay button the bill; returns the day's income and whether the
-        // journal was shown then closed
+        // at closing time the day's bill opens with the journal over it; the journal's close button takes it away, the
+        // pay button the bill; returns the day's income and whether the journal was shown then closed
         private static (string income, bool journal) PayTheBill(UIModule ui)
         {
             DayConclusionWidget bill = null;
@@ -158,7 +157,7 @@ namespace Game.Tests
             var journal = bill.transform.Find("Journal").gameObject;
             EngineHost.RunFrames(30);
             var shown = journal.activeSelf;
-            Tap(Key.Enter);
+            journal.transform.Find("Close").GetComponent<Button>().onClick.Invoke();
             EngineHost.RunFrames(30);
             var income = Field<TMP_Text>(Field<DailyPatientsBlock>(bill, "dailyPatientsBlock"), "dailyIncomeText").text;
             Field<Button>(bill, "payButton").onClick.Invoke();
@@ -172,13 +171,15 @@ namespace Game.Tests
             var ui = (UIModule)null;
             var days = new List<(Illness illness, float score, string income, bool journal)>();
             var endings = new List<string>();
-            var newspaper = false;
+            bool newspaper = false, notes = false;
+            var states = new List<string>();
 
             Assert.Equal("", Errors(() =>
             {
                 StartClassicGame();
                 ui = GameModulesHandler.GlobalModules.GetModule<UIModule>();
                 Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 25));
+                Machine.CurrentStateChanged += s => states.Add(s.GetType().Name);
                 // day 1 the calendar's patient, day 2 a random one, each comes to the desk, is healed and signed for
                 for (var day = 1; day <= 2; day++)
                 {
@@ -190,15 +191,20 @@ namespace Game.Tests
                     var (income, journal) = PayTheBill(ui);
                     days.Add((illness, score, income, journal));
                 }
-                // day 3 a visitor brings the notes; the last night plays the ending, then the main menu shows
+                // day 3 a visitor hands over the day's notes, put away with the close key; the last night plays the
+                // ending, then the main menu shows
+                Assert.True(notes = AnswerTheDoorUntil(() => ui.HasWidget("NotesWidget"), 60 * 60));
+                Tap(Key.Escape);
                 PayTheBill(ui);
                 Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is MainMenuState, 60 * 60));
             }));
 
             Assert.Equal(("Sanguine", 4), (days[0].illness.Category.name, days[0].illness.Value));
             Assert.All(days, d => Assert.NotEmpty(d.illness.symptoms));
-            Assert.All(days, d => Assert.Equal((3f, "15£", true), (d.score, d.income, d.journal)));
-            Assert.True(newspaper);
+            // healed and paid: the first patient's visit (5) and each one's reward for a full heal (10)
+            Assert.Equal(new[] { (3f, "15£", true), (3f, "10£", true) }, days.Select(d => (d.score, d.income, d.journal)));
+            Assert.True(newspaper && notes);
+            Assert.Equal(new[] { nameof(CutsceneState), nameof(MainMenuState) }, states);
             Assert.Equal("Smith", SaveUtils.SaveData.GetModule<TrustYourDoctor.Runtime.SaveModules.PlayerSaveModule>().doctorName);
         }
     }
