@@ -16,6 +16,7 @@ using TrustYourDoctor.Core.PatientAcceptance;
 using TrustYourDoctor.Core.DayTime;
 using TrustYourDoctor.Core.GameStates;
 using TrustYourDoctor.Core.GameVariables;
+using TrustYourDoctor.Character;
 using TrustYourDoctor.CreaturesSystem;
 using TrustYourDoctor.MainMenu.UI;
 using TrustYourDoctor.Runtime.EventsBus;
@@ -206,6 +207,49 @@ namespace Game.Tests
             Assert.True(newspaper && notes);
             Assert.Equal(new[] { nameof(CutsceneState), nameof(MainMenuState) }, states);
             Assert.Equal("Smith", SaveUtils.SaveData.GetModule<TrustYourDoctor.Runtime.SaveModules.PlayerSaveModule>().doctorName);
+        }
+
+        [Fact]
+        public void AWrongHumorsDoseKillsTheFirstPatient()
+        {
+            TreatmentModel treatment = null;
+            var deaths = 0;
+
+            Assert.Equal("", Errors(() =>
+            {
+                StartClassicGame();
+                Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 25));
+                Assert.True(AnswerTheDoorUntil(() => Patient != null && MedicineCardView.Instance.IsPlaced, 60 * 60));
+                treatment = Patient.TreatmentModel;
+                treatment.OnDead += () => deaths++;
+                // the shipped first patient is sanguine 4: choleric 4 lies ten places away on the humors' ring
+                Treat(Game.GetModule<TreatmentModule>().TreatmentParameters.medicineCategories[1], 4);
+                EngineHost.RunFrames(60);
+            }));
+
+            Assert.Equal((1, true), (deaths, treatment.IsDead));
+        }
+
+        [Fact]
+        public void ABrokeDoctorWithEmptyBottlesGetsTheBankruptcyEndingAndReturnsToTheMainMenu()
+        {
+            var states = new List<string>();
+            var visitors = new List<string>();
+
+            Assert.Equal("", Errors(() =>
+            {
+                StartClassicGame();
+                Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 25));
+                Machine.CurrentStateChanged += s => states.Add(s.GetType().Name);
+                Game.GetModule<EventGameModule>().VisitorEventBus.VisitorArrived += v => visitors.Add(v.GetType().Name);
+                // the bottles as a doctor who has used them up has them: none left, and no coins to buy more
+                foreach (var bottle in Singleton<GameInventories>.Instance.medicines.Medicines) bottle.OnLoad(0);
+                Assert.True(AnswerTheDoorUntil(() => Machine.CurrentState is MainMenuState, 60 * 90));
+            }));
+
+            Assert.Equal(new[] { nameof(CutsceneState), nameof(MainMenuState) }, states);
+            // no patient came: the one visitor was the bankruptcy ending event's creditor
+            Assert.Equal(new[] { nameof(CharacterModel) }, visitors);
         }
     }
 }
