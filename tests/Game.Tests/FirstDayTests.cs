@@ -150,7 +150,8 @@ namespace Game.Tests
         private static GlobalGameVariablesModule Variables => Game.GetModule<GlobalGameVariablesModule>();
 
         // at closing time the day's bill opens with the journal over it; the journal's close button takes it away, the
-        // pay button the bill; returns the day's income and whether the journal was shown then closed
+        // medicine used today is bought back, the pay button takes the bill; returns the day's income and whether the
+        // journal was shown then closed
         private static (string income, bool journal) PayTheBill(UIModule ui)
         {
             DayConclusionWidget bill = null;
@@ -161,6 +162,9 @@ namespace Game.Tests
             journal.transform.Find("Close").GetComponent<Button>().onClick.Invoke();
             EngineHost.RunFrames(30);
             var income = Field<TMP_Text>(Field<DailyPatientsBlock>(bill, "dailyPatientsBlock"), "dailyIncomeText").text;
+            // the doctor buys back the medicine used today (the rows of the unused ones are locked)
+            foreach (var item in bill.GetComponentsInChildren<ExpenditureItemButton>().Where(b => !b.IsLocked))
+                Field<Button>(item, "button").onClick.Invoke();
             Field<Button>(bill, "payButton").onClick.Invoke();
             Assert.True(EngineHost.RunUntil(() => !ui.HasWidget("DayConclusionWidget"), 60 * 10));
             return (income, shown && !journal.activeSelf);
@@ -170,7 +174,7 @@ namespace Game.Tests
         public void ClassicRunTreatsSignsAndIsPaidForItsPatientsDayByDayUntilTheLastNightsEndingReturnsToTheMainMenu()
         {
             var ui = (UIModule)null;
-            var days = new List<(Illness illness, float score, string income, bool journal)>();
+            var days = new List<(Illness illness, bool fullShelf, float score, string income, bool journal)>();
             var endings = new List<string>();
             bool newspaper = false, notes = false;
             var states = new List<string>();
@@ -188,9 +192,10 @@ namespace Game.Tests
                     if (day == 2 && (newspaper = EngineHost.RunUntil(() => ui.HasWidget("Newspaper"), 60 * 10))) Tap(Key.Escape);
                     Assert.True(AnswerTheDoorUntil(() => Patient != null && MedicineCardView.Instance.IsPlaced, 60 * 60));
                     var illness = Patient.TreatmentModel.Illness;
+                    var fullShelf = Singleton<GameInventories>.Instance.medicines.Medicines.All(m => m.Count == m.MaxCount);
                     var score = HealAndSign();
                     var (income, journal) = PayTheBill(ui);
-                    days.Add((illness, score, income, journal));
+                    days.Add((illness, fullShelf, score, income, journal));
                 }
                 // day 3 a visitor hands over the day's notes, put away with the close key; the last night plays the
                 // ending, then the main menu shows
@@ -202,8 +207,9 @@ namespace Game.Tests
 
             Assert.Equal(("Sanguine", 4), (days[0].illness.Category.name, days[0].illness.Value));
             Assert.All(days, d => Assert.NotEmpty(d.illness.symptoms));
-            // healed and paid: the first patient's visit (5) and each one's reward for a full heal (10)
-            Assert.Equal(new[] { (3f, "15£", true), (3f, "10£", true) }, days.Select(d => (d.score, d.income, d.journal)));
+            // a full shelf each morning (what was used bought back); healed and paid: the first patient's visit (5) and
+            // each one's reward for a full heal (10)
+            Assert.Equal(new[] { (true, 3f, "15£", true), (true, 3f, "10£", true) }, days.Select(d => (d.fullShelf, d.score, d.income, d.journal)));
             Assert.True(newspaper && notes);
             Assert.Equal(new[] { nameof(CutsceneState), nameof(MainMenuState) }, states);
             Assert.Equal("Smith", SaveUtils.SaveData.GetModule<TrustYourDoctor.Runtime.SaveModules.PlayerSaveModule>().doctorName);
