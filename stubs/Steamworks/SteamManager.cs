@@ -1,4 +1,4 @@
-// Stand-in for Steamworks.NET's SteamManager component (global namespace): it asks Steam to start, which is not running here, so it stays uninitialized.
+// Stand-in for Steamworks.NET's SteamManager component (global namespace): it asks Steam to start and is initialized while the stand-in's Steam runs.
 using Steamworks;
 using UnityEngine;
 
@@ -14,6 +14,8 @@ public class SteamManager : MonoBehaviour
     {
         if (instance != null) return;
         instance = this;
+        // Kept across scene loads, so Steam stays initialized after the boot scene.
+        DontDestroyOnLoad(gameObject);
         initialized = SteamAPI.Init();
         if (!initialized) Debug.LogWarning("[Steamworks] SteamAPI.Init() failed: Steam is not running.");
     }

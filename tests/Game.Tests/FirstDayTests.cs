@@ -117,5 +117,32 @@ namespace Game.Tests
             Assert.Equal(saves[0].id, saves[1].parentId);
             Assert.True(SaveUtils.CheckSaveFile(saves[1].fileName));
         }
+
+        [Fact]
+        public void AHealInAClassicDayUnlocksItsAchievementThroughSteamWhichKeepsItAfterARestart()
+        {
+            Assert.Equal("", Errors(() =>
+            {
+                StartClassicGame();
+                Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 30));
+                // the calendar's patient takes a full-strength dose as they come in, and the visit ends healed
+                var events = Game.GetModule<EventGameModule>();
+                events.VisitorEventBus.VisitorArrived += v => (v as PatientModel)?.TreatmentModel.UseMedicine(new PanaceaMedicine(1));
+                var ended = false;
+                events.ProcessGenerationEventBus.OnProcessEnd += p => ended |= p.Visitor is PatientModel;
+                Assert.True(AnswerTheDoorUntil(() => ended, 60 * 60));
+            }));
+
+            // the game starts again over the same data folder: the achievements are read back from Steam
+            var kept = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "kept-" + Guid.NewGuid().ToString("N"));
+            System.IO.Directory.Move(Application.persistentDataPath, kept);
+            Reset();
+            System.IO.Directory.Move(kept, Environment.GetEnvironmentVariable("GAME_DATA_PATH"));
+            InputSystem.Reset();
+            RunToMainMenu();
+            var achievements = GameModulesHandler.GlobalModules.GetModule<MiteZa.Runtime.Achievements.AchievementsModule>();
+            Assert.True(achievements.GetAchievement("heal_1_patient").unlocked);
+            Assert.Equal(1, achievements.GetStat("healed_patients"));
+        }
     }
 }

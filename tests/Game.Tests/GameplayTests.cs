@@ -80,6 +80,7 @@ namespace Game.Tests
         public void ProfileWithoutSteamIsBadProfileOnFirstRunThenTheStoredName()
         {
             Fixture.Reset();
+            Steamworks.SteamAPI.Running = false;
             var profile = (ProfileModule)GameModulesHandler.AddGlobalModule(typeof(ProfileModule));
             GameModulesHandler.GlobalModules.Start();
             Assert.Equal("BadProfile", profile.Profile.ProfileName);
@@ -88,6 +89,7 @@ namespace Game.Tests
             profile.SetProfile(new ProfileInfo("Alice"));
             // The next run of the game: a fresh engine and modules over the same data folder.
             EngineHost.Reset();
+            Steamworks.SteamAPI.Running = false;
             GameModulesHandler.GlobalModules.modules.Clear();
             profile = (ProfileModule)GameModulesHandler.AddGlobalModule(typeof(ProfileModule));
             GameModulesHandler.GlobalModules.Start();

@@ -313,11 +313,6 @@ namespace Game.Tests
             Fixture.Reset();
             StartGlobals();
             var achievements = Global.GetModule<AchievementsModule>();
-            Fixture.Set(achievements, "_database", Achievements());
-            achievements.Start();   // read from Steam, which is not running: every achievement is unknown there
-            achievements.UnlockAchievement("interact_with_owl");
-            Assert.Equal((null, false), achievements.GetAchievement("interact_with_owl"));
-
             // the project's local store instead of Steam
             Fixture.Set(achievements, "_database", Achievements());
             Fixture.Set(achievements, "stats", new PlayerPrefsStatsLoader().LoadStats());

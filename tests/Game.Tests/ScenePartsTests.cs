@@ -108,13 +108,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void StorePageButtonsWithoutSteamOpenTheBrowserLinkOrDoNothing()
+        public void StorePageButtonsWithoutTheOverlayOpenTheBrowserLinkOrDoNothing()
         {
             Fixture.Reset();
             new GameObject("Steam").AddComponent<SteamManager>();
-            Assert.False(SteamManager.Initialized);
+            Assert.True(SteamManager.Initialized);
 
-            // the Steam page button: Steam is not running, so the click does nothing and logs no error
+            // the Steam page button: Steam's overlay is off, so the click does nothing and logs no error
             var store = new GameObject("Store", typeof(RectTransform), typeof(Image), typeof(Button));
             store.SetActive(false);
             Fixture.Set(store.AddComponent<SteamPageButton>(), "storeButton", store.GetComponent<Button>());
