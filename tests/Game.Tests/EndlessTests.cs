@@ -86,6 +86,7 @@ namespace Game.Tests
                 (UIModule ui, List<VisitorProcess> visits) run = default;
                 var errors = Errors(() => run = StartRun(i));
                 Assert.DoesNotContain("Exception", errors);
+                Assert.DoesNotContain("Achievement not found", errors);   // Time Rush's achievements are known to Steam
 
                 Assert.IsType(gameMode, GameModulesHandler.GlobalModules.GetModule<SavesMapGameModule>().CurrentGameMode);
                 Assert.Contains(Game.modules, m => m.GetType() == module);
