@@ -94,7 +94,7 @@ namespace Game.Tests
             Assert.Equal("3", page.pageIndexText.text);
             Assert.Equal(new[] { 3, 4, 5, 6, 7 }, pool.used.Select(b => b.Page));
             Assert.Equal("8", Fixture.Field<TMP_Text>(pool.used[4], "pageNumberText").text);
-            Assert.Contains("Codex/Pages/StethoscopeSymptomsPage", Fixture.Field<LocalizedText>(pool.used[4], "title").TextComponent.text);
+            Assert.Equal("Stethoscope symptoms", Fixture.Field<LocalizedText>(pool.used[4], "title").TextComponent.text);
 
             // a page unlocked while playing gets its line; the lines are rebuilt, not added again
             Assert.True(codex.AddPageDynamic("MagnifierSymptomsPage_1"));

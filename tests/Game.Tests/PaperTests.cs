@@ -150,7 +150,7 @@ namespace Game.Tests
             Assert.Equal(Missing("Weather/Rain"), Text(paper, "Weather"));
             Assert.Same(day.weather.weatherIcon, paper.transform.Find("WeatherIcon").GetComponent<Image>().sprite);
             // day 1 is the story's first day, Friday 1 March 1889
-            Assert.Equal(Missing("Calendar/Fri") + ", " + Missing("Calendar/March") + ", 1889", Text(paper, "Date"));
+            Assert.Equal("Fri, March 1, 1889", Text(paper, "Date"));
 
             paper.transform.Find("Close").GetComponent<Button>().onClick.Invoke();
             Assert.True(EngineHost.RunUntil(() => !UI.HasWidget("Newspaper"), 10));
