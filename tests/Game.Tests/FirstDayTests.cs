@@ -86,6 +86,8 @@ namespace Game.Tests
                 Assert.True(AnswerTheDoorUntil(() => ui.GetWidget("DayConclusionWidget", out conclusion), 60 * 60));
                 EngineHost.RunFrames(30);
                 coinsAtConclusion = Game.GetModule<GlobalGameVariablesModule>().GetCoins();
+                // no shown text is a raw key (a missing phrase shows its key in red italics)
+                Assert.DoesNotContain(Object.FindObjectsOfType<TMPro.TMP_Text>(), t => t.text.Contains("<i><color=\"red\">"));
                 rows = conclusion.GetComponentsInChildren<ExpenditureItemRow>();
                 income = Field<TMPro.TMP_Text>(Field<DailyPatientsBlock>(conclusion, "dailyPatientsBlock"), "dailyIncomeText").text;
                 remaining = Field<TMPro.TMP_Text>(Field<ExpendituresBlock>(conclusion, "expendituresBlock"), "remainingText").text;
@@ -134,12 +136,7 @@ namespace Game.Tests
             }));
 
             // the game starts again over the same data folder: the achievements are read back from Steam
-            var kept = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "kept-" + Guid.NewGuid().ToString("N"));
-            System.IO.Directory.Move(Application.persistentDataPath, kept);
-            Reset();
-            System.IO.Directory.Move(kept, Environment.GetEnvironmentVariable("GAME_DATA_PATH"));
-            InputSystem.Reset();
-            RunToMainMenu();
+            RestartToMainMenu();
             var achievements = GameModulesHandler.GlobalModules.GetModule<MiteZa.Runtime.Achievements.AchievementsModule>();
             Assert.True(achievements.GetAchievement("heal_1_patient").unlocked);
             Assert.Equal(1, achievements.GetStat("healed_patients"));

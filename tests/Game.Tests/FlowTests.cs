@@ -82,6 +82,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SettingsSwitchToTheSecondShippedLanguageWhichRewritesTheShownTextsAndIsKeptAfterARestart()
+        {
+            var (ui, menu) = BootToMainMenu(EventSystemAndCameraPoint);
+            var settings = Open<SettingsWidget>(ui, Field<Button>(menu, "settingsButton"), "Settings");
+            var speeds = settings.transform.Find("Container/DialogueSpeed").GetComponent<TMPro.TMP_Dropdown>();
+            Assert.Equal(new[] { "Slow", "Normal", "Fast" }, speeds.options.ConvertAll(o => o.text));
+            settings.transform.Find("Container/Language").GetComponent<TMPro.TMP_Dropdown>().value = 1;
+            Assert.Equal(new[] { "[DE] Slow", "[DE] Normal", "[DE] Fast" }, speeds.options.ConvertAll(o => o.text));
+            Closes(ui, Field<Button>(settings, "closeButton"), "Settings");
+
+            RestartToMainMenu();
+            Assert.Equal("[DE] Day {0}", GameModulesHandler.GlobalModules.GetModule<MiteZa.Core.Localization.LocalizationModule>().GetTranslation("UI/Day"));
+        }
+
+        [Fact]
         public void NewGameUnfoldsItsModesAndBackOrEscapeFoldsThemAgain()
         {
             var (_, menu) = BootToMainMenu(EventSystemAndCameraPoint);
