@@ -80,7 +80,7 @@ namespace Game.Tests
         public void ProfileWithoutSteamIsBadProfileOnFirstRunThenTheStoredName()
         {
             Fixture.Reset();
-            Steamworks.SteamAPI.Running = false;
+            Steamworks.SteamAPI.Running = false;   // this run is without Steam
             var profile = (ProfileModule)GameModulesHandler.AddGlobalModule(typeof(ProfileModule));
             GameModulesHandler.GlobalModules.Start();
             Assert.Equal("BadProfile", profile.Profile.ProfileName);
@@ -89,7 +89,7 @@ namespace Game.Tests
             profile.SetProfile(new ProfileInfo("Alice"));
             // The next run of the game: a fresh engine and modules over the same data folder.
             EngineHost.Reset();
-            Steamworks.SteamAPI.Running = false;
+            Steamworks.SteamAPI.Running = false;   // and so is the next
             GameModulesHandler.GlobalModules.modules.Clear();
             profile = (ProfileModule)GameModulesHandler.AddGlobalModule(typeof(ProfileModule));
             GameModulesHandler.GlobalModules.Start();
