@@ -284,7 +284,8 @@ namespace Game.Tests
             var codex = Manipulated("C/Page", TextAffectCategory.Codex);
             Assert.Equal(("Good morning", "Cholera"), (dialogue.text, codex.text));
 
-            // the dialogue effect of the manipulator creature, at half strength
+            // the dialogue effect of the manipulator creature, at half strength (on a seed whose shuffle moves a letter)
+            UnityEngine.Random.InitState(1);
             texts.SetTextEffect(ScriptableObject.CreateInstance<ManipulatorDialogueEffect>(), 0.5f);
             Assert.NotEqual("Good m", dialogue.text[..6]);
             Assert.Equal((" Gdmoo", "orning", "Cholera"), (string.Concat(dialogue.text[..6].OrderBy(c => c)), dialogue.text[6..], codex.text));
