@@ -1,5 +1,4 @@
 // Stand-in for the Steamworks.NET store and sign-in service (namespace Steamworks): Steam runs with one signed-in local user (a fixed local Steam ID), SteamUserStats keeps achievements and stats by name in SteamUserStats.json under the data folder (GAME_DATA_PATH) so they last across starts, no DLC is owned and the overlay is off; only a test's own call sets Steam not running (SteamAPI.Running, until the next engine reset).
-using System;
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
@@ -7,21 +6,15 @@ using UnityEngine;
 
 namespace Steamworks
 {
-    public struct AppId_t : IEquatable<AppId_t>
+    public struct AppId_t
     {
         public uint m_AppId;
-        public bool Equals(AppId_t other) => m_AppId == other.m_AppId;
-        public override bool Equals(object obj) => obj is AppId_t other && Equals(other);
-        public override int GetHashCode() => m_AppId.GetHashCode();
         public override string ToString() => m_AppId.ToString();
     }
 
-    public struct CSteamID : IEquatable<CSteamID>
+    public struct CSteamID
     {
         public ulong m_SteamID;
-        public bool Equals(CSteamID other) => m_SteamID == other.m_SteamID;
-        public override bool Equals(object obj) => obj is CSteamID other && Equals(other);
-        public override int GetHashCode() => m_SteamID.GetHashCode();
         public override string ToString() => m_SteamID.ToString();
     }
 

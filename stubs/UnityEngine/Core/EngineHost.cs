@@ -15,6 +15,8 @@ namespace UnityEngine
         public static event Action FrameUpdate;
         public static int Frame { get; private set; }
         public static bool QuitRequested => quitRequested;
+        // while a frame runs: input given then is seen by this frame, input given between frames by the next
+        internal static bool InFrame { get; private set; }
 
         internal static bool quitRequested;
         static bool quitHandled, started, initMethodsRun;
@@ -98,6 +100,7 @@ namespace UnityEngine
                 if (afterSceneLoad != null) { var m = afterSceneLoad; afterSceneLoad = null; CallStatic(m); }
             }
             Frame++;
+            InFrame = true;
             Time.Advance();
             foreach (var op in operations.ToArray()) op.Tick();
 
@@ -118,15 +121,15 @@ namespace UnityEngine
             context.Execute();
             try { FrameUpdate?.Invoke(); } catch (Exception ex) { Debug.LogException(ex); }
             Dispatch(all, m => m.LateUpdate);
-            Dispatch(all, m => m.OnGUI);
-            Coroutines.Tick(Coroutines.WaitEndOfFrame);
-
+            // the engine destroys the frame's objects before it renders (OnGUI), end-of-frame comes after rendering
             if (pendingDestroy.Count > 0)
             {
                 var due = pendingDestroy.Where(p => p.time <= Time.time).ToList();
                 pendingDestroy.RemoveAll(p => p.time <= Time.time);
                 foreach (var (obj, _) in due) Lifecycle.DestroyNow(obj);
             }
+            Dispatch(all, m => m.OnGUI);
+            Coroutines.Tick(Coroutines.WaitEndOfFrame);
 
             if (quitRequested && !quitHandled)
             {
@@ -137,6 +140,7 @@ namespace UnityEngine
                 foreach (var go in gameObjects.ToArray())
                     if (!go.destroyed && go.transform.parent == null) Lifecycle.DestroyNow(go);
             }
+            InFrame = false;
         }
 
         static void Dispatch(MonoBehaviour[] all, Func<Lifecycle.Messages, MethodInfo> pick)
@@ -191,6 +195,7 @@ namespace UnityEngine
             Resources.ClearCache();
             Time.Reset();
             Frame = 0;
+            InFrame = false;
             quitRequested = quitHandled = false;
             started = bootSceneAnnounced = false;
             Application.ResetState();
