@@ -94,7 +94,7 @@ namespace Game.Tests
             Assert.Equal("3", page.pageIndexText.text);
             Assert.Equal(new[] { 3, 4, 5, 6, 7 }, pool.used.Select(b => b.Page));
             Assert.Equal("8", Fixture.Field<TMP_Text>(pool.used[4], "pageNumberText").text);
-            Assert.Contains("Codex/Pages/StethoscopeSymptomsPage", Fixture.Field<LocalizedText>(pool.used[4], "title").TextComponent.text);
+            Assert.Equal("Stethoscope symptoms", Fixture.Field<LocalizedText>(pool.used[4], "title").TextComponent.text);
 
             // a page unlocked while playing gets its line; the lines are rebuilt, not added again
             Assert.True(codex.AddPageDynamic("MagnifierSymptomsPage_1"));
@@ -279,7 +279,7 @@ namespace Game.Tests
             // the contents page lists the pages after it; its line of page 5 turns the book to the spread (4, 5)
             var lines = codex.GetPage(2).View.GetComponentsInChildren<ContentPageButton>();
             Assert.Equal(new[] { 3, 4, 5, 6 }, lines.Select(l => l.Page));
-            Assert.Contains("Codex/Pages/VitalMedicineSymptomsPage", Fixture.Field<LocalizedText>(lines[1], "title").TextComponent.text);
+            Assert.Equal("Vital medicine symptoms", Fixture.Field<LocalizedText>(lines[1], "title").TextComponent.text);
             Click(Fixture.Field<Button>(lines[2], "button"));
             EngineHost.RunFrames(60);
             Assert.Equal(new Vector2Int(4, 5), view.CurrentPages);
@@ -291,7 +291,7 @@ namespace Game.Tests
             string Shown() => string.Join(" ", illnesses.Where(i => i.gameObject.activeSelf).Select(i => i.IllnessCategory.name));
             Assert.Equal("Sanguine Phlegmatic Choleric Melancholic", Shown());
             var redCheeks = illnesses[0].GetComponentsInChildren<SymptomCodexFilterButton>().Single();
-            Assert.Contains("Symptoms/RedCheeks", Fixture.Field<TMP_Text>(redCheeks, "symptomNameText").text);
+            Assert.Equal("Red cheeks", Fixture.Field<TMP_Text>(redCheeks, "symptomNameText").text);
 
             Click(Fixture.Field<Button>(redCheeks, "button"));
             Assert.Equal("Sanguine", Shown());

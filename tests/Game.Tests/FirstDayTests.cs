@@ -257,5 +257,33 @@ namespace Game.Tests
             // no patient came: the one visitor was the bankruptcy ending event's creditor
             Assert.Equal(new[] { nameof(CharacterModel) }, visitors);
         }
+
+        [Fact]
+        public void AHealInAClassicDayUnlocksItsAchievementThroughSteamWhichKeepsItAfterARestartAndNoTextShownIsARawKey()
+        {
+            Assert.Equal("", Errors(() =>
+            {
+                StartClassicGame();
+                Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 25));
+                var ended = false;
+                Game.GetModule<EventGameModule>().ProcessGenerationEventBus.OnProcessEnd += p => ended |= p.Visitor is PatientModel;
+                Assert.True(AnswerTheDoorUntil(() => Patient != null && MedicineCardView.Instance.IsPlaced, 60 * 60));
+                Treat(Game.GetModule<TreatmentModule>().TreatmentParameters.medicineCategories[0], 4);
+                // the signed card is handed over (the end of the sign animation, which this office's scene does not finish
+                // yet); the healed patient leaves
+                Game.GetModule<EventGameModule>().InteractableEventBus.InvokeMedcardGiven();
+                Assert.True(EngineHost.RunUntil(() => ended, 60 * 20));
+                // closing time brings the bill: no shown text is a raw key (a missing phrase shows its key in red italics)
+                Assert.True(AnswerTheDoorUntil(() => GameModulesHandler.GlobalModules.GetModule<UIModule>().HasWidget("DayConclusionWidget"), 60 * 60));
+                EngineHost.RunFrames(30);
+                Assert.DoesNotContain(Object.FindObjectsOfType<TMP_Text>(), t => t.text.Contains("<i><color=\"red\">"));
+            }));
+
+            // the game starts again over the same data folder: the achievements are read back from Steam
+            RestartToMainMenu();
+            var achievements = GameModulesHandler.GlobalModules.GetModule<MiteZa.Runtime.Achievements.AchievementsModule>();
+            Assert.True(achievements.GetAchievement("heal_1_patient").unlocked);
+            Assert.Equal(1, achievements.GetStat("healed_patients"));
+        }
     }
 }
