@@ -26,6 +26,11 @@ using TrustYourDoctor.Runtime.UI;
 using TrustYourDoctor.Runtime.UI.Expenditures;
 using UnityEngine;
 using UnityEngine.InputSystem;
+using UnityEngine.Rendering;
+using TrustYourDoctor.Core.Body;
+using TrustYourDoctor.Core.Minigames;
+using TrustYourDoctor.Runtime.DiagnosisTools;
+using TrustYourDoctor.Runtime.Minigames.Magnifier;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -41,16 +46,56 @@ namespace Game.Tests
 
         private static GameModuleContainer Game => GameModulesHandler.GameModules;
 
-        // scenes are not written: each holds an event system; the office also its default camera point, the door with
-        // the path from it to the desk, the table with the medical card, the syringe, the medicine shelf with a bottle of
-        // each humor, the doctor's item shelf and the totem shelf
+        // scenes are not written: each holds an event system; the office also its default camera point, the event
+        // system's composite pointer module, the door with the path from it to the desk, the table with the medical card,
+        // the syringe, the medicine shelf with a bottle of each humor, the doctor's item shelf, the totem shelf, the
+        // magnifier and the post-processing volume; the magnifier's minigame scene its manager with the close-up parts
         internal static void MakeSceneObjects(Scene scene, LoadSceneMode mode)
         {
+            if (scene.name == "MagnifierMinigame")
+            {
+                MagnifierScene(scene);
+                return;
+            }
             EventSystemAndCameraPoint(scene, mode);
             if (scene.buildIndex != 2) return;
+            var system = Object.FindObjectOfType<UnityEngine.EventSystems.EventSystem>().gameObject;
+            var composite = system.AddComponent<CompositePointerInputModule>();
+            composite.standaloneInput = system.GetComponent<UnityEngine.InputSystem.UI.InputSystemUIInputModule>();
+            composite.bookInputModule = system.AddComponent<BookInputModule>();
             DoorAndPath();
             Desk();
             new GameObject("Totems").AddComponent<TotemsController>();
+            Make<Magnifier>("Magnifier");
+            var volume = new GameObject("Volume").AddComponent<Volume>();
+            volume.profile.components.Add(ScriptableObject.CreateInstance<DepthOfField>());
+            Make<PostProcessObject>("PostProcess", ("postProcessVolume", volume));
+        }
+
+        private class DepthOfField : VolumeComponent { }
+
+        private static void MagnifierScene(Scene scene)
+        {
+            var office = SceneManager.GetActiveScene();
+            SceneManager.SetActiveScene(scene);
+            var parts = new CloseupBodyPart<MagnifiedBodyPart>();
+            Set(parts, "variations", new[] { new CloseupBodyPart<MagnifiedBodyPart>.Variation { BodypartName = "Hand", Part = Resources.Load<MagnifiedBodyPart>("Prefabs/Magnifier/Hand") } });
+            Make<MagnifierMinigameManager>("Magnifier", ("bodyPartPrefabs", parts), ("_minigameCamera", new GameObject("Camera").AddComponent<Camera>()));
+            SceneManager.SetActiveScene(office);
+        }
+
+        // the doctor puts the magnifier to the patient at the desk: the glass shows the hand and the symptoms it finds
+        // there; the close key leaves it
+        private static List<Symptom> LookThroughTheMagnifier()
+        {
+            var minigames = Game.GetModule<MinigameModule>();
+            Object.FindObjectOfType<Magnifier>().MouseDown();
+            Assert.True(EngineHost.RunUntil(() => minigames.LoadedMinigame != null, 60 * 5));
+            GameModulesHandler.GlobalModules.GetModule<UIModule>().GetWidget<MagnifierMinigameUI>("LupaMinigame", out var glass);
+            var found = glass.bodypartSpawnTransform.GetComponentsInChildren<MagnifiedSymptomContainer>().Select(c => (Symptom)c.symptom).ToList();
+            Tap(Key.Escape);
+            Assert.True(EngineHost.RunUntil(() => !minigames.IsMinigameActive, 60 * 5));
+            return found;
         }
 
         private static T Under<T>(string name, Transform parent, params (string field, object value)[] fields) where T : Component
@@ -177,6 +222,7 @@ namespace Game.Tests
             var days = new List<(Illness illness, bool fullShelf, float score, string income, bool journal)>();
             var endings = new List<string>();
             bool newspaper = false, notes = false;
+            var magnified = new List<Symptom>();
             var states = new List<string>();
 
             Assert.Equal("", Errors(() =>
@@ -193,6 +239,7 @@ namespace Game.Tests
                     Assert.True(AnswerTheDoorUntil(() => Patient != null && MedicineCardView.Instance.IsPlaced, 60 * 60));
                     var illness = Patient.TreatmentModel.Illness;
                     var fullShelf = Singleton<GameInventories>.Instance.medicines.Medicines.All(m => m.Count == m.MaxCount);
+                    if (day == 1) magnified = LookThroughTheMagnifier();
                     var score = HealAndSign();
                     var (income, journal) = PayTheBill(ui);
                     days.Add((illness, fullShelf, score, income, journal));
@@ -207,6 +254,9 @@ namespace Game.Tests
 
             Assert.Equal(("Sanguine", 4), (days[0].illness.Category.name, days[0].illness.Value));
             Assert.All(days, d => Assert.NotEmpty(d.illness.symptoms));
+            // the first patient's magnifier symptom (day 1's first visitor gave the doctor the magnifier) shows under the glass
+            Assert.Equal(new[] { Resources.Load<Symptom>("Illnesses/Symptoms/RedSpots") }, magnified);
+            Assert.Contains(magnified[0], days[0].illness.symptoms);
             // a full shelf each morning (what was used bought back); healed and paid: the first patient's visit (5) and
             // each one's reward for a full heal (10)
             Assert.Equal(new[] { (true, 3f, "15£", true), (true, 3f, "10£", true) }, days.Select(d => (d.fullShelf, d.score, d.income, d.journal)));
