@@ -315,14 +315,9 @@ namespace Game.Tests
             {
                 StartClassicGame();
                 Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 25));
-                var ended = false;
-                Game.GetModule<EventGameModule>().ProcessGenerationEventBus.OnProcessEnd += p => ended |= p.Visitor is PatientModel;
                 Assert.True(AnswerTheDoorUntil(() => Patient != null && MedicineCardView.Instance.IsPlaced, 60 * 60));
-                Treat(Game.GetModule<TreatmentModule>().TreatmentParameters.medicineCategories[0], 4);
-                // the signed card is handed over (the end of the sign animation, which this office's scene does not finish
-                // yet); the healed patient leaves
-                Game.GetModule<EventGameModule>().InteractableEventBus.InvokeMedcardGiven();
-                Assert.True(EngineHost.RunUntil(() => ended, 60 * 20));
+                // healed and the card signed, the patient leaves
+                HealAndSign();
                 // closing time brings the bill: no shown text is a raw key (a missing phrase shows its key in red italics)
                 Assert.True(AnswerTheDoorUntil(() => GameModulesHandler.GlobalModules.GetModule<UIModule>().HasWidget("DayConclusionWidget"), 60 * 60));
                 EngineHost.RunFrames(30);
