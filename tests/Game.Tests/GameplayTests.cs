@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using MiteZa.AnalyticsModule;
 using MiteZa.Common.Profile;
@@ -227,12 +228,7 @@ namespace Game.Tests
 
         private static (TreatmentParameter, IllnessCategory[]) TreatmentSetup(int capacity, GameItemPoint syringePoint)
         {
-            var categories = new IllnessCategory[3];
-            for (var i = 0; i < categories.Length; i++)
-            {
-                categories[i] = ScriptableObject.CreateInstance<IllnessCategory>();
-                categories[i].Id = i;
-            }
+            var categories = new[] { "Sanguine", "Choleric", "Melancholic" }.Select(n => Resources.Load<IllnessCategory>("Illnesses/" + n)).ToArray();
             var parameters = Scenes.TreatmentParameters(categories);
             parameters.colorCorrectScore = 0.25f;
             parameters.colorWrongScore = -0.5f;

@@ -109,9 +109,7 @@ namespace Game.Tests
             var fixedCamera = new GameObject("GameCamera").AddComponent<FixedCamera>();
             fixedCamera.unityCamera = fixedCamera.gameObject.AddComponent<Camera>();
             Set(Game.AddModule<CameraModule>(), "gameCamera", fixedCamera);
-            var parameters = ScriptableObject.CreateInstance<TreatmentParameter>();
-            parameters.treatmentCapacityByDifficulty = new[] { new TreatmentCapacityByDifficulty { difficulty = Difficulty.Easy, medicinesCount = 1 } };
-            Set(Game.AddModule<TreatmentModule>(), "_treatmentParameters", parameters);
+            Set(Game.AddModule<TreatmentModule>(), "_treatmentParameters", Resources.Load<TreatmentParameter>("GameModeData/TreatmentParameters"));
             // the office's event system and its post-processing volume
             var system = new GameObject("EventSystem", typeof(EventSystem));
             var composite = system.AddComponent<CompositePointerInputModule>();
@@ -123,12 +121,12 @@ namespace Game.Tests
             volume.profile.components.Add(depth);
             Scenes.Make<PostProcessObject>("PostProcess", ("postProcessVolume", volume));
 
-            // the patient inside: an eye symptom the magnifier finds on the head
-            var eye = ScriptableObject.CreateInstance<MagnifiedViewSymptom>();
+            // the patient inside: red spots the magnifier finds on the head
+            var eye = Resources.Load<MagnifiedViewSymptom>("Illnesses/Symptoms/RedSpots");
             var character = ScriptableObject.CreateInstance<CharacterInfoObject>();
             character.characterRace = Race.Black;
             var patient = new PatientModel(character);
-            var illness = new Illness(ScriptableObject.CreateInstance<IllnessCategory>(), 3) { symptoms = new List<Symptom> { eye } };
+            var illness = new Illness(Resources.Load<IllnessCategory>("Illnesses/Sanguine"), 3) { symptoms = new List<Symptom> { eye } };
             patient.TreatmentModel = new TreatmentModel(illness, patient);
             var parts = new[] { "Head", "Hand", "Head" }.Select(p => { var b = new GameObject(p).AddComponent<SymptomBodyPart>(); b.BodyPart = p; return b; }).ToArray();
             var (head, hand) = (Part("Head", eye), Part("Hand", null));
@@ -227,7 +225,7 @@ namespace Game.Tests
             var template = Template("Dose", typeof(RectTransform), typeof(Image)).AddComponent<HumorsCircleDoseButton>();
             Set(template, "doseText", Child(template.gameObject, "Text").AddComponent<TextMeshProUGUI>());
             Set(template, "highlight", Child(template.gameObject, "Highlight", typeof(RectTransform)).AddComponent<Image>());
-            var categories = new[] { "Blood", "Bile" }.Select(n => { var c = ScriptableObject.CreateInstance<IllnessCategory>(); c.name = n; return c; }).ToArray();
+            var categories = new[] { "Sanguine", "Choleric" }.Select(n => Resources.Load<IllnessCategory>("Illnesses/" + n)).ToArray();
             var creator = With(Child(wheel, "Buttons", typeof(RectTransform)).AddComponent<HumorsButtonCreator>(),
                 ("buttonTemplate", template), ("parent", humors), ("count", 18), ("step", 20f), ("IllnessCategories", categories));
             var circle = With(wheel.AddComponent<HumorsCircle>(), ("buttonsContainer", creator), ("humors", humors),
@@ -235,7 +233,7 @@ namespace Game.Tests
             wheel.SetActive(true);
             EngineHost.RunFrames(10);
             var doses = humors.GetComponentsInChildren<HumorsCircleDoseButton>();
-            Assert.Equal(new[] { "Blood_1", "Blood_9", "Bile_1", "Bile_9" }, new[] { 0, 8, 9, 17 }.Select(i => doses[i].name));
+            Assert.Equal(new[] { "Sanguine_1", "Sanguine_9", "Choleric_1", "Choleric_9" }, new[] { 0, 8, 9, 17 }.Select(i => doses[i].name));
             Assert.Equal("9", Field<TextMeshProUGUI>(doses[17], "doseText").text);
             Assert.Equal(350f, humors.localEulerAngles.z, 2);
             Assert.True(updated > 0);

@@ -118,14 +118,7 @@ namespace Game.Tests
             var hints = Game.AddModule<HintsModule>();
             hints.Start();
 
-            var categories = office.categories = new IllnessCategory[3];
-            for (var i = 0; i < 3; i++)
-            {
-                categories[i] = ScriptableObject.CreateInstance<IllnessCategory>();
-                categories[i].Id = i;
-                categories[i].name = "Category" + i;
-                categories[i].itemName = new LocalizedField { key = "Medicine/Category" + i };
-            }
+            var categories = office.categories = new[] { "Sanguine", "Choleric", "Melancholic" }.Select(n => Resources.Load<IllnessCategory>("Illnesses/" + n)).ToArray();
             var parameters = office.parameters = Scenes.TreatmentParameters(categories);
             parameters.treatmentCapacityByDifficulty = ((Difficulty[])Enum.GetValues(typeof(Difficulty)))
                 .Select(d => new TreatmentCapacityByDifficulty { difficulty = d, medicinesCount = 5 }).ToArray();

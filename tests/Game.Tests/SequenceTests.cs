@@ -36,12 +36,7 @@ namespace Game.Tests
         {
             Fixture.Reset();
             new GameObject("GameModuleManager").AddComponent<GameModuleManager>();
-            var categories = Enumerable.Range(0, 3).Select(i =>
-            {
-                var c = ScriptableObject.CreateInstance<IllnessCategory>();
-                c.Id = i;
-                return c;
-            }).ToArray();
+            var categories = new[] { "Sanguine", "Choleric", "Melancholic" }.Select(n => Resources.Load<IllnessCategory>("Illnesses/" + n)).ToArray();
             var parameters = Scenes.TreatmentParameters(categories);
             parameters.valuesByDifficulty = new[]
             {

@@ -35,14 +35,8 @@ namespace Game.Tests
             return variables;
         }
 
-        private static IllnessCategory Category(int id, IllnessHealthType health)
-        {
-            var category = ScriptableObject.CreateInstance<IllnessCategory>();
-            category.Id = id;
-            category.itemName = new LocalizedField { key = "Medicine/Category" + id };
-            Fixture.Set(category, "illnessHealthType", health);
-            return category;
-        }
+        // a shipped humor: Sanguine is vital, Choleric digestive
+        private static IllnessCategory Humor(string name) => Resources.Load<IllnessCategory>("Illnesses/" + name);
 
         private static string Selector(string chances) => "{'difficultyProbabilities':[" + chances + "]}";
 
@@ -114,10 +108,10 @@ namespace Game.Tests
             string Said(Illness illness, Difficulty difficulty) =>
                 string.Join(" ", hints.GetHints(illness, difficulty)?.Select(e => e.LocalizationKey) ?? new[] { "none" });
 
-            var talking = new Illness(Category(0, IllnessHealthType.Digestive), 8);
+            var talking = new Illness(Humor("Choleric"), 8);
             talking.symptoms.Add(ScriptableObject.CreateInstance<DialogueSymptom>());
-            var silent = new Illness(Category(1, IllnessHealthType.Vital), 8);
-            var tool = new Illness(Category(1, IllnessHealthType.Vital), 2);
+            var silent = new Illness(Humor("Sanguine"), 8);
+            var tool = new Illness(Humor("Sanguine"), 2);
             tool.symptoms.Add(ScriptableObject.CreateInstance<DialogueSymptom>());
             tool.symptoms.Add(ScriptableObject.CreateInstance<StethoscopeSymptom>());
 
@@ -137,7 +131,7 @@ namespace Game.Tests
             Game.AddModule<SyringeModule>();
             GameModulesHandler.GlobalModules.AddModule<AnalyticsGameModule>();
             GameModulesHandler.GlobalModules.AddModule<LocalizationModule>();
-            var categories = new[] { Category(0, IllnessHealthType.Vital), Category(1, IllnessHealthType.Digestive) };
+            var categories = new[] { Humor("Sanguine"), Humor("Choleric") };
             var parameters = Scenes.TreatmentParameters(categories);
             parameters.treatmentCapacityByDifficulty = new[] { new TreatmentCapacityByDifficulty { difficulty = Difficulty.Easy, medicinesCount = 3 } };
             parameters.colorCorrectScore = 0.25f;
