@@ -25,6 +25,9 @@ using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using TrustYourDoctor.Runtime.Clickable;
+using TrustYourDoctor.CreaturesSystem;
+using Object = UnityEngine.Object;
 using Xunit;
 using static Game.Tests.Fixture;
 using static Game.Tests.Scenes;
@@ -39,13 +42,14 @@ namespace Game.Tests
         private static DayStateMachine Day => Game.GetModule<DayFlowGameModule>().DayStateMachine;
 
         // scenes are not written: each holds an event system; the office its default camera point, the door with the
-        // path from it to the desk and the two shelves
+        // path from it to the desk, the two shelves and the totem shelf
         private static void MakeSceneObjects(Scene scene, LoadSceneMode mode)
         {
             EventSystemAndCameraPoint(scene, mode);
             if (scene.buildIndex != 2) return;
             DoorAndPath();
             Shelves();
+            new GameObject("Totems").AddComponent<TotemsController>();
         }
 
         // bootstrap → main menu → the endless modes' button of the mode → signature → the door opened at the first knock;
@@ -58,16 +62,22 @@ namespace Game.Tests
             var group = Field<MainMenuUIWidget.GameModeSelectionGroup>(menu, "endlessModesGroup");
             group.newGameButton.onClick.Invoke();
             Field<Button>(Field<Array>(group, "modeButtons").GetValue(mode), "button").onClick.Invoke();
-            DefineSignatureWidget sign = null;
-            Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState && ui.GetWidget("EndlessDefineSignature", out sign), 60 * 10));
-            Assert.False(Field<Button>(sign, "startButton").interactable);
-            Field<TMP_InputField>(sign, "signInputField").text = "  Ann ";
-            Field<Button>(sign, "startButton").onClick.Invoke();
+            Sign(ui);
 
             var visits = new List<VisitorProcess>();
             Game.GetModule<EventGameModule>().ProcessGenerationEventBus.OnProcessStart += visits.Add;
             Assert.True(AnswerTheDoorUntil(() => Day != null && Day.CurrentState is IWorkingState, 60 * 20));
             return (ui, visits);
+        }
+
+        // the run asks for the doctor's signature when gameplay begins
+        private static void Sign(UIModule ui)
+        {
+            DefineSignatureWidget sign = null;
+            Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState && ui.GetWidget("EndlessDefineSignature", out sign), 60 * 10));
+            Assert.False(Field<Button>(sign, "startButton").interactable);
+            Field<TMP_InputField>(sign, "signInputField").text = "  Ann ";
+            Field<Button>(sign, "startButton").onClick.Invoke();
         }
 
         [Fact]
@@ -194,6 +204,45 @@ namespace Game.Tests
             Assert.True(EngineHost.RunUntil(() => ui.GetWidget("EndlessGameOver", out over), 10));
             Assert.Equal(new object[] { 2 }, Field<object[]>(Field<MiteZa.Core.Localization.LocalizedText>(over, "scoreText"), "_formatting"));
             Assert.Equal(new object[] { 1 }, Field<object[]>(Field<MiteZa.Core.Localization.LocalizedText>(over, "patientsCountText"), "_formatting"));
+        }
+
+        [Fact]
+        public void AVisitsEndSavesTheRunWhichContinueListsAndGoesOnWithItsCountdownAndScore()
+        {
+            var (ui, visits) = StartRun(0);
+            var patient = ((PatientVisitProcess)visits[0]).Patient;
+            var events = Game.GetModule<EventGameModule>();
+            // a minute's second passes; the first patient leaves healed and his visit ends: its events run, the run is saved
+            EngineHost.RunFrames(60);
+            Fixture.Set(patient.TreatmentModel, "_treatmentScore", 2f);
+            events.VisitorEventBus.InvokeVisitorLeave(patient);
+            events.ProcessGenerationEventBus.InvokeProcessEnd(visits[0]);
+            var saves = GameModulesHandler.GlobalModules.GetModule<SavesMapGameModule>();
+            Assert.True(EngineHost.RunUntil(() => saves.HasAnySaves, 10));
+            var timeLeft = Game.GetModule<CountdownModule>().Time;
+
+            // the pause menu's main menu button, then Continue and the run's slot
+            Keyboard.current.Press(Key.Escape);
+            Keyboard.current.Release(Key.Escape);
+            PauseWidget pause = null;
+            Assert.True(EngineHost.RunUntil(() => ui.GetWidget("Pause", out pause), 10));
+            Field<Button>(pause, "mainMenuButton").onClick.Invoke();
+            MainMenuUIWidget menu = null;
+            Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is MainMenuState && ui.GetWidget("MainMenuUI", out menu), 60 * 10));
+            EngineHost.RunFrames(5);
+            Field<Button>(menu, "continueButton").onClick.Invoke();
+            SavesMenuWidget slots = null;
+            Assert.True(EngineHost.RunUntil(() => ui.GetWidget("SavedSlotsWidget", out slots), 10));
+            var pool = Field<com.MiteZa.Misc.Pool<SaveSlotUI>>(slots, "saveSlotsPool");
+            Assert.True(EngineHost.RunUntil(() => pool.used.Count == 1, 10));
+            Assert.DoesNotContain("Exception", Errors(() =>
+            {
+                Field<Button>(pool.used[0], "playButton").onClick.Invoke();
+                Sign(ui);
+                Assert.True(AnswerTheDoorUntil(() => Game.TryGetModule(out DayFlowGameModule day) && day.DayStateMachine?.CurrentState is TimeRushWorkState, 60 * 20));
+            }));
+            Assert.InRange(Game.GetModule<CountdownModule>().Time, timeLeft - 0.1f, timeLeft);
+            Assert.Equal((2, 1), (Game.GetModule<TimeRushModule>().Score, Game.GetModule<TimeRushModule>().TotalPatients));
         }
 
         private class LoggedEvent : SubroutineBase

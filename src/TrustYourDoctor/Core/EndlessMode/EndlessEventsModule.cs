@@ -9,6 +9,7 @@ using TrustYourDoctor.Core.DayTime;
 using TrustYourDoctor.Core.PatientAcceptance;
 using TrustYourDoctor.Core.Subroutines;
 using TrustYourDoctor.Runtime.EventsBus;
+using TrustYourDoctor.Runtime.SaveMap;
 using TrustYourDoctor.Runtime.SaveModules;
 using UnityEngine;
 
@@ -120,6 +121,9 @@ namespace TrustYourDoctor.Core.EndlessMode
         {
             yield return E_ProcessEvents(processEndEvents);
             lastVisitorProcess = null;
+            // A run still going is saved after each visit's events; an ended one is not.
+            if (GameModulesHandler.GameModules.GetModule<DayFlowGameModule>().DayStateMachine.CurrentState is IWorkingState)
+                GameModulesHandler.GlobalModules.GetModule<SavesMapGameModule>().DoSaveOrCreateNew();
         }
 
         private IEnumerator E_RunTreatmentEvents()
