@@ -1,0 +1,75 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using MiteZa.GameModules;
+using MiteZa.SaveSystem;
+using MiteZa.TrustYourDoctor.Core.TreatmentGame;
+using TrustYourDoctor.Core.DayTime;
+using TrustYourDoctor.Core.GameStates;
+using TrustYourDoctor.Core.GameVariables;
+using TrustYourDoctor.Core.PatientAcceptance;
+using TrustYourDoctor.CreaturesSystem;
+using TrustYourDoctor.Runtime.EventsBus;
+using TrustYourDoctor.Runtime.Modes;
+using TrustYourDoctor.Runtime.SaveMap;
+using TrustYourDoctor.Runtime.UI;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using static Game.Tests.Fixture;
+using static Game.Tests.Scenes;
+
+namespace Game.Tests
+{
+    public class ChillTests : IDisposable
+    {
+        public void Dispose() => EndBoot(MakeSceneObjects);
+
+        private static GameModuleContainer Game => GameModulesHandler.GameModules;
+
+        // the office as the first day needs it: the door and its path, a medicine shelf with one bottle, the totem shelf
+        private static void MakeSceneObjects(Scene scene, LoadSceneMode mode)
+        {
+            EventSystemAndCameraPoint(scene, mode);
+            if (scene.buildIndex != 2) return;
+            DoorAndPath();
+            var bottle = Make<ColorMedicineComponent>("Splash", ("maxCount", 3), ("medicineObjects", new TrustYourDoctor.Gadgets.ThrowMedicineAnimation[0]));
+            bottle.Refill();
+            Shelves(bottle);
+            new GameObject("Totems").AddComponent<TotemsController>();
+        }
+
+        [Fact]
+        public void NewChillGameRunsItsFirstDayOnTheChillCalendarToTheNextMorningsSave()
+        {
+            var (ui, menu) = BootToMainMenu(MakeSceneObjects);
+            var dayStates = new List<string>();
+            var visitors = new List<string>();
+            Assert.Equal("", Errors(() =>
+            {
+                ModeButton(menu, 1).onClick.Invoke();
+                Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 25));
+                var events = Game.GetModule<EventGameModule>();
+                events.DayFlowEventsBus.OnDayStateChanged += s => dayStates.Add(s.GetType().Name);
+                events.VisitorEventBus.VisitorLeft += v => visitors.Add(v is PatientModel p ? p.CharacterInfo.name : "nobody");
+
+                // the tutorial's knocks, then the morning's; closing time brings the bill, which is paid
+                DayConclusionWidget conclusion = null;
+                Assert.True(AnswerTheDoorUntil(() => ui.GetWidget("DayConclusionWidget", out conclusion), 60 * 60));
+                EngineHost.RunFrames(30);
+                Field<Button>(conclusion, "payButton").onClick.Invoke();
+                Assert.True(EngineHost.RunUntil(() => dayStates.Count(s => s == nameof(MorningState)) == 2, 60 * 20));
+            }));
+
+            Assert.IsType<ChillGameMode>(GameModulesHandler.GlobalModules.GetModule<SavesMapGameModule>().CurrentGameMode);
+            Assert.Equal(new[] { "TutorialState", nameof(MorningState), nameof(CreaturesActivationState), nameof(WorkTimeState),
+                nameof(DayConclusionState), nameof(EndingSelectionState), nameof(NightState), nameof(MorningState) }, dayStates);
+            Assert.Equal(new[] { "nobody", "Villager" }, visitors);
+            Assert.Equal((3, 2), (Game.GetModule<GlobalGameVariablesModule>().GetCoins(), Game.GetModule<GlobalGameVariablesModule>().GetCurrentDay()));
+            var saves = GameModulesHandler.GlobalModules.GetModule<SavesMapGameModule>().saveNodes;
+            Assert.Equal(new[] { (SaveNode.GameMode.ChillMode, 1), (SaveNode.GameMode.ChillMode, 2) }, saves.Select(n => (n.gameMode, n.day)));
+            Assert.True(SaveUtils.CheckSaveFile(saves[1].fileName));
+        }
+    }
+}
