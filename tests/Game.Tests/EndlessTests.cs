@@ -27,6 +27,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using TrustYourDoctor.Runtime.Clickable;
 using TrustYourDoctor.CreaturesSystem;
+using TrustYourDoctor.Runtime.MedicineCard;
 using Object = UnityEngine.Object;
 using Xunit;
 using static Game.Tests.Fixture;
@@ -50,6 +51,18 @@ namespace Game.Tests
             DoorAndPath();
             Shelves();
             new GameObject("Totems").AddComponent<TotemsController>();
+            signButton = MedicalCard();
+        }
+
+        private static Button signButton;
+
+        // the patient reaches the desk and his card is laid on it; the player turns to the table and signs it untreated
+        private static void SignOffUntreated()
+        {
+            Assert.True(EngineHost.RunUntil(() => MedicineCardView.Instance.IsPlaced, 60 * 20));
+            Game.GetModule<CameraModule>().FocusCamera(FixedCamera.FocusPointsType.OnTable);
+            EngineHost.RunFrames(5);
+            signButton.onClick.Invoke();
         }
 
         // bootstrap → main menu → the endless modes' button of the mode → signature → the door opened at the first knock;
@@ -108,7 +121,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TimeRushCountdownRunsDownAPenaltyCutsItAndAtZeroTheGameOverMenuButtonReturnsToTheMainMenu()
+        public void TimeRushCountdownRunsDownAnUntreatedPatientCutsItAndAtZeroTheGameOverMenuButtonReturnsToTheMainMenu()
         {
             var (ui, _) = StartRun(0);
             var countdown = Game.GetModule<CountdownModule>();
@@ -117,21 +130,24 @@ namespace Game.Tests
             Assert.InRange(countdown.Time, 59.45f, 59.55f);
             Assert.Equal("00:59", Field<TextMeshProUGUI>(hud, "timerText").text);
 
-            // an endless event's penalty: under fifteen seconds the clock ticks, under two it rings
-            With(new AddTimeToCountdown(), ("timeIncrease", -58f)).ProcessAction();
+            // the first patient is signed off untreated: the mode's after-visit event takes half a minute off the clock
+            SignOffUntreated();
             var bonus = Field<TextMeshProUGUI>(hud, "timeBonusText");
-            Assert.Equal("-00:58", bonus.text);
-            Assert.True(bonus.gameObject.activeSelf);
-            EngineHost.Step();
-            Assert.False(bonus.gameObject.activeSelf);
-            Assert.Equal("00:01", Field<TextMeshProUGUI>(hud, "timerText").text);
+            Assert.True(EngineHost.RunUntil(() => bonus.gameObject.activeSelf, 60 * 20));
+            Assert.Equal("-00:30", bonus.text);
+            var left = countdown.Time;
+            Assert.InRange(left, 1f, 30f);
+
+            // under two seconds the clock rings
             var audio = AudioManager.instance;
             Assert.True(audio.TransitionManager.TryGetSound(audio.references.timeRushClockRing, out var ring));
+            Assert.True(EngineHost.RunUntil(() => countdown.Time < 2f, (int)(left * 60)));
+            EngineHost.Step();
             ring.audioInstance.getPlaybackState(out var state);
             Assert.Equal(FMOD.Studio.PLAYBACK_STATE.PLAYING, state);
 
             GameOverWidget over = null;
-            Assert.True(EngineHost.RunUntil(() => ui.GetWidget("EndlessGameOver", out over), 60 * 2));
+            Assert.True(EngineHost.RunUntil(() => ui.GetWidget("EndlessGameOver", out over), 60 * 3));
             Assert.IsType<EndlessGameOverState>(Day.CurrentState);
             Assert.Equal(0f, countdown.Time);
 
@@ -146,7 +162,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void InfinityPointsStartFromTheParameterShowEachChangeAndTheRunEndsWhenTheyRunOut()
+        public void InfinityPointsStartFromTheParameterAndAnUntreatedPatientTakesTheLastOnesEndingTheRun()
         {
             var (ui, _) = StartRun(1);
             var infinity = Game.GetModule<InfinityModule>();
@@ -154,15 +170,12 @@ namespace Game.Tests
             Assert.Equal(10f, infinity.CurrentPoints);
             Assert.Equal("10", Field<TextMeshProUGUI>(hud, "pointsText").text);
 
-            // an endless event's reward; a countdown change does nothing in this mode
-            With(new AddPoints(), ("scoreDelta", 5f)).ProcessAction();
-            With(new AddTimeToCountdown(), ("timeIncrease", -60f)).ProcessAction();
-            Assert.Equal("15", Field<TextMeshProUGUI>(hud, "pointsText").text);
-            Assert.Equal("5", Field<TextMeshProUGUI>(hud, "bonusText").text);
-            Assert.IsType<InfinityWorkState>(Day.CurrentState);
-
-            With(new AddPoints(), ("scoreDelta", -15f)).ProcessAction();
-            Assert.IsType<EndlessGameOverState>(Day.CurrentState);
+            // the first patient is signed off untreated: the mode's after-visit event takes ten points, the last ones
+            SignOffUntreated();
+            Assert.True(EngineHost.RunUntil(() => Day.CurrentState is EndlessGameOverState, 60 * 20));
+            Assert.Equal(0f, infinity.CurrentPoints);
+            Assert.Equal("0", Field<TextMeshProUGUI>(hud, "pointsText").text);
+            Assert.Equal("-10", Field<TextMeshProUGUI>(hud, "bonusText").text);
             GameOverWidget over = null;
             Assert.True(EngineHost.RunUntil(() => ui.GetWidget("EndlessGameOver", out over), 10));
 
@@ -179,7 +192,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void DoNoHarmScoresAHealedPatientButAPatientLeavingUnhealedEndsTheRunUncounted()
+        public void DoNoHarmScoresAHealedPatientButAPatientSignedOffUntreatedEndsTheRunUncounted()
         {
             var (ui, visits) = StartRun(2);
             var endless = Game.GetModule<DoNoHarmModule>();
@@ -196,10 +209,11 @@ namespace Game.Tests
             Assert.Equal("1", hud.GetComponentsInChildren<TextMeshProUGUI>().First(t => t.name == "Patients").text);
             Assert.IsType<DoNoHarmWorkState>(Day.CurrentState);
 
+            // he is back at zero and signed off untreated: the run ends uncounted
             Fixture.Set(patient.TreatmentModel, "_treatmentScore", 0f);
-            bus.InvokeVisitorLeave(patient);
+            SignOffUntreated();
+            Assert.True(EngineHost.RunUntil(() => Day.CurrentState is EndlessGameOverState, 60 * 20));
             Assert.Equal((2, 1), (endless.Score, endless.TotalPatients));
-            Assert.IsType<EndlessGameOverState>(Day.CurrentState);
             GameOverWidget over = null;
             Assert.True(EngineHost.RunUntil(() => ui.GetWidget("EndlessGameOver", out over), 10));
             Assert.Equal(new object[] { 2 }, Field<object[]>(Field<MiteZa.Core.Localization.LocalizedText>(over, "scoreText"), "_formatting"));
@@ -212,7 +226,7 @@ namespace Game.Tests
             var (ui, visits) = StartRun(0);
             var patient = ((PatientVisitProcess)visits[0]).Patient;
             var events = Game.GetModule<EventGameModule>();
-            // a minute's second passes; the first patient leaves healed and his visit ends: its events run, the run is saved
+            // a second passes; the first patient leaves healed and his visit ends: its events run, the run is saved
             EngineHost.RunFrames(60);
             Fixture.Set(patient.TreatmentModel, "_treatmentScore", 2f);
             events.VisitorEventBus.InvokeVisitorLeave(patient);
@@ -243,6 +257,25 @@ namespace Game.Tests
             }));
             Assert.InRange(Game.GetModule<CountdownModule>().Time, timeLeft - 0.1f, timeLeft);
             Assert.Equal((2, 1), (Game.GetModule<TimeRushModule>().Score, Game.GetModule<TimeRushModule>().TotalPatients));
+        }
+
+        [Fact]
+        public void NightmareIsLeftThroughThePauseMenu()
+        {
+            var (ui, _) = StartRun(3);
+            Assert.DoesNotContain("Exception", Errors(() =>
+            {
+                Keyboard.current.Press(Key.Escape);
+                Keyboard.current.Release(Key.Escape);
+                PauseWidget pause = null;
+                Assert.True(EngineHost.RunUntil(() => ui.GetWidget("Pause", out pause), 10));
+                Field<Button>(pause, "mainMenuButton").onClick.Invoke();
+                Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is MainMenuState && ui.HasWidget("MainMenuUI"), 60 * 10));
+                EngineHost.RunFrames(5);
+            }));
+            Assert.Empty(Game.modules);
+            Assert.False(ui.HasWidget("Pause") || ui.HasWidget("NightmareModeUI"));
+            Assert.Equal(1f, Time.timeScale);
         }
 
         private class LoggedEvent : SubroutineBase
