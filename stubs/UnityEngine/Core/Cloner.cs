@@ -28,8 +28,12 @@ namespace UnityEngine
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsArray || IsList(t) || t.IsPointer) return false;
             if (typeof(Object).IsAssignableFrom(t) || typeof(Delegate).IsAssignableFrom(t) || t.IsInterface) return false;
             if (t.Namespace != null && t.Namespace.StartsWith("System")) return false;
-            return t.IsDefined(typeof(SerializableAttribute), false) || t.Namespace != null && t.Namespace.StartsWith("UnityEngine");
+            return t.IsDefined(typeof(SerializableAttribute), false) || t.Namespace != null && t.Namespace.StartsWith("UnityEngine")
+                   || t.IsClass && ManagedReferenceTypes.Any(b => b.IsAssignableFrom(t));
         }
+
+        // the declared types of [SerializeReference] fields: the engine writes the fields of whatever class such a field holds
+        internal static readonly HashSet<Type> ManagedReferenceTypes = new HashSet<Type>();
 
         internal static bool IsSerializableType(Type t)
         {
@@ -55,6 +59,7 @@ namespace UnityEngine
                     {
                         if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
                         bool sref = IsSerializeReference(f);
+                        if (sref && (ElementType(f.FieldType) ?? f.FieldType) is var declared && declared != typeof(object)) ManagedReferenceTypes.Add(declared);
                         bool stub = t.Assembly == typeof(Object).Assembly;   // stand-in components keep their whole state
                         if (!stub && !f.IsPublic && !sref && !f.IsDefined(typeof(SerializeField), false)) continue;
                         if (sref ? !f.FieldType.IsValueType : IsSerializableType(f.FieldType)) list.Add(f);
