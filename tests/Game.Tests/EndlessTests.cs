@@ -56,8 +56,8 @@ namespace Game.Tests
 
         private static Button signButton;
 
-        // the patient reaches the desk and his card is laid on it; the player turns to the table and signs it untreated
-        private static void SignOffUntreated()
+        // the patient reaches the desk and his card is laid on it; the player turns to the table and signs it (no medicine given)
+        private static void SignTheCard()
         {
             Assert.True(EngineHost.RunUntil(() => MedicineCardView.Instance.IsPlaced, 60 * 20));
             Game.GetModule<CameraModule>().FocusCamera(FixedCamera.FocusPointsType.OnTable);
@@ -131,7 +131,7 @@ namespace Game.Tests
             Assert.Equal("00:59", Field<TextMeshProUGUI>(hud, "timerText").text);
 
             // the first patient is signed off untreated: the mode's after-visit event takes half a minute off the clock
-            SignOffUntreated();
+            SignTheCard();
             var bonus = Field<TextMeshProUGUI>(hud, "timeBonusText");
             Assert.True(EngineHost.RunUntil(() => bonus.gameObject.activeSelf, 60 * 20));
             Assert.Equal("-00:30", bonus.text);
@@ -171,7 +171,7 @@ namespace Game.Tests
             Assert.Equal("10", Field<TextMeshProUGUI>(hud, "pointsText").text);
 
             // the first patient is signed off untreated: the mode's after-visit event takes ten points, the last ones
-            SignOffUntreated();
+            SignTheCard();
             Assert.True(EngineHost.RunUntil(() => Day.CurrentState is EndlessGameOverState, 60 * 20));
             Assert.Equal(0f, infinity.CurrentPoints);
             Assert.Equal("0", Field<TextMeshProUGUI>(hud, "pointsText").text);
@@ -211,7 +211,7 @@ namespace Game.Tests
 
             // he is back at zero and signed off untreated: the run ends uncounted
             Fixture.Set(patient.TreatmentModel, "_treatmentScore", 0f);
-            SignOffUntreated();
+            SignTheCard();
             Assert.True(EngineHost.RunUntil(() => Day.CurrentState is EndlessGameOverState, 60 * 20));
             Assert.Equal((2, 1), (endless.Score, endless.TotalPatients));
             GameOverWidget over = null;
@@ -224,15 +224,11 @@ namespace Game.Tests
         public void AVisitsEndSavesTheRunWhichContinueListsAndGoesOnWithItsCountdownAndScore()
         {
             var (ui, visits) = StartRun(0);
-            var patient = ((PatientVisitProcess)visits[0]).Patient;
-            var events = Game.GetModule<EventGameModule>();
-            // a second passes; the first patient leaves healed and his visit ends: its events run, the run is saved
-            EngineHost.RunFrames(60);
-            Fixture.Set(patient.TreatmentModel, "_treatmentScore", 2f);
-            events.VisitorEventBus.InvokeVisitorLeave(patient);
-            events.ProcessGenerationEventBus.InvokeProcessEnd(visits[0]);
+            // the first patient, given a score of two, is signed off: he leaves healed, the visit's events run, the run is saved
+            Fixture.Set(((PatientVisitProcess)visits[0]).Patient.TreatmentModel, "_treatmentScore", 2f);
+            SignTheCard();
             var saves = GameModulesHandler.GlobalModules.GetModule<SavesMapGameModule>();
-            Assert.True(EngineHost.RunUntil(() => saves.HasAnySaves, 10));
+            Assert.True(EngineHost.RunUntil(() => saves.HasAnySaves, 60 * 20));
             var timeLeft = Game.GetModule<CountdownModule>().Time;
 
             // the pause menu's main menu button, then Continue and the run's slot
