@@ -25,6 +25,10 @@ using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using TrustYourDoctor.Runtime.Clickable;
+using TrustYourDoctor.CreaturesSystem;
+using TrustYourDoctor.Runtime.MedicineCard;
+using Object = UnityEngine.Object;
 using Xunit;
 using static Game.Tests.Fixture;
 using static Game.Tests.Scenes;
@@ -39,13 +43,26 @@ namespace Game.Tests
         private static DayStateMachine Day => Game.GetModule<DayFlowGameModule>().DayStateMachine;
 
         // scenes are not written: each holds an event system; the office its default camera point, the door with the
-        // path from it to the desk and the two shelves
+        // path from it to the desk, the two shelves and the totem shelf
         private static void MakeSceneObjects(Scene scene, LoadSceneMode mode)
         {
             EventSystemAndCameraPoint(scene, mode);
             if (scene.buildIndex != 2) return;
             DoorAndPath();
             Shelves();
+            new GameObject("Totems").AddComponent<TotemsController>();
+            signButton = MedicalCard();
+        }
+
+        private static Button signButton;
+
+        // the patient reaches the desk and his card is laid on it; the player turns to the table and signs it (no medicine given)
+        private static void SignTheCard()
+        {
+            Assert.True(EngineHost.RunUntil(() => MedicineCardView.Instance.IsPlaced, 60 * 20));
+            Game.GetModule<CameraModule>().FocusCamera(FixedCamera.FocusPointsType.OnTable);
+            EngineHost.RunFrames(5);
+            signButton.onClick.Invoke();
         }
 
         // bootstrap → main menu → the endless modes' button of the mode → signature → the door opened at the first knock;
@@ -58,16 +75,22 @@ namespace Game.Tests
             var group = Field<MainMenuUIWidget.GameModeSelectionGroup>(menu, "endlessModesGroup");
             group.newGameButton.onClick.Invoke();
             Field<Button>(Field<Array>(group, "modeButtons").GetValue(mode), "button").onClick.Invoke();
-            DefineSignatureWidget sign = null;
-            Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState && ui.GetWidget("EndlessDefineSignature", out sign), 60 * 10));
-            Assert.False(Field<Button>(sign, "startButton").interactable);
-            Field<TMP_InputField>(sign, "signInputField").text = "  Ann ";
-            Field<Button>(sign, "startButton").onClick.Invoke();
+            Sign(ui);
 
             var visits = new List<VisitorProcess>();
             Game.GetModule<EventGameModule>().ProcessGenerationEventBus.OnProcessStart += visits.Add;
             Assert.True(AnswerTheDoorUntil(() => Day != null && Day.CurrentState is IWorkingState, 60 * 20));
             return (ui, visits);
+        }
+
+        // the run asks for the doctor's signature when gameplay begins
+        private static void Sign(UIModule ui)
+        {
+            DefineSignatureWidget sign = null;
+            Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState && ui.GetWidget("EndlessDefineSignature", out sign), 60 * 10));
+            Assert.False(Field<Button>(sign, "startButton").interactable);
+            Field<TMP_InputField>(sign, "signInputField").text = "  Ann ";
+            Field<Button>(sign, "startButton").onClick.Invoke();
         }
 
         [Fact]
@@ -99,7 +122,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TimeRushCountdownRunsDownAPenaltyCutsItAndAtZeroTheGameOverMenuButtonReturnsToTheMainMenu()
+        public void TimeRushCountdownRunsDownAnUntreatedPatientCutsItAndAtZeroTheGameOverMenuButtonReturnsToTheMainMenu()
         {
             var (ui, _) = StartRun(0);
             var countdown = Game.GetModule<CountdownModule>();
@@ -108,21 +131,24 @@ namespace Game.Tests
             Assert.InRange(countdown.Time, 59.45f, 59.55f);
             Assert.Equal("00:59", Field<TextMeshProUGUI>(hud, "timerText").text);
 
-            // an endless event's penalty: under fifteen seconds the clock ticks, under two it rings
-            With(new AddTimeToCountdown(), ("timeIncrease", -58f)).ProcessAction();
+            // the first patient is signed off untreated: the mode's after-visit event takes half a minute off the clock
+            SignTheCard();
             var bonus = Field<TextMeshProUGUI>(hud, "timeBonusText");
-            Assert.Equal("-00:58", bonus.text);
-            Assert.True(bonus.gameObject.activeSelf);
-            EngineHost.Step();
-            Assert.False(bonus.gameObject.activeSelf);
-            Assert.Equal("00:01", Field<TextMeshProUGUI>(hud, "timerText").text);
+            Assert.True(EngineHost.RunUntil(() => bonus.gameObject.activeSelf, 60 * 20));
+            Assert.Equal("-00:30", bonus.text);
+            var left = countdown.Time;
+            Assert.InRange(left, 1f, 30f);
+
+            // under two seconds the clock rings
             var audio = AudioManager.instance;
             Assert.True(audio.TransitionManager.TryGetSound(audio.references.timeRushClockRing, out var ring));
+            Assert.True(EngineHost.RunUntil(() => countdown.Time < 2f, (int)(left * 60)));
+            EngineHost.Step();
             ring.audioInstance.getPlaybackState(out var state);
             Assert.Equal(FMOD.Studio.PLAYBACK_STATE.PLAYING, state);
 
             GameOverWidget over = null;
-            Assert.True(EngineHost.RunUntil(() => ui.GetWidget("EndlessGameOver", out over), 60 * 2));
+            Assert.True(EngineHost.RunUntil(() => ui.GetWidget("EndlessGameOver", out over), 60 * 3));
             Assert.IsType<EndlessGameOverState>(Day.CurrentState);
             Assert.Equal(0f, countdown.Time);
 
@@ -137,7 +163,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void InfinityPointsStartFromTheParameterShowEachChangeAndTheRunEndsWhenTheyRunOut()
+        public void InfinityPointsStartFromTheParameterAndAnUntreatedPatientTakesTheLastOnesEndingTheRun()
         {
             var (ui, _) = StartRun(1);
             var infinity = Game.GetModule<InfinityModule>();
@@ -145,15 +171,12 @@ namespace Game.Tests
             Assert.Equal(10f, infinity.CurrentPoints);
             Assert.Equal("10", Field<TextMeshProUGUI>(hud, "pointsText").text);
 
-            // an endless event's reward; a countdown change does nothing in this mode
-            With(new AddPoints(), ("scoreDelta", 5f)).ProcessAction();
-            With(new AddTimeToCountdown(), ("timeIncrease", -60f)).ProcessAction();
-            Assert.Equal("15", Field<TextMeshProUGUI>(hud, "pointsText").text);
-            Assert.Equal("5", Field<TextMeshProUGUI>(hud, "bonusText").text);
-            Assert.IsType<InfinityWorkState>(Day.CurrentState);
-
-            With(new AddPoints(), ("scoreDelta", -15f)).ProcessAction();
-            Assert.IsType<EndlessGameOverState>(Day.CurrentState);
+            // the first patient is signed off untreated: the mode's after-visit event takes ten points, the last ones
+            SignTheCard();
+            Assert.True(EngineHost.RunUntil(() => Day.CurrentState is EndlessGameOverState, 60 * 20));
+            Assert.Equal(0f, infinity.CurrentPoints);
+            Assert.Equal("0", Field<TextMeshProUGUI>(hud, "pointsText").text);
+            Assert.Equal("-10", Field<TextMeshProUGUI>(hud, "bonusText").text);
             GameOverWidget over = null;
             Assert.True(EngineHost.RunUntil(() => ui.GetWidget("EndlessGameOver", out over), 10));
 
@@ -170,7 +193,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void DoNoHarmScoresAHealedPatientButAPatientLeavingUnhealedEndsTheRunUncounted()
+        public void DoNoHarmScoresAHealedPatientButAPatientSignedOffUntreatedEndsTheRunUncounted()
         {
             var (ui, visits) = StartRun(2);
             var endless = Game.GetModule<DoNoHarmModule>();
@@ -187,14 +210,69 @@ namespace Game.Tests
             Assert.Equal("1", hud.GetComponentsInChildren<TextMeshProUGUI>().First(t => t.name == "Patients").text);
             Assert.IsType<DoNoHarmWorkState>(Day.CurrentState);
 
+            // he is back at zero and signed off untreated: the run ends uncounted
             Fixture.Set(patient.TreatmentModel, "_treatmentScore", 0f);
-            bus.InvokeVisitorLeave(patient);
+            SignTheCard();
+            Assert.True(EngineHost.RunUntil(() => Day.CurrentState is EndlessGameOverState, 60 * 20));
             Assert.Equal((2, 1), (endless.Score, endless.TotalPatients));
-            Assert.IsType<EndlessGameOverState>(Day.CurrentState);
             GameOverWidget over = null;
             Assert.True(EngineHost.RunUntil(() => ui.GetWidget("EndlessGameOver", out over), 10));
             Assert.Equal(new object[] { 2 }, Field<object[]>(Field<MiteZa.Core.Localization.LocalizedText>(over, "scoreText"), "_formatting"));
             Assert.Equal(new object[] { 1 }, Field<object[]>(Field<MiteZa.Core.Localization.LocalizedText>(over, "patientsCountText"), "_formatting"));
+        }
+
+        [Fact]
+        public void AVisitsEndSavesTheRunWhichContinueListsAndGoesOnWithItsCountdownAndScore()
+        {
+            var (ui, visits) = StartRun(0);
+            // the first patient, given a score of two, is signed off: he leaves healed, the visit's events run, the run is saved
+            Fixture.Set(((PatientVisitProcess)visits[0]).Patient.TreatmentModel, "_treatmentScore", 2f);
+            SignTheCard();
+            var saves = GameModulesHandler.GlobalModules.GetModule<SavesMapGameModule>();
+            Assert.True(EngineHost.RunUntil(() => saves.HasAnySaves, 60 * 20));
+            var timeLeft = Game.GetModule<CountdownModule>().Time;
+
+            // the pause menu's main menu button, then Continue and the run's slot
+            Keyboard.current.Press(Key.Escape);
+            Keyboard.current.Release(Key.Escape);
+            PauseWidget pause = null;
+            Assert.True(EngineHost.RunUntil(() => ui.GetWidget("Pause", out pause), 10));
+            Field<Button>(pause, "mainMenuButton").onClick.Invoke();
+            MainMenuUIWidget menu = null;
+            Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is MainMenuState && ui.GetWidget("MainMenuUI", out menu), 60 * 10));
+            EngineHost.RunFrames(5);
+            Field<Button>(menu, "continueButton").onClick.Invoke();
+            SavesMenuWidget slots = null;
+            Assert.True(EngineHost.RunUntil(() => ui.GetWidget("SavedSlotsWidget", out slots), 10));
+            var pool = Field<com.MiteZa.Misc.Pool<SaveSlotUI>>(slots, "saveSlotsPool");
+            Assert.True(EngineHost.RunUntil(() => pool.used.Count == 1, 10));
+            Assert.DoesNotContain("Exception", Errors(() =>
+            {
+                Field<Button>(pool.used[0], "playButton").onClick.Invoke();
+                Sign(ui);
+                Assert.True(AnswerTheDoorUntil(() => Game.TryGetModule(out DayFlowGameModule day) && day.DayStateMachine?.CurrentState is TimeRushWorkState, 60 * 20));
+            }));
+            Assert.InRange(Game.GetModule<CountdownModule>().Time, timeLeft - 0.1f, timeLeft);
+            Assert.Equal((2, 1), (Game.GetModule<TimeRushModule>().Score, Game.GetModule<TimeRushModule>().TotalPatients));
+        }
+
+        [Fact]
+        public void NightmareIsLeftThroughThePauseMenu()
+        {
+            var (ui, _) = StartRun(3);
+            Assert.DoesNotContain("Exception", Errors(() =>
+            {
+                Keyboard.current.Press(Key.Escape);
+                Keyboard.current.Release(Key.Escape);
+                PauseWidget pause = null;
+                Assert.True(EngineHost.RunUntil(() => ui.GetWidget("Pause", out pause), 10));
+                Field<Button>(pause, "mainMenuButton").onClick.Invoke();
+                Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is MainMenuState && ui.HasWidget("MainMenuUI"), 60 * 10));
+                EngineHost.RunFrames(5);
+            }));
+            Assert.Empty(Game.modules);
+            Assert.False(ui.HasWidget("Pause") || ui.HasWidget("NightmareModeUI"));
+            Assert.Equal(1f, Time.timeScale);
         }
 
         private class LoggedEvent : SubroutineBase
