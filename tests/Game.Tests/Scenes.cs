@@ -2,12 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Evdevel.UI.Animator;
+using MiteZa.Core;
+using MiteZa.GameModules;
 using MiteZa.TrustYourDoctor.Core.TreatmentGame;
+using TMPro;
+using TrustYourDoctor.Core.PatientAcceptance;
 using TrustYourDoctor.Core.GameItems;
 using TrustYourDoctor.Runtime.Clickable;
 using TrustYourDoctor.Runtime.Level;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
 using UnityEngine.InputSystem.UI;
 using UnityEngine.SceneManagement;
 
@@ -86,6 +91,56 @@ namespace Game.Tests
                 if (door.IsInteractable) door.MouseDown();
                 return done();
             }, frames);
+        }
+    
+        public static void Tap(Key key)
+        {
+            Keyboard.current.Press(key);
+            EngineHost.Step();
+            Keyboard.current.Release(key);
+            EngineHost.Step();
+        }
+
+        // the patient inside the office
+        public static PatientModel Patient =>
+            GameModulesHandler.GameModules.GetModule<VisitorModule>().TryGetInsideProcess(out VisitorProcess p) ? p.Visitor as PatientModel : null;
+
+        // the doctor draws a dose (1..9) from the humor's bottle with its number key and injects it
+        public static void Treat(IllnessCategory humor, int dose)
+        {
+            var bottle = Singleton<GameInventories>.Instance.medicines.GetMainMedicine(humor);
+            GameModulesHandler.GameModules.GetModule<SyringeModule>().StartUseSyringe(bottle);
+            EngineHost.RunFrames(60);
+            Tap(Key.Digit1 + dose - 1);
+            EngineHost.RunFrames(30);
+            bottle.Use();
+            Xunit.Assert.True(EngineHost.RunUntil(() => Patient.TreatmentModel.TreatmentScore != 0, 60 * 5));
+        }
+
+        // the doctor looks down at the card on the table and signs it with the sign key (a new doctor first writes
+        // their name, ended as the field ends an edit); the patient takes it and leaves
+        public static void SignTheCard(string name = "Smith")
+        {
+            Tap(Key.S);
+            EngineHost.RunFrames(60);
+            Tap(Key.Enter);
+            var nameInput = UnityEngine.Object.FindObjectOfType<TMP_InputField>();
+            if (nameInput != null)
+            {
+                nameInput.text = name;
+                nameInput.onEndEdit.Invoke(nameInput.text);
+            }
+            Xunit.Assert.True(EngineHost.RunUntil(() => Patient == null, 60 * 30));
+        }
+
+        // the patient at the desk gets the dose of the humor their illness was rolled with, and the card signed
+        public static float HealAndSign()
+        {
+            var illness = Patient.TreatmentModel.Illness;
+            Treat(illness.Category, illness.Value);
+            var score = Patient.TreatmentModel.TreatmentScore;
+            SignTheCard();
+            return score;
         }
     }
 }

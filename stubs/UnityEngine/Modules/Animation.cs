@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's animator and particle system (UnityEngine), written for this project's scripts: states and particles run on the frame loop by their lengths, nothing is drawn.
+// Stand-in for the Unity engine's animator and particle system (UnityEngine), written for this project's scripts: states and particles run on the frame loop by their lengths, states change on their parameters' transitions and send their animation events, nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -12,6 +12,10 @@ namespace UnityEngine
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
+    public enum AnimatorConditionMode { If = 1, IfNot = 2, Greater = 3, Less = 4, Equals = 6, NotEqual = 7 }
+
+    // a controller asset: its states, the transitions between them on parameters (a transition without "from" leaves any
+    // state), and each state's animation events at a time (seconds) in it
     public class RuntimeAnimatorController : Object
     {
         [Serializable]
@@ -21,10 +25,35 @@ namespace UnityEngine
             public float length = 1f;
             public bool loop;
             public string next;
+            public List<Event> events = new List<Event>();
             public List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
+        }
+        [Serializable]
+        public class Event
+        {
+            public float time;
+            public string functionName;
+            public string stringParameter;
+            public float floatParameter;
+            public int intParameter;
+        }
+        [Serializable]
+        public class Condition
+        {
+            public AnimatorConditionMode mode;
+            public string parameter;
+            public float threshold;
+        }
+        [Serializable]
+        public class Transition
+        {
+            public string from;
+            public string to;
+            public List<Condition> conditions = new List<Condition>();
         }
         public string defaultState;
         public List<State> states = new List<State>();
+        public List<Transition> transitions = new List<Transition>();
         internal State Find(int hash) => states.Find(s => Animator.StringToHash(s.name) == hash);
     }
 
@@ -44,12 +73,13 @@ namespace UnityEngine
         readonly Dictionary<int, float> floats = new Dictionary<int, float>();
         readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
         readonly HashSet<int> triggers = new HashSet<int>();
-        RuntimeAnimatorController.State state;
-        int stateHash;
-        float normalizedTime;
-        bool hooked;
+        [SerializeField] RuntimeAnimatorController controller;
+        [NonSerialized] RuntimeAnimatorController.State state;
+        [NonSerialized] int stateHash;
+        [NonSerialized] float normalizedTime;
+        [NonSerialized] bool hooked;
 
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        public RuntimeAnimatorController runtimeAnimatorController { get => controller; set => controller = value; }
         public float speed { get; set; } = 1f;
 
         public static int StringToHash(string name)
@@ -62,15 +92,15 @@ namespace UnityEngine
             }
         }
 
-        public void SetFloat(string name, float value) => floats[StringToHash(name)] = value;
-        public void SetFloat(int id, float value) => floats[id] = value;
+        public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);
+        public void SetFloat(int id, float value) { floats[id] = value; Hook(); }
         public float GetFloat(int id) => floats.TryGetValue(id, out var v) ? v : 0f;
-        public void SetBool(string name, bool value) => bools[StringToHash(name)] = value;
-        public void SetBool(int id, bool value) => bools[id] = value;
+        public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
+        public void SetBool(int id, bool value) { bools[id] = value; Hook(); }
         public bool GetBool(string name) => GetBool(StringToHash(name));
         public bool GetBool(int id) => bools.TryGetValue(id, out var v) && v;
-        public void SetTrigger(string name) => triggers.Add(StringToHash(name));
-        public void SetTrigger(int id) => triggers.Add(id);
+        public void SetTrigger(string name) => SetTrigger(StringToHash(name));
+        public void SetTrigger(int id) { triggers.Add(id); Hook(); }
 
         public bool HasState(int layerIndex, int stateID) => runtimeAnimatorController && runtimeAnimatorController.Find(stateID) != null;
 
@@ -101,17 +131,72 @@ namespace UnityEngine
             if (state != null) foreach (var b in state.behaviours) if (b) b.OnStateExit(this, Info(), 0);
             state = next; stateHash = hash; normalizedTime = time;
             if (state != null) foreach (var b in state.behaviours) if (b) b.OnStateEnter(this, Info(), 0);
+            Hook();
+        }
+
+        void Hook()
+        {
             if (!hooked) { hooked = true; EngineHost.FrameUpdate += Tick; }
         }
 
         void Tick()
         {
             if (this == null) { EngineHost.FrameUpdate -= Tick; hooked = false; return; }
-            if (!isActiveAndEnabled || state == null) return;
+            if (!isActiveAndEnabled || !controller) return;
+            if (state == null && stateHash == 0 && !string.IsNullOrEmpty(controller.defaultState)) Play(controller.defaultState);
+            var transition = controller.transitions.Find(t => (string.IsNullOrEmpty(t.from) ? t.to != state?.name : t.from == state?.name) && t.conditions.TrueForAll(Holds));
+            if (transition != null)
+            {
+                foreach (var c in transition.conditions) triggers.Remove(StringToHash(c.parameter));
+                Play(transition.to);
+            }
+            if (state == null) return;
+            float from = normalizedTime * state.length;
             normalizedTime += Time.deltaTime * speed / Math.Max(state.length, 1e-4f);
+            float to = normalizedTime * state.length;
+            var current = state;
+            // a non-looping state's events at or past its end are sent when the end is reached
+            foreach (var e in current.events.ToArray())
+                if (e.time >= from && (e.time < to || !current.loop && normalizedTime >= 1f && from < current.length)) Send(e);
+            if (state != current) return;
             foreach (var b in state.behaviours) if (b) b.OnStateUpdate(this, Info(), 0);
             if (normalizedTime >= 1f && !state.loop && !string.IsNullOrEmpty(state.next))
                 Play(state.next);
+        }
+
+        bool Holds(RuntimeAnimatorController.Condition c)
+        {
+            int id = StringToHash(c.parameter);
+            switch (c.mode)
+            {
+                case AnimatorConditionMode.If: return GetBool(id) || triggers.Contains(id);
+                case AnimatorConditionMode.IfNot: return !GetBool(id);
+                case AnimatorConditionMode.Greater: return GetFloat(id) > c.threshold;
+                case AnimatorConditionMode.Less: return GetFloat(id) < c.threshold;
+                case AnimatorConditionMode.Equals: return GetFloat(id) == c.threshold;
+                default: return GetFloat(id) != c.threshold;
+            }
+        }
+
+        // as the engine sends an animation event: to the method of that name on each script of the animator's object
+        void Send(RuntimeAnimatorController.Event e)
+        {
+            bool received = false;
+            foreach (var mb in GetComponents<MonoBehaviour>())
+                foreach (var m in mb.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    if (m.Name != e.functionName) continue;
+                    var ps = m.GetParameters();
+                    if (ps.Length > 1) continue;
+                    var type = ps.Length == 0 ? null : ps[0].ParameterType;
+                    object arg = type == typeof(string) ? e.stringParameter : type == typeof(float) ? e.floatParameter : type == typeof(int) ? e.intParameter : null;
+                    if (type != null && arg == null) continue;
+                    received = true;
+                    try { m.Invoke(mb, type == null ? null : new[] { arg }); }
+                    catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException); }
+                    break;
+                }
+            if (!received) Debug.LogError($"'{name}' AnimationEvent '{e.functionName}' has no receiver!");
         }
     }
 

@@ -1,0 +1,52 @@
+using MiteZa.Core.UI;
+using MiteZa.GameModules;
+using MiteZa.TrustYourDoctor.Core.TreatmentGame;
+using TrustYourDoctor.Core.GameStates;
+using TrustYourDoctor.Core.PatientAcceptance;
+using TrustYourDoctor.Character;
+using TrustYourDoctor.Runtime.MedicineCard;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.Fixture;
+using static Game.Tests.Scenes;
+
+namespace Game.Tests
+{
+    // the classic office, played from the main menu's classic button on the scene objects alone
+    public class OfficeTests : System.IDisposable
+    {
+        public void Dispose() => EndBoot(FirstDayTests.MakeSceneObjects);
+
+        private static GameModuleContainer Game => GameModulesHandler.GameModules;
+        private static VisitorProcess Inside => Game.GetModule<VisitorModule>().TryGetInsideProcess(out VisitorProcess p) ? p : null;
+
+        private static void StartClassicDay()
+        {
+            var (_, menu) = BootToMainMenu(FirstDayTests.MakeSceneObjects);
+            ModeButton(menu, 0).onClick.Invoke();
+            Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 25));
+        }
+
+        // a dose far from the illness (score -3) kills the patient: the view plays its death animation, whose end event
+        // lets the dead sequence carry the body out, and the day goes on
+        [Fact]
+        public void APatientKilledByAWrongDoseIsCarriedOutAndTheDayGoesOn()
+        {
+            CharacterView view = null;
+            Assert.Equal("", Errors(() =>
+            {
+                StartClassicDay();
+                Assert.True(AnswerTheDoorUntil(() => Inside?.Visitor is PatientModel && MedicineCardView.Instance.IsPlaced, 60 * 60));
+                var treatment = Patient.TreatmentModel;
+                view = Inside.CharacterView;
+                // the humor two places on from the illness's, whose every dose lies far from it on the humors' ring
+                var humors = Game.GetModule<TreatmentModule>().TreatmentParameters.medicineCategories;
+                Treat(humors[(treatment.Illness.Category.Id + 2) % humors.Length], 5);
+                Assert.Equal(-3, treatment.TreatmentScore);
+                Assert.True(EngineHost.RunUntil(() => view == null, 60 * 10));
+                Assert.True(EngineHost.RunUntil(() => Inside == null, 60 * 10));
+                Assert.True(AnswerTheDoorUntil(() => GameModulesHandler.GlobalModules.GetModule<UIModule>().HasWidget("DayConclusionWidget"), 60 * 60));
+            }));
+        }
+    }
+}
