@@ -67,18 +67,13 @@ namespace Game.Tests
             }
         }
 
-        // the legacy mouse button as the engine samples it at the start of a frame, before the game's updates
-        private class LegacyMouse : MonoBehaviour
-        {
-            public bool pressed;
-            private void FixedUpdate() => Input.SetKey(KeyCode.Mouse0, pressed);
-        }
-
-        // each scene's event system; the office's camera point, door and path, and its (empty) shelves
+        // each scene's event system; the office's camera point (two steps before the owl's perch), door and path, and its
+        // (empty) shelves
         private static void Office(UnityEngine.SceneManagement.Scene scene, UnityEngine.SceneManagement.LoadSceneMode mode)
         {
             Scenes.EventSystemAndCameraPoint(scene, mode);
             if (scene.buildIndex != 2) return;
+            Object.FindObjectOfType<CameraFocusPoint>().transform.position = new Vector3(0, 0, -2);
             Scenes.DoorAndPath();
             Scenes.Shelves();
         }
@@ -96,15 +91,14 @@ namespace Game.Tests
             var interacted = 0;
             Game.GetModule<EventGameModule>().InteractableEventBus.OnPetInteracted += () => interacted++;
 
-            // the engine's raycast finds the owl under the pointer (the stand-in's raycasts hit nothing)
-            RaycastHitsHovered();
-            hovered = owl.gameObject;
-            UnityEngine.InputSystem.Mouse.current.Move(Game.GetModule<CameraModule>().Camera.pixelRect.center);
-            var mouse = new GameObject("Mouse").AddComponent<LegacyMouse>();
-            mouse.pressed = true;
+            // the mouse pointed at the owl on its perch and pressed
+            var camera = Game.GetModule<CameraModule>().Camera;
+            var mouse = UnityEngine.InputSystem.Mouse.current;
+            mouse.Move(camera.ViewportToScreenPoint(camera.WorldToViewportPoint(owl.transform.position)));
+            mouse.Press(UnityEngine.InputSystem.LowLevel.MouseButton.Left);
             EngineHost.RunFrames(10);
             Assert.True(animator.GetBool(PettingInteraction.IsPetting));
-            mouse.pressed = false;
+            mouse.Release(UnityEngine.InputSystem.LowLevel.MouseButton.Left);
             EngineHost.RunFrames(2);
             Assert.False(animator.GetBool(PettingInteraction.IsPetting));
             Assert.Equal(1, interacted);

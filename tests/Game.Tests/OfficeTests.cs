@@ -6,6 +6,11 @@ using TrustYourDoctor.Core.PatientAcceptance;
 using TrustYourDoctor.Character;
 using TrustYourDoctor.Runtime.MedicineCard;
 using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.InputSystem.LowLevel;
+using UnityEngine.SceneManagement;
+using TrustYourDoctor.Runtime.Clickable;
+using Object = UnityEngine.Object;
 using Xunit;
 using static Game.Tests.Fixture;
 using static Game.Tests.Scenes;
@@ -15,14 +20,24 @@ namespace Game.Tests
     // the classic office, played from the main menu's classic button on the scene objects alone
     public class OfficeTests : System.IDisposable
     {
-        public void Dispose() => EndBoot(FirstDayTests.MakeSceneObjects);
+        public void Dispose() => EndBoot(Office);
+
+        // the first day's office, its door four steps before the camera's points with its collider
+        private static void Office(Scene scene, LoadSceneMode mode)
+        {
+            FirstDayTests.MakeSceneObjects(scene, mode);
+            if (scene.buildIndex != 2) return;
+            var door = Object.FindObjectOfType<InteractableDoor>();
+            door.transform.position = new Vector3(0, 0, 4);
+            Fixture.Set(door.gameObject.AddComponent<MeshCollider>(), "size", new Vector3(1, 2, 0.1f));
+        }
 
         private static GameModuleContainer Game => GameModulesHandler.GameModules;
         private static VisitorProcess Inside => Game.GetModule<VisitorModule>().TryGetInsideProcess(out VisitorProcess p) ? p : null;
 
         private static void StartClassicDay()
         {
-            var (_, menu) = BootToMainMenu(FirstDayTests.MakeSceneObjects);
+            var (_, menu) = BootToMainMenu(Office);
             ModeButton(menu, 0).onClick.Invoke();
             Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 25));
         }
@@ -47,6 +62,26 @@ namespace Game.Tests
                 Assert.True(EngineHost.RunUntil(() => Inside == null, 60 * 10));
                 Assert.True(AnswerTheDoorUntil(() => GameModulesHandler.GlobalModules.GetModule<UIModule>().HasWidget("DayConclusionWidget"), 60 * 60));
             }));
+        }
+
+        // whenever someone knocks, the player points the mouse at the door and clicks it, till the patient comes in
+        [Fact]
+        public void AClickAtTheDoorsScreenPositionLetsThePatientIn()
+        {
+            StartClassicDay();
+            var door = Object.FindObjectOfType<InteractableDoor>();
+            var camera = Game.GetModule<CameraModule>().Camera;
+            var mouse = Mouse.current;
+            Assert.True(EngineHost.RunUntil(() =>
+            {
+                if (mouse.leftButton.ReadValue() > 0) mouse.Release(MouseButton.Left);
+                else if (door.IsInteractable)
+                {
+                    mouse.Move(camera.ViewportToScreenPoint(camera.WorldToViewportPoint(door.transform.position)));
+                    mouse.Press(MouseButton.Left);
+                }
+                return Patient != null;
+            }, 60 * 60));
         }
     }
 }

@@ -13,17 +13,6 @@ namespace Game.Tests
 {
     public class ScenePartsTests
     {
-        // The legacy mouse button as the engine samples it at the start of a frame (the book module reads Input).
-        private class LegacyMouse : MonoBehaviour
-        {
-            public bool? set;
-            private void Update()
-            {
-                if (set is bool pressed) Input.SetKey(KeyCode.Mouse0, pressed);
-                set = null;
-            }
-        }
-
         private static (Button button, int[] clicks) UIButton(string name, Transform canvas, Vector2 at)
         {
             var go = new GameObject(name, typeof(RectTransform), typeof(Image), typeof(Button));
@@ -42,7 +31,6 @@ namespace Game.Tests
         {
             Fixture.Reset();
             InputSystem.Reset();
-            var legacy = new GameObject("Mouse").AddComponent<LegacyMouse>();
             Fixture.StartGlobalModules(typeof(InputModule));
             // the main menu's event system: the composite module holding the Input System UI module and the book module
             var system = new GameObject("EventSystem", typeof(EventSystem));
@@ -76,22 +64,14 @@ namespace Game.Tests
             composite.ActivateBookInputModule(pointer, new GameObject("PageCamera").AddComponent<Camera>(), (RectTransform)page, raycaster);
             EngineHost.Step();
             Assert.True(composite.bookInputModule.pointerIsOverUI);
-            MouseClick(new Vector2(200, 200));   // the standalone module is off while the book has the pointer
+            MouseClick(new Vector2(200, 200));   // the standalone module is off while the book has the pointer: the page is clicked
             Assert.Equal(1, playClicks[0]);
-            legacy.set = true;
-            EngineHost.Step();
-            legacy.set = false;
-            EngineHost.Step();
             Assert.Equal(1, bookClicks[0]);
 
             // the book hands back: the menu button answers the mouse again and the book no longer clicks
             composite.DeactivateBookInputModule();
             MouseClick(new Vector2(200, 200));
             Assert.Equal(2, playClicks[0]);
-            legacy.set = true;
-            EngineHost.Step();
-            legacy.set = false;
-            EngineHost.Step();
             Assert.Equal(1, bookClicks[0]);
             Assert.False(composite.bookInputModule.pointerIsOverUI);
             InputSystem.Reset();

@@ -57,10 +57,12 @@ namespace UnityEngine.InputSystem
                 if (!Equals(before[i], controls[i].ReadValueAsObject())) changed.Add(controls[i]);
             if (changed.Count == 0 || !added || !enabled) return;
             MakeCurrent();
+            Changed();
             InputSystem.Dispatch(changed);
         }
 
         public virtual void MakeCurrent() { }
+        internal virtual void Changed() { }
         internal virtual void OnRemoved() { }
     }
 
@@ -139,6 +141,13 @@ namespace UnityEngine.InputSystem
 
         public override void MakeCurrent() => s_Current = this;
         internal override void OnRemoved() { if (s_Current == this) s_Current = InputSystem.devices.OfType<Mouse>().LastOrDefault(); }
+
+        // the legacy Input reads the same mouse: its position and buttons follow this device's
+        internal override void Changed()
+        {
+            UnityEngine.Input.mousePosition = position.ReadValue();
+            for (int i = 0; i < 3; i++) UnityEngine.Input.SetKey(KeyCode.Mouse0 + i, this[(MouseButton)i].ReadValue() >= ButtonControl.PressPoint);
+        }
     }
 
     public class Gamepad : InputDevice
