@@ -16,6 +16,7 @@ using TrustYourDoctor.Core.PatientAcceptance;
 using TrustYourDoctor.Core.DayTime;
 using TrustYourDoctor.Core.GameStates;
 using TrustYourDoctor.Core.GameVariables;
+using TrustYourDoctor.Character;
 using TrustYourDoctor.CreaturesSystem;
 using TrustYourDoctor.MainMenu.UI;
 using TrustYourDoctor.Runtime.EventsBus;
@@ -71,6 +72,8 @@ namespace Game.Tests
         private static void Desk()
         {
             var table = Make<MultiObjectsFocusPoint>("Table", ("cameraFocusType", FixedCamera.FocusPointsType.OnTable), ("point", Point("table point")));
+            var office = Object.FindObjectOfType<CameraFocusPoint>();
+            (office.downFocusPoint, table.upFocusPoint) = (table, office);
             // the big syringe on its point, its ten fill marks and liquids
             var syringeInfo = Resources.Load<GameItemInfo>("GameItems/BigSyringe");
             var root = Point("Syringe");
@@ -112,7 +115,9 @@ namespace Game.Tests
             Make<GameInventories>("GameInventories", ("doctorItems", Make<GameItemsContainer>("DoctorItems", ("gameItemPoints", new[] { syringePoint }))),
                 ("medicines", Make<TreatmentMedicines>("Medicines", ("medicineComponents", bottles))));
             // the medical card on the table, its pencil and its signature
-            var signArea = Make<SignArea>("SignArea", ("signButton", Make<Button>("SignButton")), ("signInputField", Make<TMP_InputField>("SignInput")),
+            var signInput = Make<TMP_InputField>("SignInput");
+            signInput.gameObject.SetActive(false);
+            var signArea = Make<SignArea>("SignArea", ("signButton", Make<Button>("SignButton")), ("signInputField", signInput),
                 ("signText", Make<TextMeshProUGUI>("SignText")));
             var slots = new com.MiteZa.Misc.Pool<TreatmentStorySlotView>();
             Set(slots, "poolInfo", new com.MiteZa.Misc.Pool<TreatmentStorySlotView>.PoolInfo(Make<TreatmentStorySlotView>("Slot", ("effectText", Make<TextMeshProUGUI>("effect")),
@@ -129,7 +134,7 @@ namespace Game.Tests
                 ("treatmentStoryView", Make<TreatmentStoryView>("Story", ("treatmentStorySlotPool", slots))), ("canvasGroup", Make<CanvasGroup>("card canvas")),
                 ("signArea", signArea), ("dayText", Make<TextMeshProUGUI>("day")));
             Set(observer, "view", card);
-            Make<SignAnimation>("SignAnimation", ("signMask", Make<Image>("mask")), ("canvasGroup", Make<CanvasGroup>("sign canvas")),
+            Make<SignAnimation>("SignAnimation", ("signMask", Make<Image>("mask", ("m_FillAmount", 0f))), ("canvasGroup", Make<CanvasGroup>("sign canvas")),
                 ("view", card), ("medCardTransform", card.transform), ("pencil", pencil), ("pencilRenderer", Make<MeshRenderer>("pencil mesh")),
                 ("pencilPlacedTransform", Point("pencil placed")), ("initialSignTransform", Point("sign start")),
                 ("signAnimationDuration", 0.2f), ("bringAnimationDuration", 0.2f), ("givingDuration", 0.3f));
@@ -142,43 +147,143 @@ namespace Game.Tests
             ModeButton(menu, 0).onClick.Invoke();
         }
 
-        private static PatientModel Patient => Game.GetModule<VisitorModule>().TryGetInsideProcess(out VisitorProcess p) ? p.Visitor as PatientModel : null;
+        private static GlobalGameVariablesModule Variables => Game.GetModule<GlobalGameVariablesModule>();
 
-        // the doctor draws the dose from the humor's bottle (number key) and injects it
-        private static void Treat(IllnessCategory humor, int dose)
+        // at closing time the day's bill opens with the journal over it; the journal's close button takes it away, the
+        // medicine used today is bought back, the pay button takes the bill; returns the day's income and whether the
+        // journal was shown then closed
+        private static (string income, bool journal) PayTheBill(UIModule ui)
         {
-            var bottle = Singleton<GameInventories>.Instance.medicines.GetMainMedicine(humor);
-            Game.GetModule<SyringeModule>().StartUseSyringe(bottle);
-            EngineHost.RunFrames(60);
-            Keyboard.current.Press(Key.Digit1 + dose - 1);
+            DayConclusionWidget bill = null;
+            Assert.True(AnswerTheDoorUntil(() => ui.GetWidget("DayConclusionWidget", out bill), 60 * 60));
+            var journal = bill.transform.Find("Journal").gameObject;
             EngineHost.RunFrames(30);
-            bottle.Use();
-            Assert.True(EngineHost.RunUntil(() => Patient.TreatmentModel.TreatmentScore != 0, 60 * 5));
+            var shown = journal.activeSelf;
+            journal.transform.Find("Close").GetComponent<Button>().onClick.Invoke();
+            EngineHost.RunFrames(30);
+            var income = Field<TMP_Text>(Field<DailyPatientsBlock>(bill, "dailyPatientsBlock"), "dailyIncomeText").text;
+            // the doctor buys back the medicine used today (the rows of the unused ones are locked)
+            foreach (var item in bill.GetComponentsInChildren<ExpenditureItemButton>().Where(b => !b.IsLocked))
+                Field<Button>(item, "button").onClick.Invoke();
+            Field<Button>(bill, "payButton").onClick.Invoke();
+            Assert.True(EngineHost.RunUntil(() => !ui.HasWidget("DayConclusionWidget"), 60 * 10));
+            return (income, shown && !journal.activeSelf);
         }
 
         [Fact]
-        public void ClassicRunsFirstPatientComesWithSymptomsToTheDeskAndTheRightDoseHealsThem()
+        public void ClassicRunTreatsSignsAndIsPaidForItsPatientsDayByDayUntilTheLastNightsEndingReturnsToTheMainMenu()
         {
-            IllnessCategory[] humors = null;
-            Illness illness = null;
-            float score = 0;
+            var ui = (UIModule)null;
+            var days = new List<(Illness illness, bool fullShelf, float score, string income, bool journal)>();
+            var endings = new List<string>();
+            bool newspaper = false, notes = false;
+            var states = new List<string>();
+
+            Assert.Equal("", Errors(() =>
+            {
+                StartClassicGame();
+                ui = GameModulesHandler.GlobalModules.GetModule<UIModule>();
+                Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 25));
+                Machine.CurrentStateChanged += s => states.Add(s.GetType().Name);
+                // day 1 the calendar's patient, day 2 a random one, each comes to the desk, is healed and signed for
+                for (var day = 1; day <= 2; day++)
+                {
+                    // the second morning brings the newspaper, put away with the close key
+                    if (day == 2 && (newspaper = EngineHost.RunUntil(() => ui.HasWidget("Newspaper"), 60 * 10))) Tap(Key.Escape);
+                    Assert.True(AnswerTheDoorUntil(() => Patient != null && MedicineCardView.Instance.IsPlaced, 60 * 60));
+                    var illness = Patient.TreatmentModel.Illness;
+                    var fullShelf = Singleton<GameInventories>.Instance.medicines.Medicines.All(m => m.Count == m.MaxCount);
+                    var score = HealAndSign();
+                    var (income, journal) = PayTheBill(ui);
+                    days.Add((illness, fullShelf, score, income, journal));
+                }
+                // day 3 a visitor hands over the day's notes, put away with the close key; the last night plays the
+                // ending, then the main menu shows
+                Assert.True(notes = AnswerTheDoorUntil(() => ui.HasWidget("NotesWidget"), 60 * 60));
+                Tap(Key.Escape);
+                PayTheBill(ui);
+                Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is MainMenuState, 60 * 60));
+            }));
+
+            Assert.Equal(("Sanguine", 4), (days[0].illness.Category.name, days[0].illness.Value));
+            Assert.All(days, d => Assert.NotEmpty(d.illness.symptoms));
+            // a full shelf each morning (what was used bought back); healed and paid: the first patient's visit (5) and
+            // each one's reward for a full heal (10)
+            Assert.Equal(new[] { (true, 3f, "15£", true), (true, 3f, "10£", true) }, days.Select(d => (d.fullShelf, d.score, d.income, d.journal)));
+            Assert.True(newspaper && notes);
+            Assert.Equal(new[] { nameof(CutsceneState), nameof(MainMenuState) }, states);
+            Assert.Equal("Smith", SaveUtils.SaveData.GetModule<TrustYourDoctor.Runtime.SaveModules.PlayerSaveModule>().doctorName);
+        }
+
+        [Fact]
+        public void AWrongHumorsDoseKillsTheFirstPatient()
+        {
+            TreatmentModel treatment = null;
+            var deaths = 0;
 
             Assert.Equal("", Errors(() =>
             {
                 StartClassicGame();
                 Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 25));
-                humors = Game.GetModule<TreatmentModule>().TreatmentParameters.medicineCategories;
-                // day 1: the calendar's patient comes to the desk and the medical card is placed
                 Assert.True(AnswerTheDoorUntil(() => Patient != null && MedicineCardView.Instance.IsPlaced, 60 * 60));
-                illness = Patient.TreatmentModel.Illness;
-                Treat(humors[0], 4);
-                score = Patient.TreatmentModel.TreatmentScore;
+                treatment = Patient.TreatmentModel;
+                treatment.OnDead += () => deaths++;
+                // the shipped first patient is sanguine 4: choleric 4 lies ten places away on the humors' ring
+                Treat(Game.GetModule<TreatmentModule>().TreatmentParameters.medicineCategories[1], 4);
+                EngineHost.RunFrames(60);
             }));
 
-            Assert.Equal(("Sanguine", 4), (illness.Category.name, illness.Value));
-            Assert.NotEmpty(illness.symptoms);
-            Assert.Equal(4, humors.Length);
-            Assert.Equal(3, score);
+            Assert.Equal((1, true), (deaths, treatment.IsDead));
+        }
+
+        [Fact]
+        public void ABrokeDoctorWithEmptyBottlesGetsTheBankruptcyEndingAndReturnsToTheMainMenu()
+        {
+            var states = new List<string>();
+            var visitors = new List<string>();
+
+            Assert.Equal("", Errors(() =>
+            {
+                StartClassicGame();
+                Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 25));
+                Machine.CurrentStateChanged += s => states.Add(s.GetType().Name);
+                Game.GetModule<EventGameModule>().VisitorEventBus.VisitorArrived += v => visitors.Add(v.GetType().Name);
+                // the bottles as a doctor who has used them up has them: none left, and no coins to buy more
+                foreach (var bottle in Singleton<GameInventories>.Instance.medicines.Medicines) bottle.OnLoad(0);
+                Assert.True(AnswerTheDoorUntil(() => Machine.CurrentState is MainMenuState, 60 * 90));
+            }));
+
+            Assert.Equal(new[] { nameof(CutsceneState), nameof(MainMenuState) }, states);
+            // no patient came: the one visitor was the bankruptcy ending event's creditor
+            Assert.Equal(new[] { nameof(CharacterModel) }, visitors);
+        }
+
+        [Fact]
+        public void AHealInAClassicDayUnlocksItsAchievementThroughSteamWhichKeepsItAfterARestartAndNoTextShownIsARawKey()
+        {
+            Assert.Equal("", Errors(() =>
+            {
+                StartClassicGame();
+                Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 25));
+                var ended = false;
+                Game.GetModule<EventGameModule>().ProcessGenerationEventBus.OnProcessEnd += p => ended |= p.Visitor is PatientModel;
+                Assert.True(AnswerTheDoorUntil(() => Patient != null && MedicineCardView.Instance.IsPlaced, 60 * 60));
+                Treat(Game.GetModule<TreatmentModule>().TreatmentParameters.medicineCategories[0], 4);
+                // the signed card is handed over (the end of the sign animation, which this office's scene does not finish
+                // yet); the healed patient leaves
+                Game.GetModule<EventGameModule>().InteractableEventBus.InvokeMedcardGiven();
+                Assert.True(EngineHost.RunUntil(() => ended, 60 * 20));
+                // closing time brings the bill: no shown text is a raw key (a missing phrase shows its key in red italics)
+                Assert.True(AnswerTheDoorUntil(() => GameModulesHandler.GlobalModules.GetModule<UIModule>().HasWidget("DayConclusionWidget"), 60 * 60));
+                EngineHost.RunFrames(30);
+                Assert.DoesNotContain(Object.FindObjectsOfType<TMP_Text>(), t => t.text.Contains("<i><color=\"red\">"));
+            }));
+
+            // the game starts again over the same data folder: the achievements are read back from Steam
+            RestartToMainMenu();
+            var achievements = GameModulesHandler.GlobalModules.GetModule<MiteZa.Runtime.Achievements.AchievementsModule>();
+            Assert.True(achievements.GetAchievement("heal_1_patient").unlocked);
+            Assert.Equal(1, achievements.GetStat("healed_patients"));
         }
     }
 }
