@@ -347,7 +347,7 @@ namespace Game.Tests
 
             var lamp = UnityEngine.Object.FindObjectOfType<LightingToolPresenter>();
             (bool particles, float light, float surface) Shown() => (lamp.transform.Find("Particles").gameObject.activeSelf,
-                lamp.GetComponentInChildren<Light>().intensity, surface.GetComponent<MeshRenderer>().material.GetColor("_EmissionColor").r);
+                lamp.GetComponentInChildren<Light>().intensity, surface.GetComponent<MeshRenderer>().material.GetColor(Shader.PropertyToID("_EmissionColor")).r);
             Assert.Equal((true, 1f, 1f), Shown());
             // a lamp is not switched by hand
             lamp.GetComponent<LightingToolView>().MouseClick();

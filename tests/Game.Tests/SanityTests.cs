@@ -282,7 +282,7 @@ namespace Game.Tests
             sequence.totemRegressSteps = new[] { Glow(info, 1, 0.2f), Glow(info, 0, 0.1f) };
             var material = Shelf<ManipulatorTotem>(info, sequence);
             EngineHost.RunFrames(1);
-            float Glowing() => material.GetColor("_EmissionColor").r;
+            float Glowing() => material.GetColor(Shader.PropertyToID("_EmissionColor")).r;
 
             Events.SanityEventBus.InvokeAnomalyLevelProgress(new AnomalyEventContext { progressLevel = 2 });
             EngineHost.RunFrames(3);
@@ -352,7 +352,7 @@ namespace Game.Tests
 
             days.SetState(new Activation());
             Assert.True(EngineHost.RunUntil(() => days.CurrentState is Rest, 60));
-            Assert.Equal(0.3f, eyes.GetColor("_EmissionColor").r, 3);
+            Assert.Equal(0.3f, eyes.GetColor(Shader.PropertyToID("_EmissionColor")).r, 3);
             Assert.Equal(new[] { "Forced", "Sane" }, added);
             var creatures = Game.GetModule<CreaturesModule>();
             Assert.True(creatures.IsActive("Forced") && creatures.IsActive("Sane"));

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Rendering
 {
-    public enum ShadowCastingMode { Off = 0, On = 1, TwoSided = 2, ShadowsOnly = 3 }
+    public enum ShadowCastingMode { Off = 0, On = 1 }
     public enum CompareFunction { Disabled = 0, Never = 1, Less = 2, Equal = 3, LessEqual = 4, Greater = 5, NotEqual = 6, GreaterEqual = 7, Always = 8 }
     public enum StencilOp { Keep = 0, Zero = 1, Replace = 2, IncrementSaturate = 3, DecrementSaturate = 4, Invert = 5, IncrementWrap = 6, DecrementWrap = 7 }
     [Flags] public enum ColorWriteMask { Alpha = 1, Blue = 2, Green = 4, Red = 8, All = 15 }
@@ -15,31 +15,20 @@ namespace UnityEngine.Rendering
         public bool enableRuntimeUI { get; set; } = true;
     }
 
-    public abstract class VolumeParameter
-    {
-        public bool overrideState { get; set; }
-    }
-
     [Serializable]
-    public class VolumeParameter<T> : VolumeParameter
+    public class VolumeParameter<T>
     {
         [SerializeField] protected T m_Value;
-        public VolumeParameter(T value = default, bool overrideState = false) { m_Value = value; this.overrideState = overrideState; }
+        public VolumeParameter(T value) { m_Value = value; }
         public virtual T value { get => m_Value; set => m_Value = value; }
-        public void Override(T x) { overrideState = true; value = x; }
+        public void Override(T x) => value = x;
     }
 
     [Serializable]
-    public class FloatParameter : VolumeParameter<float>
-    {
-        public FloatParameter(float value, bool overrideState = false) : base(value, overrideState) { }
-    }
-
-    [Serializable]
-    public class ClampedFloatParameter : FloatParameter
+    public class ClampedFloatParameter : VolumeParameter<float>
     {
         public float min, max;
-        public ClampedFloatParameter(float value, float min, float max, bool overrideState = false) : base(value, overrideState) { this.min = min; this.max = max; }
+        public ClampedFloatParameter(float value, float min, float max) : base(value) { this.min = min; this.max = max; }
         public override float value { get => m_Value; set => m_Value = Mathf.Clamp(value, min, max); }
     }
 
@@ -61,21 +50,8 @@ namespace UnityEngine.Rendering
     public class Volume : MonoBehaviour
     {
         public float weight = 1f;
-        public VolumeProfile sharedProfile;
         VolumeProfile instanced;
-        public VolumeProfile profile
-        {
-            get
-            {
-                if (instanced == null)
-                {
-                    instanced = ScriptableObject.CreateInstance<VolumeProfile>();
-                    if (sharedProfile) foreach (var c in sharedProfile.components) instanced.components.Add(c ? Instantiate(c) : c);
-                }
-                return instanced;
-            }
-            set => instanced = value;
-        }
+        public VolumeProfile profile { get { if (instanced == null) instanced = ScriptableObject.CreateInstance<VolumeProfile>(); return instanced; } set => instanced = value; }
     }
 }
 

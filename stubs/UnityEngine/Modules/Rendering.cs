@@ -8,8 +8,8 @@ namespace UnityEngine
     public class Texture : Object
     {
         [SerializeField] protected int m_Width, m_Height;
-        public virtual int width { get => m_Width; set => m_Width = value; }
-        public virtual int height { get => m_Height; set => m_Height = value; }
+        public virtual int width => m_Width;
+        public virtual int height => m_Height;
     }
 
     public class Texture2D : Texture
@@ -51,7 +51,7 @@ namespace UnityEngine
         }
         static readonly int ColorId = Shader.PropertyToID("_Color"), MainTexId = Shader.PropertyToID("_MainTex");
         public Color color { get => GetColor(ColorId); set => SetColor(ColorId, value); }
-        public Texture mainTexture { get => GetTexture(MainTexId); set => SetTexture(MainTexId, value); }
+        public Texture mainTexture { get => Get<Texture>(MainTexId, null); set => SetTexture(MainTexId, value); }
         T Get<T>(int id, T fallback) => props.TryGetValue(id, out var v) && v is T t ? t : fallback;
         public void SetFloat(string name, float value) => props[Shader.PropertyToID(name)] = value;
         public void SetFloat(int id, float value) => props[id] = value;
@@ -59,13 +59,11 @@ namespace UnityEngine
         public float GetFloat(int id) => Get(id, 0f);
         public void SetColor(string name, Color value) => props[Shader.PropertyToID(name)] = value;
         public void SetColor(int id, Color value) => props[id] = value;
-        public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
         public Color GetColor(int id) => props.TryGetValue(id, out var v) ? v is Color c ? c : v is Vector4 w ? (Color)w : default : id == ColorId ? Color.white : default;
         public void SetVector(int id, Vector4 value) => props[id] = value;
         public Vector4 GetVector(int id) => props.TryGetValue(id, out var v) ? v is Vector4 w ? w : v is Color c ? (Vector4)c : default : default;
         public void SetTexture(string name, Texture value) => props[Shader.PropertyToID(name)] = value;
         public void SetTexture(int id, Texture value) => props[id] = value;
-        public Texture GetTexture(int id) => Get<Texture>(id, null);
         public void EnableKeyword(string keyword) => keywords.Add(keyword);
         public void DisableKeyword(string keyword) => keywords.Remove(keyword);
     }
@@ -102,7 +100,6 @@ namespace UnityEngine
                 }
                 return (Material[])shared.Clone();
             }
-            set => sharedMaterials = value;
         }
         public Material material
         {
