@@ -37,7 +37,6 @@ namespace UnityEngine
     public static class Application
     {
         static string dataDir;
-        public static event Action quitting;
         public static bool isMobilePlatform => false;
         public static bool isConsolePlatform => false;
         public static string version => "1.0";
@@ -68,9 +67,7 @@ namespace UnityEngine
             }
         }
         public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
-        public static void Quit() => Quit(0);
-        public static void Quit(int exitCode) => EngineHost.quitRequested = true;
-        internal static void RaiseQuitting() => quitting?.Invoke();
+        public static void Quit() => EngineHost.quitRequested = true;
         internal static void ResetState() => dataDir = null;
     }
 

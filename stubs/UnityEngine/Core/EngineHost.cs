@@ -111,11 +111,7 @@ namespace UnityEngine
                     mb.started = true;
                     if (Lifecycle.Call(mb, Lifecycle.Get(mb).Start) is IEnumerator e && mb.isActiveAndEnabled) mb.StartCoroutine(e);
                 }
-            if (Time.timeScale > 0)
-            {
-                Dispatch(all, m => m.FixedUpdate);
-                Coroutines.Tick(Coroutines.WaitFixed);
-            }
+            if (Time.timeScale > 0) Dispatch(all, m => m.FixedUpdate);
             Dispatch(all, m => m.Update);
             Coroutines.Tick(Coroutines.WaitFrame);
             context.Execute();
@@ -136,7 +132,6 @@ namespace UnityEngine
                 quitHandled = true;
                 foreach (var mb in behaviours.ToArray())
                     if (!mb.destroyed) Lifecycle.Call(mb, Lifecycle.Get(mb).OnApplicationQuit);
-                try { Application.RaiseQuitting(); } catch (Exception ex) { Debug.LogException(ex); }
                 foreach (var go in gameObjects.ToArray())
                     if (!go.destroyed && go.transform.parent == null) Lifecycle.DestroyNow(go);
             }
@@ -353,7 +348,7 @@ namespace UnityEngine
 
     static class Coroutines
     {
-        internal const int WaitNone = 0, WaitFrame = 1, WaitTime = 2, WaitEndOfFrame = 3, WaitFixed = 4, WaitCoroutine = 5, WaitAsync = 6;
+        internal const int WaitNone = 0, WaitFrame = 1, WaitTime = 2, WaitEndOfFrame = 3, WaitCoroutine = 5, WaitAsync = 6;
         internal static readonly List<Coroutine> all = new List<Coroutine>();
 
         internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
@@ -398,7 +393,6 @@ namespace UnityEngine
                 {
                     case WaitForSeconds w: c.kind = WaitTime; c.until = Time.time + w.seconds; return;
                     case WaitForEndOfFrame _: c.kind = WaitEndOfFrame; return;
-                    case WaitForFixedUpdate _: c.kind = WaitFixed; return;
                     case Coroutine other: if (other.done) continue; c.kind = WaitCoroutine; c.waitOn = other; return;
                     case AsyncOperation op: if (op.isDone) continue; c.kind = WaitAsync; c.waitOn = op; return;
                     case IEnumerator nested: c.stack.Push(nested); continue;
@@ -414,7 +408,6 @@ namespace UnityEngine
                 case WaitFrame: return phase == WaitFrame && EngineHost.Frame > c.frame;
                 case WaitTime: return phase == WaitFrame && EngineHost.Frame > c.frame && Time.time >= c.until;
                 case WaitEndOfFrame: return phase == WaitEndOfFrame;
-                case WaitFixed: return phase == WaitFixed && EngineHost.Frame > c.frame;
                 case WaitCoroutine: return phase == WaitFrame && ((Coroutine)c.waitOn).done;
                 case WaitAsync: return phase == WaitFrame && ((AsyncOperation)c.waitOn).isDone;
                 default: return false;

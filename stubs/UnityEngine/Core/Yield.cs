@@ -25,20 +25,19 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
         public object Current => null;
         public bool MoveNext() => keepWaiting;
-        public virtual void Reset() { }
+        public void Reset() { }
     }
 
     public class WaitForSecondsRealtime : CustomYieldInstruction
     {
         float endTime = -1;
-        public float waitTime { get; set; }
+        readonly float waitTime;
         public WaitForSecondsRealtime(float time) { waitTime = time; }
         public override bool keepWaiting
         {
@@ -50,7 +49,6 @@ namespace UnityEngine
                 return wait;
             }
         }
-        public override void Reset() => endTime = -1;
     }
 
     public sealed class WaitUntil : CustomYieldInstruction
@@ -75,7 +73,6 @@ namespace UnityEngine
 
         public bool isDone => isDoneValue;
         public float progress { get; internal set; }
-        public bool allowSceneActivation { get; set; } = true;
         public event Action<AsyncOperation> completed
         {
             add { if (isDoneValue) value?.Invoke(this); else completedHandlers += value; }
@@ -86,7 +83,6 @@ namespace UnityEngine
         {
             if (isDoneValue) return;
             if (framesLeft > 0) { framesLeft--; progress = Math.Min(0.9f, progress + 0.45f); return; }
-            if (!allowSceneActivation) { progress = 0.9f; return; }
             Finish();
         }
         internal void Finish()
