@@ -108,7 +108,7 @@ namespace Game.Tests
             var (_, menu) = BootToMainMenu(EventSystemAndCameraPoint);
             var group = Field<MainMenuUIWidget.GameModeSelectionGroup>(menu, "newGameGroup");
             var modes = group.selectionContainer;
-            foreach (Transform row in modes) ((RectTransform)row).sizeDelta = new Vector2(300, 60);
+            for (int i = 0; i < modes.childCount; i++) ((RectTransform)modes.GetChild(i)).sizeDelta = new Vector2(300, 60);
 
             group.newGameButton.onClick.Invoke();
             EngineHost.RunFrames(30);

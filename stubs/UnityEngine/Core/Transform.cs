@@ -1,12 +1,11 @@
 // Stand-in for the Unity engine's transforms (UnityEngine.Transform, RectTransform), written for this project's scripts.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform parentT;
         internal readonly List<Transform> children = new List<Transform>();
@@ -20,7 +19,7 @@ namespace UnityEngine
         public virtual Vector3 localPosition { get => lpos; set => lpos = value; }
         public Quaternion localRotation { get => lrot; set => lrot = value; }
         public Vector3 localScale { get => lscale; set => lscale = value; }
-        public Vector3 localEulerAngles { get => lrot.eulerAngles; set => lrot = Quaternion.Euler(value); }
+        public Vector3 localEulerAngles => lrot.eulerAngles;
 
         public Vector3 position
         {
@@ -58,14 +57,12 @@ namespace UnityEngine
             var d = TMath.Sub(worldPosition, position);
             if (d.x != 0 || d.y != 0 || d.z != 0) rotation = TMath.LookRotation(d, worldUp);
         }
-        public void Rotate(Vector3 eulers) => lrot = TMath.Mul(lrot, Quaternion.Euler(eulers));
-        public void Rotate(float xAngle, float yAngle, float zAngle) => Rotate(new Vector3(xAngle, yAngle, zAngle));
+        public void Rotate(float xAngle, float yAngle, float zAngle) => lrot = TMath.Mul(lrot, Quaternion.Euler(xAngle, yAngle, zAngle));
 
-        public Transform parent { get => parentT; set => SetParent(value, true); }
+        public Transform parent => parentT;
         public Transform root { get { var t = this; while (t.parentT != null) t = t.parentT; return t; } }
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
-        public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
         public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
 
         public void SetParent(Transform p) => SetParent(p, true);
