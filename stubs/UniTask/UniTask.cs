@@ -53,7 +53,7 @@ namespace Cysharp.Threading.Tasks
             return new UniTask(s);
         }
 
-        public static UniTask WaitForSeconds(float duration, bool ignoreTimeScale = false)
+        public static UniTask WaitForSeconds(float duration)
         {
             var s = new UniTaskSource();
             float elapsed = 0;
@@ -61,7 +61,7 @@ namespace Cysharp.Threading.Tasks
             UniTaskFrameLoop.Add(() =>
             {
                 if (EngineHost.Frame == frame) return false;
-                elapsed += ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
+                elapsed += Time.deltaTime;
                 if (elapsed < duration) return false;
                 s.TrySetResult();
                 return true;
@@ -69,10 +69,9 @@ namespace Cysharp.Threading.Tasks
             return new UniTask(s);
         }
 
-        public static UniTask WhenAll(IEnumerable<UniTask> tasks) => WhenAll(tasks.ToArray());
-
-        public static UniTask WhenAll(params UniTask[] tasks)
+        public static UniTask WhenAll(IEnumerable<UniTask> all)
         {
+            var tasks = all.ToArray();
             var pending = tasks.Where(t => t.source != null && t.source.Status == UniTaskStatus.Pending).ToArray();
             var s = new UniTaskSource();
             int left = pending.Length;
