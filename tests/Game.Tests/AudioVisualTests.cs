@@ -191,7 +191,7 @@ namespace Game.Tests
             Assert.True(ui.GetWidget("TotemSubtitles", out TutorialTextWidget subtitles));
             var first = SpokenSound(speech);
             first.getPlaybackState(out var state);
-            Assert.Equal((PLAYBACK_STATE.PLAYING, "Totem/One", true), (state, subtitles.CurrentContext.key, totemObject.GetComponent<Animator>().GetBool("Speak")));
+            Assert.Equal((PLAYBACK_STATE.PLAYING, "Totem/One", true), (state, subtitles.CurrentContext.key, totemObject.GetComponent<Animator>().GetBool(Animator.StringToHash("Speak"))));
 
             Field<Button>(subtitles, "skipButton").onClick.Invoke();
             EngineHost.RunFrames(2);
@@ -203,7 +203,7 @@ namespace Game.Tests
             // the last line runs its four seconds out and its sound plays on; the subtitles go
             EngineHost.RunFrames(60 * 4 + 30);
             second.getPlaybackState(out state);
-            Assert.Equal((PLAYBACK_STATE.PLAYING, false, false), (state, ui.HasWidget("TotemSubtitles"), totemObject.GetComponent<Animator>().GetBool("Speak")));
+            Assert.Equal((PLAYBACK_STATE.PLAYING, false, false), (state, ui.HasWidget("TotemSubtitles"), totemObject.GetComponent<Animator>().GetBool(Animator.StringToHash("Speak"))));
         }
 
         [Serializable]

@@ -8,8 +8,6 @@ namespace UnityEngine
     public abstract class StateMachineBehaviour : ScriptableObject
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
     public enum AnimatorConditionMode { If = 1, IfNot = 2, Greater = 3, Less = 4, Equals = 6, NotEqual = 7 }
@@ -59,13 +57,7 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        internal string name;
         public int shortNameHash { get; internal set; }
-        public int fullPathHash { get; internal set; }
-        public float normalizedTime { get; internal set; }
-        public float length { get; internal set; }
-        public float speed { get; internal set; }
-        public bool loop { get; internal set; }
     }
 
     public class Animator : Behaviour
@@ -79,7 +71,6 @@ namespace UnityEngine
         [NonSerialized] float normalizedTime;
         [NonSerialized] bool hooked;
 
-        public RuntimeAnimatorController runtimeAnimatorController { get => controller; set => controller = value; }
         public float speed { get; set; } = 1f;
 
         public static int StringToHash(string name)
@@ -97,38 +88,32 @@ namespace UnityEngine
         public float GetFloat(int id) => floats.TryGetValue(id, out var v) ? v : 0f;
         public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
         public void SetBool(int id, bool value) { bools[id] = value; Hook(); }
-        public bool GetBool(string name) => GetBool(StringToHash(name));
         public bool GetBool(int id) => bools.TryGetValue(id, out var v) && v;
         public void SetTrigger(string name) => SetTrigger(StringToHash(name));
         public void SetTrigger(int id) { triggers.Add(id); Hook(); }
 
-        public bool HasState(int layerIndex, int stateID) => runtimeAnimatorController && runtimeAnimatorController.Find(stateID) != null;
+        public bool HasState(int layerIndex, int stateID) => controller && controller.Find(stateID) != null;
 
         public void Play(string stateName) => Play(StringToHash(stateName), -1, float.NegativeInfinity);
         public void Play(string stateName, int layer) => Play(StringToHash(stateName), layer, float.NegativeInfinity);
         public void Play(string stateName, int layer, float normalizedTime) => Play(StringToHash(stateName), layer, normalizedTime);
         public void Play(int stateNameHash, int layer, float normalizedTime)
         {
-            var next = runtimeAnimatorController ? runtimeAnimatorController.Find(stateNameHash) : null;
+            var next = controller ? controller.Find(stateNameHash) : null;
             Enter(next, stateNameHash, float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime);
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            if (state == null && stateHash == 0 && runtimeAnimatorController && !string.IsNullOrEmpty(runtimeAnimatorController.defaultState))
-                Play(runtimeAnimatorController.defaultState);
+            if (state == null && stateHash == 0 && controller && !string.IsNullOrEmpty(controller.defaultState))
+                Play(controller.defaultState);
             return Info();
         }
 
-        AnimatorStateInfo Info() => new AnimatorStateInfo
-        {
-            name = state?.name, shortNameHash = stateHash, fullPathHash = state != null ? StringToHash("Base Layer." + state.name) : stateHash,
-            normalizedTime = normalizedTime, length = state?.length ?? 0f, speed = speed, loop = state?.loop ?? false,
-        };
+        AnimatorStateInfo Info() => new AnimatorStateInfo { shortNameHash = stateHash };
 
         void Enter(RuntimeAnimatorController.State next, int hash, float time)
         {
-            if (state != null) foreach (var b in state.behaviours) if (b) b.OnStateExit(this, Info(), 0);
             state = next; stateHash = hash; normalizedTime = time;
             if (state != null) foreach (var b in state.behaviours) if (b) b.OnStateEnter(this, Info(), 0);
             Hook();
@@ -159,7 +144,6 @@ namespace UnityEngine
             foreach (var e in current.events.ToArray())
                 if (e.time >= from && (e.time < to || !current.loop && normalizedTime >= 1f && from < current.length)) Send(e);
             if (state != current) return;
-            foreach (var b in state.behaviours) if (b) b.OnStateUpdate(this, Info(), 0);
             if (normalizedTime >= 1f && !state.loop && !string.IsNullOrEmpty(state.next))
                 Play(state.next);
         }
@@ -230,8 +214,7 @@ namespace UnityEngine
         public EmissionModule emission => new EmissionModule(this);
         public bool isPlaying => playing;
 
-        public void Play() => Play(true);
-        public void Play(bool withChildren)
+        public void Play()
         {
             if (!emitting) elapsed = 0f;
             playing = emitting = true;
