@@ -42,32 +42,14 @@ namespace Game.Tests
         private static GameModuleContainer Game => GameModulesHandler.GameModules;
         private static DayStateMachine Day => Game.GetModule<DayFlowGameModule>().DayStateMachine;
 
-        // scenes are not written: each holds an event system; the office its default camera point, the door with the
-        // path from it to the desk, the two shelves and the totem shelf
-        private static void MakeSceneObjects(Scene scene, LoadSceneMode mode)
-        {
-            EventSystemAndCameraPoint(scene, mode);
-            if (scene.buildIndex != 2) return;
-            DoorAndPath();
-            Shelves();
-            new GameObject("Totems").AddComponent<TotemsController>();
-            signButton = MedicalCard();
-        }
+        // scenes are not written: the classic walk's office (door and path, desk with the syringe, bottles and card, totems)
+        private static void MakeSceneObjects(Scene scene, LoadSceneMode mode) => FirstDayTests.MakeSceneObjects(scene, mode);
 
-        private static Button signButton;
-
-        // the patient reaches the desk and his card is laid on it; the player turns to the table and signs it (no medicine given)
-        private static void SignTheCard()
-        {
-            Assert.True(EngineHost.RunUntil(() => MedicineCardView.Instance.IsPlaced, 60 * 20));
-            Game.GetModule<CameraModule>().FocusCamera(FixedCamera.FocusPointsType.OnTable);
-            EngineHost.RunFrames(5);
-            signButton.onClick.Invoke();
-        }
+        // the player answers the door until the patient stands at the desk with his card laid on it
+        private static void AtTheDesk() => Assert.True(AnswerTheDoorUntil(() => Patient != null && MedicineCardView.Instance.IsPlaced, 60 * 30));
 
         // bootstrap → main menu → the endless modes' button of the mode → signature → the door opened at the first knock;
-        // returns the UI and the visits started. The first patient is called and walks in for about three seconds:
-        // the tests end their run before he reaches the desk (the desk's medical card is not in this scene).
+        // returns the UI and the visits started. The first patient is called and walks in for about three seconds.
         private static (UIModule ui, List<VisitorProcess> visits) StartRun(int mode)
         {
             var (ui, menu) = BootToMainMenu(MakeSceneObjects);
@@ -122,7 +104,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TimeRushCountdownRunsDownAnUntreatedPatientCutsItAndAtZeroTheGameOverMenuButtonReturnsToTheMainMenu()
+        public void TimeRushTreatmentsAddTimeAnUntreatedPatientCutsItAndAtZeroTheGameOverMenuButtonReturnsToTheMainMenu()
         {
             var (ui, _) = StartRun(0);
             var countdown = Game.GetModule<CountdownModule>();
@@ -130,14 +112,21 @@ namespace Game.Tests
             EngineHost.RunFrames(30);
             Assert.InRange(countdown.Time, 59.45f, 59.55f);
             Assert.Equal("00:59", Field<TextMeshProUGUI>(hud, "timerText").text);
+            var added = new List<float>();
+            countdown.OnCountdownTimeAdded += (time, _) => added.Add(time);
 
-            // the first patient is signed off untreated: the mode's after-visit event takes half a minute off the clock
+            // the first patient gets his illness's dose: the good-dose rule adds five seconds, his healed leave twenty
+            AtTheDesk();
+            HealAndSign();
+            Assert.True(EngineHost.RunUntil(() => added.Count == 2, 60 * 20));
+            Assert.Equal(new[] { 5f, 20f }, added);
+            // the next one is signed off untreated: the mode's after-visit event takes half a minute off the clock
+            AtTheDesk();
             SignTheCard();
             var bonus = Field<TextMeshProUGUI>(hud, "timeBonusText");
-            Assert.True(EngineHost.RunUntil(() => bonus.gameObject.activeSelf, 60 * 20));
+            Assert.True(EngineHost.RunUntil(() => added.Count == 3, 60 * 20));
             Assert.Equal("-00:30", bonus.text);
             var left = countdown.Time;
-            Assert.InRange(left, 1f, 30f);
 
             // under two seconds the clock rings
             var audio = AudioManager.instance;
@@ -172,6 +161,7 @@ namespace Game.Tests
             Assert.Equal("10", Field<TextMeshProUGUI>(hud, "pointsText").text);
 
             // the first patient is signed off untreated: the mode's after-visit event takes ten points, the last ones
+            AtTheDesk();
             SignTheCard();
             Assert.True(EngineHost.RunUntil(() => Day.CurrentState is EndlessGameOverState, 60 * 20));
             Assert.Equal(0f, infinity.CurrentPoints);
@@ -212,6 +202,7 @@ namespace Game.Tests
 
             // he is back at zero and signed off untreated: the run ends uncounted
             Fixture.Set(patient.TreatmentModel, "_treatmentScore", 0f);
+            AtTheDesk();
             SignTheCard();
             Assert.True(EngineHost.RunUntil(() => Day.CurrentState is EndlessGameOverState, 60 * 20));
             Assert.Equal((2, 1), (endless.Score, endless.TotalPatients));
@@ -224,10 +215,10 @@ namespace Game.Tests
         [Fact]
         public void AVisitsEndSavesTheRunWhichContinueListsAndGoesOnWithItsCountdownAndScore()
         {
-            var (ui, visits) = StartRun(0);
-            // the first patient, given a score of two, is signed off: he leaves healed, the visit's events run, the run is saved
-            Fixture.Set(((PatientVisitProcess)visits[0]).Patient.TreatmentModel, "_treatmentScore", 2f);
-            SignTheCard();
+            var (ui, _) = StartRun(0);
+            // the first patient gets his illness's dose and his card signed: he leaves healed, the visit's events run, the run is saved
+            AtTheDesk();
+            HealAndSign();
             var saves = GameModulesHandler.GlobalModules.GetModule<SavesMapGameModule>();
             Assert.True(EngineHost.RunUntil(() => saves.HasAnySaves, 60 * 20));
             var timeLeft = Game.GetModule<CountdownModule>().Time;
@@ -253,7 +244,7 @@ namespace Game.Tests
                 Assert.True(AnswerTheDoorUntil(() => Game.TryGetModule(out DayFlowGameModule day) && day.DayStateMachine?.CurrentState is TimeRushWorkState, 60 * 20));
             }));
             Assert.InRange(Game.GetModule<CountdownModule>().Time, timeLeft - 0.1f, timeLeft);
-            Assert.Equal((2, 1), (Game.GetModule<TimeRushModule>().Score, Game.GetModule<TimeRushModule>().TotalPatients));
+            Assert.Equal((3, 1), (Game.GetModule<TimeRushModule>().Score, Game.GetModule<TimeRushModule>().TotalPatients));
         }
 
         [Fact]

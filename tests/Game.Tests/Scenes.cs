@@ -16,10 +16,6 @@ using UnityEngine.InputSystem;
 using UnityEngine.InputSystem.UI;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using MiteZa.Core.Localization;
-using TMPro;
-using TrustYourDoctor.Runtime.MedicineCard;
-using TrustYourDoctor.Runtime.TreatmentGame;
 
 namespace Game.Tests
 {
@@ -85,35 +81,6 @@ namespace Game.Tests
             var animator = panel.GetComponent<UIAnimator>();
             animator.bindings.Add(new Binding { key = "icon", bindObject = new Binding.BindingObject(icon) });
             return (panel, icon, animator);
-        }
-
-        // the medical card on the office's table with its sign area, pencil and sign animation; returns the sign button
-        public static Button MedicalCard()
-        {
-            var signButton = Make<Button>("SignButton");
-            var signArea = Make<SignArea>("SignArea", ("signButton", signButton), ("signInputField", Make<TMP_InputField>("SignInput")), ("signText", Make<TextMeshProUGUI>("SignText")));
-            var slots = new com.MiteZa.Misc.Pool<TreatmentStorySlotView>();
-            Fixture.Set(slots, "poolInfo", new com.MiteZa.Misc.Pool<TreatmentStorySlotView>.PoolInfo(Make<TreatmentStorySlotView>("Slot",
-                ("effectText", Make<TextMeshProUGUI>("effect")), ("indexText", Make<TextMeshProUGUI>("index")), ("fillImage", Make<Image>("fill")), ("colorByScore", new Gradient()),
-                ("container", Make<RectTransform>("container")), ("medicineUsageJustText", Make<LocalizedText>("text")),
-                ("medicineUsageWithIcon", Make<MedicineUsageWithIcon>("usage", ("icon", Make<Image>("icon")), ("doseText", Make<TextMeshProUGUI>("dose")))))));
-            var info = Make<PatientInfoBlockView>("PatientInfo", ("characterImage", Make<Image>("photo")), ("nameText", Make<LocalizedText>("name")),
-                ("genderText", Make<LocalizedText>("gender")), ("ageText", Make<TextMeshProUGUI>("age")), ("allergiesText", Make<TextMeshProUGUI>("allergies")));
-            var pencil = new GameObject("Pencil");
-            var observer = Make<MedicalCardFocusObserver>("CardFocus", ("medicalPencil", pencil.AddComponent<MedicalPencil>()), ("medicalPencilObject", pencil),
-                ("pencilFocusPoint", new GameObject("pencil focus").transform), ("pencilUnFocusPoint", new GameObject("pencil rest").transform), ("canvasGroup", Make<CanvasGroup>("canvas")));
-            var table = Make<TrustYourDoctor.Runtime.ListPaper.MultiObjectsFocusPoint>("Table", ("cameraFocusType", FixedCamera.FocusPointsType.OnTable), ("point", new GameObject("table point").transform));
-            var card = Make<MedicineCardView>("MedicineCard", ("focusObserver", observer), ("patientInfoBlockView", info),
-                ("treatmentStoryView", Make<TreatmentStoryView>("Story", ("treatmentStorySlotPool", slots))), ("canvasGroup", Make<CanvasGroup>("card canvas")),
-                ("signArea", signArea), ("dayText", Make<TextMeshProUGUI>("day")));
-            card.transform.SetParent(table.transform);
-            Fixture.Set(observer, "view", card);
-            var mask = Make<Image>("mask");
-            mask.fillAmount = 0;
-            Make<SignAnimation>("SignAnimation", ("signMask", mask), ("canvasGroup", Make<CanvasGroup>("sign canvas")), ("view", card), ("medCardTransform", card.transform),
-                ("pencil", pencil.transform), ("pencilRenderer", Make<MeshRenderer>("pencil mesh")), ("pencilPlacedTransform", new GameObject("pencil placed").transform),
-                ("initialSignTransform", new GameObject("sign start").transform), ("signAnimationDuration", 0.2f), ("bringAnimationDuration", 0.2f), ("givingDuration", 0.3f));
-            return signButton;
         }
 
         // the player clicks the door whenever someone knocks on it
