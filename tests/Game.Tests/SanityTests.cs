@@ -239,6 +239,26 @@ namespace Game.Tests
             Assert.Equal(52f, sanity.SanityValue);
         }
 
+        [Fact]
+        public void AGhostThatNeverShowedIsNotCountedAtTheVisitsEnd()
+        {
+            Fixture.Reset();
+            Audio();
+            ClassicDay();
+            Points("Ahead", 5 * Vector3.forward);
+            Spawn<DailyManipulatorCreature>(Manipulator(Batch(0, 5f, Ghost("Ahead"))));
+            var progress = new List<AnomalyEventContext>();
+            Events.SanityEventBus.OnAnomalyLevelProgress += progress.Add;
+            var visit = new PatientVisitProcess(null, Difficulty.Easy);
+            Events.ProcessGenerationEventBus.InvokeProcessStart(visit);
+            // In view it waits unseen until the visit ends.
+            EngineHost.RunFrames(2);
+            Events.ProcessGenerationEventBus.InvokeProcessEnd(visit);
+            EngineHost.RunFrames(1);
+            Assert.Empty(progress);
+            Assert.Equal(0f, Game.GetModule<SanityModule>().sanityValueBuffer);
+        }
+
         private static DayStateMachine Days() =>
             With(Game.GetModule<DayFlowGameModule>(), ("_dayStateMachine", new GameObject("Days").AddComponent<DayStateMachine>())).DayStateMachine;
 

@@ -11,7 +11,7 @@ namespace TrustYourDoctor.Core.SanitySystem
     /// </summary>
     public class AnomalyBatchRunner
     {
-        public bool WasSuccessfull => true;
+        public bool WasSuccessfull => successfullActivations.Count > 0;
         public List<AnomalyController> SuccessfullActivations => successfullActivations;
 
         private readonly ManipulatorCreature manipulator;
