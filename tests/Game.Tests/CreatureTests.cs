@@ -1,0 +1,137 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using MiteZa.GameModules;
+using MiteZa.TrustYourDoctor.Core.TreatmentGame;
+using TrustYourDoctor.Core.DayTime;
+using TrustYourDoctor.Core.Lighting;
+using TrustYourDoctor.Core.NewFishmanSystem;
+using TrustYourDoctor.Core.PatientAcceptance;
+using TrustYourDoctor.Runtime.Creatures;
+using TrustYourDoctor.Runtime.SanitySystem;
+using TrustYourDoctor.Runtime.MedicineCard;
+using TrustYourDoctor.Core.GameStates;
+using TrustYourDoctor.Core.GameVariables;
+using TrustYourDoctor.Core.Landmarks;
+using TrustYourDoctor.Core.SanitySystem;
+using TrustYourDoctor.CreaturesSystem;
+using TrustYourDoctor.Runtime;
+using TrustYourDoctor.Runtime.EventsBus;
+using TrustYourDoctor.Runtime.UI;
+using TrustYourDoctor.Runtime.Level;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using static Game.Tests.Fixture;
+using static Game.Tests.Scenes;
+
+namespace Game.Tests
+{
+    public class CreatureTests : IDisposable
+    {
+        public void Dispose() => EndBoot(MakeSceneObjects);
+
+        private static GameModuleContainer Game => GameModulesHandler.GameModules;
+
+        // the office as FirstDayTests makes it, with the manipulator's totem on the totem shelf and the anomalies' spawn point behind the camera
+        private static void MakeSceneObjects(Scene scene, LoadSceneMode mode)
+        {
+            EventSystemAndCameraPoint(scene, mode);
+            if (scene.buildIndex != 2) return;
+            DoorAndPath();
+            var bottle = Make<ColorMedicineComponent>("Splash", ("maxCount", 3), ("medicineObjects", new TrustYourDoctor.Gadgets.ThrowMedicineAnimation[0]));
+            bottle.Refill();
+            Shelves(bottle);
+            Make<MedicineCardView>("MedicineCard");
+            var totems = new GameObject("Totems");
+            totems.SetActive(false);
+            var totem = new GameObject("Manipulator totem");
+            totem.transform.SetParent(totems.transform);
+            new GameObject("Model").transform.SetParent(totem.transform);
+            var eyes = new GameObject("Eyes");
+            eyes.transform.SetParent(totem.transform);
+            Set(eyes.AddComponent<EmissionController>(), "_renderer", eyes.AddComponent<MeshRenderer>());
+            Set(totem.AddComponent<ManipulatorTotem>(), "creatureInfo", Resources.Load<CreatureInfo>("ClassicModeCreatures/Manipulator"));
+            Set(totem.GetComponent<ManipulatorTotem>(), "totemSequenceData", Resources.Load<TotemSequence>("Sanity/ManipulatorTotemSequence"));
+            totems.AddComponent<TotemsController>();
+            totems.SetActive(true);
+            var points = new GameObject("Anomaly_Shelf");
+            points.SetActive(false);
+            var point = new GameObject("Point").transform;
+            point.position = -5 * Vector3.forward;
+            Set(points.AddComponent<WorldPoints>(), "points", new[] { point });
+            points.SetActive(true);
+        }
+
+        // the classic button, then day 1 played through (the door answered, the bill paid) into day 2's work
+        private static void ToDayTwo()
+        {
+            var (ui, menu) = BootToMainMenu(MakeSceneObjects);
+            ModeButton(menu, 0).onClick.Invoke();
+            Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 30));
+            DayConclusionWidget conclusion = null;
+            Assert.True(AnswerTheDoorUntil(() => ui.GetWidget("DayConclusionWidget", out conclusion), 60 * 60));
+            EngineHost.RunFrames(30);
+            Field<Button>(conclusion, "payButton").onClick.Invoke();
+            Assert.True(AnswerTheDoorUntil(() => Game.GetModule<DayFlowGameModule>().DayStateMachine.CurrentState is WorkTimeState, 60 * 30));
+        }
+
+        private static T Creature<T>(string key) where T : Creature
+        {
+            Assert.True(Game.GetModule<CreaturesModule>().TryGetCreature(key, out T creature));
+            return creature;
+        }
+
+        // the day's patient as the visit brings them in through the door
+        private static PatientModel PatientArrives()
+        {
+            PatientModel patient = null;
+            Game.GetModule<EventGameModule>().VisitorEventBus.VisitorArrived += v => patient ??= v as PatientModel;
+            Assert.True(AnswerTheDoorUntil(() => patient != null, 60 * 30));
+            return patient;
+        }
+
+        [Fact]
+        public void TheManipulatorsTotemShowsOnItsShelfAndAGhostShowsBehindTheDoctorWhileAPatientIsSeen()
+        {
+            ToDayTwo();
+            Creature<DailyManipulatorCreature>("Manipulator");
+            var totem = UnityEngine.Object.FindObjectOfType<TotemsController>().GetComponentInChildren<ManipulatorTotem>(true);
+            Assert.True(AnswerTheDoorUntil(() => totem.gameObject.activeSelf, 60 * 30));
+            Assert.Equal(new[] { "Manipulator" }, TotemsController.Instance.GetActivatedTotemKeys);
+
+            PatientArrives();
+            var ghost = UnityEngine.Object.FindObjectOfType<AnimatedAnomalyView>(true);
+            // out of the camera's view it showed at once; with the lamp going out that is the batch's two anomalies
+            Assert.True(ghost.transform.GetChild(0).gameObject.activeSelf);
+            Assert.Equal(2, Creature<DailyManipulatorCreature>("Manipulator").ActiveAnomaliesCount);
+        }
+
+        [Fact]
+        public void AFishmanPatientComesWithTheFishmansSymptoms()
+        {
+            ToDayTwo();
+            Creature<DailyFishmanCreature>("Fishman");
+            var patient = PatientArrives();
+            Assert.True(patient.IsFishman);
+            Assert.Equal(1, Game.GetModule<FishmanGameplayModule>().GetTransformLevel(patient.CharacterInfo));
+            Assert.Equal(new[] { "Scales" }, patient.TreatmentModel.Illness.symptoms.Select(x => x.name));
+        }
+
+        [Fact]
+        public void TheKillerWakesWhenTheManipulatorPutsTheLampOut()
+        {
+            ToDayTwo();
+            var killer = Creature<DailyKillerCreature>("Killer");
+            var lighting = Game.GetModule<LightingGameModule>();
+            Assert.True(lighting.GetCommunalState);
+            Assert.False(killer.IsActive);
+            // the first patient's visit brings the manipulator's anomalies, the lamp going out among them
+            Assert.True(AnswerTheDoorUntil(() => !lighting.GetCommunalState, 60 * 30));
+            Assert.False(killer.IsActive);
+            // it wakes at the next game minute in the dark
+            Assert.True(EngineHost.RunUntil(() => killer.IsActive, 60 * 8));
+        }
+    }
+}
