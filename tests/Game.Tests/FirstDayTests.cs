@@ -71,6 +71,8 @@ namespace Game.Tests
         private static void Desk()
         {
             var table = Make<MultiObjectsFocusPoint>("Table", ("cameraFocusType", FixedCamera.FocusPointsType.OnTable), ("point", Point("table point")));
+            var office = Object.FindObjectOfType<CameraFocusPoint>();
+            (office.downFocusPoint, table.upFocusPoint) = (table, office);
             // the big syringe on its point, its ten fill marks and liquids
             var syringeInfo = Resources.Load<GameItemInfo>("GameItems/BigSyringe");
             var root = Point("Syringe");
@@ -112,7 +114,9 @@ namespace Game.Tests
             Make<GameInventories>("GameInventories", ("doctorItems", Make<GameItemsContainer>("DoctorItems", ("gameItemPoints", new[] { syringePoint }))),
                 ("medicines", Make<TreatmentMedicines>("Medicines", ("medicineComponents", bottles))));
             // the medical card on the table, its pencil and its signature
-            var signArea = Make<SignArea>("SignArea", ("signButton", Make<Button>("SignButton")), ("signInputField", Make<TMP_InputField>("SignInput")),
+            var signInput = Make<TMP_InputField>("SignInput");
+            signInput.gameObject.SetActive(false);
+            var signArea = Make<SignArea>("SignArea", ("signButton", Make<Button>("SignButton")), ("signInputField", signInput),
                 ("signText", Make<TextMeshProUGUI>("SignText")));
             var slots = new com.MiteZa.Misc.Pool<TreatmentStorySlotView>();
             Set(slots, "poolInfo", new com.MiteZa.Misc.Pool<TreatmentStorySlotView>.PoolInfo(Make<TreatmentStorySlotView>("Slot", ("effectText", Make<TextMeshProUGUI>("effect")),
@@ -129,7 +133,7 @@ namespace Game.Tests
                 ("treatmentStoryView", Make<TreatmentStoryView>("Story", ("treatmentStorySlotPool", slots))), ("canvasGroup", Make<CanvasGroup>("card canvas")),
                 ("signArea", signArea), ("dayText", Make<TextMeshProUGUI>("day")));
             Set(observer, "view", card);
-            Make<SignAnimation>("SignAnimation", ("signMask", Make<Image>("mask")), ("canvasGroup", Make<CanvasGroup>("sign canvas")),
+            Make<SignAnimation>("SignAnimation", ("signMask", Make<Image>("mask", ("m_FillAmount", 0f))), ("canvasGroup", Make<CanvasGroup>("sign canvas")),
                 ("view", card), ("medCardTransform", card.transform), ("pencil", pencil), ("pencilRenderer", Make<MeshRenderer>("pencil mesh")),
                 ("pencilPlacedTransform", Point("pencil placed")), ("initialSignTransform", Point("sign start")),
                 ("signAnimationDuration", 0.2f), ("bringAnimationDuration", 0.2f), ("givingDuration", 0.3f));
@@ -156,6 +160,14 @@ namespace Game.Tests
             Assert.True(EngineHost.RunUntil(() => Patient.TreatmentModel.TreatmentScore != 0, 60 * 5));
         }
 
+        private static void Tap(Key key)
+        {
+            Keyboard.current.Press(key);
+            EngineHost.Step();
+            Keyboard.current.Release(key);
+            EngineHost.Step();
+        }
+
         [Fact]
         public void ClassicRunsFirstPatientComesWithSymptomsToTheDeskAndTheRightDoseHealsThem()
         {
@@ -173,6 +185,16 @@ namespace Game.Tests
                 illness = Patient.TreatmentModel.Illness;
                 Treat(humors[0], 4);
                 score = Patient.TreatmentModel.TreatmentScore;
+                // the doctor looks down at the table and signs the card: a new doctor first writes their name
+                Tap(Key.S);
+                EngineHost.RunFrames(60);
+                Tap(Key.Enter);
+                var nameInput = Object.FindObjectOfType<TMP_InputField>();
+                Console.WriteLine($"PROBE cam={Game.GetModule<CameraModule>().CurrentFocusType} focused={MedicineCardView.Instance.IsFocused} input={nameInput != null}");
+                nameInput.text = "Smith";
+                nameInput.onEndEdit.Invoke(nameInput.text);
+                var patient = Patient;
+                Assert.True(EngineHost.RunUntil(() => Patient == null, 60 * 30));
             }));
 
             Assert.Equal(("Sanguine", 4), (illness.Category.name, illness.Value));
