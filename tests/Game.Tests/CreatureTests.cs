@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MiteZa.GameModules;
+using MiteZa.Core;
 using MiteZa.TrustYourDoctor.Core.TreatmentGame;
 using TrustYourDoctor.Core.DayTime;
 using TrustYourDoctor.Core.Lighting;
@@ -22,6 +23,11 @@ using TrustYourDoctor.Runtime.Level;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using UnityEngine.InputSystem;
+using TMPro;
+using TrustYourDoctor.Core.GameItems;
+using TrustYourDoctor.Runtime.UI.Expenditures;
+using TrustYourDoctor.Runtime.UsableItems;
 using Xunit;
 using static Game.Tests.Fixture;
 using static Game.Tests.Scenes;
@@ -34,16 +40,17 @@ namespace Game.Tests
 
         private static GameModuleContainer Game => GameModulesHandler.GameModules;
 
-        // the office as FirstDayTests makes it, with the manipulator's totem on the totem shelf and the anomalies' spawn point behind the camera
+        // the office as FirstDayTests makes it, with an empty place for laudanum on the doctor's shelf, the manipulator's
+        // totem on the totem shelf and the anomalies' spawn point behind the camera
         private static void MakeSceneObjects(Scene scene, LoadSceneMode mode)
         {
             EventSystemAndCameraPoint(scene, mode);
             if (scene.buildIndex != 2) return;
             DoorAndPath();
-            var bottle = Make<ColorMedicineComponent>("Splash", ("maxCount", 3), ("medicineObjects", new TrustYourDoctor.Gadgets.ThrowMedicineAnimation[0]));
-            bottle.Refill();
-            Shelves(bottle);
-            Make<MedicineCardView>("MedicineCard");
+            FirstDayTests.Desk();
+            var shelf = UnityEngine.Object.FindObjectOfType<GameItemsContainer>();
+            Set(shelf, "gameItemPoints", Field<GameItemPoint[]>(shelf, "gameItemPoints")
+                .Append(Make<GameItemPoint>("LaudanumPoint", ("itemFilter", Resources.Load<GameItemInfo>("GameItems/Laudanum")))).ToArray());
             var totems = new GameObject("Totems");
             totems.SetActive(false);
             var totem = new GameObject("Manipulator totem");
@@ -64,17 +71,40 @@ namespace Game.Tests
             points.SetActive(true);
         }
 
-        // the classic button, then day 1 played through (the door answered, the bill paid) into day 2's work
-        private static void ToDayTwo()
+        // the classic button, then day 1 played through (the patient treated and the card signed, the bill paid, with
+        // laudanum if asked) into day 2's work
+        private static void ToDayTwo(bool buyLaudanum = false)
         {
             var (ui, menu) = BootToMainMenu(MakeSceneObjects);
             ModeButton(menu, 0).onClick.Invoke();
             Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 30));
+            TreatAndSign();
             DayConclusionWidget conclusion = null;
             Assert.True(AnswerTheDoorUntil(() => ui.GetWidget("DayConclusionWidget", out conclusion), 60 * 60));
             EngineHost.RunFrames(30);
+            if (buyLaudanum)
+            {
+                var row = UnityEngine.Object.FindObjectsOfType<ExpenditureItemRow>().Single(r => Field<ExpenditureModel>(r, "model").Group == "laudanum");
+                Field<Button>(Field<com.MiteZa.Misc.Pool<ExpenditureItemButton>>(row, "itemButtonPool").used.Single(), "button").onClick.Invoke();
+            }
             Field<Button>(conclusion, "payButton").onClick.Invoke();
             Assert.True(AnswerTheDoorUntil(() => Game.GetModule<DayFlowGameModule>().DayStateMachine.CurrentState is WorkTimeState, 60 * 30));
+        }
+
+        // the patient at the desk gets their humor's dose and the doctor signs the card (a new doctor writes a name first)
+        private static void TreatAndSign()
+        {
+            Assert.True(AnswerTheDoorUntil(() => FirstDayTests.Patient != null && MedicineCardView.Instance.IsPlaced, 60 * 60));
+            var illness = FirstDayTests.Patient.TreatmentModel.Illness;
+            FirstDayTests.Treat(illness.Category, illness.Value);
+            Keyboard.current.Release(Key.Digit1 + illness.Value - 1);
+            FirstDayTests.Tap(Key.S);
+            EngineHost.RunFrames(60);
+            FirstDayTests.Tap(Key.Enter);
+            var name = UnityEngine.Object.FindObjectOfType<TMP_InputField>();
+            if (name != null)
+                name.onEndEdit.Invoke(name.text = "Smith");
+            Assert.True(EngineHost.RunUntil(() => FirstDayTests.Patient == null, 60 * 30));
         }
 
         private static T Creature<T>(string key) where T : Creature
@@ -132,6 +162,36 @@ namespace Game.Tests
             Assert.False(killer.IsActive);
             // it wakes at the next game minute in the dark
             Assert.True(EngineHost.RunUntil(() => killer.IsActive, 60 * 8));
+        }
+
+        [Fact]
+        public void AnAnomalyThatShowedWhileAPatientWasTreatedIsCountedWhenTheVisitEnds()
+        {
+            ToDayTwo();
+            var eyes = UnityEngine.Object.FindObjectOfType<ManipulatorTotem>().GetComponentInChildren<EmissionController>();
+            var sanity = Game.GetModule<SanityModule>();
+            TreatAndSign();
+            // the batch raised the anomaly level: the totem's eyes glow; its sanity comes with the day's end
+            Assert.True(EngineHost.RunUntil(() => Field<float>(eyes, "emission") == 1, 60 * 5));
+            Assert.Equal(5, sanity.sanityValueBuffer);
+        }
+
+        [Fact]
+        public void LaudanumFromTheShelfEndsTheAnomalyAtItsSanityCost()
+        {
+            ToDayTwo(buyLaudanum: true);
+            var laudanum = UnityEngine.Object.FindObjectOfType<LaudanumUsable>();
+            PatientArrives();
+            var ghost = UnityEngine.Object.FindObjectOfType<AnimatedAnomalyView>(true);
+            Assert.True(ghost.transform.GetChild(0).gameObject.activeSelf);
+
+            laudanum.MouseClick();
+            var manipulator = Creature<DailyManipulatorCreature>("Manipulator");
+            // the anomaly ends: the ghost goes (no hide animation in the placeholder, it is destroyed at once)
+            Assert.True(EngineHost.RunUntil(() => ghost == null, 60 * 5));
+            Assert.Equal(0, manipulator.ActiveAnomaliesCount);
+            Assert.Equal(-3, Game.GetModule<SanityModule>().sanityValueBuffer);
+            Assert.False(Singleton<GameInventories>.Instance.doctorItems.HasItem("Laudanum"));
         }
     }
 }

@@ -68,7 +68,7 @@ namespace Game.Tests
 
         private static Transform Point(string name) => new GameObject(name).transform;
 
-        private static void Desk()
+        internal static void Desk()
         {
             var table = Make<MultiObjectsFocusPoint>("Table", ("cameraFocusType", FixedCamera.FocusPointsType.OnTable), ("point", Point("table point")));
             var office = Object.FindObjectOfType<CameraFocusPoint>();
@@ -146,10 +146,10 @@ namespace Game.Tests
             ModeButton(menu, 0).onClick.Invoke();
         }
 
-        private static PatientModel Patient => Game.GetModule<VisitorModule>().TryGetInsideProcess(out VisitorProcess p) ? p.Visitor as PatientModel : null;
+        internal static PatientModel Patient => Game.GetModule<VisitorModule>().TryGetInsideProcess(out VisitorProcess p) ? p.Visitor as PatientModel : null;
 
         // the doctor draws the dose from the humor's bottle (number key) and injects it
-        private static void Treat(IllnessCategory humor, int dose)
+        internal static void Treat(IllnessCategory humor, int dose)
         {
             var bottle = Singleton<GameInventories>.Instance.medicines.GetMainMedicine(humor);
             Game.GetModule<SyringeModule>().StartUseSyringe(bottle);
@@ -160,7 +160,7 @@ namespace Game.Tests
             Assert.True(EngineHost.RunUntil(() => Patient.TreatmentModel.TreatmentScore != 0, 60 * 5));
         }
 
-        private static void Tap(Key key)
+        internal static void Tap(Key key)
         {
             Keyboard.current.Press(key);
             EngineHost.Step();
