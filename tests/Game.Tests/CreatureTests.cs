@@ -58,7 +58,9 @@ namespace Game.Tests
             new GameObject("Model").transform.SetParent(totem.transform);
             var eyes = new GameObject("Eyes");
             eyes.transform.SetParent(totem.transform);
-            Set(eyes.AddComponent<EmissionController>(), "_renderer", eyes.AddComponent<MeshRenderer>());
+            var eyesRenderer = eyes.AddComponent<MeshRenderer>();
+            eyesRenderer.sharedMaterial = new Material(Shader.Find("Standard"));
+            Set(eyes.AddComponent<EmissionController>(), "_renderer", eyesRenderer);
             Set(totem.AddComponent<ManipulatorTotem>(), "creatureInfo", Resources.Load<CreatureInfo>("ClassicModeCreatures/Manipulator"));
             Set(totem.GetComponent<ManipulatorTotem>(), "totemSequenceData", Resources.Load<TotemSequence>("Sanity/ManipulatorTotemSequence"));
             totems.AddComponent<TotemsController>();
