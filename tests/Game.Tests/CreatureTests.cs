@@ -44,17 +44,13 @@ namespace Game.Tests
         // totem on the totem shelf and the anomalies' spawn point behind the camera
         private static void MakeSceneObjects(Scene scene, LoadSceneMode mode)
         {
-            EventSystemAndCameraPoint(scene, mode);
+            FirstDayTests.MakeSceneObjects(scene, mode);
             if (scene.buildIndex != 2) return;
-            DoorAndPath();
-            FirstDayTests.Desk();
             var shelf = UnityEngine.Object.FindObjectOfType<GameItemsContainer>();
             Set(shelf, "gameItemPoints", Field<GameItemPoint[]>(shelf, "gameItemPoints")
                 .Append(Make<GameItemPoint>("LaudanumPoint", ("itemFilter", Resources.Load<GameItemInfo>("GameItems/Laudanum")))).ToArray());
-            var totems = new GameObject("Totems");
-            totems.SetActive(false);
             var totem = new GameObject("Manipulator totem");
-            totem.transform.SetParent(totems.transform);
+            totem.SetActive(false);
             new GameObject("Model").transform.SetParent(totem.transform);
             var eyes = new GameObject("Eyes");
             eyes.transform.SetParent(totem.transform);
@@ -63,8 +59,8 @@ namespace Game.Tests
             Set(eyes.AddComponent<EmissionController>(), "_renderer", eyesRenderer);
             Set(totem.AddComponent<ManipulatorTotem>(), "creatureInfo", Resources.Load<CreatureInfo>("ClassicModeCreatures/Manipulator"));
             Set(totem.GetComponent<ManipulatorTotem>(), "totemSequenceData", Resources.Load<TotemSequence>("Sanity/ManipulatorTotemSequence"));
-            totems.AddComponent<TotemsController>();
-            totems.SetActive(true);
+            totem.transform.SetParent(UnityEngine.Object.FindObjectOfType<TotemsController>().transform);
+            totem.SetActive(true);
             var points = new GameObject("Anomaly_Shelf");
             points.SetActive(false);
             var point = new GameObject("Point").transform;
@@ -73,40 +69,30 @@ namespace Game.Tests
             points.SetActive(true);
         }
 
-        // the classic button, then day 1 played through (the patient treated and the card signed, the bill paid, with
-        // laudanum if asked) into day 2's work
+        // the classic button, then day 1 played through (the patient healed and the card signed, the bill paid, with
+        // laudanum if asked, the morning's newspaper closed) into day 2's work
         private static void ToDayTwo(bool buyLaudanum = false)
         {
             var (ui, menu) = BootToMainMenu(MakeSceneObjects);
             ModeButton(menu, 0).onClick.Invoke();
             Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 30));
             TreatAndSign();
-            DayConclusionWidget conclusion = null;
-            Assert.True(AnswerTheDoorUntil(() => ui.GetWidget("DayConclusionWidget", out conclusion), 60 * 60));
-            EngineHost.RunFrames(30);
             if (buyLaudanum)
             {
+                Assert.True(AnswerTheDoorUntil(() => ui.HasWidget("DayConclusionWidget"), 60 * 60));
+                EngineHost.RunFrames(30);
                 var row = UnityEngine.Object.FindObjectsOfType<ExpenditureItemRow>().Single(r => Field<ExpenditureModel>(r, "model").Group == "laudanum");
                 Field<Button>(Field<com.MiteZa.Misc.Pool<ExpenditureItemButton>>(row, "itemButtonPool").used.Single(), "button").onClick.Invoke();
             }
-            Field<Button>(conclusion, "payButton").onClick.Invoke();
+            FirstDayTests.PayTheBill(ui);
+            if (EngineHost.RunUntil(() => ui.HasWidget("Newspaper"), 60 * 10)) Tap(Key.Escape);
             Assert.True(AnswerTheDoorUntil(() => Game.GetModule<DayFlowGameModule>().DayStateMachine.CurrentState is WorkTimeState, 60 * 30));
         }
 
-        // the patient at the desk gets their humor's dose and the doctor signs the card (a new doctor writes a name first)
         private static void TreatAndSign()
         {
-            Assert.True(AnswerTheDoorUntil(() => FirstDayTests.Patient != null && MedicineCardView.Instance.IsPlaced, 60 * 60));
-            var illness = FirstDayTests.Patient.TreatmentModel.Illness;
-            FirstDayTests.Treat(illness.Category, illness.Value);
-            Keyboard.current.Release(Key.Digit1 + illness.Value - 1);
-            FirstDayTests.Tap(Key.S);
-            EngineHost.RunFrames(60);
-            FirstDayTests.Tap(Key.Enter);
-            var name = UnityEngine.Object.FindObjectOfType<TMP_InputField>();
-            if (name != null)
-                name.onEndEdit.Invoke(name.text = "Smith");
-            Assert.True(EngineHost.RunUntil(() => FirstDayTests.Patient == null, 60 * 30));
+            Assert.True(AnswerTheDoorUntil(() => Patient != null && MedicineCardView.Instance.IsPlaced, 60 * 60));
+            HealAndSign();
         }
 
         private static T Creature<T>(string key) where T : Creature

@@ -150,7 +150,7 @@ namespace Game.Tests
 
         // at closing time the day's bill opens with the journal over it; the journal's close button takes it away, the
         // pay button the bill; returns the day's income and whether the journal was shown then closed
-        private static (string income, bool journal) PayTheBill(UIModule ui)
+        internal static (string income, bool journal) PayTheBill(UIModule ui)
         {
             DayConclusionWidget bill = null;
             Assert.True(AnswerTheDoorUntil(() => ui.GetWidget("DayConclusionWidget", out bill), 60 * 60));
