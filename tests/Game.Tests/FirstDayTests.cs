@@ -16,6 +16,7 @@ using TrustYourDoctor.Core.PatientAcceptance;
 using TrustYourDoctor.Core.DayTime;
 using TrustYourDoctor.Core.GameStates;
 using TrustYourDoctor.Core.GameVariables;
+using TrustYourDoctor.Character;
 using TrustYourDoctor.CreaturesSystem;
 using TrustYourDoctor.MainMenu.UI;
 using TrustYourDoctor.Runtime.EventsBus;
@@ -149,7 +150,8 @@ namespace Game.Tests
         private static GlobalGameVariablesModule Variables => Game.GetModule<GlobalGameVariablesModule>();
 
         // at closing time the day's bill opens with the journal over it; the journal's close button takes it away, the
-        // pay button the bill; returns the day's income and whether the journal was shown then closed
+        // medicine used today is bought back, the pay button takes the bill; returns the day's income and whether the
+        // journal was shown then closed
         internal static (string income, bool journal) PayTheBill(UIModule ui)
         {
             DayConclusionWidget bill = null;
@@ -160,6 +162,9 @@ namespace Game.Tests
             journal.transform.Find("Close").GetComponent<Button>().onClick.Invoke();
             EngineHost.RunFrames(30);
             var income = Field<TMP_Text>(Field<DailyPatientsBlock>(bill, "dailyPatientsBlock"), "dailyIncomeText").text;
+            // the doctor buys back the medicine used today (the rows of the unused ones are locked)
+            foreach (var item in bill.GetComponentsInChildren<ExpenditureItemButton>().Where(b => !b.IsLocked))
+                Field<Button>(item, "button").onClick.Invoke();
             Field<Button>(bill, "payButton").onClick.Invoke();
             Assert.True(EngineHost.RunUntil(() => !ui.HasWidget("DayConclusionWidget"), 60 * 10));
             return (income, shown && !journal.activeSelf);
@@ -169,7 +174,7 @@ namespace Game.Tests
         public void ClassicRunTreatsSignsAndIsPaidForItsPatientsDayByDayUntilTheLastNightsEndingReturnsToTheMainMenu()
         {
             var ui = (UIModule)null;
-            var days = new List<(Illness illness, float score, string income, bool journal)>();
+            var days = new List<(Illness illness, bool fullShelf, float score, string income, bool journal)>();
             var endings = new List<string>();
             bool newspaper = false, notes = false;
             var states = new List<string>();
@@ -187,9 +192,10 @@ namespace Game.Tests
                     if (day == 2 && (newspaper = EngineHost.RunUntil(() => ui.HasWidget("Newspaper"), 60 * 10))) Tap(Key.Escape);
                     Assert.True(AnswerTheDoorUntil(() => Patient != null && MedicineCardView.Instance.IsPlaced, 60 * 60));
                     var illness = Patient.TreatmentModel.Illness;
+                    var fullShelf = Singleton<GameInventories>.Instance.medicines.Medicines.All(m => m.Count == m.MaxCount);
                     var score = HealAndSign();
                     var (income, journal) = PayTheBill(ui);
-                    days.Add((illness, score, income, journal));
+                    days.Add((illness, fullShelf, score, income, journal));
                 }
                 // day 3 a visitor hands over the day's notes, put away with the close key; the last night plays the
                 // ending, then the main menu shows
@@ -201,11 +207,83 @@ namespace Game.Tests
 
             Assert.Equal(("Sanguine", 4), (days[0].illness.Category.name, days[0].illness.Value));
             Assert.All(days, d => Assert.NotEmpty(d.illness.symptoms));
-            // healed and paid: the first patient's visit (5) and each one's reward for a full heal (10)
-            Assert.Equal(new[] { (3f, "15£", true), (3f, "10£", true) }, days.Select(d => (d.score, d.income, d.journal)));
+            // a full shelf each morning (what was used bought back); healed and paid: the first patient's visit (5) and
+            // each one's reward for a full heal (10)
+            Assert.Equal(new[] { (true, 3f, "15£", true), (true, 3f, "10£", true) }, days.Select(d => (d.fullShelf, d.score, d.income, d.journal)));
             Assert.True(newspaper && notes);
             Assert.Equal(new[] { nameof(CutsceneState), nameof(MainMenuState) }, states);
             Assert.Equal("Smith", SaveUtils.SaveData.GetModule<TrustYourDoctor.Runtime.SaveModules.PlayerSaveModule>().doctorName);
+        }
+
+        [Fact]
+        public void AWrongHumorsDoseKillsTheFirstPatient()
+        {
+            TreatmentModel treatment = null;
+            var deaths = 0;
+
+            Assert.Equal("", Errors(() =>
+            {
+                StartClassicGame();
+                Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 25));
+                Assert.True(AnswerTheDoorUntil(() => Patient != null && MedicineCardView.Instance.IsPlaced, 60 * 60));
+                treatment = Patient.TreatmentModel;
+                treatment.OnDead += () => deaths++;
+                // the shipped first patient is sanguine 4: choleric 4 lies ten places away on the humors' ring
+                Treat(Game.GetModule<TreatmentModule>().TreatmentParameters.medicineCategories[1], 4);
+                EngineHost.RunFrames(60);
+            }));
+
+            Assert.Equal((1, true), (deaths, treatment.IsDead));
+        }
+
+        [Fact]
+        public void ABrokeDoctorWithEmptyBottlesGetsTheBankruptcyEndingAndReturnsToTheMainMenu()
+        {
+            var states = new List<string>();
+            var visitors = new List<string>();
+
+            Assert.Equal("", Errors(() =>
+            {
+                StartClassicGame();
+                Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 25));
+                Machine.CurrentStateChanged += s => states.Add(s.GetType().Name);
+                Game.GetModule<EventGameModule>().VisitorEventBus.VisitorArrived += v => visitors.Add(v.GetType().Name);
+                // the bottles as a doctor who has used them up has them: none left, and no coins to buy more
+                foreach (var bottle in Singleton<GameInventories>.Instance.medicines.Medicines) bottle.OnLoad(0);
+                Assert.True(AnswerTheDoorUntil(() => Machine.CurrentState is MainMenuState, 60 * 90));
+            }));
+
+            Assert.Equal(new[] { nameof(CutsceneState), nameof(MainMenuState) }, states);
+            // no patient came: the one visitor was the bankruptcy ending event's creditor
+            Assert.Equal(new[] { nameof(CharacterModel) }, visitors);
+        }
+
+        [Fact]
+        public void AHealInAClassicDayUnlocksItsAchievementThroughSteamWhichKeepsItAfterARestartAndNoTextShownIsARawKey()
+        {
+            Assert.Equal("", Errors(() =>
+            {
+                StartClassicGame();
+                Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 25));
+                var ended = false;
+                Game.GetModule<EventGameModule>().ProcessGenerationEventBus.OnProcessEnd += p => ended |= p.Visitor is PatientModel;
+                Assert.True(AnswerTheDoorUntil(() => Patient != null && MedicineCardView.Instance.IsPlaced, 60 * 60));
+                Treat(Game.GetModule<TreatmentModule>().TreatmentParameters.medicineCategories[0], 4);
+                // the signed card is handed over (the end of the sign animation, which this office's scene does not finish
+                // yet); the healed patient leaves
+                Game.GetModule<EventGameModule>().InteractableEventBus.InvokeMedcardGiven();
+                Assert.True(EngineHost.RunUntil(() => ended, 60 * 20));
+                // closing time brings the bill: no shown text is a raw key (a missing phrase shows its key in red italics)
+                Assert.True(AnswerTheDoorUntil(() => GameModulesHandler.GlobalModules.GetModule<UIModule>().HasWidget("DayConclusionWidget"), 60 * 60));
+                EngineHost.RunFrames(30);
+                Assert.DoesNotContain(Object.FindObjectsOfType<TMP_Text>(), t => t.text.Contains("<i><color=\"red\">"));
+            }));
+
+            // the game starts again over the same data folder: the achievements are read back from Steam
+            RestartToMainMenu();
+            var achievements = GameModulesHandler.GlobalModules.GetModule<MiteZa.Runtime.Achievements.AchievementsModule>();
+            Assert.True(achievements.GetAchievement("heal_1_patient").unlocked);
+            Assert.Equal(1, achievements.GetStat("healed_patients"));
         }
     }
 }
