@@ -76,15 +76,8 @@ namespace Game.Tests
             var (ui, menu) = BootToMainMenu(MakeSceneObjects);
             ModeButton(menu, 0).onClick.Invoke();
             Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 30));
-            TreatAndSign();
-            if (buyLaudanum)
-            {
-                Assert.True(AnswerTheDoorUntil(() => ui.HasWidget("DayConclusionWidget"), 60 * 60));
-                EngineHost.RunFrames(30);
-                var row = UnityEngine.Object.FindObjectsOfType<ExpenditureItemRow>().Single(r => Field<ExpenditureModel>(r, "model").Group == "laudanum");
-                Field<Button>(Field<com.MiteZa.Misc.Pool<ExpenditureItemButton>>(row, "itemButtonPool").used.Single(), "button").onClick.Invoke();
-            }
-            FirstDayTests.PayTheBill(ui);
+            FirstDayTests.HealEveryPatientUntilTheBill(ui);
+            FirstDayTests.PayTheBill(ui, buyLaudanum ? "laudanum" : "medicine");
             if (EngineHost.RunUntil(() => ui.HasWidget("Newspaper"), 60 * 10)) Tap(Key.Escape);
             Assert.True(AnswerTheDoorUntil(() => Game.GetModule<DayFlowGameModule>().DayStateMachine.CurrentState is WorkTimeState, 60 * 30));
         }

@@ -107,7 +107,7 @@ namespace Game.Tests
                 medicine.syringeComePoint = Point("come point");
                 Set(medicine, "syringeToUse", new[] { "big_syringe" });
                 Set(medicine, "maxCount", 9);
-                bottle.gameObject.AddComponent<TrustYourDoctor.Runtime.Level.VileEffect.VileObject>();
+                bottle.gameObject.AddComponent<TrustYourDoctor.Runtime.Level.VileEffect.VileObject>().activateWithCreature = new();
                 bottle.gameObject.SetActive(true);
                 medicine.Refill();
                 return (MedicineComponent)medicine;
@@ -149,10 +149,23 @@ namespace Game.Tests
 
         private static GlobalGameVariablesModule Variables => Game.GetModule<GlobalGameVariablesModule>();
 
+        // each patient who comes to the desk before closing time is healed and their card signed
+        internal static List<(Illness illness, float score)> HealEveryPatientUntilTheBill(UIModule ui)
+        {
+            var healed = new List<(Illness, float)>();
+            while (true)
+            {
+                Assert.True(AnswerTheDoorUntil(() => Patient != null && MedicineCardView.Instance.IsPlaced || ui.HasWidget("DayConclusionWidget"), 60 * 60));
+                if (ui.HasWidget("DayConclusionWidget")) return healed;
+                var illness = Patient.TreatmentModel.Illness;
+                healed.Add((illness, HealAndSign()));
+            }
+        }
+
         // at closing time the day's bill opens with the journal over it; the journal's close button takes it away, the
-        // medicine used today is bought back, the pay button takes the bill; returns the day's income and whether the
-        // journal was shown then closed
-        internal static (string income, bool journal) PayTheBill(UIModule ui)
+        // medicine used today is bought back (or the row of another group asked for), the pay button takes the bill;
+        // returns the day's income and whether the journal was shown then closed
+        internal static (string income, bool journal) PayTheBill(UIModule ui, string buy = "medicine")
         {
             DayConclusionWidget bill = null;
             Assert.True(AnswerTheDoorUntil(() => ui.GetWidget("DayConclusionWidget", out bill), 60 * 60));
@@ -163,8 +176,9 @@ namespace Game.Tests
             EngineHost.RunFrames(30);
             var income = Field<TMP_Text>(Field<DailyPatientsBlock>(bill, "dailyPatientsBlock"), "dailyIncomeText").text;
             // the doctor buys back the medicine used today (the rows of the unused ones are locked)
-            foreach (var item in bill.GetComponentsInChildren<ExpenditureItemButton>().Where(b => !b.IsLocked))
-                Field<Button>(item, "button").onClick.Invoke();
+            foreach (var row in bill.GetComponentsInChildren<ExpenditureItemRow>().Where(r => Field<ExpenditureModel>(r, "model").Group == buy))
+                foreach (var item in Field<com.MiteZa.Misc.Pool<ExpenditureItemButton>>(row, "itemButtonPool").used.Where(b => !b.IsLocked))
+                    Field<Button>(item, "button").onClick.Invoke();
             Field<Button>(bill, "payButton").onClick.Invoke();
             Assert.True(EngineHost.RunUntil(() => !ui.HasWidget("DayConclusionWidget"), 60 * 10));
             return (income, shown && !journal.activeSelf);
@@ -174,7 +188,7 @@ namespace Game.Tests
         public void ClassicRunTreatsSignsAndIsPaidForItsPatientsDayByDayUntilTheLastNightsEndingReturnsToTheMainMenu()
         {
             var ui = (UIModule)null;
-            var days = new List<(Illness illness, bool fullShelf, float score, string income, bool journal)>();
+            var days = new List<(List<(Illness illness, float score)> healed, bool fullShelf, string income, bool journal)>();
             var endings = new List<string>();
             bool newspaper = false, notes = false;
             var states = new List<string>();
@@ -185,17 +199,16 @@ namespace Game.Tests
                 ui = GameModulesHandler.GlobalModules.GetModule<UIModule>();
                 Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 25));
                 Machine.CurrentStateChanged += s => states.Add(s.GetType().Name);
-                // day 1 the calendar's patient, day 2 a random one, each comes to the desk, is healed and signed for
+                // day 1 the calendar's patient, day 2 the creatures' day (a visitor brings the totem, then the fishman and
+                // a patient), each patient comes to the desk, is healed and signed for
                 for (var day = 1; day <= 2; day++)
                 {
                     // the second morning brings the newspaper, put away with the close key
                     if (day == 2 && (newspaper = EngineHost.RunUntil(() => ui.HasWidget("Newspaper"), 60 * 10))) Tap(Key.Escape);
-                    Assert.True(AnswerTheDoorUntil(() => Patient != null && MedicineCardView.Instance.IsPlaced, 60 * 60));
-                    var illness = Patient.TreatmentModel.Illness;
                     var fullShelf = Singleton<GameInventories>.Instance.medicines.Medicines.All(m => m.Count == m.MaxCount);
-                    var score = HealAndSign();
+                    var healed = HealEveryPatientUntilTheBill(ui);
                     var (income, journal) = PayTheBill(ui);
-                    days.Add((illness, fullShelf, score, income, journal));
+                    days.Add((healed, fullShelf, income, journal));
                 }
                 // day 3 a visitor hands over the day's notes, put away with the close key; the last night plays the
                 // ending, then the main menu shows
@@ -205,11 +218,12 @@ namespace Game.Tests
                 Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is MainMenuState, 60 * 60));
             }));
 
-            Assert.Equal(("Sanguine", 4), (days[0].illness.Category.name, days[0].illness.Value));
-            Assert.All(days, d => Assert.NotEmpty(d.illness.symptoms));
+            Assert.Equal(new[] { "Sanguine 4", "Sanguine 4", "Sanguine 4" }, days.SelectMany(d => d.healed, (_, h) => $"{h.illness.Category.name} {h.illness.Value}"));
+            Assert.All(days.SelectMany(d => d.healed), h => Assert.NotEmpty(h.illness.symptoms));
             // a full shelf each morning (what was used bought back); healed and paid: the first patient's visit (5) and
-            // each one's reward for a full heal (10)
-            Assert.Equal(new[] { (true, 3f, "15£", true), (true, 3f, "10£", true) }, days.Select(d => (d.fullShelf, d.score, d.income, d.journal)));
+            // each one's reward for a full heal (10); the fishman's humor dose takes him halfway (1.5) for 4
+            Assert.Equal(new[] { (true, "15£", true), (true, "14£", true) }, days.Select(d => (d.fullShelf, d.income, d.journal)));
+            Assert.Equal(new[] { 3f, 1.5f, 3f }, days.SelectMany(d => d.healed, (_, h) => h.score));
             Assert.True(newspaper && notes);
             Assert.Equal(new[] { nameof(CutsceneState), nameof(MainMenuState) }, states);
             Assert.Equal("Smith", SaveUtils.SaveData.GetModule<TrustYourDoctor.Runtime.SaveModules.PlayerSaveModule>().doctorName);
