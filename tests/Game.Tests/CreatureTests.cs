@@ -19,6 +19,7 @@ using TrustYourDoctor.CreaturesSystem;
 using TrustYourDoctor.Runtime;
 using TrustYourDoctor.Runtime.EventsBus;
 using TrustYourDoctor.Runtime.UI;
+using MiteZa.Core.UI;
 using TrustYourDoctor.Runtime.Level;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -71,7 +72,7 @@ namespace Game.Tests
 
         // the classic button, then day 1 played through (the patient healed and the card signed, the bill paid, with
         // laudanum if asked, the morning's newspaper closed) into day 2's work
-        private static void ToDayTwo(bool buyLaudanum = false)
+        private static UIModule ToDayTwo(bool buyLaudanum = false)
         {
             var (ui, menu) = BootToMainMenu(MakeSceneObjects);
             ModeButton(menu, 0).onClick.Invoke();
@@ -80,6 +81,7 @@ namespace Game.Tests
             FirstDayTests.PayTheBill(ui, buyLaudanum ? "laudanum" : "medicine");
             if (EngineHost.RunUntil(() => ui.HasWidget("Newspaper"), 60 * 10)) Tap(Key.Escape);
             Assert.True(AnswerTheDoorUntil(() => Game.GetModule<DayFlowGameModule>().DayStateMachine.CurrentState is WorkTimeState, 60 * 30));
+            return ui;
         }
 
         private static void TreatAndSign()
@@ -155,6 +157,36 @@ namespace Game.Tests
             // the batch raised the anomaly level: the totem's eyes glow; its sanity comes with the day's end
             Assert.True(EngineHost.RunUntil(() => Field<float>(eyes, "emission") == 1, 60 * 5));
             Assert.Equal(5, sanity.sanityValueBuffer);
+        }
+
+        [Fact]
+        public void SanityRaisedByTheDaysAnomaliesIsSavedTheNextMorningAndComesBackThroughContinue()
+        {
+            var ui = ToDayTwo();
+            // the anomalies shown to the day's patients raise sanity when the day ends; the next morning is saved
+            FirstDayTests.HealEveryPatientUntilTheBill(ui);
+            FirstDayTests.PayTheBill(ui);
+            Assert.True(AnswerTheDoorUntil(() => Game.GetModule<DayFlowGameModule>().DayStateMachine.CurrentState is WorkTimeState, 60 * 30));
+            var sanity = Game.GetModule<SanityModule>().SanityValue;
+            Assert.True(sanity > 50);
+
+            // the pause menu's main menu button, then Continue and the slot of the latest morning's save
+            Tap(Key.Escape);
+            PauseWidget pause = null;
+            Assert.True(EngineHost.RunUntil(() => ui.GetWidget("Pause", out pause), 10));
+            Field<Button>(pause, "mainMenuButton").onClick.Invoke();
+            TrustYourDoctor.MainMenu.UI.MainMenuUIWidget menu = null;
+            Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is MainMenuState && ui.GetWidget("MainMenuUI", out menu), 60 * 10));
+            EngineHost.RunFrames(5);
+            Field<Button>(menu, "continueButton").onClick.Invoke();
+            SavesMenuWidget slots = null;
+            Assert.True(EngineHost.RunUntil(() => ui.GetWidget("SavedSlotsWidget", out slots), 10));
+            var pool = Field<com.MiteZa.Misc.Pool<SaveSlotUI>>(slots, "saveSlotsPool");
+            Assert.True(EngineHost.RunUntil(() => pool.used.Count == 3, 10));
+            Field<Button>(pool.used.MaxBy(slot => slot.SaveNode.createTime), "playButton").onClick.Invoke();
+            Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 30));
+            Assert.True(AnswerTheDoorUntil(() => Game.GetModule<DayFlowGameModule>().DayStateMachine?.CurrentState is WorkTimeState, 60 * 30));
+            Assert.Equal(sanity, Game.GetModule<SanityModule>().SanityValue);
         }
 
         [Fact]
