@@ -424,6 +424,9 @@ namespace Game.Tests
             type.cannotInteractCursor = new Texture2D(32, 32);
             type.interactOffset = new Vector2(4, 4);
             var door = new Interactable { InteractionType = type };
+            var shipped = Resources.Load<Texture2D>("cursor");
+            Assert.NotNull(shipped);
+            Assert.Same(shipped, Cursor.texture);   // the default cursor from the start
 
             cursor.AddCursor(door);
             Assert.Equal((type.canInteractCursor, new Vector2(4, 4)), (Cursor.texture, Cursor.hotspot));
@@ -433,7 +436,7 @@ namespace Game.Tests
             cursor.CancelCursor(new Interactable { InteractionType = type });   // an older one leaving late
             Assert.Same(type.cannotInteractCursor, Cursor.texture);
             cursor.CancelCursor(door);
-            Assert.Null(Cursor.texture);   // the default cursor (art is not shipped)
+            Assert.Same(shipped, Cursor.texture);
             Assert.False(cursor.TryPeekInteractable(out _));
         }
     }
