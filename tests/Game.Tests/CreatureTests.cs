@@ -25,6 +25,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.InputSystem;
+using UnityEngine.InputSystem.LowLevel;
 using TMPro;
 using TrustYourDoctor.Core.GameItems;
 using TrustYourDoctor.Runtime.UI.Expenditures;
@@ -48,8 +49,9 @@ namespace Game.Tests
             FirstDayTests.MakeSceneObjects(scene, mode);
             if (scene.buildIndex != 2) return;
             var shelf = UnityEngine.Object.FindObjectOfType<GameItemsContainer>();
-            Set(shelf, "gameItemPoints", Field<GameItemPoint[]>(shelf, "gameItemPoints")
-                .Append(Make<GameItemPoint>("LaudanumPoint", ("itemFilter", Resources.Load<GameItemInfo>("GameItems/Laudanum")))).ToArray());
+            var laudanumPoint = Make<GameItemPoint>("LaudanumPoint", ("itemFilter", Resources.Load<GameItemInfo>("GameItems/Laudanum")));
+            laudanumPoint.transform.position = new Vector3(0.5f, 0, 2);
+            Set(shelf, "gameItemPoints", Field<GameItemPoint[]>(shelf, "gameItemPoints").Append(laudanumPoint).ToArray());
             var totem = new GameObject("Manipulator totem");
             totem.SetActive(false);
             new GameObject("Model").transform.SetParent(totem.transform);
@@ -198,9 +200,19 @@ namespace Game.Tests
             var ghost = UnityEngine.Object.FindObjectOfType<AnimatedAnomalyView>(true);
             Assert.True(ghost.transform.GetChild(0).gameObject.activeSelf);
 
-            laudanum.MouseClick();
+            // the player clicks the bottle at its screen position
+            var camera = Game.GetModule<CameraModule>().Camera;
+            var mouse = Mouse.current;
+            mouse.Move(camera.ViewportToScreenPoint(camera.WorldToViewportPoint(laudanum.transform.position)));
+            EngineHost.RunFrames(2);
+            mouse.Press(MouseButton.Left);
+            EngineHost.RunFrames(2);
+            mouse.Release(MouseButton.Left);
             var manipulator = Creature<DailyManipulatorCreature>("Manipulator");
-            // the anomaly ends: the ghost goes (no hide animation in the placeholder, it is destroyed at once)
+            // the anomaly ends: the ghost plays its Hide animation, whose end event removes it
+            var animator = ghost.GetComponent<Animator>();
+            Assert.True(EngineHost.RunUntil(() => ghost == null || animator.GetCurrentAnimatorStateInfo(0).shortNameHash == Animator.StringToHash("Hide"), 60 * 5));
+            Assert.True(ghost != null);
             Assert.True(EngineHost.RunUntil(() => ghost == null, 60 * 5));
             Assert.Equal(0, manipulator.ActiveAnomaliesCount);
             Assert.Equal(-3, Game.GetModule<SanityModule>().sanityValueBuffer);
