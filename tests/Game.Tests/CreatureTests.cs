@@ -30,6 +30,7 @@ using TMPro;
 using TrustYourDoctor.Core.GameItems;
 using TrustYourDoctor.Runtime.UI.Expenditures;
 using TrustYourDoctor.Runtime.UsableItems;
+using TrustYourDoctor.Runtime.VFX;
 using Xunit;
 using static Game.Tests.Fixture;
 using static Game.Tests.Scenes;
@@ -70,6 +71,8 @@ namespace Game.Tests
             point.position = -5 * Vector3.forward;
             Set(points.AddComponent<WorldPoints>(), "points", new[] { point });
             points.SetActive(true);
+            VfxController Vfx(string name) => Make<VfxController>(name, ("_particleSystem", Make<ParticleSystem>(name + " particles")));
+            Make<EffectsManager>("Effects", ("healVfx", Vfx("Heal")), ("tentancaleEatingEffects", With(new VfxPool(), ("effects", new[] { Vfx("Eating") }))));
         }
 
         // the classic button, then day 1 played through (the patient healed and the card signed, the bill paid, with
@@ -147,6 +150,20 @@ namespace Game.Tests
             Assert.False(killer.IsActive);
             // it wakes at the next game minute in the dark
             Assert.True(EngineHost.RunUntil(() => killer.IsActive, 60 * 8));
+
+            // a patient killed by a wrong dose while it is awake is eaten: as the patient falls, the killer's eating
+            // animation shows, and its end lets the body be carried out
+            Assert.True(AnswerTheDoorUntil(() => Patient != null && MedicineCardView.Instance.IsPlaced, 60 * 30));
+            Assert.True(killer.IsActive);
+            var view = Game.GetModule<VisitorModule>().TryGetInsideProcess(out VisitorProcess visit) ? visit.CharacterView : null;
+            var humors = Game.GetModule<TreatmentModule>().TreatmentParameters.medicineCategories;
+            Treat(humors[(Patient.TreatmentModel.Illness.Category.Id + 2) % humors.Length], 5);
+            var eating = view.GetComponentInChildren<KillerEatingAnimation>(true);
+            Assert.False(eating.gameObject.activeSelf);
+            Assert.True(EngineHost.RunUntil(() => eating.gameObject.activeSelf, 60 * 5));
+            var vfx = UnityEngine.Object.FindObjectOfType<EffectsManager>().tentancaleEatingEffects;
+            Assert.True(EngineHost.RunUntil(() => Field<VfxController[]>(vfx, "effects")[0].IsPlaying, 60 * 2));
+            Assert.True(EngineHost.RunUntil(() => view == null, 60 * 10));
         }
 
         [Fact]

@@ -242,6 +242,7 @@ namespace UnityEngine
 
         internal static void Activate(Component c)
         {
+            if (c is Animator animator && !c.destroyed) animator.Hook();
             if (!(c is MonoBehaviour mb) || c.destroyed) return;
             if (!mb.awoken)
             {

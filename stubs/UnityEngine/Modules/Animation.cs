@@ -119,7 +119,8 @@ namespace UnityEngine
             Hook();
         }
 
-        void Hook()
+        // the animator runs from when its object is first active (its default state plays, as the engine plays it on enable)
+        internal void Hook()
         {
             if (!hooked) { hooked = true; EngineHost.FrameUpdate += Tick; }
         }
