@@ -60,6 +60,19 @@ namespace Game.Tests
             return pad;
         }
 
+        // A, A starts Classic from the menu; a held A skips its opening cutscene into gameplay
+        private static Gamepad BootIntoClassicWithGamepad()
+        {
+            var pad = BootWithGamepad();
+            Tap(pad, GamepadButton.South);
+            Tap(pad, GamepadButton.South);
+            Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is CutsceneState && UI.HasWidget("Skip_widget"), 60 * 10));
+            pad.Press(GamepadButton.South);
+            Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 10));
+            pad.Release(GamepadButton.South);
+            return pad;
+        }
+
         private static void Tap(Gamepad pad, GamepadButton button)
         {
             pad.Press(button);
@@ -93,13 +106,7 @@ namespace Game.Tests
         [Fact]
         public void TheGamepadSelectionHighlightsTheShelfsBottleItStandsOn()
         {
-            var pad = BootWithGamepad();
-            Tap(pad, GamepadButton.South);
-            Tap(pad, GamepadButton.South);
-            Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is CutsceneState && UI.HasWidget("Skip_widget"), 60 * 10));
-            pad.Press(GamepadButton.South);
-            Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 10));
-            pad.Release(GamepadButton.South);
+            var pad = BootIntoClassicWithGamepad();
             Assert.True(Scenes.AnswerTheDoorUntil(() => Scenes.Patient != null && MedicineCardView.Instance.IsPlaced, 60 * 60));
 
             Tap(pad, GamepadButton.RightShoulder);
@@ -116,13 +123,7 @@ namespace Game.Tests
         [Fact]
         public void AfterPauseToMainMenuEscapeFoldsTheMenusOpenModeList()
         {
-            var pad = BootWithGamepad();
-            Tap(pad, GamepadButton.South);
-            Tap(pad, GamepadButton.South);
-            Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is CutsceneState && UI.HasWidget("Skip_widget"), 60 * 10));
-            pad.Press(GamepadButton.South);
-            Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 10));
-            pad.Release(GamepadButton.South);
+            var pad = BootIntoClassicWithGamepad();
             EngineHost.RunFrames(60 * 3);   // the day begins two seconds in
 
             Tap(pad, GamepadButton.Start);
