@@ -194,6 +194,8 @@ namespace UnityEngine
             quitRequested = quitHandled = false;
             started = bootSceneAnnounced = false;
             Application.ResetState();
+            Input.ResetState();
+            GUI.ResetState();
             PlayerPrefs.Reload();
             EnsureStarted();
         }

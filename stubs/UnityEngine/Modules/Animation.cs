@@ -10,10 +10,10 @@ namespace UnityEngine
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
-    public enum AnimatorConditionMode { If = 1, IfNot = 2, Greater = 3, Less = 4, Equals = 6, NotEqual = 7 }
+    public enum AnimatorConditionMode { If = 1, Less = 4 }
 
-    // a controller asset: its states, the transitions between them on parameters (a transition without "from" leaves any
-    // state), and each state's animation events at a time (seconds) in it
+    // a controller asset: its states, the transitions into them from any other state on parameters, and each state's
+    // animation events at a time (seconds) in it
     public class RuntimeAnimatorController : Object
     {
         [Serializable]
@@ -32,8 +32,6 @@ namespace UnityEngine
             public float time;
             public string functionName;
             public string stringParameter;
-            public float floatParameter;
-            public int intParameter;
         }
         [Serializable]
         public class Condition
@@ -45,7 +43,6 @@ namespace UnityEngine
         [Serializable]
         public class Transition
         {
-            public string from;
             public string to;
             public List<Condition> conditions = new List<Condition>();
         }
@@ -130,7 +127,7 @@ namespace UnityEngine
             if (this == null) { EngineHost.FrameUpdate -= Tick; hooked = false; return; }
             if (!isActiveAndEnabled || !controller) return;
             if (state == null && stateHash == 0 && !string.IsNullOrEmpty(controller.defaultState)) Play(controller.defaultState);
-            var transition = controller.transitions.Find(t => (string.IsNullOrEmpty(t.from) ? t.to != state?.name : t.from == state?.name) && t.conditions.TrueForAll(Holds));
+            var transition = controller.transitions.Find(t => t.to != state?.name && t.conditions.TrueForAll(Holds));
             if (transition != null)
             {
                 foreach (var c in transition.conditions) triggers.Remove(StringToHash(c.parameter));
@@ -155,11 +152,7 @@ namespace UnityEngine
             switch (c.mode)
             {
                 case AnimatorConditionMode.If: return GetBool(id) || triggers.Contains(id);
-                case AnimatorConditionMode.IfNot: return !GetBool(id);
-                case AnimatorConditionMode.Greater: return GetFloat(id) > c.threshold;
-                case AnimatorConditionMode.Less: return GetFloat(id) < c.threshold;
-                case AnimatorConditionMode.Equals: return GetFloat(id) == c.threshold;
-                default: return GetFloat(id) != c.threshold;
+                default: return GetFloat(id) < c.threshold;
             }
         }
 
@@ -174,7 +167,7 @@ namespace UnityEngine
                     var ps = m.GetParameters();
                     if (ps.Length > 1) continue;
                     var type = ps.Length == 0 ? null : ps[0].ParameterType;
-                    object arg = type == typeof(string) ? e.stringParameter : type == typeof(float) ? e.floatParameter : type == typeof(int) ? e.intParameter : null;
+                    object arg = type == typeof(string) ? e.stringParameter : null;
                     if (type != null && arg == null) continue;
                     received = true;
                     try { m.Invoke(mb, type == null ? null : new[] { arg }); }

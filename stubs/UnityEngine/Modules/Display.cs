@@ -80,5 +80,12 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) => upFrame.TryGetValue(KeyCode.Mouse0 + button, out var f) && f == EngineHost.Frame;
         public static float GetAxis(string axisName) => axisName == "Mouse ScrollWheel" ? mouseScrollDelta.y : 0f;
         public static float GetAxisRaw(string axisName) => GetAxis(axisName);
+
+        // a fresh engine holds no key and no pointer position from before
+        internal static void ResetState()
+        {
+            held.Clear(); downFrame.Clear(); upFrame.Clear();
+            mousePosition = default; mouseScrollDelta = default;
+        }
     }
 }

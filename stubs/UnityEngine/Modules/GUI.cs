@@ -31,6 +31,7 @@ namespace UnityEngine
         public static void Click(Vector2 point) { clickPoint = point; clickLabel = null; clickFrame = ReportFrame; }
         public static void Click(string label) { clickPoint = null; clickLabel = label; clickFrame = ReportFrame; }
         public static void Type(string text) { typed = text; typedFrame = ReportFrame; }
+        internal static void ResetState() { clickPoint = null; clickLabel = typed = null; clickFrame = typedFrame = -1; keyboardField = null; }
 
         static bool Clicked(Rect position, string label)
         {

@@ -3,9 +3,8 @@ namespace UnityEngine
 {
     public class Collider : Component
     {
-        // the collider's box in its object's space, as the scene sizes it (a box collider's center and size, a mesh
-        // collider's mesh bounds); a collider given no size is hit by nothing
-        [SerializeField] Vector3 center;
+        // the collider's box around its object's origin, as the scene sizes it (a box collider's size, a mesh collider's
+        // mesh bounds); a collider given no size is hit by nothing
         [SerializeField] Vector3 size;
 
         public bool enabled { get; set; } = true;
@@ -16,7 +15,7 @@ namespace UnityEngine
             if (!enabled || !gameObject.activeInHierarchy || size == Vector3.zero) return false;
             var o = transform.InverseTransformPoint(ray.origin);
             var d = transform.InverseTransformPoint(ray.origin + ray.direction) - o;
-            Vector3 min = center - size * 0.5f, max = center + size * 0.5f;
+            Vector3 min = size * -0.5f, max = size * 0.5f;
             float[] os = { o.x, o.y, o.z }, ds = { d.x, d.y, d.z }, mins = { min.x, min.y, min.z }, maxs = { max.x, max.y, max.z };
             float near = float.NegativeInfinity, far = float.PositiveInfinity;
             for (int i = 0; i < 3; i++)
