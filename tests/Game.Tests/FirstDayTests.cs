@@ -284,27 +284,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AWrongHumorsDoseKillsTheFirstPatient()
-        {
-            TreatmentModel treatment = null;
-            var deaths = 0;
-
-            Assert.Equal("", Errors(() =>
-            {
-                StartClassicGame();
-                Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 25));
-                Assert.True(AnswerTheDoorUntil(() => Patient != null && MedicineCardView.Instance.IsPlaced, 60 * 60));
-                treatment = Patient.TreatmentModel;
-                treatment.OnDead += () => deaths++;
-                // the shipped first patient is sanguine 4: choleric 4 lies ten places away on the humors' ring
-                Treat(Game.GetModule<TreatmentModule>().TreatmentParameters.medicineCategories[1], 4);
-                EngineHost.RunFrames(60);
-            }));
-
-            Assert.Equal((1, true), (deaths, treatment.IsDead));
-        }
-
-        [Fact]
         public void ABrokeDoctorWithEmptyBottlesGetsTheBankruptcyEndingAndReturnsToTheMainMenu()
         {
             var states = new List<string>();

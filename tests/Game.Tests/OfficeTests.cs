@@ -42,26 +42,29 @@ namespace Game.Tests
             Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 25));
         }
 
-        // a dose far from the illness (score -3) kills the patient: the view plays its death animation, whose end event
-        // lets the dead sequence carry the body out, and the day goes on
+        // a dose far from the illness (score -3) kills the patient, once: the view plays its death animation, whose end
+        // event lets the dead sequence carry the body out, and the day goes on
         [Fact]
         public void APatientKilledByAWrongDoseIsCarriedOutAndTheDayGoesOn()
         {
             CharacterView view = null;
+            var deaths = 0;
             Assert.Equal("", Errors(() =>
             {
                 StartClassicDay();
                 Assert.True(AnswerTheDoorUntil(() => Inside?.Visitor is PatientModel && MedicineCardView.Instance.IsPlaced, 60 * 60));
                 var treatment = Patient.TreatmentModel;
+                treatment.OnDead += () => deaths++;
                 view = Inside.CharacterView;
                 // the humor two places on from the illness's, whose every dose lies far from it on the humors' ring
                 var humors = Game.GetModule<TreatmentModule>().TreatmentParameters.medicineCategories;
                 Treat(humors[(treatment.Illness.Category.Id + 2) % humors.Length], 5);
-                Assert.Equal(-3, treatment.TreatmentScore);
+                Assert.Equal((-3, true), (treatment.TreatmentScore, treatment.IsDead));
                 Assert.True(EngineHost.RunUntil(() => view == null, 60 * 10));
                 Assert.True(EngineHost.RunUntil(() => Inside == null, 60 * 10));
                 Assert.True(AnswerTheDoorUntil(() => GameModulesHandler.GlobalModules.GetModule<UIModule>().HasWidget("DayConclusionWidget"), 60 * 60));
             }));
+            Assert.Equal(1, deaths);
         }
 
         // whenever someone knocks, the player points the mouse at the door and clicks it, till the patient comes in
