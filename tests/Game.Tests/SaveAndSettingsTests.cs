@@ -226,13 +226,13 @@ namespace Game.Tests
             return text;
         }
 
+        // (the switch in the settings, kept after a restart, is FlowTests'; here the branches the shipped data lacks)
         [Fact]
-        public void SwitchingLanguageRewritesTheShownTextsInItsFontAndIsSavedByKey()
+        public void AMissingPhraseShowsItsKeyALanguageBringsItsOwnFontAndASavedLanguageNoLongerShippedFallsBackToTheFirst()
         {
             Fixture.Reset();
             StartGlobals();
             var localization = Global.GetModule<LocalizationModule>();
-            Assert.Equal("English", localization.CurrentLanguageKey);   // the shipped language, applied at the start
             var english = Language("English", ("UI/Play", "Play"), ("UI/Day", "Day {0}"));
             var german = Language("Deutsch", ("UI/Play", "Spielen"), ("UI/Day", "Tag {0}"));
             var title = new LocalizationFont { key = "Title", fontAsset = ScriptableObject.CreateInstance<TMP_FontAsset>() };
@@ -248,19 +248,14 @@ namespace Game.Tests
             Assert.Equal("<i><color=\"red\">UI/Nothing</color></i>", missing.text);
 
             var settings = OpenSettings();
-            var languages = settings.transform.Find("Container/Language").GetComponent<TMP_Dropdown>();
-            Assert.Equal(new[] { "English", "Deutsch" }, languages.options.Select(o => o.text));
-            languages.value = 1;
+            settings.transform.Find("Container/Language").GetComponent<TMP_Dropdown>().value = 1;
             Assert.Equal(("Spielen", "Tag 3", title.fontAsset), (play.text, day.text, play.font));
-            Assert.Equal("Deutsch", localization.CurrentLanguageKey);
-
             CloseSettings(settings);
-            var saved = SaveUtils.GlobalSave.GetModule<SettingsSaveModule>().SettingsSaveDto;
-            Assert.Equal("Deutsch", saved.language);
             // a saved language no longer shipped falls back to the first one
             Restart();
             Assert.Equal((0, "English"), (Global.GetModule<SettingsGameModule>().Model.Language.Value, Global.GetModule<LocalizationModule>().CurrentLanguageKey));
         }
+
         [Fact]
         public void AManipulatorScramblesTheStartOfItsCategorysLocalizedTextsUntilReset()
         {
