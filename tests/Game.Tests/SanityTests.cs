@@ -188,55 +188,25 @@ namespace Game.Tests
             Assert.Equal(new[] { "Manipulator" }, save.SaveData.activeTotems);
         }
 
+        // (an anomaly counted at the visit's end and one ended by laudanum are CreatureTests', on the shipped creatures)
         [Fact]
-        public void UnseenAnomalyShowsRaisesTheLevelAtVisitEndAndLaudanumEndsOneAtASanityCost()
+        public void WhileLaudanumWorksNoAnomalyComesAndItsEffectWearsOff()
         {
             Fixture.Reset();
             Audio();
             ClassicDay();
             var shelf = Points("Shelf", -5 * Vector3.forward);
-            var ghost = Ghost("Shelf");
-            var info = Manipulator(Batch(0, 5f, ghost));
-            Spawn<DailyManipulatorCreature>(info);
+            Spawn<DailyManipulatorCreature>(Manipulator(Batch(0, 5f, Ghost("Shelf"))));
             var sanity = Game.GetModule<SanityModule>();
-            var progress = new List<AnomalyEventContext>();
-            Events.SanityEventBus.OnAnomalyLevelProgress += progress.Add;
-            var visits = Events.ProcessGenerationEventBus;
-            AnimatedAnomalyView Visit(VisitorProcess visit)
-            {
-                visits.InvokeProcessStart(visit);
-                var view = shelf[0].GetComponentInChildren<AnimatedAnomalyView>(true);
-                Assert.False(view?.transform.GetChild(0).gameObject.activeSelf);
-                // Behind the camera it is out of view at once, so it shows itself on its first frame.
-                EngineHost.RunFrames(2);
-                Assert.True(view?.transform.GetChild(0).gameObject.activeSelf);
-                return view;
-            }
-
-            var visit = new PatientVisitProcess(null, Difficulty.Easy);
-            var shown = Visit(visit);
-            visits.InvokeProcessEnd(visit);
-            EngineHost.RunFrames(1);
-            Assert.True(shown == null);
-            Assert.Equal(5f, sanity.sanityValueBuffer);
-            var context = Assert.Single(progress);
-            Assert.Equal(1, context.progressLevel);
-            Assert.Same(ghost, context.majorMissedAnomaly);
-
-            shown = Visit(new PatientVisitProcess(null, Difficulty.Easy));
             Events.InteractableEventBus.InvokeDrankLaudanum();
             EngineHost.RunFrames(1);
-            Assert.True(sanity.IsLaudanumEffectActive && shown == null);
-            Assert.Equal(2f, sanity.sanityValueBuffer);
-            // While it works no anomaly comes.
-            visits.InvokeProcessStart(new PatientVisitProcess(null, Difficulty.Easy));
+            Assert.True(sanity.IsLaudanumEffectActive);
+            Events.ProcessGenerationEventBus.InvokeProcessStart(new PatientVisitProcess(null, Difficulty.Easy));
             EngineHost.RunFrames(2);
             Assert.Null(shelf[0].GetComponentInChildren<AnimatedAnomalyView>(true));
             var material = Resources.Load<TrustYourDoctor.Runtime.UsableItems.LaudanumEffectInfo>("LaudanumEffectInfo").effectMaterial;
             Assert.True(EngineHost.RunUntil(() => !sanity.IsLaudanumEffectActive, 60 * 31));
             Assert.Equal(0f, material.GetFloat("_EffectStrength"));
-            Events.DayFlowEventsBus.InvokeChangeDayState(new DayConclusionState());
-            Assert.Equal(52f, sanity.SanityValue);
         }
 
         [Fact]
