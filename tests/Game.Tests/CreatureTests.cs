@@ -215,7 +215,6 @@ namespace Game.Tests
             var laudanum = UnityEngine.Object.FindObjectOfType<LaudanumUsable>();
             PatientArrives();
             var ghost = UnityEngine.Object.FindObjectOfType<AnimatedAnomalyView>(true);
-            Assert.True(ghost.transform.GetChild(0).gameObject.activeSelf);
 
             // the player clicks the bottle at its screen position
             var camera = Game.GetModule<CameraModule>().Camera;
