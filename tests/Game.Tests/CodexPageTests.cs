@@ -269,9 +269,7 @@ namespace Game.Tests
         [Fact]
         public void InANewClassicGameTheContentsPageTurnsToAClickedPageWhoseSymptomFilterNarrowsTheBookToItsIllnesses()
         {
-            var (_, menu) = Fixture.BootToMainMenu(OfficeWithBook);
-            Fixture.ModeButton(menu, 0).onClick.Invoke();
-            Assert.True(EngineHost.RunUntil(() => Fixture.Machine.CurrentState is TrustYourDoctor.Core.GameStates.GameplayState, 60 * 10));
+            Fixture.StartClassicGame(OfficeWithBook);
             EngineHost.RunFrames(5);
             var codex = Game.GetModule<IllnessCodexGameModule>();
             var view = Object.FindObjectOfType<IllnessCodexView>();

@@ -79,9 +79,7 @@ namespace Game.Tests
         // laudanum if asked, the morning's newspaper closed) into day 2's work
         private static UIModule ToDayTwo(bool buyLaudanum = false)
         {
-            var (ui, menu) = BootToMainMenu(MakeSceneObjects);
-            ModeButton(menu, 0).onClick.Invoke();
-            Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 30));
+            var (ui, _) = StartClassicGame(MakeSceneObjects);
             FirstDayTests.HealEveryPatientUntilTheBill(ui);
             FirstDayTests.PayTheBill(ui, buyLaudanum ? "laudanum" : "medicine");
             if (EngineHost.RunUntil(() => ui.HasWidget("Newspaper"), 60 * 10)) Tap(Key.Escape);
@@ -190,19 +188,8 @@ namespace Game.Tests
             Assert.True(sanity > 50);
 
             // the pause menu's main menu button, then Continue and the slot of the latest morning's save
-            Tap(Key.Escape);
-            PauseWidget pause = null;
-            Assert.True(EngineHost.RunUntil(() => ui.GetWidget("Pause", out pause), 10));
-            Field<Button>(pause, "mainMenuButton").onClick.Invoke();
-            TrustYourDoctor.MainMenu.UI.MainMenuUIWidget menu = null;
-            Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is MainMenuState && ui.GetWidget("MainMenuUI", out menu), 60 * 10));
-            EngineHost.RunFrames(5);
-            Field<Button>(menu, "continueButton").onClick.Invoke();
-            SavesMenuWidget slots = null;
-            Assert.True(EngineHost.RunUntil(() => ui.GetWidget("SavedSlotsWidget", out slots), 10));
-            var pool = Field<com.MiteZa.Misc.Pool<SaveSlotUI>>(slots, "saveSlotsPool");
-            Assert.True(EngineHost.RunUntil(() => pool.used.Count == 3, 10));
-            Field<Button>(pool.used.MaxBy(slot => slot.SaveNode.createTime), "playButton").onClick.Invoke();
+            var slots = ContinueSlots(ui, PauseToMainMenu(ui), 3);
+            Field<Button>(slots.MaxBy(slot => slot.SaveNode.createTime), "playButton").onClick.Invoke();
             Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 30));
             Assert.True(AnswerTheDoorUntil(() => Game.GetModule<DayFlowGameModule>().DayStateMachine?.CurrentState is WorkTimeState, 60 * 30));
             Assert.Equal(sanity, Game.GetModule<SanityModule>().SanityValue);
@@ -217,9 +204,8 @@ namespace Game.Tests
             var ghost = UnityEngine.Object.FindObjectOfType<AnimatedAnomalyView>(true);
 
             // the player clicks the bottle at its screen position
-            var camera = Game.GetModule<CameraModule>().Camera;
             var mouse = Mouse.current;
-            mouse.Move(camera.ViewportToScreenPoint(camera.WorldToViewportPoint(laudanum.transform.position)));
+            PointAt(laudanum);
             EngineHost.RunFrames(2);
             mouse.Press(MouseButton.Left);
             EngineHost.RunFrames(2);

@@ -224,22 +224,10 @@ namespace Game.Tests
             var timeLeft = Game.GetModule<CountdownModule>().Time;
 
             // the pause menu's main menu button, then Continue and the run's slot
-            Keyboard.current.Press(Key.Escape);
-            Keyboard.current.Release(Key.Escape);
-            PauseWidget pause = null;
-            Assert.True(EngineHost.RunUntil(() => ui.GetWidget("Pause", out pause), 10));
-            Field<Button>(pause, "mainMenuButton").onClick.Invoke();
-            MainMenuUIWidget menu = null;
-            Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is MainMenuState && ui.GetWidget("MainMenuUI", out menu), 60 * 10));
-            EngineHost.RunFrames(5);
-            Field<Button>(menu, "continueButton").onClick.Invoke();
-            SavesMenuWidget slots = null;
-            Assert.True(EngineHost.RunUntil(() => ui.GetWidget("SavedSlotsWidget", out slots), 10));
-            var pool = Field<com.MiteZa.Misc.Pool<SaveSlotUI>>(slots, "saveSlotsPool");
-            Assert.True(EngineHost.RunUntil(() => pool.used.Count == 1, 10));
+            var slot = Assert.Single(ContinueSlots(ui, PauseToMainMenu(ui), 1));
             Assert.DoesNotContain("Exception", Errors(() =>
             {
-                Field<Button>(pool.used[0], "playButton").onClick.Invoke();
+                Field<Button>(slot, "playButton").onClick.Invoke();
                 Sign(ui);
                 Assert.True(AnswerTheDoorUntil(() => Game.TryGetModule(out DayFlowGameModule day) && day.DayStateMachine?.CurrentState is TimeRushWorkState, 60 * 20));
             }));
@@ -253,13 +241,7 @@ namespace Game.Tests
             var (ui, _) = StartRun(3);
             Assert.DoesNotContain("Exception", Errors(() =>
             {
-                Keyboard.current.Press(Key.Escape);
-                Keyboard.current.Release(Key.Escape);
-                PauseWidget pause = null;
-                Assert.True(EngineHost.RunUntil(() => ui.GetWidget("Pause", out pause), 10));
-                Field<Button>(pause, "mainMenuButton").onClick.Invoke();
-                Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is MainMenuState && ui.HasWidget("MainMenuUI"), 60 * 10));
-                EngineHost.RunFrames(5);
+                PauseToMainMenu(ui);
             }));
             Assert.Empty(Game.modules);
             Assert.False(ui.HasWidget("Pause") || ui.HasWidget("NightmareModeUI"));

@@ -185,13 +185,6 @@ namespace Game.Tests
                 ("signAnimationDuration", 0.2f), ("bringAnimationDuration", 0.2f), ("givingDuration", 0.3f));
         }
 
-        // bootstrap → main menu → the classic mode button, as the start program and the player do it
-        private static void StartClassicGame()
-        {
-            var (_, menu) = BootToMainMenu(MakeSceneObjects);
-            ModeButton(menu, 0).onClick.Invoke();
-        }
-
         private static GlobalGameVariablesModule Variables => Game.GetModule<GlobalGameVariablesModule>();
 
         // each patient who comes to the desk before closing time is healed and their card signed
@@ -241,9 +234,7 @@ namespace Game.Tests
 
             Assert.Equal("", Errors(() =>
             {
-                StartClassicGame();
-                ui = GameModulesHandler.GlobalModules.GetModule<UIModule>();
-                Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 25));
+                ui = StartClassicGame(MakeSceneObjects).ui;
                 Machine.CurrentStateChanged += s => states.Add(s.GetType().Name);
                 // day 1 the calendar's patient, day 2 the creatures' day (a visitor brings the totem, then the fishman and
                 // a patient), each patient comes to the desk, is healed and signed for
@@ -291,8 +282,7 @@ namespace Game.Tests
 
             Assert.Equal("", Errors(() =>
             {
-                StartClassicGame();
-                Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 25));
+                StartClassicGame(MakeSceneObjects);
                 Machine.CurrentStateChanged += s => states.Add(s.GetType().Name);
                 Game.GetModule<EventGameModule>().VisitorEventBus.VisitorArrived += v => visitors.Add(v.GetType().Name);
                 // the bottles as a doctor who has used them up has them: none left, and no coins to buy more
@@ -310,8 +300,7 @@ namespace Game.Tests
         {
             Assert.Equal("", Errors(() =>
             {
-                StartClassicGame();
-                Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 25));
+                StartClassicGame(MakeSceneObjects);
                 Assert.True(AnswerTheDoorUntil(() => Patient != null && MedicineCardView.Instance.IsPlaced, 60 * 60));
                 // healed and the card signed, the patient leaves
                 HealAndSign();

@@ -81,9 +81,8 @@ namespace Game.Tests
         [Fact]
         public void TheOwlInTheOfficeOfANewClassicGameIsPettedByThePointer()
         {
-            var (_, menu) = Fixture.BootToMainMenu(Office);
             restore += () => Fixture.EndBoot(Office);
-            Fixture.ModeButton(menu, 0).onClick.Invoke();
+            Fixture.StartClassicGame(Office);
             // past the start cutscene, the first day's tutorial hands the office to the gameplay input
             Assert.True(EngineHost.RunUntil(() => Global.GetModule<InputModule>().ActiveInputProfile is TrustYourDoctor.Runtime.InputSystem.GameStateInputProfile, 60 * 20));
             var owl = Object.FindObjectOfType<PettingInteraction>();
@@ -92,9 +91,8 @@ namespace Game.Tests
             Game.GetModule<EventGameModule>().InteractableEventBus.OnPetInteracted += () => interacted++;
 
             // the mouse pointed at the owl on its perch and pressed
-            var camera = Game.GetModule<CameraModule>().Camera;
             var mouse = UnityEngine.InputSystem.Mouse.current;
-            mouse.Move(camera.ViewportToScreenPoint(camera.WorldToViewportPoint(owl.transform.position)));
+            Scenes.PointAt(owl);
             mouse.Press(UnityEngine.InputSystem.LowLevel.MouseButton.Left);
             EngineHost.RunFrames(10);
             Assert.True(animator.GetBool(PettingInteraction.IsPetting));

@@ -163,18 +163,11 @@ namespace Game.Tests
             Assert.True(first.GetComponentInChildren<MicropartSymptomView>() != null);
             Assert.False(first.transform.Find("Skin").gameObject.activeSelf);
 
-            void Key(Key key)
-            {
-                Keyboard.current.Press(key);
-                EngineHost.Step();
-                Keyboard.current.Release(key);
-                EngineHost.Step();
-            }
             // the down key goes to the hand (duplicate head collapsed): no further part below
-            Key(UnityEngine.InputSystem.Key.S);
+            Scenes.Tap(UnityEngine.InputSystem.Key.S);
             Assert.Equal("Hand(Clone)", Current().name);
             Assert.Null(Current().GetComponentInChildren<MicropartSymptomView>());
-            Key(UnityEngine.InputSystem.Key.S);
+            Scenes.Tap(UnityEngine.InputSystem.Key.S);
             Assert.Equal("Hand(Clone)", Current().name);
 
             // the glass follows the pointer to the top edge: the up button shows, a click scrolls back to the same head
@@ -190,7 +183,7 @@ namespace Game.Tests
             Assert.Same(first, Current());
 
             // escape leaves: the scene unloads, the blur goes and the game's own input comes back
-            var errs = Fixture.Errors(() => { Key(UnityEngine.InputSystem.Key.Escape); EngineHost.RunUntil(() => !minigames.IsMinigameActive, 30); });
+            var errs = Fixture.Errors(() => { Scenes.Tap(UnityEngine.InputSystem.Key.Escape); EngineHost.RunUntil(() => !minigames.IsMinigameActive, 30); });
             Assert.True(!minigames.IsMinigameActive, errs);
             Assert.True(ended == 1, errs);
             Assert.True(loaded == null);

@@ -50,9 +50,7 @@ namespace Game.Tests
             // the first entry's money is no number: it is skipped, and the entries after it are applied
             Directory.CreateDirectory(folder);
             File.WriteAllText(Path.Combine(folder, "Mods.dgsf"), "{\"mods\": [\"SetMoney_many\", \"SetMoney_17\", \"GiveItems_Laudanum\", \"CheatsActive\"]}");
-            var (ui, menu) = BootToMainMenu(MakeSceneObjects);
-            ModeButton(menu, 0).onClick.Invoke();
-            Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 20));
+            var (ui, _) = StartClassicGame(MakeSceneObjects);
             Assert.Equal(17, GameModulesHandler.GameModules.GetModule<GlobalGameVariablesModule>().GetCoins());
             Assert.True(Singleton<GameInventories>.Instance.doctorItems.HasItem("Laudanum"));
 

@@ -35,13 +35,6 @@ namespace Game.Tests
         private static GameModuleContainer Game => GameModulesHandler.GameModules;
         private static VisitorProcess Inside => Game.GetModule<VisitorModule>().TryGetInsideProcess(out VisitorProcess p) ? p : null;
 
-        private static void StartClassicDay()
-        {
-            var (_, menu) = BootToMainMenu(Office);
-            ModeButton(menu, 0).onClick.Invoke();
-            Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 25));
-        }
-
         // a dose far from the illness (score -3) kills the patient, once: the view plays its death animation, whose end
         // event lets the dead sequence carry the body out, and the day goes on
         [Fact]
@@ -51,7 +44,7 @@ namespace Game.Tests
             var deaths = 0;
             Assert.Equal("", Errors(() =>
             {
-                StartClassicDay();
+                StartClassicGame(Office);
                 Assert.True(AnswerTheDoorUntil(() => Inside?.Visitor is PatientModel && MedicineCardView.Instance.IsPlaced, 60 * 60));
                 var treatment = Patient.TreatmentModel;
                 treatment.OnDead += () => deaths++;
@@ -71,16 +64,15 @@ namespace Game.Tests
         [Fact]
         public void AClickAtTheDoorsScreenPositionLetsThePatientIn()
         {
-            StartClassicDay();
+            StartClassicGame(Office);
             var door = Object.FindObjectOfType<InteractableDoor>();
-            var camera = Game.GetModule<CameraModule>().Camera;
             var mouse = Mouse.current;
             Assert.True(EngineHost.RunUntil(() =>
             {
                 if (mouse.leftButton.ReadValue() > 0) mouse.Release(MouseButton.Left);
                 else if (door.IsInteractable)
                 {
-                    mouse.Move(camera.ViewportToScreenPoint(camera.WorldToViewportPoint(door.transform.position)));
+                    PointAt(door);
                     mouse.Press(MouseButton.Left);
                 }
                 return Patient != null;

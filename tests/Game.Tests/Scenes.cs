@@ -94,6 +94,13 @@ namespace Game.Tests
             }, frames);
         }
     
+        // the player points the mouse at the object's place on the screen
+        public static void PointAt(Component target)
+        {
+            var camera = GameModulesHandler.GameModules.GetModule<CameraModule>().Camera;
+            Mouse.current.Move(camera.ViewportToScreenPoint(camera.WorldToViewportPoint(target.transform.position)));
+        }
+
         public static void Tap(Key key)
         {
             Keyboard.current.Press(key);
