@@ -446,15 +446,13 @@ namespace Game.Tests
 
         // ---- cockroaches crawling over the office ----
 
-        [Fact]
-        public void InfestationSendsWalkersFromPointToPointAndTheLastOneInAfterItEndsClearsThePool()
+        // the office's infestation, woken: cockroaches from a point at 0 to one at x, on the wave, pooled
+        internal static (InfestationManager infestation, com.MiteZa.Misc.Pool<DistortedPathWalker> pool) Infestation(float x, DistortedSineWave wave)
         {
-            Fixture.Reset();
-            var office = Game.AddModule<TrustYourDoctor.Core.OfficeVisuals.OfficeVisualsGameModule>();
-            Transform Point(float x)
+            Transform Point(float at)
             {
                 var point = new GameObject("point").transform;
-                point.position = new Vector3(x, 0, 0);
+                point.position = new Vector3(at, 0, 0);
                 return point;
             }
             var prefab = new GameObject("Cockroach");
@@ -465,13 +463,22 @@ namespace Game.Tests
             go.SetActive(false);
             var infestation = go.AddComponent<InfestationManager>();
             Fixture.Set(infestation, "aPoints", new[] { Point(0) });
-            Fixture.Set(infestation, "bPoints", new[] { Point(4) });
-            Fixture.Set(infestation, "waveSample", new DistortedSineWave { amplitude = 0 }); // a straight crawl
+            Fixture.Set(infestation, "bPoints", new[] { Point(x) });
+            Fixture.Set(infestation, "waveSample", wave);
             Fixture.Set(infestation, "averageMoveSpeed", 2f);
             Fixture.Set(infestation, "averageDelay", 100f);
             Fixture.Set(infestation, "walkersPool", pool);
             go.SetActive(true);
             EngineHost.Step();
+            return (infestation, pool);
+        }
+
+        [Fact]
+        public void InfestationSendsWalkersFromPointToPointAndTheLastOneInAfterItEndsClearsThePool()
+        {
+            Fixture.Reset();
+            var office = Game.AddModule<TrustYourDoctor.Core.OfficeVisuals.OfficeVisualsGameModule>();
+            var (infestation, pool) = Infestation(4, new DistortedSineWave { amplitude = 0 }); // a straight crawl
             Assert.Same(infestation, office.infestationManager);
 
             office.infestationManager.BeginInfestation();

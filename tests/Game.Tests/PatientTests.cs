@@ -31,6 +31,7 @@ using TrustYourDoctor.Runtime.Symptoms;
 using TrustYourDoctor.Runtime.TreatmentGame;
 using TrustYourDoctor.StorySystem.Events;
 using UnityEngine;
+using static Game.Tests.Scenes;
 using UnityEngine.UI;
 using Xunit;
 
@@ -43,18 +44,6 @@ namespace Game.Tests
 
         // ---- the office scene, made the way the scene and the game mode would hold it ----
 
-        /// <summary>An object made inactive, given its serialized fields, then woken the way a loaded scene wakes it.</summary>
-        private static T Make<T>(string name, Transform parent, params (string field, object value)[] fields) where T : Component
-        {
-            var go = new GameObject(name);
-            go.SetActive(false);
-            if (parent) go.transform.SetParent(parent);
-            var component = go.AddComponent<T>();
-            foreach (var (field, value) in fields) Fixture.Set(component, field, value);
-            go.SetActive(true);
-            return component;
-        }
-
         private static Transform Child(string name, Transform parent)
         {
             var transform = new GameObject(name).transform;
@@ -64,9 +53,9 @@ namespace Game.Tests
 
         private static LiquidWobbleController Liquid(Transform parent)
         {
-            var renderer = Make<MeshRenderer>("liquid", parent);
+            var renderer = MakeUnder<MeshRenderer>("liquid", parent);
             renderer.sharedMaterial = new Material(Shader.Find("Liquid"));
-            return Make<LiquidWobbleController>("wobble", parent, ("liquidRenderer", renderer));
+            return MakeUnder<LiquidWobbleController>("wobble", parent, ("liquidRenderer", renderer));
         }
 
         private sealed class Office
@@ -140,20 +129,20 @@ namespace Game.Tests
             Fixture.Set(Game.AddModule<SymptomsGenerationModule>(), "_generationParameters", generation);
 
             // camera focus points of the office
-            Make<CameraFocusPoint>("Desk", null, ("cameraFocusType", FixedCamera.FocusPointsType.Default), ("point", Child("desk point", null)));
-            var table = Make<TrustYourDoctor.Runtime.ListPaper.MultiObjectsFocusPoint>("Table", null, ("cameraFocusType", FixedCamera.FocusPointsType.OnTable), ("point", Child("table point", null)));
-            Fixture.Set(camera, "gameCamera", Make<FixedCamera>("GameCamera", null));
+            MakeUnder<CameraFocusPoint>("Desk", null, ("cameraFocusType", FixedCamera.FocusPointsType.Default), ("point", Child("desk point", null)));
+            var table = MakeUnder<TrustYourDoctor.Runtime.ListPaper.MultiObjectsFocusPoint>("Table", null, ("cameraFocusType", FixedCamera.FocusPointsType.OnTable), ("point", Child("table point", null)));
+            Fixture.Set(camera, "gameCamera", MakeUnder<FixedCamera>("GameCamera", null));
             camera.CurrentFocusPoint = camera.GetFocusPoint(FixedCamera.FocusPointsType.Default);
 
             // the path from the door to the desk
-            var door = Make<InteractableDoor>("Door", null, ("door", new GameObject("door leaf")));
+            var door = MakeUnder<InteractableDoor>("Door", null, ("door", new GameObject("door leaf")));
             var wayPoints = new Transform[4];
             for (var i = 0; i < 4; i++)
             {
                 wayPoints[i] = Child("waypoint" + i, null);
                 wayPoints[i].position = new Vector3(i, 0, 0);
             }
-            Make<CharacterComePath>("CharacterComePath", null, ("door", door), ("wayPoints", wayPoints));
+            MakeUnder<CharacterComePath>("CharacterComePath", null, ("door", door), ("wayPoints", wayPoints));
 
             // the desk: the syringe on its shelf and the medicine bottles
             var syringeInfo = ScriptableObject.CreateInstance<GameItemInfo>();
@@ -161,8 +150,8 @@ namespace Game.Tests
             var syringeRoot = Child("Syringe", null);
             var colliders = new SyringeFillCollider[10];
             for (var i = 0; i < 10; i++)
-                colliders[i] = Make<SyringeFillCollider>("fill" + i, syringeRoot, ("valueIndex", i), ("liquidValue", i / 10f));
-            var liquidPrefab = Make<SyringeLiquid>("SyringeLiquid", null, ("liquidWobbleController", Liquid(null)));
+                colliders[i] = MakeUnder<SyringeFillCollider>("fill" + i, syringeRoot, ("valueIndex", i), ("liquidValue", i / 10f));
+            var liquidPrefab = MakeUnder<SyringeLiquid>("SyringeLiquid", null, ("liquidWobbleController", Liquid(null)));
             var pool = new com.MiteZa.Misc.Pool<SyringeLiquid>();
             Fixture.Set(pool, "poolInfo", new com.MiteZa.Misc.Pool<SyringeLiquid>.PoolInfo(liquidPrefab, syringeRoot));
             var factory = new LiquidFactory();
@@ -183,9 +172,9 @@ namespace Game.Tests
             });
             syringe.animationController = controller;
             syringeRoot.gameObject.SetActive(true);
-            var syringePoint = Make<GameItemPoint>("SyringePoint", null, ("itemFilter", syringeInfo));
+            var syringePoint = MakeUnder<GameItemPoint>("SyringePoint", null, ("itemFilter", syringeInfo));
             syringePoint.PlaceItem(syringe);
-            var shelf = Make<GameItemsContainer>("DoctorItems", null, ("gameItemPoints", new[] { syringePoint }));
+            var shelf = MakeUnder<GameItemsContainer>("DoctorItems", null, ("gameItemPoints", new[] { syringePoint }));
 
             office.medicines = categories.Select(c =>
             {
@@ -203,40 +192,40 @@ namespace Game.Tests
                 medicine.Refill();
                 return medicine;
             }).ToArray();
-            var medicines = Make<TreatmentMedicines>("Medicines", null, ("medicineComponents", office.medicines.Cast<MedicineComponent>().ToList()));
-            Make<GameInventories>("GameInventories", null, ("doctorItems", shelf), ("medicines", medicines));
+            var medicines = MakeUnder<TreatmentMedicines>("Medicines", null, ("medicineComponents", office.medicines.Cast<MedicineComponent>().ToList()));
+            MakeUnder<GameInventories>("GameInventories", null, ("doctorItems", shelf), ("medicines", medicines));
 
             // the medical card on the desk
-            office.signButton = Make<Button>("SignButton", null);
-            var signArea = Make<SignArea>("SignArea", null, ("signButton", office.signButton),
-                ("signInputField", Make<TMP_InputField>("SignInput", null)), ("signText", Make<TextMeshProUGUI>("SignText", null)));
-            var slotPrefab = Make<TreatmentStorySlotView>("Slot", null, ("effectText", Make<TextMeshProUGUI>("effect", null)),
-                ("indexText", Make<TextMeshProUGUI>("index", null)), ("fillImage", Make<Image>("fill", null)), ("colorByScore", new Gradient()),
-                ("container", Make<RectTransform>("container", null)), ("medicineUsageJustText", Make<LocalizedText>("text", null)),
-                ("medicineUsageWithIcon", Make<MedicineUsageWithIcon>("usage", null, ("icon", Make<Image>("icon", null)), ("doseText", Make<TextMeshProUGUI>("dose", null)))));
+            office.signButton = MakeUnder<Button>("SignButton", null);
+            var signArea = MakeUnder<SignArea>("SignArea", null, ("signButton", office.signButton),
+                ("signInputField", MakeUnder<TMP_InputField>("SignInput", null)), ("signText", MakeUnder<TextMeshProUGUI>("SignText", null)));
+            var slotPrefab = MakeUnder<TreatmentStorySlotView>("Slot", null, ("effectText", MakeUnder<TextMeshProUGUI>("effect", null)),
+                ("indexText", MakeUnder<TextMeshProUGUI>("index", null)), ("fillImage", MakeUnder<Image>("fill", null)), ("colorByScore", new Gradient()),
+                ("container", MakeUnder<RectTransform>("container", null)), ("medicineUsageJustText", MakeUnder<LocalizedText>("text", null)),
+                ("medicineUsageWithIcon", MakeUnder<MedicineUsageWithIcon>("usage", null, ("icon", MakeUnder<Image>("icon", null)), ("doseText", MakeUnder<TextMeshProUGUI>("dose", null)))));
             var slots = new com.MiteZa.Misc.Pool<TreatmentStorySlotView>();
             Fixture.Set(slots, "poolInfo", new com.MiteZa.Misc.Pool<TreatmentStorySlotView>.PoolInfo(slotPrefab));
-            var story = Make<TreatmentStoryView>("Story", null, ("treatmentStorySlotPool", slots));
-            var info = Make<PatientInfoBlockView>("PatientInfo", null, ("characterImage", Make<Image>("photo", null)),
-                ("nameText", Make<LocalizedText>("name", null)), ("genderText", Make<LocalizedText>("gender", null)),
-                ("ageText", Make<TextMeshProUGUI>("age", null)), ("allergiesText", Make<TextMeshProUGUI>("allergies", null)));
+            var story = MakeUnder<TreatmentStoryView>("Story", null, ("treatmentStorySlotPool", slots));
+            var info = MakeUnder<PatientInfoBlockView>("PatientInfo", null, ("characterImage", MakeUnder<Image>("photo", null)),
+                ("nameText", MakeUnder<LocalizedText>("name", null)), ("genderText", MakeUnder<LocalizedText>("gender", null)),
+                ("ageText", MakeUnder<TextMeshProUGUI>("age", null)), ("allergiesText", MakeUnder<TextMeshProUGUI>("allergies", null)));
             var pencil = Child("Pencil", null);
-            var observer = Make<MedicalCardFocusObserver>("CardFocus", null, ("medicalPencil", pencil.gameObject.AddComponent<MedicalPencil>()),
+            var observer = MakeUnder<MedicalCardFocusObserver>("CardFocus", null, ("medicalPencil", pencil.gameObject.AddComponent<MedicalPencil>()),
                 ("medicalPencilObject", pencil.gameObject), ("pencilFocusPoint", Child("pencil focus", null)), ("pencilUnFocusPoint", Child("pencil rest", null)),
-                ("canvasGroup", Make<CanvasGroup>("canvas", null)));
-            var card = Make<MedicineCardView>("MedicineCard", table.transform, ("focusObserver", observer), ("patientInfoBlockView", info),
-                ("treatmentStoryView", story), ("canvasGroup", Make<CanvasGroup>("card canvas", null)), ("signArea", signArea),
-                ("dayText", Make<TextMeshProUGUI>("day", null)));
+                ("canvasGroup", MakeUnder<CanvasGroup>("canvas", null)));
+            var card = MakeUnder<MedicineCardView>("MedicineCard", table.transform, ("focusObserver", observer), ("patientInfoBlockView", info),
+                ("treatmentStoryView", story), ("canvasGroup", MakeUnder<CanvasGroup>("card canvas", null)), ("signArea", signArea),
+                ("dayText", MakeUnder<TextMeshProUGUI>("day", null)));
             Fixture.Set(observer, "view", card);
-            var mask = Make<Image>("mask", null);
+            var mask = MakeUnder<Image>("mask", null);
             mask.fillAmount = 0;
-            Make<SignAnimation>("SignAnimation", null, ("signMask", mask), ("canvasGroup", Make<CanvasGroup>("sign canvas", null)),
-                ("view", card), ("medCardTransform", card.transform), ("pencil", pencil), ("pencilRenderer", Make<MeshRenderer>("pencil mesh", null)),
+            MakeUnder<SignAnimation>("SignAnimation", null, ("signMask", mask), ("canvasGroup", MakeUnder<CanvasGroup>("sign canvas", null)),
+                ("view", card), ("medCardTransform", card.transform), ("pencil", pencil), ("pencilRenderer", MakeUnder<MeshRenderer>("pencil mesh", null)),
                 ("pencilPlacedTransform", Child("pencil placed", null)), ("initialSignTransform", Child("sign start", null)),
                 ("signAnimationDuration", 0.2f), ("bringAnimationDuration", 0.2f), ("givingDuration", 0.3f));
 
             // one villager in the visitor queue, with the view prefab the character asset names
-            var view = Make<CharacterView>("Villager view", null, ("mainPatientAnimator", Make<Animator>("body", null)),
+            var view = MakeUnder<CharacterView>("Villager view", null, ("mainPatientAnimator", MakeUnder<Animator>("body", null)),
                 ("silhouetteEyes", new GameObject("eyes")), ("spineMaterials", new[] { new Material(Shader.Find("Spine")) }));
             view.symptomContainers = new SymptomContainer[0];
             view.syringePoint = Child("arm", view.transform);
@@ -455,8 +444,8 @@ namespace Game.Tests
             var info = ScriptableObject.CreateInstance<TrustYourDoctor.Core.GameItems.UsableItems.UsableItemInfo>();
             info.itemKey = "Laudanum";
             info.useItemCommand = new TrustYourDoctor.Runtime.UsableItems.LaudanumUseCommand();
-            var point = Make<GameItemPoint>("LaudanumPoint", null, ("itemFilter", info));
-            var bottle = Make<TrustYourDoctor.Runtime.UsableItems.LaudanumUsable>("Laudanum", null);
+            var point = MakeUnder<GameItemPoint>("LaudanumPoint", null, ("itemFilter", info));
+            var bottle = MakeUnder<TrustYourDoctor.Runtime.UsableItems.LaudanumUsable>("Laudanum", null);
             bottle.gameItemInfo = info;
             point.PlaceItem(bottle);
             EngineHost.RunFrames(1);

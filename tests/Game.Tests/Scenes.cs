@@ -23,10 +23,15 @@ namespace Game.Tests
     public static class Scenes
     {
         /// <summary>An object made inactive, given its serialized fields, then woken the way a loaded scene wakes it.</summary>
-        public static T Make<T>(string name, params (string field, object value)[] fields) where T : Component
+        public static T Make<T>(string name, params (string field, object value)[] fields) where T : Component =>
+            MakeUnder<T>(name, null, fields);
+
+        /// <summary>The same, made under a parent.</summary>
+        public static T MakeUnder<T>(string name, Transform parent = null, params (string field, object value)[] fields) where T : Component
         {
             var go = new GameObject(name);
             go.SetActive(false);
+            if (parent) go.transform.SetParent(parent);
             var component = go.AddComponent<T>();
             foreach (var (field, value) in fields) Fixture.Set(component, field, value);
             go.SetActive(true);

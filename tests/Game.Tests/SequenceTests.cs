@@ -11,6 +11,7 @@ using TrustYourDoctor.Core.Utilities;
 using TrustYourDoctor.Runtime.EventsBus;
 using TrustYourDoctor.TextSystem;
 using UnityEngine;
+using static Game.Tests.Scenes;
 using UnityEngine.UI;
 using Xunit;
 
@@ -19,17 +20,6 @@ namespace Game.Tests
     public class SequenceTests
     {
         private static GameModuleContainer Game => GameModulesHandler.GameModules;
-
-        private static T Make<T>(string name, Transform parent = null, params (string field, object value)[] fields) where T : Component
-        {
-            var go = new GameObject(name);
-            go.SetActive(false);
-            if (parent) go.transform.SetParent(parent);
-            var component = go.AddComponent<T>();
-            foreach (var (field, value) in fields) Fixture.Set(component, field, value);
-            go.SetActive(true);
-            return component;
-        }
 
         [Fact]
         public void ARandomPatientsDoseComesFromTheNearestDifficultiesOrIsFourWithoutTheSyringe()
@@ -49,9 +39,9 @@ namespace Game.Tests
             // the desk shelf of the office, first without the big syringe
             var syringeInfo = ScriptableObject.CreateInstance<GameItemInfo>();
             syringeInfo.itemKey = "big_syringe";
-            var point = Make<GameItemPoint>("SyringePoint", null, ("itemFilter", syringeInfo));
-            var shelf = Make<GameItemsContainer>("DoctorItems", null, ("gameItemPoints", new[] { point }));
-            Make<GameInventories>("GameInventories", null, ("doctorItems", shelf));
+            var point = MakeUnder<GameItemPoint>("SyringePoint", null, ("itemFilter", syringeInfo));
+            var shelf = MakeUnder<GameItemsContainer>("DoctorItems", null, ("gameItemPoints", new[] { point }));
+            MakeUnder<GameInventories>("GameInventories", null, ("doctorItems", shelf));
 
             string Draw(Difficulty difficulty)
             {
@@ -98,9 +88,9 @@ namespace Game.Tests
             data.possibleFollowupBlocks = new List<DialogueBlockData> { data };
             prefab.SetActive(true);
 
-            var content = Make<RectTransform>("Content");
-            var view = Make<DialogueScrollView>("DialogueScrollView", null, ("beginningDialogueBlock", data),
-                ("spawnTransform", content), ("scrollRect", Make<ScrollRect>("Scroll")));
+            var content = MakeUnder<RectTransform>("Content");
+            var view = MakeUnder<DialogueScrollView>("DialogueScrollView", null, ("beginningDialogueBlock", data),
+                ("spawnTransform", content), ("scrollRect", MakeUnder<ScrollRect>("Scroll")));
 
             var done = new List<string>();
             foreach (var line in new[] { "Hello", "It hurts", "Bye" })
@@ -138,11 +128,11 @@ namespace Game.Tests
 
             // the chalk board the patient's view holds
             var boardObject = new GameObject("Board");
-            var text = Make<TextMeshProUGUI>("Text", boardObject.transform);
+            var text = MakeUnder<TextMeshProUGUI>("Text", boardObject.transform);
             var board = Fixture.With(boardObject.AddComponent<BoardDrawing>(), ("textRenderer", text),
-                ("picRenderer", Make<SpriteRenderer>("Picture", boardObject.transform)));
-            var view = Make<MuteDialogueView>("MuteDialogue", null, ("animator", Make<Animator>("Animator")), ("board", board));
-            Make<MuteDialoguePresenter>("MutePresenter", null, ("view", view));
+                ("picRenderer", MakeUnder<SpriteRenderer>("Picture", boardObject.transform)));
+            var view = MakeUnder<MuteDialogueView>("MuteDialogue", null, ("animator", MakeUnder<Animator>("Animator")), ("board", board));
+            MakeUnder<MuteDialoguePresenter>("MutePresenter", null, ("view", view));
             EngineHost.RunFrames(1);
             Assert.False(boardObject.activeSelf); // no lamp: the room is dark
 

@@ -125,20 +125,8 @@ namespace Game.Tests
         {
             Fixture.Reset();
             Game.AddModule<TrustYourDoctor.Core.OfficeVisuals.OfficeVisualsGameModule>();
-            var prefab = new GameObject("Cockroach");
-            prefab.SetActive(false);
-            var pool = new com.MiteZa.Misc.Pool<DistortedPathWalker>();
-            Fixture.Set(pool, "poolInfo", new com.MiteZa.Misc.Pool<DistortedPathWalker>.PoolInfo(prefab.AddComponent<DistortedPathWalker>()));
-            var go = new GameObject("Infestation");
-            go.SetActive(false);
-            var infestation = go.AddComponent<InfestationManager>();
-            Transform Point(float x) { var point = new GameObject("point").transform; point.position = new Vector3(x, 0, 0); return point; }
             // no wave and no noise: a straight crawl
-            With(infestation, ("aPoints", new[] { Point(0) }), ("bPoints", new[] { Point(40) }),
-                ("waveSample", new DistortedSineWave { frequency = 0, noiseStrength = 0 }),
-                ("averageMoveSpeed", 2f), ("averageDelay", 100f), ("walkersPool", pool));
-            go.SetActive(true);
-            EngineHost.Step();
+            var (infestation, pool) = MiscTests.Infestation(40, new DistortedSineWave { frequency = 0, noiseStrength = 0 });
             infestation.BeginInfestation();
             var walker = Assert.Single(pool.used);
             for (var i = 0; i < 60; i++)

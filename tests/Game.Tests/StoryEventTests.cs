@@ -45,12 +45,7 @@ namespace Game.Tests
             var variables = Game.AddModule<GlobalGameVariablesModule>();
             variables.Start();
             Game.AddModule<DailyRecordsGameModule>().Start(); // before the event module: no reputation/sanity snapshots
-            Game.AddModule<EventGameModule>().Start();
-            Game.AddModule<ClassicModeGameTimeModule>();
-            Game.AddModule<VisitorModule>().Start();
-            Game.AddModule<BankruptcyModule>();
-            Game.AddModule<DayConclusionGameModule>().Setup(null, ScriptableObject.CreateInstance<DoctorExpenditureData>());
-            Fixture.Set(Game.AddModule<SheriffModule>(), "_sheriffFlow", ScriptableObject.CreateInstance<SheriffFlow>());
+            StoryTests.AddDayModules();
             return variables;
         }
 

@@ -108,13 +108,19 @@ namespace Game.Tests
             Fixture.Reset();
             new GameObject("GameModuleManager").AddComponent<GameModuleManager>();
             var variables = Variables();
+            AddDayModules();
+            return variables;
+        }
+
+        /// <summary>The office's day modules after the game variables, as a game mode adds and starts them.</summary>
+        internal static void AddDayModules()
+        {
             Game.AddModule<EventGameModule>().Start();
             Game.AddModule<ClassicModeGameTimeModule>();
             Game.AddModule<VisitorModule>().Start();
             Game.AddModule<BankruptcyModule>();
             Game.AddModule<DayConclusionGameModule>().Setup(null, ScriptableObject.CreateInstance<DoctorExpenditureData>());
             Fixture.Set(Game.AddModule<SheriffModule>(), "_sheriffFlow", ScriptableObject.CreateInstance<SheriffFlow>());
-            return variables;
         }
 
         /// <summary>The visitor waiting outside steps in.</summary>
