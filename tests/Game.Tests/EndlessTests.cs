@@ -27,6 +27,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using TrustYourDoctor.Runtime.Clickable;
 using TrustYourDoctor.CreaturesSystem;
+using TrustYourDoctor.Runtime.Creatures;
 using TrustYourDoctor.Runtime.MedicineCard;
 using Object = UnityEngine.Object;
 using Xunit;
@@ -246,6 +247,32 @@ namespace Game.Tests
             Assert.Empty(Game.modules);
             Assert.False(ui.HasWidget("Pause") || ui.HasWidget("NightmareModeUI"));
             Assert.Equal(1f, Time.timeScale);
+        }
+
+        [Fact]
+        public void NightmareGoesOnToTheNextPatientAfterAKillAndEndsWhenTheKillerGrownInTheDarkComes()
+        {
+            var (ui, _) = StartRun(3);
+            PatientModel killed = null;
+            var errors = Errors(() =>
+            {
+                // the first patient is killed by a dose of the wrong humor's bottle; the body is carried out and the next one comes
+                AtTheDesk();
+                killed = Patient;
+                var humors = Game.GetModule<TreatmentModule>().TreatmentParameters.medicineCategories;
+                Treat(humors[(killed.TreatmentModel.Illness.Category.Id + 2) % humors.Length], 5);
+                Assert.True(EngineHost.RunUntil(() => Patient == null, 60 * 30));
+                AtTheDesk();
+                // the killer came after the visit; when the candle has burnt down it wakes in the dark and grows until it
+                // takes the doctor: the run is over
+                Assert.True(Game.GetModule<CreaturesModule>().TryGetCreature("Killer", out NightmareModeKillerCreature _));
+                Assert.True(EngineHost.RunUntil(() => ui.HasWidget("EndlessGameOver"), 60 * 700));
+            });
+            Assert.DoesNotContain("Exception", errors);
+            Assert.True(killed.TreatmentModel.IsDead);
+            Assert.NotEqual(killed.CharacterInfo, Patient.CharacterInfo);
+            Assert.IsType<EndlessGameOverState>(Day.CurrentState);
+            Assert.True(ui.HasWidget("KillerEndingWidget"));
         }
 
         private class LoggedEvent : SubroutineBase

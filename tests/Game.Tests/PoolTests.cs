@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using MiteZa.Core.UI;
 using MiteZa.GameModules;
 using Testing.InteractionSystem;
@@ -60,21 +61,23 @@ namespace Game.Tests
         {
             var save = StartRun();
             var villager = Resources.Load<CharacterInfoObject>("Character/Villager");
-            // the queue is built from the character assets: the villager is the next random patient
-            Assert.Equal(villager.Id, save.Characters.GetNextCharacter().Id);
+            // a round of the queue, as many random patients as characters are shipped
+            CharacterInfoObject[] Round() => Resources.LoadAll<CharacterInfoObject>("Character").Select(_ => save.Characters.GetNextCharacter()).ToArray();
+            // the queue is built from the character assets: the villager is among the random patients
+            Assert.Contains(villager, Round());
 
             // a story event with the villager inside takes him out of the pool at its step start...
             Visit(villager, false);
-            Assert.Throws<ArgumentOutOfRangeException>(() => save.Characters.GetNextCharacter());
+            Assert.DoesNotContain(villager, Round());
             // ...and another one puts him back
             Visit(villager, true);
-            Assert.Same(villager, save.Characters.GetNextCharacter());
+            Assert.Contains(villager, Round());
 
             // a flag on his asset, with no visitor present, takes him out again and puts him back
             Fixture.With(new ChangeRandomPatientFlag(), ("character", villager), ("add", false)).ProcessAction();
-            Assert.Throws<ArgumentOutOfRangeException>(() => save.Characters.GetNextCharacter());
+            Assert.DoesNotContain(villager, Round());
             Fixture.With(new ChangeRandomPatientFlag(), ("character", villager), ("add", true)).ProcessAction();
-            Assert.Same(villager, save.Characters.GetNextCharacter());
+            Assert.Contains(villager, Round());
         }
     
         [Fact]
