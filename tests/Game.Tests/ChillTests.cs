@@ -41,35 +41,46 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void NewChillGameRunsItsFirstDayOnTheChillCalendarToTheNextMorningsSave()
+        public void NewChillGamePlaysItsCalendarsDaysEachMorningSavedAndItsLastNightsEndingReturnsToTheMainMenu()
         {
             var (ui, menu) = BootToMainMenu(MakeSceneObjects);
             var dayStates = new List<string>();
             var visitors = new List<string>();
+            var mornings = new List<(int coins, int day)>();
             Assert.Equal("", Errors(() =>
             {
                 ModeButton(menu, 1).onClick.Invoke();
                 Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is GameplayState, 60 * 25));
                 var events = Game.GetModule<EventGameModule>();
-                events.DayFlowEventsBus.OnDayStateChanged += s => dayStates.Add(s.GetType().Name);
+                var variables = Game.GetModule<GlobalGameVariablesModule>();
+                events.DayFlowEventsBus.OnDayStateChanged += s =>
+                {
+                    dayStates.Add(s.GetType().Name);
+                    if (s is MorningState) mornings.Add((variables.GetCoins(), variables.GetCurrentDay()));
+                };
                 events.VisitorEventBus.VisitorLeft += v => visitors.Add(v is PatientModel p ? p.CharacterInfo.name : "nobody");
 
-                // the tutorial's knocks, then the morning's; closing time brings the bill, which is paid
-                DayConclusionWidget conclusion = null;
-                Assert.True(AnswerTheDoorUntil(() => ui.GetWidget("DayConclusionWidget", out conclusion), 60 * 60));
-                EngineHost.RunFrames(30);
-                Field<Button>(conclusion, "payButton").onClick.Invoke();
-                Assert.True(EngineHost.RunUntil(() => dayStates.Count(s => s == nameof(MorningState)) == 2, 60 * 20));
+                // each day the knocks (the first day's tutorial's, then the morning's); closing time brings the bill, which is paid
+                for (var day = 1; day <= 3; day++)
+                {
+                    DayConclusionWidget conclusion = null;
+                    Assert.True(AnswerTheDoorUntil(() => ui.GetWidget("DayConclusionWidget", out conclusion), 60 * 60));
+                    EngineHost.RunFrames(30);
+                    Field<Button>(conclusion, "payButton").onClick.Invoke();
+                    Assert.True(EngineHost.RunUntil(() => !ui.HasWidget("DayConclusionWidget"), 60 * 10));
+                }
+                // the last night plays the ending, then the main menu shows
+                Assert.True(EngineHost.RunUntil(() => Machine.CurrentState is MainMenuState, 60 * 60));
             }));
 
             Assert.IsType<ChillGameMode>(GameModulesHandler.GlobalModules.GetModule<SavesMapGameModule>().CurrentGameMode);
-            Assert.Equal(new[] { "TutorialState", nameof(MorningState), nameof(CreaturesActivationState), nameof(WorkTimeState),
-                nameof(DayConclusionState), nameof(EndingSelectionState), nameof(NightState), nameof(MorningState) }, dayStates);
-            Assert.Equal(new[] { "nobody", "Villager" }, visitors);
-            Assert.Equal((3, 2), (Game.GetModule<GlobalGameVariablesModule>().GetCoins(), Game.GetModule<GlobalGameVariablesModule>().GetCurrentDay()));
+            var day = new[] { nameof(MorningState), nameof(CreaturesActivationState), nameof(WorkTimeState), nameof(DayConclusionState), nameof(EndingSelectionState) };
+            Assert.Equal(new[] { "TutorialState" }.Concat(day).Append(nameof(NightState)).Concat(day).Append(nameof(NightState)).Concat(day), dayStates);
+            Assert.Equal(new[] { "nobody", "Villager", "Villager", "Villager" }, visitors);
+            Assert.Equal(new[] { (0, 1), (3, 2), (6, 3) }, mornings);
             var saves = GameModulesHandler.GlobalModules.GetModule<SavesMapGameModule>().saveNodes;
-            Assert.Equal(new[] { (SaveNode.GameMode.ChillMode, 1), (SaveNode.GameMode.ChillMode, 2) }, saves.Select(n => (n.gameMode, n.day)));
-            Assert.True(SaveUtils.CheckSaveFile(saves[1].fileName));
+            Assert.Equal(new[] { 1, 2, 3 }.Select(d => (SaveNode.GameMode.ChillMode, d)), saves.Select(n => (n.gameMode, n.day)));
+            Assert.True(SaveUtils.CheckSaveFile(saves[2].fileName));
         }
     }
 }
