@@ -26,6 +26,9 @@ using TrustYourDoctor.Runtime.UI;
 using TrustYourDoctor.Runtime.UI.Expenditures;
 using UnityEngine;
 using UnityEngine.InputSystem;
+using UnityEngine.InputSystem.LowLevel;
+using MiteZa.Core.GameCursor;
+using TrustYourDoctor.Core.InteractionSystem;
 using UnityEngine.Rendering;
 using TrustYourDoctor.Core.Body;
 using TrustYourDoctor.Core.Minigames;
@@ -66,7 +69,11 @@ namespace Game.Tests
             DoorAndPath();
             Desk();
             new GameObject("Totems").AddComponent<TotemsController>();
-            Make<Magnifier>("Magnifier");
+            // the magnifier on the desk before the camera, with its click forwarder and collider
+            var magnifier = Make<Magnifier>("Magnifier");
+            magnifier.transform.position = new Vector3(-0.5f, 0, 2);
+            magnifier.gameObject.AddComponent<InteractionTarget>();
+            Set(magnifier.gameObject.AddComponent<MeshCollider>(), "size", new Vector3(0.3f, 0.3f, 0.3f));
             var volume = new GameObject("Volume").AddComponent<Volume>();
             volume.profile.components.Add(ScriptableObject.CreateInstance<DepthOfField>());
             Make<PostProcessObject>("PostProcess", ("postProcessVolume", volume));
@@ -82,20 +89,6 @@ namespace Game.Tests
             Set(parts, "variations", new[] { new CloseupBodyPart<MagnifiedBodyPart>.Variation { BodypartName = "Hand", Part = Resources.Load<MagnifiedBodyPart>("Prefabs/Magnifier/Hand") } });
             Make<MagnifierMinigameManager>("Magnifier", ("bodyPartPrefabs", parts), ("_minigameCamera", new GameObject("Camera").AddComponent<Camera>()));
             SceneManager.SetActiveScene(office);
-        }
-
-        // the doctor puts the magnifier to the patient at the desk: the glass shows the hand and the symptoms it finds
-        // there; the close key leaves it
-        private static List<Symptom> LookThroughTheMagnifier()
-        {
-            var minigames = Game.GetModule<MinigameModule>();
-            Object.FindObjectOfType<Magnifier>().MouseDown();
-            Assert.True(EngineHost.RunUntil(() => minigames.LoadedMinigame != null, 60 * 5));
-            GameModulesHandler.GlobalModules.GetModule<UIModule>().GetWidget<MagnifierMinigameUI>("LupaMinigame", out var glass);
-            var found = glass.bodypartSpawnTransform.GetComponentsInChildren<MagnifiedSymptomContainer>().Select(c => (Symptom)c.symptom).ToList();
-            Tap(Key.Escape);
-            Assert.True(EngineHost.RunUntil(() => !minigames.IsMinigameActive, 60 * 5));
-            return found;
         }
 
         private static T Under<T>(string name, Transform parent, params (string field, object value)[] fields) where T : Component
@@ -229,7 +222,6 @@ namespace Game.Tests
             var days = new List<(List<(Illness illness, float score)> healed, bool fullShelf, string income, bool journal)>();
             var endings = new List<string>();
             bool newspaper = false, notes = false;
-            var magnified = new List<Symptom>();
             var states = new List<string>();
 
             Assert.Equal("", Errors(() =>
@@ -243,11 +235,6 @@ namespace Game.Tests
                     // the second morning brings the newspaper, put away with the close key
                     if (day == 2 && (newspaper = EngineHost.RunUntil(() => ui.HasWidget("Newspaper"), 60 * 10))) Tap(Key.Escape);
                     var fullShelf = Singleton<GameInventories>.Instance.medicines.Medicines.All(m => m.Count == m.MaxCount);
-                    if (day == 1)
-                    {
-                        Assert.True(AnswerTheDoorUntil(() => Patient != null && MedicineCardView.Instance.IsPlaced, 60 * 60));
-                        magnified = LookThroughTheMagnifier();
-                    }
                     var healed = HealEveryPatientUntilTheBill(ui);
                     var (income, journal) = PayTheBill(ui);
                     days.Add((healed, fullShelf, income, journal));
@@ -262,9 +249,6 @@ namespace Game.Tests
 
             Assert.Equal(new[] { "Sanguine 4", "Sanguine 4", "Sanguine 4" }, days.SelectMany(d => d.healed, (_, h) => $"{h.illness.Category.name} {h.illness.Value}"));
             Assert.All(days.SelectMany(d => d.healed), h => Assert.NotEmpty(h.illness.symptoms));
-            // the first patient's magnifier symptom (day 1's first visitor gave the doctor the magnifier) shows under the glass
-            Assert.Equal(new[] { Resources.Load<Symptom>("Illnesses/Symptoms/RedSpots") }, magnified);
-            Assert.Contains(magnified[0], days[0].healed[0].illness.symptoms);
             // a full shelf each morning (what was used bought back); healed and paid: the first patient's visit (5) and
             // each one's reward for a full heal (10); the fishman's humor dose takes him halfway (1.5) for 4
             Assert.Equal(new[] { (true, "15£", true), (true, "14£", true) }, days.Select(d => (d.fullShelf, d.income, d.journal)));
@@ -272,6 +256,34 @@ namespace Game.Tests
             Assert.True(newspaper && notes);
             Assert.Equal(new[] { nameof(CutsceneState), nameof(MainMenuState) }, states);
             Assert.Equal("Smith", SaveUtils.SaveData.GetModule<TrustYourDoctor.Runtime.SaveModules.PlayerSaveModule>().doctorName);
+        }
+
+        // the player points the mouse at the magnifier on the desk, whose cursor shows, and clicks it: the glass shows the
+        // first patient's hand with the magnifier symptom rolled for them (day 1's first visitor gave the doctor the
+        // magnifier); the close key leaves it
+        [Fact]
+        public void AMouseClickOnTheMagnifierShowsTheFirstPatientsMagnifierSymptomUnderTheGlass()
+        {
+            var found = new List<Symptom>();
+            Assert.Equal("", Errors(() =>
+            {
+                StartClassicGame(MakeSceneObjects);
+                Assert.True(AnswerTheDoorUntil(() => Patient != null && MedicineCardView.Instance.IsPlaced, 60 * 60));
+                var magnifier = Object.FindObjectOfType<Magnifier>();
+                PointAt(magnifier);
+                EngineHost.RunFrames(2);
+                Assert.True(GameModulesHandler.GlobalModules.GetModule<CursorModule>().TryPeekInteractable(out var hovered) && hovered == (object)magnifier);
+                Mouse.current.Press(MouseButton.Left);
+                var minigames = Game.GetModule<MinigameModule>();
+                Assert.True(EngineHost.RunUntil(() => minigames.LoadedMinigame != null, 60 * 5));
+                Mouse.current.Release(MouseButton.Left);
+                GameModulesHandler.GlobalModules.GetModule<UIModule>().GetWidget<MagnifierMinigameUI>("LupaMinigame", out var glass);
+                found = glass.bodypartSpawnTransform.GetComponentsInChildren<MagnifiedSymptomContainer>().Select(c => (Symptom)c.symptom).ToList();
+                Tap(Key.Escape);
+                Assert.True(EngineHost.RunUntil(() => !minigames.IsMinigameActive, 60 * 5));
+            }));
+            Assert.Equal(new[] { Resources.Load<Symptom>("Illnesses/Symptoms/RedSpots") }, found);
+            Assert.Contains(found[0], Patient.TreatmentModel.Illness.symptoms);
         }
 
         [Fact]

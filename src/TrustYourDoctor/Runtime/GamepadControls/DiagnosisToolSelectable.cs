@@ -32,7 +32,7 @@ namespace TrustYourDoctor.Runtime.GamepadControls
         public override bool TryToSelect(out bool outStandOn)
         {
             outStandOn = true;
-            return minigameTool.gameObject.activeSelf && minigameTool.CanInteract();
+            return minigameTool.gameObject.activeInHierarchy && minigameTool.CanInteract();
         }
         
         public override void OnSelect()

@@ -13,7 +13,8 @@ namespace MiteZa.TrustYourDoctor.Core.Usables
     /// Base for usables. It registers with UsablesModule on Awake and is removed on destroy, so
     /// overrides of Awake and OnDestroy must call base.
     /// </summary>
-    public abstract class UsableObject : MonoBehaviour, IUsable, IInteractable
+    public abstract class UsableObject : MonoBehaviour, IUsable, IInteractable, IInteractionEventReceiver, IDragEventReceiver,
+        IDartsRaycastMouseEnterListener, IDartsRaycastMouseExitListener
     {
         [SerializeField] InteractionType interactionType;
         public InteractionType InteractionType => interactionType;
