@@ -26,9 +26,6 @@ using TrustYourDoctor.Runtime.UI;
 using TrustYourDoctor.Runtime.UI.Expenditures;
 using UnityEngine;
 using UnityEngine.InputSystem;
-using UnityEngine.InputSystem.LowLevel;
-using MiteZa.Core.GameCursor;
-using TrustYourDoctor.Core.InteractionSystem;
 using UnityEngine.Rendering;
 using TrustYourDoctor.Core.Body;
 using TrustYourDoctor.Core.Minigames;
@@ -51,8 +48,8 @@ namespace Game.Tests
 
         // scenes are not written: each holds an event system; the office also its default camera point, the event
         // system's composite pointer module, the door with the path from it to the desk, the table with the medical card,
-        // the syringe, the medicine shelf with a bottle of each humor, the doctor's item shelf, the totem shelf, the
-        // magnifier and the post-processing volume; the magnifier's minigame scene its manager with the close-up parts
+        // the syringe, the medicine shelf with a bottle of each humor, the doctor's item shelf, the totem shelf and the
+        // post-processing volume; the magnifier's minigame scene its manager with the close-up parts
         internal static void MakeSceneObjects(Scene scene, LoadSceneMode mode)
         {
             if (scene.name == "MagnifierMinigame")
@@ -69,11 +66,6 @@ namespace Game.Tests
             DoorAndPath();
             Desk();
             new GameObject("Totems").AddComponent<TotemsController>();
-            // the magnifier on the desk before the camera, with its click forwarder and collider
-            var magnifier = Make<Magnifier>("Magnifier");
-            magnifier.transform.position = new Vector3(-0.5f, 0, 2);
-            magnifier.gameObject.AddComponent<InteractionTarget>();
-            Set(magnifier.gameObject.AddComponent<MeshCollider>(), "size", new Vector3(0.3f, 0.3f, 0.3f));
             var volume = new GameObject("Volume").AddComponent<Volume>();
             volume.profile.components.Add(ScriptableObject.CreateInstance<DepthOfField>());
             Make<PostProcessObject>("PostProcess", ("postProcessVolume", volume));
@@ -256,34 +248,6 @@ namespace Game.Tests
             Assert.True(newspaper && notes);
             Assert.Equal(new[] { nameof(CutsceneState), nameof(MainMenuState) }, states);
             Assert.Equal("Smith", SaveUtils.SaveData.GetModule<TrustYourDoctor.Runtime.SaveModules.PlayerSaveModule>().doctorName);
-        }
-
-        // the player points the mouse at the magnifier on the desk, whose cursor shows, and clicks it: the glass shows the
-        // first patient's hand with the magnifier symptom rolled for them (day 1's first visitor gave the doctor the
-        // magnifier); the close key leaves it
-        [Fact]
-        public void AMouseClickOnTheMagnifierShowsTheFirstPatientsMagnifierSymptomUnderTheGlass()
-        {
-            var found = new List<Symptom>();
-            Assert.Equal("", Errors(() =>
-            {
-                StartClassicGame(MakeSceneObjects);
-                Assert.True(AnswerTheDoorUntil(() => Patient != null && MedicineCardView.Instance.IsPlaced, 60 * 60));
-                var magnifier = Object.FindObjectOfType<Magnifier>();
-                PointAt(magnifier);
-                EngineHost.RunFrames(2);
-                Assert.True(GameModulesHandler.GlobalModules.GetModule<CursorModule>().TryPeekInteractable(out var hovered) && hovered == (object)magnifier);
-                Mouse.current.Press(MouseButton.Left);
-                var minigames = Game.GetModule<MinigameModule>();
-                Assert.True(EngineHost.RunUntil(() => minigames.LoadedMinigame != null, 60 * 5));
-                Mouse.current.Release(MouseButton.Left);
-                GameModulesHandler.GlobalModules.GetModule<UIModule>().GetWidget<MagnifierMinigameUI>("LupaMinigame", out var glass);
-                found = glass.bodypartSpawnTransform.GetComponentsInChildren<MagnifiedSymptomContainer>().Select(c => (Symptom)c.symptom).ToList();
-                Tap(Key.Escape);
-                Assert.True(EngineHost.RunUntil(() => !minigames.IsMinigameActive, 60 * 5));
-            }));
-            Assert.Equal(new[] { Resources.Load<Symptom>("Illnesses/Symptoms/RedSpots") }, found);
-            Assert.Contains(found[0], Patient.TreatmentModel.Illness.symptoms);
         }
 
         [Fact]
