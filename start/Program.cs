@@ -5,8 +5,9 @@ using UnityEngine.EventSystems;
 using UnityEngine.InputSystem.UI;
 using UnityEngine.SceneManagement;
 
-// scenes are not written: each scene loaded gets the event system, with its input module, that every scene of the game holds
-SceneManager.sceneLoaded += (_, _) => new GameObject("EventSystem", typeof(EventSystem), typeof(InputSystemUIInputModule));
+// scenes are not written: each scene loaded alone gets the event system, with its input module, that every such scene of
+// the game holds (the minigame scenes loaded beside it hold none)
+SceneManager.sceneLoaded += (_, mode) => { if (mode == LoadSceneMode.Single) new GameObject("EventSystem", typeof(EventSystem), typeof(InputSystemUIInputModule)); };
 var boot = new GameObject("Boostrap");
 boot.AddComponent<SteamManager>();
 boot.AddComponent<BoostrapComponent>();

@@ -8,12 +8,14 @@ using TrustYourDoctor.Core.GameItems;
 using TrustYourDoctor.Core.GameStates;
 using TrustYourDoctor.Core.GameVariables;
 using TrustYourDoctor.CreaturesSystem;
+using TrustYourDoctor.Runtime.TimeVisuals;
 using TrustYourDoctor.Runtime.UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 using static Game.Tests.Fixture;
 using static Game.Tests.Scenes;
+using static UnityEngine.Object;
 
 namespace Game.Tests
 {
@@ -33,6 +35,9 @@ namespace Game.Tests
             Set(Singleton<GameInventories>.Instance.doctorItems, "gameItemPoints",
                 new[] { Make<GameItemPoint>("Laudanum point", ("itemFilter", Resources.Load<GameItemInfo>("GameItems/Laudanum"))) });
             new GameObject("Totems").AddComponent<TotemsController>();
+            var pig = Make<PigAnomaly>("Pig", ("_animator", new GameObject("Pig animator").AddComponent<Animator>()));
+            Make<ClockVisual>("Clock", ("hourArrow", new GameObject("Hour").transform), ("minuteArrow", new GameObject("Minute").transform),
+                ("clockAnimations", new ClockAnimalAnimation[] { pig }));
         }
 
         // a key pressed and released between frames, read by the legacy input
@@ -54,9 +59,15 @@ namespace Game.Tests
             Assert.Equal(17, GameModulesHandler.GameModules.GetModule<GlobalGameVariablesModule>().GetCoins());
             Assert.True(Singleton<GameInventories>.Instance.doctorItems.HasItem("Laudanum"));
 
-            // the cheats' keys: O starts the drunk effect, the backquote opens the cheats menu with its cheats
+            // the cheats' keys: U starts the clock's pig alarm and again stops it at its next loop, O starts the drunk effect, the backquote opens the cheats menu with its cheats
+            Press(KeyCode.U);
+            var pig = FindObjectOfType<PigAnomaly>();
+            Assert.True(pig.Playing);
+            Press(KeyCode.U);
+            FindObjectOfType<ClockVisual>().A_DoLoop();
+            Assert.False(pig.Playing);
             Press(KeyCode.O);
-            Assert.NotNull(UnityEngine.Object.FindObjectOfType<DrunkEffectController>());
+            Assert.NotNull(FindObjectOfType<DrunkEffectController>());
             Press(KeyCode.BackQuote);
             Assert.True(ui.GetWidget("_cheatsMenu", out CheatsWindowWidget cheats));
             Assert.Contains("Set light to", string.Join(",", cheats.GetComponentsInChildren<CheatButton>().Select(b => b.label.text)));

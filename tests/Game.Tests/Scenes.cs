@@ -38,10 +38,11 @@ namespace Game.Tests
             return component;
         }
 
-        // every scene holds an event system with its input module, as the start program makes it; the gameplay scene (the
-        // office) a default camera point
+        // every scene loaded alone holds an event system with its input module, as the start program makes it; the gameplay
+        // scene (the office) a default camera point
         public static void EventSystemAndCameraPoint(Scene scene, LoadSceneMode mode)
         {
+            if (mode != LoadSceneMode.Single) return;
             new GameObject("EventSystem", typeof(EventSystem), typeof(InputSystemUIInputModule));
             if (scene.buildIndex != 2) return;
             var focus = new GameObject("DefaultFocus").AddComponent<CameraFocusPoint>();

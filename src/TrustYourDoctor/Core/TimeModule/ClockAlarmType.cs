@@ -8,7 +8,7 @@ namespace TrustYourDoctor.Core.TimeModule {
         Pig,
         AnomalyPig,
         Off = NONE,
-        ClockAlarmAnomaly = AnomalyPig,
+        ClockAlarmAnomaly = NONE,
         GearNightmareAlarmAnomaly = AnomalyPig
     }
 }
