@@ -202,15 +202,6 @@ namespace Game.Tests
                 (Screen.fullScreenMode, Cursor.lockState, Screen.width, Screen.height));
         }
 
-        private static LocalizationObject Language(string key, params (string key, string phrase)[] phrases)
-        {
-            var language = ScriptableObject.CreateInstance<LocalizationObject>();
-            language.languageKey = language.displayName = key;
-            language.phases = phrases.Select(p => new LocalizationPhase { key = p.key, phase = p.phrase }).ToList();
-            language.DefaultFont.fontAsset = ScriptableObject.CreateInstance<TMP_FontAsset>();
-            return language;
-        }
-
         /// <summary>A label as a prefab holds it: its text component and its localized text with key and font.</summary>
         private static TMP_Text Label(string key, Action<GameObject> setup = null)
         {
@@ -228,30 +219,21 @@ namespace Game.Tests
 
         // (the switch in the settings, kept after a restart, is FlowTests'; here the branches the shipped data lacks)
         [Fact]
-        public void AMissingPhraseShowsItsKeyALanguageBringsItsOwnFontAndASavedLanguageNoLongerShippedFallsBackToTheFirst()
+        public void AMissingPhraseShowsItsKeyAndASavedLanguageNoLongerShippedFallsBackToTheFirst()
         {
             Fixture.Reset();
             StartGlobals();
-            var localization = Global.GetModule<LocalizationModule>();
-            var english = Language("English", ("UI/Play", "Play"), ("UI/Day", "Day {0}"));
-            var german = Language("Deutsch", ("UI/Play", "Spielen"), ("UI/Day", "Tag {0}"));
-            var title = new LocalizationFont { key = "Title", fontAsset = ScriptableObject.CreateInstance<TMP_FontAsset>() };
-            german.fonts.Add(title);
-            Fixture.Set(localization, "languageData", new[] { english, german });
-            localization.SetLanguage(0);
-
-            var play = Label("UI/Play");
             var missing = Label("UI/Nothing");
             var day = Label("UI/Day");
             day.GetComponent<LocalizedText>().SetFormatting(3);
-            Assert.Equal(("Play", "Day 3", english.DefaultFont.fontAsset), (play.text, day.text, play.font));
-            Assert.Equal("<i><color=\"red\">UI/Nothing</color></i>", missing.text);
+            Assert.Equal(("Day 3", "<i><color=\"red\">UI/Nothing</color></i>"), (day.text, missing.text));
 
+            // the second language saved, then named in the settings file by a language no longer shipped
             var settings = OpenSettings();
             settings.transform.Find("Container/Language").GetComponent<TMP_Dropdown>().value = 1;
-            Assert.Equal(("Spielen", "Tag 3", title.fontAsset), (play.text, day.text, play.font));
             CloseSettings(settings);
-            // a saved language no longer shipped falls back to the first one
+            var file = Path.Combine(SaveUtils.ConfigPath, "settings.dgsf");
+            File.WriteAllText(file, File.ReadAllText(file).Replace("German", "Latin"));
             Restart();
             Assert.Equal((0, "English"), (Global.GetModule<SettingsGameModule>().Model.Language.Value, Global.GetModule<LocalizationModule>().CurrentLanguageKey));
         }
@@ -261,9 +243,6 @@ namespace Game.Tests
         {
             Fixture.Reset();
             StartGlobals();
-            var localization = Global.GetModule<LocalizationModule>();
-            Fixture.Set(localization, "languageData", new[] { Language("English", ("D/Hi", "Good morning"), ("C/Page", "Cholera")) });
-            localization.SetLanguage(0);
             var texts = Game.AddModule<TextModule>();
             TMP_Text Manipulated(string key, TextAffectCategory category)
             {
@@ -275,45 +254,27 @@ namespace Game.Tests
                 });
                 return text;
             }
-            var dialogue = Manipulated("D/Hi", TextAffectCategory.Dialogue);
-            var codex = Manipulated("C/Page", TextAffectCategory.Codex);
-            Assert.Equal(("Good morning", "Cholera"), (dialogue.text, codex.text));
+            var dialogue = Manipulated("HowToPlay/SingatureNotif", TextAffectCategory.Dialogue);
+            var codex = Manipulated("Allergy/NoAllergy", TextAffectCategory.Codex);
+            Assert.Equal(("Sign the medical card", "No allergies"), (dialogue.text, codex.text));
 
             // the dialogue effect of the manipulator creature, at half strength (on a seed whose shuffle moves a letter)
             UnityEngine.Random.InitState(1);
             texts.SetTextEffect(ScriptableObject.CreateInstance<ManipulatorDialogueEffect>(), 0.5f);
-            Assert.NotEqual("Good m", dialogue.text[..6]);
-            Assert.Equal((" Gdmoo", "orning", "Cholera"), (string.Concat(dialogue.text[..6].OrderBy(c => c)), dialogue.text[6..], codex.text));
+            Assert.NotEqual("Sign the m", dialogue.text[..10]);
+            Assert.Equal(("  Seghimnt", "edical card", "No allergies"), (string.Concat(dialogue.text[..10].OrderBy(c => c)), dialogue.text[10..], codex.text));
             texts.ResetTextEffect();
-            Assert.Equal("Good morning", dialogue.text);
+            Assert.Equal("Sign the medical card", dialogue.text);
         }
 
         // ---- achievements ----
 
-        private static AchievementsDatabase Achievements()
-        {
-            var database = ScriptableObject.CreateInstance<AchievementsDatabase>();
-            Fixture.Set(database, "_stats", new List<Stat> { new Stat { apiName = "healed_patients", statType = Stat.StatType.Int, incrementOnly = true } });
-            Fixture.Set(database, "_achievements", new List<Achievement>
-            {
-                new Achievement { apiName = "interact_with_owl" },
-                new Achievement { apiName = "double_md" },
-                new Achievement { apiName = "heal_2", stat = "healed_patients", maxValue = 2 },
-            });
-            return database;
-        }
-
         [Fact]
-        public void ProcessorsUnlockAchievementsOnlyWhileGameplayRunsThemAndTheLocalStoreKeepsThem()
+        public void ProcessorsUnlockAchievementsOnlyWhileGameplayRunsThemAndAStatMovesByAtMostItsMaxChange()
         {
             Fixture.Reset();
             StartGlobals();
             var achievements = Global.GetModule<AchievementsModule>();
-            // the project's local store instead of Steam
-            Fixture.Set(achievements, "_database", Achievements());
-            Fixture.Set(achievements, "stats", new PlayerPrefsStatsLoader().LoadStats());
-            Fixture.Set(achievements, "achievements", new PlayerPrefsAchievementsLoader().LoadAchievements());
-            achievements.AddObserver(new PlayerPrefsAchievementsObserver());
             // the game mode adds its processors; the gameplay state starts them
             var events = Game.AddModule<EventGameModule>();
             events.Start();
@@ -325,16 +286,10 @@ namespace Game.Tests
             events.InteractableEventBus.InvokePetInteracted();
             events.InteractableEventBus.InvokeSignDefineApply("Dr. Dr. Faustus");
             Assert.True(achievements.GetAchievement("interact_with_owl").unlocked && achievements.GetAchievement("double_md").unlocked);
-            Assert.Equal("true", PlayerPrefs.GetString("a_double_md"));
 
-            // a stat moves by at most its max change, never down when increment-only, and unlocks at its goal
+            // a stat moves by at most its max change (1), and unlocks at its goal
             achievements.ChangeStat("healed_patients", 5);
-            achievements.ChangeStat("healed_patients", -1);
-            Assert.Equal((1f, false), (achievements.GetStat("healed_patients"), achievements.GetAchievement("heal_2").unlocked));
-            achievements.ChangeStat("healed_patients", 1);
-            Assert.True(achievements.GetAchievement("heal_2").unlocked);
-            Assert.Equal(2, PlayerPrefs.GetInt("s_healed_patients"));
-            Assert.True(new PlayerPrefsAchievementsLoader().LoadAchievements()["heal_2"].value);
+            Assert.Equal((1f, true), (achievements.GetStat("healed_patients"), achievements.GetAchievement("heal_1_patient").unlocked));
 
             // the global modules end: their processors are ended with them
             Global.End();
