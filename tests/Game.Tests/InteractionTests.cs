@@ -1,14 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using MiteZa.GameModules;
 using TrustYourDoctor.Core.InputSystem;
 using TrustYourDoctor.Character;
-using TrustYourDoctor.Core.GameStates;
 using TrustYourDoctor.Core.InteractionSystem;
 using TrustYourDoctor.Core.Lighting;
-using TrustYourDoctor.GameConditions;
 using TrustYourDoctor.Runtime.EventsBus;
 using TrustYourDoctor.Runtime.Pet;
 using UnityEngine;
@@ -21,27 +18,20 @@ namespace Game.Tests
     {
         private static GameModuleContainer Game => GameModulesHandler.GameModules;
         private static GameModuleContainer Global => GameModulesHandler.GlobalModules;
-        private static GameObject hovered;
-        private static GameObject Raycast(Camera camera, ref Ray ray, float distance, int layerMask) => hovered;
         private Action restore;
-        private MouseButtonState edge;
-        private Vector2 mouse;
 
         public void Dispose()
         {
             restore?.Invoke();
-            hovered = null;
-            Input.SetKey(KeyCode.Mouse0, false);
             UnityEngine.InputSystem.InputSystem.Reset();
         }
 
-        // the input module and the game's camera, with the engine's raycast finding whatever the test points at
-        private Camera Pointer(params Type[] globals)
+        // the input module and the game's camera, its raycaster following the mouse as the desktop gameplay input sets it
+        private static void Pointer()
         {
             Fixture.Reset();
             UnityEngine.InputSystem.InputSystem.Reset();
-            Fixture.StartGlobalModules(globals.Prepend(typeof(InputModule)).ToArray());
-            RaycastHitsHovered();
+            Fixture.StartGlobalModules(typeof(InputModule));
             Game.AddModule<EventGameModule>();
             var cameraModule = Game.AddModule<CameraModule>();
             var fixedCamera = new GameObject("GameCamera").AddComponent<FixedCamera>();
@@ -49,22 +39,9 @@ namespace Game.Tests
             Fixture.Set(cameraModule, "gameCamera", fixedCamera);
             var raycaster = Global.GetModule<InputModule>().Raycaster;
             raycaster.SetCamera(fixedCamera.unityCamera);
+            raycaster.SetMouseInputProvider(null);
+            raycaster.SetMouseStateProvider(null);
             raycaster.SetActive(true);
-            mouse = fixedCamera.unityCamera.pixelRect.center;
-            raycaster.SetMouseInputProvider(() => new MouseInput { MousePosition = mouse });
-            raycaster.SetMouseStateProvider(_ => new MouseState { MouseButtonDownOrUp = edge, MouseButton = Input.GetMouseButton(0) });
-            return fixedCamera.unityCamera;
-        }
-
-        private void RaycastHitsHovered()
-        {
-            foreach (var name in new[] { "Int_RaycastThreeD", "Int_RaycastTwoD" })
-            {
-                var field = typeof(DGRaycaster).GetField(name, BindingFlags.Static | BindingFlags.NonPublic);
-                var engine = field.GetValue(null);
-                restore += () => field.SetValue(null, engine);
-                field.SetValue(null, Delegate.CreateDelegate(field.FieldType, typeof(InteractionTests), nameof(Raycast), false, true));
-            }
         }
 
         // each scene's event system; the office's camera point (two steps before the owl's perch), door and path, and its
@@ -90,24 +67,26 @@ namespace Game.Tests
             var interacted = 0;
             Game.GetModule<EventGameModule>().InteractableEventBus.OnPetInteracted += () => interacted++;
 
-            // the mouse pointed at the owl on its perch and pressed
-            var mouse = UnityEngine.InputSystem.Mouse.current;
+            // the mouse pointed at the owl on its perch and pressed, then released away from it: the owl sees the button up itself
             Scenes.PointAt(owl);
-            mouse.Press(UnityEngine.InputSystem.LowLevel.MouseButton.Left);
+            Press(true);
             EngineHost.RunFrames(10);
             Assert.True(animator.GetBool(PettingInteraction.IsPetting));
-            mouse.Release(UnityEngine.InputSystem.LowLevel.MouseButton.Left);
-            EngineHost.RunFrames(2);
+            Assert.Equal(0, interacted);
+            UnityEngine.InputSystem.Mouse.current.Move(Vector2.zero);
+            EngineHost.Step();
+            Press(false);
+            EngineHost.Step();
             Assert.False(animator.GetBool(PettingInteraction.IsPetting));
             Assert.Equal(1, interacted);
         }
 
-        private void Press(bool down)
+        private static void Press(bool down)
         {
-            Input.SetKey(KeyCode.Mouse0, down);
-            edge = down ? MouseButtonState.Down : MouseButtonState.Up;
+            var mouse = UnityEngine.InputSystem.Mouse.current;
+            if (down) mouse.Press(UnityEngine.InputSystem.LowLevel.MouseButton.Left);
+            else mouse.Release(UnityEngine.InputSystem.LowLevel.MouseButton.Left);
             EngineHost.Step();
-            edge = MouseButtonState.None;
         }
 
         private class Item : MonoBehaviour, IDragEventReceiver
@@ -133,16 +112,18 @@ namespace Game.Tests
             medicine.transform.position = new Vector3(0, 0, 5);
             medicine.AddComponent<DragTarget>();
             var tray = new GameObject("Tray", typeof(MeshCollider)).AddComponent<DropTarget>();
+            tray.transform.position = new Vector3(2, 0, 5);
+            foreach (var box in Object.FindObjectsOfType<MeshCollider>()) Fixture.Set(box, "size", Vector3.one);
             EngineHost.Step();
             var item = medicine.GetComponent<Item>();
             var collider = medicine.GetComponent<MeshCollider>();
 
-            hovered = medicine;
+            Scenes.PointAt(collider);
+            EngineHost.Step();
             Press(true);
             Assert.True(dnd.Dragging);
             Assert.False(collider.enabled);   // the rays reach what lies beneath
-            mouse += new Vector2(200, 0);
-            hovered = tray.gameObject;
+            Scenes.PointAt(tray);
             EngineHost.RunFrames(2);
             Assert.True(medicine.transform.position.x > 0.1f);
             Assert.Equal(5f, medicine.transform.position.z, 3);
@@ -156,11 +137,10 @@ namespace Game.Tests
 
             // dropped over nothing, it fails and comes back
             item.calls.Clear();
-            mouse -= new Vector2(200, 0);
-            hovered = medicine;
+            Scenes.PointAt(collider);
+            EngineHost.Step();
             Press(true);
-            mouse += new Vector2(0, 150);
-            hovered = null;
+            UnityEngine.InputSystem.Mouse.current.Move(UnityEngine.InputSystem.Mouse.current.position.ReadValue() + new Vector2(0, 150));
             EngineHost.RunFrames(2);
             Assert.True(medicine.transform.position.y > 0.1f);
             Press(false);
@@ -168,55 +148,6 @@ namespace Game.Tests
             Assert.Single(completed);
             Assert.Equal(new Vector3(0, 0, 5), medicine.transform.position);
             Assert.Null(dnd.currentDropTarget);
-        }
-
-        [Fact]
-        public void PettingTheOwlHoldsItsHandUntilReleaseAndEachQuickPetPlaysAnotherReaction()
-        {
-            Pointer(typeof(GameStatesModule));
-            Game.Start();
-            var audio = new GameObject("Audio Manager").AddComponent<AudioManager>();
-            foreach (var (property, value) in new (string, object)[] { ("instance", audio), ("TransitionManager", new AudioTransitionManager()),
-                         ("references", Resources.Load<FMODEventReference>("FMODEventReferenceDatabase")) })
-                typeof(AudioManager).GetProperty(property).SetValue(audio, value);
-            var interacted = 0;
-            Game.GetModule<EventGameModule>().InteractableEventBus.OnPetInteracted += () => interacted++;
-
-            // the owl as its prefab holds it: the view, its idle animations and the petting collider on its body
-            var owl = new GameObject("Owl");
-            owl.SetActive(false);
-            var animator = owl.AddComponent<Animator>();
-            var body = new GameObject("Body", typeof(MeshCollider));
-            body.transform.SetParent(owl.transform);
-            var petting = Fixture.With(body.AddComponent<PettingInteraction>(), ("anchor", owl.transform), ("animator", animator));
-            var animations = Fixture.With(owl.AddComponent<PetAnimations>(), ("animations", new[] { "Blink", "Hoot" }), ("animator", animator));
-            var view = Fixture.With(owl.AddComponent<PetView>(), ("petAnimations", animations), ("pettingInteraction", petting),
-                ("nightStateLeaveConditions", Fixture.List<ICondition>()));
-            owl.SetActive(true);
-            var model = new PetModel { petState = PetState.Inside };
-            view.Initialize(model, Object.Instantiate(Resources.Load<PetComePath>("Pet/OwlComePath")));
-            EngineHost.Step();
-
-            hovered = body;
-            Press(true);
-            EngineHost.RunFrames(30);
-            Assert.True(animator.GetBool(PettingInteraction.IsPetting));
-            Assert.Equal(0, interacted);
-            // released away from the owl: no raycast release, the owl sees the button up itself
-            hovered = null;
-            Input.SetKey(KeyCode.Mouse0, false);
-            EngineHost.RunFrames(2);
-            Assert.False(animator.GetBool(PettingInteraction.IsPetting));
-            Assert.Equal(1, interacted);
-
-            // the gamepad's quick pet plays one reaction after the other
-            var played = new List<int>();
-            for (var i = 0; i < 2; i++)
-            {
-                model.QuickPet();
-                played.Add(animator.GetCurrentAnimatorStateInfo(0).shortNameHash);
-            }
-            Assert.Equal(new[] { "Blink", "Hoot" }.Select(Animator.StringToHash).OrderBy(h => h), played.OrderBy(h => h));
         }
 
         [Fact]

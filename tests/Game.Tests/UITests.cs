@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Evdevel.UI.Animator;
 using MiteZa.Core.UI;
 using MiteZa.Core.GameCursor;
@@ -27,14 +26,8 @@ namespace Game.Tests
 {
     public class UITests : System.IDisposable
     {
-        private System.Action restore;
-
-        // Actions left enabled, or the engine's raycast replaced, would reach later tests.
-        public void Dispose()
-        {
-            InputSystem.Reset();
-            restore?.Invoke();
-        }
+        // Actions left enabled would reach later tests.
+        public void Dispose() => InputSystem.Reset();
 
         private class Host : MonoBehaviour { }
 
@@ -312,9 +305,6 @@ namespace Game.Tests
             Assert.Equal(new Vector2Int(10, 11), spreads.Single());
         }
 
-        private static GameObject hovered;
-        private static GameObject Raycast(Camera camera, ref Ray ray, float distance, int layerMask) => hovered;
-
         [Fact]
         public void PointerHoversAndClicksABookmarkThenRemovesItThroughItsButton()
         {
@@ -329,27 +319,21 @@ namespace Game.Tests
             codexEvents.OnBookmarkClicked += page => events.Add("clicked " + page);
             codexEvents.OnBookmarkRemoved += page => events.Add("removed " + page);
 
-            // The engine's raycast finds whatever the test points at.
-            foreach (var name in new[] { "Int_RaycastThreeD", "Int_RaycastTwoD" })
-            {
-                var field = typeof(DGRaycaster).GetField(name, BindingFlags.Static | BindingFlags.NonPublic);
-                var engine = field.GetValue(null);
-                restore += () => field.SetValue(null, engine);
-                field.SetValue(null, System.Delegate.CreateDelegate(field.FieldType, typeof(UITests), nameof(Raycast), false, true));
-            }
-            var camera = new GameObject("Main Camera").AddComponent<Camera>();
-            var edge = MouseButtonState.None;
-            input.Raycaster.SetCamera(camera);
+            // The game's camera, back from the book, its raycaster following the mouse as the desktop gameplay input sets it.
+            var camera = new GameObject("GameCamera").AddComponent<FixedCamera>();
+            camera.unityCamera = camera.gameObject.AddComponent<Camera>();
+            camera.transform.position = new Vector3(0, 0, -5);
+            Fixture.Set(GameModulesHandler.GameModules.AddModule<CameraModule>(), "gameCamera", camera);
+            input.Raycaster.SetCamera(camera.unityCamera);
             input.Raycaster.SetActive(true);
-            input.Raycaster.SetMouseInputProvider(() => new MouseInput { MousePosition = camera.pixelRect.center });
-            input.Raycaster.SetMouseStateProvider(_ => new MouseState { MouseButtonDownOrUp = edge });
+            input.Raycaster.SetMouseInputProvider(null);
+            input.Raycaster.SetMouseStateProvider(null);
             void Click()
             {
-                edge = MouseButtonState.Down;
+                Mouse.current.Press(UnityEngine.InputSystem.LowLevel.MouseButton.Left);
                 EngineHost.Step();
-                edge = MouseButtonState.Up;
+                Mouse.current.Release(UnityEngine.InputSystem.LowLevel.MouseButton.Left);
                 EngineHost.Step();
-                edge = MouseButtonState.None;
             }
 
             // The book's bookmark, its remove button and the controller, as the gameplay scene holds them.
@@ -364,6 +348,7 @@ namespace Game.Tests
             Fixture.Set(bookmark, "backRenderer", bookmark.GetComponent<MeshRenderer>());
             var button = new GameObject("Remove", typeof(MeshCollider)).AddComponent<BookmarkRemoveButton>();
             button.transform.SetParent(bookmark.transform);
+            button.transform.localPosition = Vector3.right;
             button.transform.localScale = Vector3.zero;
             Fixture.Set(button, "bookmark", bookmark);
             Fixture.Set(bookmark, "removeButton", button);
@@ -376,10 +361,11 @@ namespace Game.Tests
             Fixture.Set(controller, "rightContainer", right);
             Fixture.Set(controller, "bookmarks", new List<Bookmark> { bookmark });
             book.SetActive(true);
+            foreach (var box in Object.FindObjectsOfType<MeshCollider>()) Fixture.Set(box, "size", Vector3.one);
             controller.UpdateBookmarks();
             Assert.Same(right.transform, bookmark.transform.parent);
 
-            hovered = bookmark.gameObject;
+            Scenes.PointAt(bookmark);
             EngineHost.RunFrames(15);
             Assert.True(cursor.TryPeekInteractable(out var pointed) && ReferenceEquals(pointed, bookmark));
             Assert.Equal(Vector3.one, button.transform.localScale);
@@ -387,7 +373,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "clicked 4" }, events);
 
             // Onto its button: the bookmark is left but the button stays; clicking it takes the bookmark out.
-            hovered = button.gameObject;
+            Scenes.PointAt(button);
             EngineHost.Step();
             Assert.False(cursor.TryPeekInteractable(out _));
             Click();
