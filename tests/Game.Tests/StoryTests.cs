@@ -119,8 +119,8 @@ namespace Game.Tests
             Game.AddModule<ClassicModeGameTimeModule>();
             Game.AddModule<VisitorModule>().Start();
             Game.AddModule<BankruptcyModule>();
-            Game.AddModule<DayConclusionGameModule>().Setup(null, ScriptableObject.CreateInstance<DoctorExpenditureData>());
-            Fixture.Set(Game.AddModule<SheriffModule>(), "_sheriffFlow", ScriptableObject.CreateInstance<SheriffFlow>());
+            Game.AddModule<DayConclusionGameModule>().Setup(Resources.Load<DayConclusionStuffHappened>("StuffHappened"), Resources.Load<DoctorExpenditureData>("Classic_Expenditures"));
+            Game.AddModule<SheriffModule>().Start();
         }
 
         /// <summary>The visitor waiting outside steps in.</summary>
