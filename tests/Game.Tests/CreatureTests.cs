@@ -195,21 +195,23 @@ namespace Game.Tests
             Assert.Equal(sanity, Game.GetModule<SanityModule>().SanityValue);
         }
 
+        // the player clicks the laudanum bottle on the shelf at its screen position
+        private static void DrinkLaudanum()
+        {
+            PointAt(UnityEngine.Object.FindObjectOfType<LaudanumUsable>());
+            EngineHost.RunFrames(2);
+            Mouse.current.Press(MouseButton.Left);
+            EngineHost.RunFrames(2);
+            Mouse.current.Release(MouseButton.Left);
+        }
+
         [Fact]
         public void LaudanumFromTheShelfEndsTheAnomalyAtItsSanityCost()
         {
             ToDayTwo(buyLaudanum: true);
-            var laudanum = UnityEngine.Object.FindObjectOfType<LaudanumUsable>();
             PatientArrives();
             var ghost = UnityEngine.Object.FindObjectOfType<AnimatedAnomalyView>(true);
-
-            // the player clicks the bottle at its screen position
-            var mouse = Mouse.current;
-            PointAt(laudanum);
-            EngineHost.RunFrames(2);
-            mouse.Press(MouseButton.Left);
-            EngineHost.RunFrames(2);
-            mouse.Release(MouseButton.Left);
+            DrinkLaudanum();
             var manipulator = Creature<DailyManipulatorCreature>("Manipulator");
             // the anomaly ends: the ghost plays its Hide animation, whose end event removes it
             var animator = ghost.GetComponent<Animator>();
@@ -219,6 +221,20 @@ namespace Game.Tests
             Assert.Equal(0, manipulator.ActiveAnomaliesCount);
             Assert.Equal(-3, Game.GetModule<SanityModule>().sanityValueBuffer);
             Assert.False(Singleton<GameInventories>.Instance.doctorItems.HasItem("Laudanum"));
+        }
+
+        [Fact]
+        public void WhileLaudanumDrunkBeforeAVisitWorksNoAnomalyComesAndItsEffectWearsOff()
+        {
+            ToDayTwo(buyLaudanum: true);
+            var sanity = Game.GetModule<SanityModule>();
+            DrinkLaudanum();
+            Assert.True(EngineHost.RunUntil(() => sanity.IsLaudanumEffectActive, 60 * 5));
+            PatientArrives();
+            Assert.Null(UnityEngine.Object.FindObjectOfType<AnimatedAnomalyView>(true));
+            var material = Resources.Load<LaudanumEffectInfo>("LaudanumEffectInfo").effectMaterial;
+            Assert.True(EngineHost.RunUntil(() => !sanity.IsLaudanumEffectActive, 60 * 31));
+            Assert.Equal(0f, material.GetFloat("_EffectStrength"));
         }
     }
 }

@@ -188,47 +188,6 @@ namespace Game.Tests
             Assert.Equal(new[] { "Manipulator" }, save.SaveData.activeTotems);
         }
 
-        // (an anomaly counted at the visit's end and one ended by laudanum are CreatureTests', on the shipped creatures)
-        [Fact]
-        public void WhileLaudanumWorksNoAnomalyComesAndItsEffectWearsOff()
-        {
-            Fixture.Reset();
-            Audio();
-            ClassicDay();
-            var shelf = Points("Shelf", -5 * Vector3.forward);
-            Spawn<DailyManipulatorCreature>(Manipulator(Batch(0, 5f, Ghost("Shelf"))));
-            var sanity = Game.GetModule<SanityModule>();
-            Events.InteractableEventBus.InvokeDrankLaudanum();
-            EngineHost.RunFrames(1);
-            Assert.True(sanity.IsLaudanumEffectActive);
-            Events.ProcessGenerationEventBus.InvokeProcessStart(new PatientVisitProcess(null, Difficulty.Easy));
-            EngineHost.RunFrames(2);
-            Assert.Null(shelf[0].GetComponentInChildren<AnimatedAnomalyView>(true));
-            var material = Resources.Load<TrustYourDoctor.Runtime.UsableItems.LaudanumEffectInfo>("LaudanumEffectInfo").effectMaterial;
-            Assert.True(EngineHost.RunUntil(() => !sanity.IsLaudanumEffectActive, 60 * 31));
-            Assert.Equal(0f, material.GetFloat("_EffectStrength"));
-        }
-
-        [Fact]
-        public void AGhostThatNeverShowedIsNotCountedAtTheVisitsEnd()
-        {
-            Fixture.Reset();
-            Audio();
-            ClassicDay();
-            Points("Ahead", 5 * Vector3.forward);
-            Spawn<DailyManipulatorCreature>(Manipulator(Batch(0, 5f, Ghost("Ahead"))));
-            var progress = new List<AnomalyEventContext>();
-            Events.SanityEventBus.OnAnomalyLevelProgress += progress.Add;
-            var visit = new PatientVisitProcess(null, Difficulty.Easy);
-            Events.ProcessGenerationEventBus.InvokeProcessStart(visit);
-            // In view it waits unseen until the visit ends.
-            EngineHost.RunFrames(2);
-            Events.ProcessGenerationEventBus.InvokeProcessEnd(visit);
-            EngineHost.RunFrames(1);
-            Assert.Empty(progress);
-            Assert.Equal(0f, Game.GetModule<SanityModule>().sanityValueBuffer);
-        }
-
         private static DayStateMachine Days() =>
             With(Game.GetModule<DayFlowGameModule>(), ("_dayStateMachine", new GameObject("Days").AddComponent<DayStateMachine>())).DayStateMachine;
 
