@@ -226,26 +226,17 @@ namespace Game.Tests
 
         // ---- issue 9 ----
 
-        private static (TreatmentParameter, IllnessCategory[]) TreatmentSetup(int capacity, GameItemPoint syringePoint)
+        // the classic mode's treatment (three medicines for an easy patient) and its humors
+        private static IllnessCategory[] TreatmentSetup(GameItemPoint syringePoint)
         {
-            var categories = new[] { "Sanguine", "Choleric", "Melancholic" }.Select(n => Resources.Load<IllnessCategory>("Illnesses/" + n)).ToArray();
-            var parameters = Scenes.TreatmentParameters(categories);
-            parameters.colorCorrectScore = 0.25f;
-            parameters.colorWrongScore = -0.5f;
-            parameters.treatmentCapacityByDifficulty = new[] { new TreatmentCapacityByDifficulty { difficulty = Difficulty.Easy, medicinesCount = capacity } };
-            parameters.rewards = new[]
-            {
-                new TreatmentReward { minScore = -3.5f, maxScore = 0, minMoneyReward = 0, maxMoneyReward = 0 },
-                new TreatmentReward { minScore = 0, maxScore = 3, minMoneyReward = 7, maxMoneyReward = 7 },
-            };
-
-            Fixture.Set(Game.AddModule<TreatmentModule>(), "_treatmentParameters", parameters);
+            Fixture.StartGlobals();
             Game.AddModule<EventGameModule>().Start();
+            var categories = Scenes.ClassicTreatment().TreatmentParameters.medicineCategories;
             Game.AddModule<SyringeModule>();
+            Game.AddModule<TrustYourDoctor.Core.Reputation.ReputationModule>();
             Variables(0);
-            GameModulesHandler.GlobalModules.AddModule<AnalyticsGameModule>();
             Shelf(syringePoint);
-            return (parameters, categories);
+            return categories;
         }
 
         private static TreatmentModel NewPatient(IllnessCategory category, int value)
@@ -262,7 +253,7 @@ namespace Game.Tests
         {
             Fixture.Reset();
             var syringe = Point(Item("big_syringe", 9), true);
-            var (_, c) = TreatmentSetup(3, syringe);
+            var c = TreatmentSetup(syringe);
             var model = NewPatient(c[1], 4);
             var story = model.treatmentStoryModel;
             var full = 0;
@@ -270,18 +261,18 @@ namespace Game.Tests
             var changed = new List<int>();
             story.OnSlotChanged += (index, _) => changed.Add(index);
 
-            model.UseMedicine(new ColorMedicine(IllnessHealthType.Vital)); // takes no slot
+            model.UseMedicine(new ColorMedicine(IllnessHealthType.Digestive)); // takes no slot
             model.UseMedicine(Mix(new MainMedicine(c[1], 5), new MainMedicine(c[2], 9)));
-            model.UseMedicine(Mix(new MainMedicine(c[1], 4)));
+            model.UseMedicine(Mix(new MainMedicine(c[1], 5)));
             Assert.True(model.CanUseMedicine());
             Assert.Equal(0, full);
-            model.UseMedicine(Mix(new MainMedicine(c[0], 1)));
+            model.UseMedicine(Mix(new MainMedicine(c[1], 6)));
 
             Assert.Equal(1, full);
             Assert.Equal(new[] { 0, 1, 2 }, changed);
             Assert.False(story.HasFreeSlots());
             Assert.False(model.CanUseMedicine());
-            Assert.Equal(new[] { 0.5f, -1.5f }, story.GetSlot(0).slotMedicines.ConvertAll(m => m.scoreDelta));
+            Assert.Equal(new[] { 1f, -3f }, story.GetSlot(0).slotMedicines.ConvertAll(m => m.scoreDelta));
 
             // Without the big syringe on the shelf, one medicine fills the story.
             syringe.DestroyItem();
@@ -297,7 +288,7 @@ namespace Game.Tests
         public void TreatmentScoreEndsInFullHealOrDeathAndPaysByTheClampedScore()
         {
             Fixture.Reset();
-            var (_, c) = TreatmentSetup(5, Point(Item("big_syringe", 9), true));
+            var c = TreatmentSetup(Point(Item("big_syringe", 9), true));
 
             var healed = NewPatient(c[1], 4);
             var events = new List<string>();
@@ -305,18 +296,19 @@ namespace Game.Tests
             healed.OnScoreChanged += s => events.Add(System.FormattableString.Invariant($"score {s}"));
             healed.UseMedicine(Mix(new MainMedicine(c[1], 5)));
             healed.UseMedicine(new PanaceaMedicine(1)); // one dose of 3 or more heals at once
-            Assert.Equal(new[] { "score 0.5", "healed", "score 1000" }, events);
+            Assert.Equal(new[] { "score 1", "healed", "score 1000" }, events);
             Assert.Equal(3, healed.TreatmentScore);
             Assert.Equal(3, healed.treatmentStoryModel.GetSlot(1).score);
             Assert.False(healed.CanUseMedicine());
-            Assert.Equal((7, 0), healed.GetTreatmentIncome());
+            Assert.Equal((10, 0), healed.GetTreatmentIncome());
 
             var dying = NewPatient(c[1], 4);
             var deaths = 0;
             dying.OnDead += () => deaths++;
-            dying.UseMedicine(Mix(new MainMedicine(c[0], 1)));
+            dying.UseMedicine(Mix(new MainMedicine(c[1], 8)));
+            dying.UseMedicine(Mix(new MainMedicine(c[1], 8)));
             Assert.False(dying.IsDead);
-            dying.UseMedicine(Mix(new MainMedicine(c[0], 1))); // small doses add up to -3
+            dying.UseMedicine(Mix(new MainMedicine(c[1], 8))); // small doses add up to -3
             Assert.True(dying.IsDead);
             Assert.Equal(1, deaths);
             Assert.False(dying.CanUseMedicine());

@@ -90,6 +90,7 @@ namespace Game.Tests
             SaveUtils.SaveData.AddModule(new PlayerSaveModule { doctorName = "House" });
             var charactersSave = new CharactersSaveModule();
             SaveUtils.SaveData.AddModule(charactersSave);
+            SaveUtils.SaveData.AddModule(new BaseCharactersSaveModule());
 
             // the game modules, as the game mode lists them
             new GameObject("GameModuleManager").AddComponent<GameModuleManager>();
@@ -107,26 +108,12 @@ namespace Game.Tests
             var hints = Game.AddModule<HintsModule>();
             hints.Start();
 
-            var categories = office.categories = new[] { "Sanguine", "Choleric", "Melancholic" }.Select(n => Resources.Load<IllnessCategory>("Illnesses/" + n)).ToArray();
-            var parameters = office.parameters = Scenes.TreatmentParameters(categories);
-            parameters.treatmentCapacityByDifficulty = ((Difficulty[])Enum.GetValues(typeof(Difficulty)))
-                .Select(d => new TreatmentCapacityByDifficulty { difficulty = d, medicinesCount = 5 }).ToArray();
-            parameters.valuesByDifficulty = new[] { new ValueByDifficulty { difficulty = Difficulty.Easy, min = 4, max = 4 } };
-            parameters.rewards = new[] { new TreatmentReward { minScore = 0, maxScore = 3, minMoneyReward = 5, maxMoneyReward = 5 } };
-            var treatment = Game.AddModule<TreatmentModule>();
-            Fixture.Set(treatment, "_treatmentParameters", parameters);
-            Fixture.Set(treatment, "_difficultyProvider", ScriptableObject.CreateInstance<DayDifficultyGenerator>());
-            Fixture.Set(treatment, "saveModule", charactersSave);
-            // every illness shows a dialogue symptom of its category
-            var symptom = ScriptableObject.CreateInstance<DialogueSymptom>();
-            var symptoms = ScriptableObject.CreateInstance<SymptomsDatabase>();
-            symptoms.illnessCategorySymptoms = categories.Select(c => new IllnessCategorySymptom { argIllnessCategory = c, symptoms = new List<Symptom> { symptom } }).ToArray();
-            Fixture.Set(treatment, "_symptomsDatabase", symptoms);
-            var rule = ScriptableObject.CreateInstance<GenerationRule>();
-            rule.symptomPickers.Add(new CategorySymptomPicker());
-            var generation = ScriptableObject.CreateInstance<GenerationParameters>();
-            generation.symptomsGenerations.Add(new SymptomsGeneration { difficulty = Difficulty.Easy, generationRules = new[] { rule } });
-            Fixture.Set(Game.AddModule<SymptomsGenerationModule>(), "_generationParameters", generation);
+            var treatment = Scenes.ClassicTreatment();
+            var parameters = office.parameters = treatment.TreatmentParameters;
+            var categories = office.categories = parameters.medicineCategories;
+            Game.AddModule<SymptomsGenerationModule>().Start();
+            Game.AddModule<TrustYourDoctor.Core.Reputation.ReputationModule>();
+            Game.AddModule<TrustYourDoctor.Core.Gravedigger.GravediggerGameModule>().Start();
 
             // camera focus points of the office
             MakeUnder<CameraFocusPoint>("Desk", null, ("cameraFocusType", FixedCamera.FocusPointsType.Default), ("point", Child("desk point", null)));
@@ -273,22 +260,21 @@ namespace Game.Tests
             var process = PatientArrives();
             var patient = process.Patient;
             Assert.Same(office.character, patient.CharacterInfo);
-            Assert.Equal(4, patient.TreatmentModel.Illness.Value);
-            Assert.IsType<DialogueSymptom>(Assert.Single(patient.TreatmentModel.Illness.symptoms));
+            var value = patient.TreatmentModel.Illness.Value;
+            Assert.InRange(value, 3, 7);   // an easy patient's dose
             var path = CharacterComePath.Instance;
             Assert.Equal(new Vector3(3, 0, 0), path.CurrentCharacter.transform.position);
             Assert.True(Singleton<GameInventories>.Instance.medicines.CanUseMedicines);
 
             // the right medicine at the right dose
             var medicine = office.medicines[patient.TreatmentModel.Illness.Category.Id];
-            Draw(medicine, 4);
-            Assert.Equal(5, medicine.Count);
+            Draw(medicine, value);
+            Assert.Equal(9 - value, medicine.Count);
             Assert.True(Game.GetModule<SyringeModule>().CanInject());
             medicine.Use();
             Assert.True(EngineHost.RunUntil(() => patient.TreatmentModel.TreatmentScore != 0, 60 * 5));
-            Assert.Equal(2, patient.TreatmentModel.TreatmentScore);
-            var slot = Assert.Single(patient.TreatmentModel.treatmentStoryModel.Slots);
-            Assert.True(new MainMedicine(medicine.illnessCategory, 4).MedicineEquals(slot.medicine));
+            Assert.Equal(3, patient.TreatmentModel.TreatmentScore);
+            Assert.True(new MainMedicine(medicine.illnessCategory, value).MedicineEquals(patient.TreatmentModel.treatmentStoryModel.GetSlot(0).medicine));
 
             // the doctor looks at the card and signs it; the patient takes it and leaves
             TreatmentModel ended = null;
@@ -307,8 +293,8 @@ namespace Game.Tests
             Assert.Equal(ProcessPlaceState.Left, process.ProcessPlaceState);
             // the day's record and the fee
             var record = Assert.Single(Game.GetModule<DailyRecordsGameModule>().DailyRecords);
-            Assert.Equal((2, 5), (record.result, record.baseIncome));
-            Assert.Equal(5, Game.GetModule<GlobalGameVariablesModule>().GetCoins());
+            Assert.Equal((3, 10), (record.result, record.baseIncome));
+            Assert.Equal(10, Game.GetModule<GlobalGameVariablesModule>().GetCoins());
         }
 
         [Fact]
@@ -318,16 +304,16 @@ namespace Game.Tests
             // the patient's hints: three lines about the dose
             var hints = Game.GetModule<HintsModule>();
             var lines = new[] { "A", "B", "C" }.Select(k => JsonUtility.FromJson<DialogueEntry>("{'messageLocalized':{'key':'" + k + "'}}")).ToList();
-            hints.HintsDatabase.doseHints = new[] { new DoseHints { dose = IllnessDose.Low, dialogueEntries = lines } };
+            hints.HintsDatabase.doseHints = new[] { IllnessDose.Low, IllnessDose.High }.Select(d => new DoseHints { dose = d, dialogueEntries = lines }).ToArray();
             var combo = new HintCombo();
             combo.hints.Add(new Dose());
             hints.HintCombos.combos = new[] { combo };
             var patient = PatientArrives().Patient;
             var spoken = new List<IDialogueEntry>();
             patient.DialogueModel.OnDialogueAdded += c => spoken.Add(c.dialogueContext.dialogueEntry);
-            var illness = patient.TreatmentModel.Illness.Category.Id;
+            var (illness, value) = (patient.TreatmentModel.Illness.Category.Id, patient.TreatmentModel.Illness.Value);
             var same = office.medicines[illness];
-            var other = office.medicines[(illness + 1) % 3];
+            var other = office.medicines[(illness + 2) % 4];
             var syringe = office.syringe;
 
             Draw(same, 2);
@@ -336,11 +322,11 @@ namespace Game.Tests
             Game.GetModule<GlobalGameVariablesModule>().AddFlags("mix_medicine");
             syringe.ToggleMixMode();
             Assert.IsType<MixedSyringeMedicine>(syringe.SyringeMedicine);
-            Draw(other, 3);
+            Draw(other, 8 - value);
             Draw(same, 9); // a new layer of the first bottle, capped by the 9 doses the syringe holds
             Assert.Equal(9, syringe.SyringeMedicine.TotalDose);
-            Assert.Equal((3, 6), (same.Count, other.Count));
-            Assert.Equal(6, syringe.SyringeMedicine.DosageOf(same));
+            Assert.Equal((8 - value, value + 1), (same.Count, other.Count));
+            Assert.Equal(value + 1, syringe.SyringeMedicine.DosageOf(same));
 
             same.Use();
             // the first hint is still being said: starting the injection puts the rest up at once, unspoken
@@ -348,8 +334,8 @@ namespace Game.Tests
             Assert.Equal(lines, patient.DialogueModel.Entries.Select(e => e.dialogueEntry));
             Assert.True(EngineHost.RunUntil(() => patient.TreatmentModel.TreatmentScore != 0, 60 * 5));
             var mix = Assert.IsType<MixedMedicine>(patient.TreatmentModel.treatmentStoryModel.GetSlot(0).medicine);
-            Assert.Equal(new[] { (illness, 6), ((illness + 1) % 3, 3) }, mix.medicines.Select(m => (m.illnessCategory.Id, m.value)));
-            Assert.Equal(0.5f - 1.5f, patient.TreatmentModel.TreatmentScore);
+            Assert.Equal(new[] { (illness, value + 1), ((illness + 2) % 4, 8 - value) }, mix.medicines.Select(m => (m.illnessCategory.Id, m.value)));
+            Assert.Equal(1f - 3f, patient.TreatmentModel.TreatmentScore);   // one off, and far off
             EngineHost.RunFrames(60);
             Assert.Null(syringe.SyringeMedicine);
         }
@@ -360,7 +346,7 @@ namespace Game.Tests
             BuildOffice();
             var process = PatientArrives();
             var model = process.Patient.TreatmentModel;
-            var wrong = new MainMedicine(Game.GetModule<TreatmentModule>().TreatmentParameters.medicineCategories[(model.Illness.Category.Id + 1) % 3], 3);
+            var wrong = new MainMedicine(Game.GetModule<TreatmentModule>().TreatmentParameters.medicineCategories[(model.Illness.Category.Id + 2) % 4], 3);
             void Override(ITreatmentOverrideProvider provider)
             {
                 var action = new SetTreatmentOverrideAction();
@@ -369,7 +355,6 @@ namespace Game.Tests
             }
 
             Override(new UndyingPatientProvider());
-            model.UseMedicine(wrong);
             model.UseMedicine(wrong);
             model.UseMedicine(wrong);
             Assert.Equal(-2, model.TreatmentScore);
@@ -419,12 +404,12 @@ namespace Game.Tests
                 foreach (var picker in pickers) rule.symptomPickers.Add(picker);
                 return rule;
             }
-            var generation = ScriptableObject.CreateInstance<GenerationParameters>();
-            generation.symptomsGenerations.Add(new SymptomsGeneration { difficulty = Difficulty.Easy, generationRules = new[] { Rule(new CategorySymptomPicker()) } });
-            generation.symptomsGenerations.Add(new SymptomsGeneration { difficulty = Difficulty.Medium_2, generationRules = new[] { Rule(new PhysicalSymptomPicker(), new ToolSymptomPicker()) } });
+            var generation = GameModulesHandler.GlobalModules.GetModule<TrustYourDoctor.Runtime.SaveMap.SavesMapGameModule>().CurrentGameMode.GameDataReferences.generationParameters.symptomsGenerations;
+            generation.Clear();
+            generation.Add(new SymptomsGeneration { difficulty = Difficulty.Easy, generationRules = new[] { Rule(new CategorySymptomPicker()) } });
+            generation.Add(new SymptomsGeneration { difficulty = Difficulty.Medium_2, generationRules = new[] { Rule(new PhysicalSymptomPicker(), new ToolSymptomPicker()) } });
             // the hardest set offers only tool symptoms: it stays out until a tool is unlocked
-            generation.symptomsGenerations.Add(new SymptomsGeneration { difficulty = Difficulty.Hard_2, generationRules = new[] { Rule(new ToolSymptomPicker()) } });
-            Fixture.Set(Game.GetModule<SymptomsGenerationModule>(), "_generationParameters", generation);
+            generation.Add(new SymptomsGeneration { difficulty = Difficulty.Hard_2, generationRules = new[] { Rule(new ToolSymptomPicker()) } });
 
             List<Symptom> Symptoms(Difficulty difficulty, int value) =>
                 new TreatmentModel(new Illness(c[1], value), new PatientModel(office.character), difficulty).Illness.symptoms;

@@ -10,6 +10,7 @@ using TrustYourDoctor.Core.PatientAcceptance;
 using TrustYourDoctor.Core.GameItems;
 using TrustYourDoctor.Runtime.Clickable;
 using TrustYourDoctor.Runtime.Level;
+using TrustYourDoctor.Runtime.SaveMap;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
@@ -63,19 +64,16 @@ namespace Game.Tests
                 ("medicines", Make<TreatmentMedicines>("Medicines", ("medicineComponents", new List<MedicineComponent>(medicines)))),
                 ("doctorItems", Make<GameItemsContainer>("DoctorItems", ("gameItemPoints", new GameItemPoint[0]))));
 
-        // the treatment's parameters: symptoms up to 10, and a dose's score by its distance from the symptom's value
-        public static TreatmentParameter TreatmentParameters(IllnessCategory[] categories)
+        // the classic mode as its button chooses it (after the bootstrap's audio manager; with its achievements module and saves
+        // map where a test has not made them) and the treatment module started on the mode's shipped data
+        public static TreatmentModule ClassicTreatment()
         {
-            var parameters = ScriptableObject.CreateInstance<TreatmentParameter>();
-            parameters.maxSymptomValue = 10;
-            parameters.medicineCategories = categories;
-            parameters.mainMedicineScores = new[]
-            {
-                new LiquidMedicineScore { minValueDistance = 0, maxValueDistance = 1, score = 2 },
-                new LiquidMedicineScore { minValueDistance = 1, maxValueDistance = 3, score = 0.5f },
-                new LiquidMedicineScore { minValueDistance = 3, maxValueDistance = 16, score = -1.5f },
-            };
-            return parameters;
+            var global = GameModulesHandler.GlobalModules;
+            if (!global.TryGetModule(out MiteZa.Runtime.Achievements.AchievementsModule _)) global.AddModule<MiteZa.Runtime.Achievements.AchievementsModule>();
+            (global.TryGetModule(out SavesMapGameModule saves) ? saves : global.AddModule<SavesMapGameModule>()).SetGameMode(MiteZa.SaveSystem.SaveNode.GameMode.ClassicMode);
+            var treatment = GameModulesHandler.GameModules.AddModule<TreatmentModule>();
+            treatment.Start();
+            return treatment;
         }
 
         // a UI panel with its animator, and the panel's icon bound to the animator under "icon"

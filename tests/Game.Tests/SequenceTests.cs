@@ -25,16 +25,15 @@ namespace Game.Tests
         public void ARandomPatientsDoseComesFromTheNearestDifficultiesOrIsFourWithoutTheSyringe()
         {
             Fixture.Reset();
-            new GameObject("GameModuleManager").AddComponent<GameModuleManager>();
-            var categories = new[] { "Sanguine", "Choleric", "Melancholic" }.Select(n => Resources.Load<IllnessCategory>("Illnesses/" + n)).ToArray();
-            var parameters = Scenes.TreatmentParameters(categories);
-            parameters.valuesByDifficulty = new[]
+            Fixture.StartGlobals();
+            Game.AddModule<TrustYourDoctor.Runtime.EventsBus.EventGameModule>().Start();
+            // the shipped doses of all difficulties but three left out, so those three are the nearest
+            Scenes.ClassicTreatment().TreatmentParameters.valuesByDifficulty = new[]
             {
                 new ValueByDifficulty { difficulty = Difficulty.Easy, min = 1, max = 1 },
                 new ValueByDifficulty { difficulty = Difficulty.Hard_1, min = 7, max = 8 },
                 new ValueByDifficulty { difficulty = Difficulty.Hard_2, min = 9, max = 9 },
             };
-            Fixture.Set(Game.AddModule<TreatmentModule>(), "_treatmentParameters", parameters);
 
             // the desk shelf of the office, first without the big syringe
             var syringeInfo = ScriptableObject.CreateInstance<GameItemInfo>();
@@ -49,12 +48,12 @@ namespace Game.Tests
                 return string.Join(",", illnesses.Select(i => i.Value).Distinct().OrderBy(v => v)) + " of " +
                     string.Join(",", illnesses.Select(i => i.Category.Id).Distinct().OrderBy(v => v));
             }
-            Assert.Equal("4 of 0,1,2", Draw(Difficulty.Hard_2));
+            Assert.Equal("4 of 0,1,2,3", Draw(Difficulty.Hard_2));
 
             var syringe = new GameObject("big_syringe").AddComponent<GameItem>();
             syringe.gameItemInfo = syringeInfo;
             point.PlaceItem(syringe);
-            Assert.Equal("1 of 0,1,2", Draw(Difficulty.Easy));
+            Assert.Equal("1 of 0,1,2,3", Draw(Difficulty.Easy));
             // Medium_1 lies as near Easy as Hard_1, Medium_2 as near Hard_1 as Hard_2: both are rolled
             Assert.StartsWith("1,7,8 of", Draw(Difficulty.Medium_1));
             Assert.StartsWith("7,8,9 of", Draw(Difficulty.Medium_2));

@@ -126,16 +126,11 @@ namespace Game.Tests
         private static (GlobalGameVariablesModule, IllnessCategory[]) Treatment()
         {
             Fixture.Reset();
+            Fixture.StartGlobals();
             var variables = Variables();
             Game.AddModule<EventGameModule>().Start();
             Game.AddModule<SyringeModule>();
-            GameModulesHandler.GlobalModules.AddModule<AnalyticsGameModule>();
-            GameModulesHandler.GlobalModules.AddModule<LocalizationModule>();
-            var categories = new[] { Humor("Sanguine"), Humor("Choleric") };
-            var parameters = Scenes.TreatmentParameters(categories);
-            parameters.treatmentCapacityByDifficulty = new[] { new TreatmentCapacityByDifficulty { difficulty = Difficulty.Easy, medicinesCount = 3 } };
-            parameters.colorCorrectScore = 0.25f;
-            Fixture.Set(Game.AddModule<TreatmentModule>(), "_treatmentParameters", parameters);
+            var categories = Scenes.ClassicTreatment().TreatmentParameters.medicineCategories;
             Scenes.Shelves();
             var syringe = ScriptableObject.CreateInstance<GameItemInfo>();
             syringe.itemKey = "big_syringe";
@@ -189,13 +184,13 @@ namespace Game.Tests
             MainMedicine Dose(int value) => new MainMedicine(categories[0], value);
 
             var grandma = Aged(75, Gender.Female);
-            Assert.Equal(2, Score(grandma, Dose(6)));  // allergies are not in play yet
+            Assert.Equal(1, Score(grandma, Dose(7)));  // allergies are not in play yet
             variables.AddFlags("allergy_active");
-            Assert.Equal(-2, Score(grandma, Dose(6)));
-            Assert.Equal(0.5f, Score(grandma, Dose(4)));  // a low dose is fine
+            Assert.Equal(-2, Score(grandma, Dose(7)));
+            Assert.Equal(1, Score(grandma, Dose(4)));  // a low dose is fine
             Assert.Equal(-2, Score(grandma, new ColorMedicine(IllnessHealthType.Digestive)));
-            Assert.Equal(2, Score(Aged(40, Gender.Female), Dose(6)));
-            Assert.Equal(2, Score(Aged(75, Gender.Male), Dose(6)));
+            Assert.Equal(1, Score(Aged(40, Gender.Female), Dose(7)));
+            Assert.Equal(1, Score(Aged(75, Gender.Male), Dose(7)));
             Assert.Equal(2, container.RestrictedAllergiesCount(grandma.patientModel.CharacterInfo));
             Assert.Equal(1, container.RestrictedAllergiesCount(Aged(30, Gender.Male).patientModel.CharacterInfo));
         }
@@ -255,19 +250,19 @@ namespace Game.Tests
             string Shown() => string.Join(" ", pool.used.Select(s => Fixture.Field<TMP_Text>(s, "indexText").text + ":" + Fixture.Field<TMP_Text>(s, "effectText").text));
 
             var first = Patient(c[0], 6, character);
-            first.UseMedicine(new MainMedicine(c[0], 6));
+            first.UseMedicine(new MainMedicine(c[0], 7));
             view.Initialize(first.treatmentStoryModel);
-            Assert.Equal("1:+2 2: 3:", Shown());
+            Assert.Equal("1:+1 2: 3:", Shown());
             first.UseMedicine(new ColorMedicine(IllnessHealthType.Digestive));
             first.UseMedicine(new MainMedicine(c[1], 1));
-            Assert.Equal("1:+2 2:-1.5 3:", Shown());   // the splash takes no slot of its own
+            Assert.Equal("1:+1 2:-1 3:", Shown());   // the splash takes no slot of its own
 
             var next = Patient(c[1], 2, character);
             view.Initialize(next.treatmentStoryModel);
             Assert.Equal("1: 2: 3:", Shown());
             first.UseMedicine(new MainMedicine(c[0], 6));
             next.UseMedicine(new MainMedicine(c[1], 4));
-            Assert.Equal("1:+0.5 2: 3:", Shown());
+            Assert.Equal("1:+1 2: 3:", Shown());
         }
     }
 }
