@@ -57,9 +57,8 @@ namespace Game.Tests
         private static CharacterInfoObject[] Village(params (string key, string phrase)[] phrases)
         {
             Fixture.Reset();
-            GameModulesHandler.GlobalModules.AddModule<AnalyticsGameModule>();
-            var localization = GameModulesHandler.GlobalModules.AddModule<LocalizationModule>();
-            Fixture.Set(localization, "localizedPhases", phrases.ToDictionary(p => p.key, p => p.phrase));
+            Fixture.StartGlobals();
+            Fixture.Set(GameModulesHandler.GlobalModules.GetModule<LocalizationModule>(), "localizedPhases", phrases.ToDictionary(p => p.key, p => p.phrase));
             var people = new[] { Person(1, "Anna", Gender.Female), Person(2, "Bob", Gender.Male), Person(3, "Carl", Gender.Male) };
             var queue = new Characters();
             Fixture.Set(queue, "characters", people.ToDictionary(p => p.Id));
@@ -75,17 +74,10 @@ namespace Game.Tests
             return people;
         }
 
-        /// <summary>The treatment table: parameters with one category, and the desk shelf without the big syringe.</summary>
+        /// <summary>The treatment table: the classic mode's treatment, and the desk shelf without the big syringe; its vital humor.</summary>
         private static IllnessCategory Treatment()
         {
-            var category = ScriptableObject.CreateInstance<IllnessCategory>();
-            Fixture.Set(category, "illnessHealthType", IllnessHealthType.Vital);
-            var parameters = ScriptableObject.CreateInstance<TreatmentParameter>();
-            parameters.medicineCategories = new[] { category };
-            parameters.colorCorrectScore = 1;
-            parameters.colorWrongScore = -1;
-            parameters.treatmentCapacityByDifficulty = new[] { new TreatmentCapacityByDifficulty { difficulty = Difficulty.Easy, medicinesCount = 3 } };
-            Fixture.Set(Game.AddModule<TreatmentModule>(), "_treatmentParameters", parameters);
+            var category = Scenes.ClassicTreatment().TreatmentParameters.medicineCategories[0];
             Game.AddModule<SyringeModule>();
             var shelf = new GameObject("GameInventories");
             var container = shelf.AddComponent<GameItemsContainer>();
@@ -213,12 +205,12 @@ namespace Game.Tests
             bob.UseMedicine(vital);
             var anna = Patient(people[0], category).TreatmentModel;
             anna.UseMedicine(new ColorMedicine(IllnessHealthType.Digestive));
-            Assert.Equal((1f, -1f, false), (bob.TreatmentScore, anna.TreatmentScore, task.isComplete));
+            Assert.Equal((0.5f, -1f, false), (bob.TreatmentScore, anna.TreatmentScore, task.isComplete));
             anna.UseMedicine(vital);
             Assert.Equal((3f, true), (anna.TreatmentScore, task.isComplete));
             var again = Patient(people[0], category).TreatmentModel;
             again.UseMedicine(vital); // a done task heals no more
-            Assert.Equal(1f, again.TreatmentScore);
+            Assert.Equal(0.5f, again.TreatmentScore);
             Assert.True(Condition<ExactMedicinesGiven>("vials", 1, 1).Evaluate());
 
             Reload<BaseCharactersSaveModule>();
@@ -235,11 +227,7 @@ namespace Game.Tests
         {
             var people = Village(("Anna", "Anna"), ("Bob", "Bob"), ("Carl", "Carl"));
             var category = Treatment();
-            var achievements = GameModulesHandler.GlobalModules.AddModule<AchievementsModule>(); // the local store
-            var database = ScriptableObject.CreateInstance<AchievementsDatabase>();
-            Fixture.Set(database, "_achievements", new List<Achievement> { new() { apiName = "complete_one_gravedigger_list" }, new() { apiName = "complete_all_gravedigger_list" } });
-            Fixture.Set(achievements, "_database", database);
-            Fixture.Set(achievements, "achievements", new PlayerPrefsAchievementsLoader().LoadAchievements());
+            var achievements = GameModulesHandler.GlobalModules.GetModule<AchievementsModule>();
             bool Unlocked(string name) => achievements.GetAchievement(name).unlocked;
             var gravedigger = Started<GravediggerGameModule>();
             var saves = SaveUtils.SaveData.GetModule<CharactersSaveModule>();

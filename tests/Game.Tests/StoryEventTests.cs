@@ -145,9 +145,6 @@ namespace Game.Tests
             var variables = Office();
             DoorAndPath();
             Shelves();
-            var parameters = ScriptableObject.CreateInstance<TreatmentParameter>();
-            parameters.treatmentCapacityByDifficulty = new[] { new TreatmentCapacityByDifficulty { difficulty = Difficulty.Easy, medicinesCount = 2 } };
-            Fixture.Set(Game.AddModule<TreatmentModule>(), "_treatmentParameters", parameters); // without the big syringe: one slot
             var illness = new Illness(ScriptableObject.CreateInstance<IllnessCategory>(), 4);
             illness.symptoms.Add(ScriptableObject.CreateInstance<DialogueSymptom>());
             var patientEvent = Event("villager",
@@ -179,6 +176,8 @@ namespace Game.Tests
             var focus = new GameObject("DefaultFocus").AddComponent<CameraFocusPoint>();
             focus.point = focus.transform;
             Object.Instantiate(Resources.Load<AudioManager>("Prefabs/Audio Manager"));
+            SaveUtils.SaveData.AddModule(new CharactersSaveModule());
+            Scenes.ClassicTreatment();
             Assert.Equal("", Errors(() => Assert.True(AnswerTheDoorUntil(() => seen.Contains("left"), 60 * 30))));
 
             Assert.Equal(new[] { "left nobody", "knock", "arrived", "left" }, seen);

@@ -513,21 +513,11 @@ namespace Game.Tests
         public void StoryPatientWithRandomDifficultyIsTreatedAtTheDifficultyItCameWith()
         {
             Fixture.Reset();
-            Variables();
+            Fixture.StartGlobals();
+            Variables().SetCurrentDay(6);   // the classic mode's sixth day: every patient is Hard_1 or Hard_2
             Game.AddModule<EventGameModule>().Start();
             Game.AddModule<SyringeModule>();
-            // The mode's difficulty data: on days 1 to 9 every patient is Hard_1.
-            var generator = ScriptableObject.CreateInstance<DayDifficultyGenerator>();
-            JsonUtility.FromJsonOverwrite("{'difficulty':[{'minDay':1,'maxDay':9,'difficultySelector':{'difficultyProbabilities':[{'difficulty':2,'probability':1}]}}]}", generator);
-            var parameters = ScriptableObject.CreateInstance<TreatmentParameter>();
-            parameters.treatmentCapacityByDifficulty = new[]
-            {
-                new TreatmentCapacityByDifficulty { difficulty = Difficulty.Easy, medicinesCount = 1 },
-                new TreatmentCapacityByDifficulty { difficulty = Difficulty.Hard_1, medicinesCount = 3 },
-            };
-            var treatment = Game.AddModule<TreatmentModule>();
-            Fixture.Set(treatment, "_treatmentParameters", parameters);
-            Fixture.Set(treatment, "_difficultyProvider", generator.GetProvider());
+            Scenes.ClassicTreatment();
             var shelf = new GameObject("GameInventories");
             var items = shelf.AddComponent<GameItemsContainer>();
             Fixture.Set(items, "gameItemPoints", new GameItemPoint[0]);
@@ -543,8 +533,8 @@ namespace Game.Tests
             Fixture.Set(storyEvent, "dialogue", JsonUtility.FromJson<DialogueEntryContainer>("{'dialoguePhrases':[]}"));
 
             var visit = Assert.IsType<PatientVisitProcess>(storyEvent.VisitorProcess);
-            Assert.Equal(Difficulty.Hard_1, visit.Difficulty);
-            Assert.Equal(Difficulty.Hard_1, visit.Patient.TreatmentModel._difficulty);
+            Assert.Contains(visit.Difficulty, new[] { Difficulty.Hard_1, Difficulty.Hard_2 });
+            Assert.Equal(visit.Difficulty, visit.Patient.TreatmentModel._difficulty);
             Assert.Null(storyEvent.DialogueProvider); // no lines: the visit runs without scripted dialogue
             Assert.Equal("negative", storyEvent.GetResult(visit)); // not healed
         }

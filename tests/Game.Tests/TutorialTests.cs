@@ -43,12 +43,11 @@ namespace Game.Tests
             return events;
         }
 
-        // the treatment module (not started) and the doctor's item shelf, where a patient's treatment takes its capacity from
+        // the classic mode's treatment and the doctor's item shelf, where a patient's treatment takes its capacity from
         private static void Treatment()
         {
-            var parameters = ScriptableObject.CreateInstance<TreatmentParameter>();
-            parameters.treatmentCapacityByDifficulty = new[] { new TreatmentCapacityByDifficulty { difficulty = Difficulty.Easy, medicinesCount = 3 } };
-            Set(Game.AddModule<TreatmentModule>(), "_treatmentParameters", parameters);
+            SaveUtils.SaveData.AddModule<TrustYourDoctor.Runtime.SaveModules.CharactersSaveModule>(false);
+            Scenes.ClassicTreatment();
             var items = new GameObject("GameInventories").AddComponent<TrustYourDoctor.Core.GameItems.GameItemsContainer>();
             Set(items, "gameItemPoints", new TrustYourDoctor.Core.GameItems.GameItemPoint[0]);
             items.gameObject.AddComponent<TrustYourDoctor.Core.GameItems.GameInventories>().doctorItems = items;
@@ -231,7 +230,6 @@ namespace Game.Tests
             var events = Run(typeof(VisitorModule));
             Game.Start();
             Treatment();
-            Set(GameModulesHandler.GlobalModules.GetModule<SavesMapGameModule>(), "<CurrentGameMode>k__BackingField", new ClassicGameMode());
             DialogueEntryCollection Lines(string key)
             {
                 var collection = ScriptableObject.CreateInstance<DialogueEntryCollection>();
