@@ -203,14 +203,8 @@ namespace Game.Tests
             var conclusion = Game.GetModule<DayConclusionGameModule>();
             conclusion.Setup(null, bill);
 
-            // A night ending the doctor's reputation of 20 does not reach, and a manual one that is never offered at night.
-            var famous = new ReputationMore();
-            Fixture.Set(famous, "target", 90);
-            Fixture.Set(Game.AddModule<EndingModule>(), "gameEndings", new[]
-            {
-                Ending("famous", EndingInfo.EndingCallType.Night, famous),
-                Ending("manual", EndingInfo.EndingCallType.Manual),
-            });
+            // The shipped endings: the night one not due before day 3, the manual ones never offered at night.
+            Game.AddModule<EndingModule>().Start();
 
             // Tags due on day 2 (and the older ones of day 1) come with the new day.
             var tags = ScriptableObject.CreateInstance<TagsSchedule>();
@@ -542,15 +536,6 @@ namespace Game.Tests
         private static DialogueChociesSequence.Choice Choice(string label, string flag)
         {
             return new DialogueChociesSequence.Choice { label = new LocalizedField { key = label }, actions = List(Flags(flag)) };
-        }
-
-        private static EndingInfo Ending(string key, EndingInfo.EndingCallType callType, params ICondition[] conditions)
-        {
-            var ending = ScriptableObject.CreateInstance<EndingInfo>();
-            Fixture.Set(ending, "key", key);
-            Fixture.Set(ending, "endingCallType", callType);
-            Fixture.Set(ending, "conditions", List(conditions));
-            return ending;
         }
     }
 }
