@@ -29,11 +29,12 @@ namespace Game.Tests
         private static GameModuleContainer Game => GameModulesHandler.GameModules;
         private static CodexBookEventBus Book => Game.GetModule<EventGameModule>().CodexBookEventBus;
 
-        // localization in English, the event bus and the codex as a game mode starts them; the save holds one unlocked page (7)
+        // the bootstrap's globals, localization in English, the event bus and the codex as a game mode starts them; the save
+        // holds one unlocked page (7)
         private static IllnessCodexGameModule StartCodex()
         {
             Fixture.Reset();
-            Fixture.StartGlobalModules(typeof(LocalizationModule));
+            Fixture.StartGlobals();
             GameModulesHandler.GlobalModules.GetModule<LocalizationModule>().SetLanguage(0);   // as the settings apply it
             SaveUtils.SaveData.AddModule<CodexSaveModule>(false).dynamicallyAddedPages =
                 new SerializableDictionary<string, int> { { "StethoscopeSymptomsPage", 7 } };
@@ -64,13 +65,6 @@ namespace Game.Tests
 
         private static void Click(Button button) =>
             button.OnPointerClick(new PointerEventData(null) { button = PointerEventData.InputButton.Left });
-
-        private static Symptom NewSymptom(string key)
-        {
-            var symptom = ScriptableObject.CreateInstance<DialogueSymptom>();
-            Fixture.Set(symptom, "<SymptomName>k__BackingField", new LocalizedField { key = key });
-            return symptom;
-        }
 
         [Fact]
         public void ContentsPageListsThePagesAfterItShowsBookmarksAndALineClickedTurnsToItsPage()
@@ -125,23 +119,7 @@ namespace Game.Tests
         public void CategoryPageListsTheSymptomsOfEachCategoryOfItsHealthType()
         {
             var codex = StartCodex();
-            IllnessCategory Category(string name, IllnessHealthType type)
-            {
-                var category = ScriptableObject.CreateInstance<IllnessCategory>();
-                category.name = name;
-                Fixture.Set(category, "illnessHealthType", type);
-                return category;
-            }
-            var (blood, bile, phlegm) = (Category("Blood", IllnessHealthType.Vital), Category("Bile", IllnessHealthType.Digestive),
-                Category("Phlegm", IllnessHealthType.Vital));
-            var database = ScriptableObject.CreateInstance<SymptomsDatabase>();
-            database.illnessCategorySymptoms = new[]
-            {
-                new IllnessCategorySymptom { argIllnessCategory = blood, symptoms = new List<Symptom> { NewSymptom("Symptom/Fever"), NewSymptom("Symptom/Pale") } },
-                new IllnessCategorySymptom { argIllnessCategory = bile, symptoms = new List<Symptom> { NewSymptom("Symptom/Nausea") } },
-                new IllnessCategorySymptom { argIllnessCategory = phlegm, symptoms = new List<Symptom> { NewSymptom("Symptom/Cough") } },
-            };
-            Fixture.Set(Game.AddModule<TreatmentModule>(), "_symptomsDatabase", database);
+            Scenes.ClassicTreatment();   // the classic mode's shipped symptoms, loaded as the mode starts its treatment
 
             // the page with its block template: icon, name, tutorial note and the symptom line template
             var blocks = Ui("Blocks");
@@ -156,11 +134,9 @@ namespace Game.Tests
             Assert.Equal("Vital", Fixture.Field<TMP_Text>(page, "title").text);
             Assert.Equal(-1, Fixture.Field<Image>(page, "paperImage").rectTransform.localScale.x);
             var shown = blocks.GetComponentsInChildren<CategorySymptomsBlock>().Where(b => b != template).ToArray();
-            Assert.Equal(new[] { "Blood", "Phlegm" }, shown.Select(b => Fixture.Field<TMP_Text>(b, "categoryNameText").text));
+            Assert.Equal(new[] { "Sanguine", "Phlegmatic" }, shown.Select(b => Fixture.Field<TMP_Text>(b, "categoryNameText").text));
             string[] Lines(Component block) => block.GetComponentsInChildren<TMP_Text>().Where(t => t.name.StartsWith("Symptom")).Select(t => t.text).ToArray();
-            Assert.Equal(2, Lines(shown[0]).Length);
-            Assert.Contains("Symptom/Pale", Lines(shown[0])[1]);
-            Assert.Contains("Symptom/Cough", Lines(shown[1]).Single());
+            Assert.Equal(new[] { "Red cheeks", "Pale skin" }, shown.Select(b => Lines(b).Single()));
             // no tutorial notes shipped: the notes stay hidden, the page's note after the blocks
             Assert.False(Fixture.Field<TMP_Text>(page, "tutorialText").gameObject.activeSelf);
             Assert.Equal(blocks.transform.childCount - 1, Fixture.Field<TMP_Text>(page, "tutorialText").transform.GetSiblingIndex());
@@ -171,14 +147,13 @@ namespace Game.Tests
             var listObject = Ui("List", codexPage.transform, false);
             var list = listObject.AddComponent<CategorySymptomsListView>();
             var lineTemplate = Localized("Line", listObject.transform, false);
-            Fixture.With(list, ("illnessCategory", blood), ("container", listObject.GetComponent<RectTransform>()), ("textTemplate", lineTemplate));
+            Fixture.With(list, ("illnessCategory", Resources.Load<IllnessCategory>("Illnesses/Sanguine")), ("container", listObject.GetComponent<RectTransform>()), ("textTemplate", lineTemplate));
             listObject.SetActive(true);
             var updated = new List<int>();
             Book.OnPageUpdated += updated.Add;
             EngineHost.Step();
             var listed = listObject.GetComponentsInChildren<TMP_Text>().Where(t => t.gameObject != lineTemplate.gameObject).Select(t => t.text).ToArray();
-            Assert.Equal(2, listed.Length);
-            Assert.Contains("Symptom/Fever", listed[0]);
+            Assert.Equal(new[] { "Red cheeks" }, listed);
             EngineHost.Step();
             Assert.Contains(5, updated);
         }
@@ -187,7 +162,7 @@ namespace Game.Tests
         public void ASymptomFilterButtonTogglesItsSymptomAndShowsItBoldWhileFiltered()
         {
             var codex = StartCodex();
-            var (fever, cough) = (NewSymptom("Symptom/Fever"), NewSymptom("Symptom/Cough"));
+            var (fever, chills) = (Resources.Load<Symptom>("Illnesses/Symptoms/Fever"), Resources.Load<Symptom>("Illnesses/Symptoms/Chills"));
             SymptomCodexFilterButton Filter(Symptom symptom)
             {
                 var filter = Scenes.Make<SymptomCodexFilterButton>("Filter", ("button", Ui("Button").AddComponent<Button>()), ("symptomNameText", Tmp("Name")));
@@ -195,13 +170,13 @@ namespace Game.Tests
                 return filter;
             }
             TMP_Text Name(SymptomCodexFilterButton filter) => Fixture.Field<TMP_Text>(filter, "symptomNameText");
-            var (feverFilter, coughFilter) = (Filter(fever), Filter(cough));
+            var (feverFilter, chillsFilter) = (Filter(fever), Filter(chills));
             EngineHost.Step();
-            Assert.Contains("Symptom/Fever", Name(feverFilter).text);
+            Assert.Equal("Fever", Name(feverFilter).text);
 
             Click(Fixture.Field<Button>(feverFilter, "button"));
             Assert.Equal(new[] { fever }, codex.IllnessCodexModel.filteredSymptoms);
-            Assert.Equal((FontStyles.Bold, FontStyles.Normal), (Name(feverFilter).fontStyle, Name(coughFilter).fontStyle));
+            Assert.Equal((FontStyles.Bold, FontStyles.Normal), (Name(feverFilter).fontStyle, Name(chillsFilter).fontStyle));
 
             // after a page turn a new button for a filtered symptom shows it bold at once
             Assert.Equal(FontStyles.Bold, Name(Filter(fever)).fontStyle);
