@@ -65,7 +65,6 @@ namespace Game.Tests
             public MainMedicineComponent[] medicines;
             public Syringe syringe;
             public Button signButton;
-            public CharacterInfoObject character;
         }
 
         private static Office BuildOffice()
@@ -88,8 +87,8 @@ namespace Game.Tests
             // the save of a run on day 1 with a named doctor
             SaveUtils.SaveData.AddModule(new GlobalVariablesSaveModule());
             SaveUtils.SaveData.AddModule(new PlayerSaveModule { doctorName = "House" });
-            var charactersSave = new CharactersSaveModule();
-            SaveUtils.SaveData.AddModule(charactersSave);
+            SaveUtils.SaveData.AddModule(new CharactersSaveModule());
+            SaveUtils.SaveData.AddModule(new FishmanSaveModule());
             SaveUtils.SaveData.AddModule(new BaseCharactersSaveModule());
 
             // the game modules, as the game mode lists them
@@ -211,21 +210,6 @@ namespace Game.Tests
                 ("pencilPlacedTransform", Child("pencil placed", null)), ("initialSignTransform", Child("sign start", null)),
                 ("signAnimationDuration", 0.2f), ("bringAnimationDuration", 0.2f), ("givingDuration", 0.3f));
 
-            // one villager in the visitor queue, with the view prefab the character asset names
-            var view = MakeUnder<CharacterView>("Villager view", null, ("mainPatientAnimator", MakeUnder<Animator>("body", null)),
-                ("silhouetteEyes", new GameObject("eyes")), ("spineMaterials", new[] { new Material(Shader.Find("Spine")) }));
-            view.symptomContainers = new SymptomContainer[0];
-            view.syringePoint = Child("arm", view.transform);
-            office.character = ScriptableObject.CreateInstance<CharacterInfoObject>();
-            office.character.Id = 7;
-            office.character.viewPrefab = view;
-            office.character.characterName = new LocalizedField { key = "Villager" };
-            office.character.allergyContainer = new AllergyContainer();
-            var queue = new Characters();
-            Fixture.Set(queue, "characters", new Dictionary<int, CharacterInfoObject> { [7] = office.character });
-            Fixture.Set(queue, "characterIDs", new List<int> { 7 });
-            Fixture.Set(queue, "_initd", true);
-            Fixture.Set(charactersSave, "_characters", queue);
             return office;
         }
 
@@ -259,7 +243,7 @@ namespace Game.Tests
             var office = BuildOffice();
             var process = PatientArrives();
             var patient = process.Patient;
-            Assert.Same(office.character, patient.CharacterInfo);
+            Assert.Contains(patient.CharacterInfo, Resources.LoadAll<CharacterInfoObject>("Character"));   // a shipped villager
             var value = patient.TreatmentModel.Illness.Value;
             Assert.InRange(value, 3, 7);   // an easy patient's dose
             var path = CharacterComePath.Instance;
@@ -412,7 +396,7 @@ namespace Game.Tests
             generation.Add(new SymptomsGeneration { difficulty = Difficulty.Hard_2, generationRules = new[] { Rule(new ToolSymptomPicker()) } });
 
             List<Symptom> Symptoms(Difficulty difficulty, int value) =>
-                new TreatmentModel(new Illness(c[1], value), new PatientModel(office.character), difficulty).Illness.symptoms;
+                new TreatmentModel(new Illness(c[1], value), new PatientModel(Resources.Load<CharacterInfoObject>("Character/Villager")), difficulty).Illness.symptoms;
             Assert.Equal(new Symptom[] { talk }, Symptoms(Difficulty.Medium_1, 4));
             Assert.Equal(new Symptom[] { lowSpots }, Symptoms(Difficulty.Hard_1, 4));
             Assert.Equal(new Symptom[] { lowSpots }, Symptoms(Difficulty.Hard_2, 4));
