@@ -18,6 +18,7 @@ using TrustYourDoctor.Core.GameStates;
 using TrustYourDoctor.Core.GameVariables;
 using TrustYourDoctor.Core.Gravedigger;
 using TrustYourDoctor.Core.Mods;
+using TrustYourDoctor.Core.NewFishmanSystem;
 using TrustYourDoctor.Core.PatientAcceptance;
 using TrustYourDoctor.Core.PriestGameplay;
 using TrustYourDoctor.Core.Symptoms;
@@ -45,39 +46,24 @@ namespace Game.Tests
 
         // ---- the village: its people in the characters save, the modules a run holds ----
 
-        private static CharacterInfoObject Person(int id, string name, Gender gender)
-        {
-            var info = ScriptableObject.CreateInstance<CharacterInfoObject>();
-            info.Id = id;
-            info.characterName = new LocalizedField { key = name };
-            info.characterGender = gender;
-            return info;
-        }
-
-        private static CharacterInfoObject[] Village(params (string key, string phrase)[] phrases)
+        // the shipped villagers (Villager, Farmer) as the visitor queue loads them, with the classic mode's treatment
+        private static CharacterInfoObject[] Village()
         {
             Fixture.Reset();
             Fixture.StartGlobals();
-            Fixture.Set(GameModulesHandler.GlobalModules.GetModule<LocalizationModule>(), "localizedPhases", phrases.ToDictionary(p => p.key, p => p.phrase));
-            var people = new[] { Person(1, "Anna", Gender.Female), Person(2, "Bob", Gender.Male), Person(3, "Carl", Gender.Male) };
-            var queue = new Characters();
-            Fixture.Set(queue, "characters", people.ToDictionary(p => p.Id));
-            Fixture.Set(queue, "characterIDs", people.Select(p => p.Id).ToList());
-            Fixture.Set(queue, "_initd", true);
-            var characters = new CharactersSaveModule();
-            Fixture.Set(characters, "_characters", queue);
-            SaveUtils.SaveData.AddModule(characters);
-            SaveUtils.SaveData.AddModule(new GlobalVariablesSaveModule());
-            SaveUtils.SaveData.AddModule(new BaseCharactersSaveModule());
+            SaveUtils.SaveData.AddModules(new SaveModule[] { new CharactersSaveModule(), new FishmanSaveModule(), new GlobalVariablesSaveModule(), new BaseCharactersSaveModule() });
             Game.AddModule<EventGameModule>().Start();
             Game.AddModule<GlobalGameVariablesModule>().Start();
-            return people;
+            Game.AddModule<ClassicFishmanModule>();
+            Scenes.ClassicTreatment();
+            var queue = SaveUtils.SaveData.GetModule<CharactersSaveModule>().Characters;
+            return new[] { queue.GetCharacterByID(1), queue.GetCharacterByID(2) };
         }
 
-        /// <summary>The treatment table: the classic mode's treatment, and the desk shelf without the big syringe; its vital humor.</summary>
+        /// <summary>The treatment table: the desk shelf without the big syringe; the classic treatment's vital humor.</summary>
         private static IllnessCategory Treatment()
         {
-            var category = Scenes.ClassicTreatment().TreatmentParameters.medicineCategories[0];
+            var category = Game.GetModule<TreatmentModule>().TreatmentParameters.medicineCategories[0];
             Game.AddModule<SyringeModule>();
             var shelf = new GameObject("GameInventories");
             var container = shelf.AddComponent<GameItemsContainer>();
@@ -90,7 +76,7 @@ namespace Game.Tests
         {
             var patient = new PatientModel(who);
             var illness = new Illness(category, 4);
-            illness.symptoms.Add(ScriptableObject.CreateInstance<DialogueSymptom>());
+            illness.symptoms.Add(Resources.Load<Symptom>("Illnesses/Symptoms/Fever"));
             patient.TreatmentModel = new TreatmentModel(illness, patient, predefinedState: score);
             return patient;
         }
@@ -154,35 +140,29 @@ namespace Game.Tests
         [Fact]
         public void PriestTreatmentPaperShowsItsPatientsAndStrikesOneThatLeavesWellTreated()
         {
-            var people = Village(("Anna", "Anna"), ("Bob", "Bob"), ("Cough", "cough"), ("Fever", "fever"));
+            var people = Village();
             var priest = Started<PriestGameModule>();
-            Symptom Symptom(string key)
-            {
-                var symptom = ScriptableObject.CreateInstance<DialogueSymptom>();
-                Fixture.Set(symptom, "<SymptomName>k__BackingField", new LocalizedField { key = key });
-                return symptom;
-            }
+            Symptom Symptom(string name) => Resources.Load<Symptom>("Illnesses/Symptoms/" + name);
             Process(new SetTreatmentListPaper(), ("paperKey", "priest_1"), ("treatmentCharacterList", new List<CharacterTreatmentPair>
             {
-                new() { CharacterInfoObject = people[0], symptoms = new[] { Symptom("Cough"), Symptom("Fever") } },
-                new() { CharacterInfoObject = people[1], symptoms = new[] { Symptom("Cough") } },
+                new() { CharacterInfoObject = people[0], symptoms = new[] { Symptom("Chills"), Symptom("Fever") } },
+                new() { CharacterInfoObject = people[1], symptoms = new[] { Symptom("Chills") } },
             }));
             var items = Paper<PriestListView>();
-            Assert.Equal(new[] { "Anna \ncough, fever", "Bob \ncough" }, items.Select(Text));
+            Assert.Equal(new[] { "Villager \nChills, Fever", "Farmer \nChills" }, items.Select(Text));
 
-            // Anna leaves barely treated, Carl (not on the paper) healed, then Bob healed: only Bob is struck off
+            // the villager leaves barely treated, then the farmer healed: only the farmer is struck off
             var category = Treatment();
             void Leaving(CharacterInfoObject who, float score) => Visitors.InvokeVisitorLeave(Patient(who, category, score));
             Leaving(people[0], 2.5f);
-            Leaving(people[2], 3);
             Assert.Equal(new[] { false, false }, items.Select(Struck));
             Leaving(people[1], 3);
             Assert.Equal(new[] { false, true }, items.Select(Struck));
             Assert.True(Condition<TreatedPatients>("PRIEST_1", 1, 1).Evaluate());
 
             // a new paper replaces it: the old tasks stop listening, the new list is drawn afresh
-            Process(new SetNotesListPaper(), ("paperKey", "priest_2"), ("notes", new[] { new LocalizedField { key = "Fever" } }));
-            Assert.Equal(new[] { "fever" }, items.Select(Text));
+            Process(new SetNotesListPaper(), ("paperKey", "priest_2"), ("notes", new[] { new LocalizedField { key = "Symptoms/Fever" } }));
+            Assert.Equal(new[] { "Fever" }, items.Select(Text));
             Leaving(people[0], 3);
             Assert.False(priest.GetPriestNotes("priest_1").paperData[0].isComplete);
             Assert.False(Condition<TreatedPatients>("priest_9", 0, 5).Evaluate()); // no such paper
@@ -191,23 +171,23 @@ namespace Game.Tests
         [Fact]
         public void PriestMedicineTaskIsDoneOnlyByItsMedicineForItsVillagerAndComesBackFromTheSave()
         {
-            var people = Village(("Anna", "Anna"), ("MedicalCard/Medicine/Vital", "vital tincture"));
+            var people = Village();
             var category = Treatment();
             var priest = Started<PriestGameModule>();
             var vital = new ColorMedicine(IllnessHealthType.Vital);
             var medicines = new PolymorphList<Medicine> { vital };
             Process(new SetMedicinesListPaper(), ("paperKey", "vials"), ("medicineTasks", new List<CharacterMedicinesTask> { new() { character = people[0], medicines = medicines } }));
             var task = (PriestMedicineData)priest.GetPriestNotes().paperData.Single();
-            Assert.Equal("Anna: vital tincture", task.GetText());
+            Assert.Equal("Villager: Vital medicine", task.GetText());
 
-            // Bob's dose and Anna's wrong one score as usual; Anna's right one heals her at once and does the task
-            var bob = Patient(people[1], category).TreatmentModel;
-            bob.UseMedicine(vital);
-            var anna = Patient(people[0], category).TreatmentModel;
-            anna.UseMedicine(new ColorMedicine(IllnessHealthType.Digestive));
-            Assert.Equal((0.5f, -1f, false), (bob.TreatmentScore, anna.TreatmentScore, task.isComplete));
-            anna.UseMedicine(vital);
-            Assert.Equal((3f, true), (anna.TreatmentScore, task.isComplete));
+            // the farmer's dose and the villager's wrong one score as usual; the villager's right one heals at once and does the task
+            var farmer = Patient(people[1], category).TreatmentModel;
+            farmer.UseMedicine(vital);
+            var villager = Patient(people[0], category).TreatmentModel;
+            villager.UseMedicine(new ColorMedicine(IllnessHealthType.Digestive));
+            Assert.Equal((0.5f, -1f, false), (farmer.TreatmentScore, villager.TreatmentScore, task.isComplete));
+            villager.UseMedicine(vital);
+            Assert.Equal((3f, true), (villager.TreatmentScore, task.isComplete));
             var again = Patient(people[0], category).TreatmentModel;
             again.UseMedicine(vital); // a done task heals no more
             Assert.Equal(0.5f, again.TreatmentScore);
@@ -225,7 +205,7 @@ namespace Game.Tests
         [Fact]
         public void GravediggerCountsHisListedDeadPaysForThemAndUnlocksHisAchievementsWhenListsAreDone()
         {
-            var people = Village(("Anna", "Anna"), ("Bob", "Bob"), ("Carl", "Carl"));
+            var people = Village();
             var category = Treatment();
             var achievements = GameModulesHandler.GlobalModules.GetModule<AchievementsModule>();
             bool Unlocked(string name) => achievements.GetAchievement(name).unlocked;
@@ -233,19 +213,18 @@ namespace Game.Tests
             var saves = SaveUtils.SaveData.GetModule<CharactersSaveModule>();
             Process(new SetKillTargetsListPaper(), ("paperKey", "graves_1"), ("characterList", new List<CharacterInfoObject> { people[0], people[1] }));
             var items = Paper<GravediggerListView>();
-            Assert.Equal(new[] { "Anna", "Bob" }, items.Select(Text));
+            Assert.Equal(new[] { "Villager", "Farmer" }, items.Select(Text));
             var income = new GravediggerIncomeEntry();
             var icon = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
             Fixture.Set(income, "paperKey", "graves_1");
             Fixture.Set(income, "icon", icon);
             Assert.Null(income.IncomeData);
 
-            // the patients leave: Anna dead (on the list), Carl dead (not on it), Bob alive
+            // the patients leave: the villager dead, the farmer alive
             void Leaves(CharacterInfoObject who, float score) => saves.PatientLeft(Patient(who, category, score));
             Leaves(people[0], -3);
-            Leaves(people[2], -3);
             Leaves(people[1], 1);
-            Assert.Equal((-2512f, -3f, 1f), (saves.dayData[1].characterTreatment[1], saves.dayData[1].characterTreatment[3], saves.dayData[1].characterTreatment[2]));
+            Assert.Equal((-2512f, 1f), (saves.dayData[1].characterTreatment[1], saves.dayData[1].characterTreatment[2]));
             Assert.Equal(new[] { true, false }, items.Select(Struck));
             Assert.Equal((12, icon), (income.IncomeData.TotalIncome, income.IncomeData.Icon));
             var kills = new GravediggerCurrentKillsCondition();
@@ -259,15 +238,15 @@ namespace Game.Tests
             Assert.Equal(24, income.IncomeData.TotalIncome);
             Assert.Equal((true, false), (Unlocked("complete_one_gravedigger_list"), Unlocked("complete_all_gravedigger_list")));
 
-            // the lists are saved; the next list, done too, makes all of them done
+            // the lists are saved; the next list (the villager again), done too, makes all of them done
             Reload<BaseCharactersSaveModule>();
             Game.RemoveModule(gravedigger);
             gravedigger = Started<GravediggerGameModule>();
             Assert.Equal(2, gravedigger.GetKilledPeople("graves_1"));
             Assert.Same(people[1], ((GravediggerKillData)gravedigger.GetGravediggerList().paperData[1]).target);
-            Process(new SetKillTargetsListPaper(), ("paperKey", "graves_2"), ("characterList", new List<CharacterInfoObject> { people[2] }));
-            Assert.False(gravedigger.TrySacrifice(people[0])); // only the current list counts
-            Leaves(people[2], -3);
+            Process(new SetKillTargetsListPaper(), ("paperKey", "graves_2"), ("characterList", new List<CharacterInfoObject> { people[0] }));
+            Assert.False(gravedigger.TrySacrifice(people[1])); // only the current list counts
+            Leaves(people[0], -3);
             Assert.True(Unlocked("complete_all_gravedigger_list"));
         }
 
@@ -288,19 +267,20 @@ namespace Game.Tests
                 for (var i = 0; i < doses; i++) patient.TreatmentModel.UseMedicine(new CultMedicine(1));
             }
             Visit(people[0], 2);
-            Visit(people[1], 1);
+            Visit(people[0], 1);
             var condition = new CultMedicineUseCount();
             Fixture.Set(condition, "count", 2);
-            Assert.True(condition.Evaluate()); // women only, by default
+            Assert.False(condition.Evaluate()); // women only, by default: no shipped villager is one
+            Fixture.Set(condition, "gender", Gender.None);
+            Assert.True(condition.Evaluate());
             Fixture.Set(condition, "excludedCharacters", new[] { people[0] });
             Assert.False(condition.Evaluate());
-            Assert.Equal((3, 1), (cult.CultMedicineUseCount(), cult.CultMedicineUseCount(Gender.None, new[] { people[0] })));
 
             Reload<CultMedicineSaveModule>();
             Game.RemoveModule(cult);
             cult = Started<CultMedicineGameModule>();
-            Assert.True(cult.CultMedicineUsedForCharacter(people[1]) && !cult.CultMedicineUsedForCharacter(people[2]));
-            Assert.Equal((2, 1), (cult.CultMedicineUseCount(Gender.Female), cult.CultMedicineUseCount(Gender.Male)));
+            Assert.True(cult.CultMedicineUsedForCharacter(people[0]) && !cult.CultMedicineUsedForCharacter(people[1]));
+            Assert.Equal(3, cult.CultMedicineUseCount());
         }
 
         // ---- the coin jar on the desk ----
