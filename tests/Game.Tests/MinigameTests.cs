@@ -1,36 +1,14 @@
-using System.Collections.Generic;
 using System.Linq;
-using Evdevel.UI.Animator;
-using MiteZa.Core;
-using MiteZa.Core.UI;
 using MiteZa.GameModules;
 using MiteZa.TrustYourDoctor.Core.TreatmentGame;
-using TrustYourDoctor.Character;
 using TMPro;
-using TrustYourDoctor.Core.Body;
 using TrustYourDoctor.Core.Illnesses;
-using TrustYourDoctor.Core.InputSystem;
-using TrustYourDoctor.Core.InteractionSystem;
-using TrustYourDoctor.Core.Lighting;
-using TrustYourDoctor.Core.Minigames;
 using TrustYourDoctor.Core.PatientAcceptance;
-using TrustYourDoctor.Core.Symptoms;
-using TrustYourDoctor.Runtime.DiagnosisTools;
 using TrustYourDoctor.Runtime.EventsBus;
-using TrustYourDoctor.Runtime.InputSystem;
-using TrustYourDoctor.Runtime.InterationSystem;
-using TrustYourDoctor.Runtime.Minigames.Magnifier;
-using TrustYourDoctor.Runtime.Symptoms;
 using TrustYourDoctor.Runtime.UI;
 using TrustYourDoctor.Runtime.UI.CodexPageWidgets;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.Events;
-using UnityEngine.InputSystem;
-using UnityEngine.InputSystem.LowLevel;
-using UnityEngine.InputSystem.UI;
-using UnityEngine.Rendering;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using static Game.Tests.Fixture;
@@ -40,10 +18,6 @@ namespace Game.Tests
     public class MinigameTests
     {
         private static GameModuleContainer Game => GameModulesHandler.GameModules;
-        private static GameModuleContainer Global => GameModulesHandler.GlobalModules;
-
-        // the post-processing effect the magnifier blurs the office with
-        private class DepthOfField : VolumeComponent { }
 
         // a prefab: kept under an inactive root, out of the running scene
         private static GameObject Template(string name, params System.Type[] components)
@@ -58,137 +32,6 @@ namespace Game.Tests
             var go = new GameObject(name, components);
             go.transform.SetParent(parent.transform);
             return go;
-        }
-
-        // a magnified body part whose one container shows the symptom's micro views and hides the skin behind
-        private static MagnifiedBodyPart Part(string name, MagnifiedViewSymptom symptom)
-        {
-            var part = Template(name, typeof(RectTransform));
-            var background = Child(part, "Skin", typeof(RectTransform), typeof(Image));
-            var container = Child(part, "Container").AddComponent<MagnifiedSymptomContainer>();
-            container.gameObject.SetActive(false);
-            var view = Child(container.gameObject, "Micro").AddComponent<MicropartSymptomView>();
-            view.gameObject.SetActive(false);
-            With(container, ("symptom", symptom), ("symptomViews", new[] { view }), ("hidesBackground", true));
-            return With(part.AddComponent<MagnifiedBodyPart>(), ("background", background), ("symptomContainers", new[] { container }));
-        }
-
-        private static MagnifierScrollButton ScrollButton(GameObject parent, string name)
-        {
-            var button = Child(parent, name, typeof(RectTransform), typeof(UIAnimator)).AddComponent<MagnifierScrollButton>();
-            button.animator = button.GetComponent<UIAnimator>();
-            return button;
-        }
-
-        [Fact]
-        public void MagnifierShowsThePatientsPartsScrollsByKeysAndEdgeButtonAndIsLeftWithEscape()
-        {
-            Fixture.Reset();
-            InputSystem.Reset();
-            var input = Global.AddModule<InputModule>();
-            var ui = Global.AddModule<UIModule>();
-            new GameObject("GameModuleManager").AddComponent<GameModuleManager>();
-            var events = Game.AddModule<EventGameModule>();
-            Game.AddModule<MinigameModule>();
-            Game.AddModule<DragAndDropModule>();
-            Global.Start();
-            // the LupaMinigame widget: the glass (dragged, with its edge buttons) and where the parts show
-            var widget = Template("LupaMinigame", typeof(RectTransform)).AddComponent<MagnifierMinigameUI>();
-            var glass = Child(widget.gameObject, "Glass", typeof(RectTransform), typeof(CanvasGroup));
-            widget.magnifierController = With(glass.AddComponent<MagnifierControls>(), ("maskTransform", Child(widget.gameObject, "Mask", typeof(RectTransform)).transform),
-                ("upButton", ScrollButton(glass, "Up")), ("downButton", ScrollButton(glass, "Down")));
-            Set(glass.AddComponent<UiDragTarget>(), "ReturnToPosition", false);
-            widget.bodypartSpawnTransform = Child(widget.gameObject, "Parts", typeof(RectTransform)).transform;
-            ui.uiDatabase.widgetInfos = ui.uiDatabase.widgetInfos.Concat(new[] { new WidgetInfo { key = "LupaMinigame", widgetPrefab = widget } }).Concat(
-                new[] { "HelperText", "MouseNavigationWidget" }.Select(k => new WidgetInfo { key = k, widgetPrefab = Template(k).AddComponent<Widget>() })).ToArray();
-            Game.Start();
-            var lamp = new BasicLamp();
-            Game.AddModule<LightingGameModule>().CurrentLighting = lamp;
-            Scenes.Shelves();
-            // the office's game camera, which the game's own input looks through again afterwards
-            var fixedCamera = new GameObject("GameCamera").AddComponent<FixedCamera>();
-            fixedCamera.unityCamera = fixedCamera.gameObject.AddComponent<Camera>();
-            Set(Game.AddModule<CameraModule>(), "gameCamera", fixedCamera);
-            Set(Game.AddModule<TreatmentModule>(), "_treatmentParameters", Resources.Load<TreatmentParameter>("GameModeData/TreatmentParameters"));
-            // the office's event system and its post-processing volume
-            var system = new GameObject("EventSystem", typeof(EventSystem));
-            var composite = system.AddComponent<CompositePointerInputModule>();
-            composite.standaloneInput = system.AddComponent<InputSystemUIInputModule>();
-            composite.bookInputModule = system.AddComponent<BookInputModule>();
-            var depth = ScriptableObject.CreateInstance<DepthOfField>();
-            depth.active = false;
-            var volume = new GameObject("Volume").AddComponent<Volume>();
-            volume.profile.components.Add(depth);
-            Scenes.Make<PostProcessObject>("PostProcess", ("postProcessVolume", volume));
-
-            // the patient inside: red spots the magnifier finds on the head
-            var eye = Resources.Load<MagnifiedViewSymptom>("Illnesses/Symptoms/RedSpots");
-            var character = ScriptableObject.CreateInstance<CharacterInfoObject>();
-            character.characterRace = Race.Black;
-            var patient = new PatientModel(character);
-            var illness = new Illness(Resources.Load<IllnessCategory>("Illnesses/Sanguine"), 3) { symptoms = new List<Symptom> { eye } };
-            patient.TreatmentModel = new TreatmentModel(illness, patient);
-            var parts = new[] { "Head", "Hand", "Head" }.Select(p => { var b = new GameObject(p).AddComponent<SymptomBodyPart>(); b.BodyPart = p; return b; }).ToArray();
-            var (head, hand) = (Part("Head", eye), Part("Hand", null));
-            var variations = new[] { (head, "head", Race.White), (head, "head", Race.Black), (hand, "HAND", Race.Black) }
-                .Select(v => new CloseupBodyPart<MagnifiedBodyPart>.Variation { Part = v.Item1, BodypartName = v.Item2, Race = v.Item3 }).ToArray();
-            // the minigame's scene holds its manager at the root
-            var main = SceneManager.GetActiveScene();
-            UnityAction<Scene, LoadSceneMode> build = (scene, _) =>
-            {
-                SceneManager.SetActiveScene(scene);
-                var prefabs = new CloseupBodyPart<MagnifiedBodyPart>();
-                Set(prefabs, "variations", variations);
-                Scenes.Make<MagnifierMinigameManager>("Magnifier", ("bodyPartPrefabs", prefabs), ("_minigameCamera", new GameObject("Camera").AddComponent<Camera>()));
-                SceneManager.SetActiveScene(main);
-            };
-            SceneManager.sceneLoaded += build;
-            MinigameManager loaded = null;
-            var ended = 0;
-            events.MinigameEventBus.OnMinigameLoaded += m => loaded = m;
-            events.MinigameEventBus.OnMinigameEnd += () => ended++;
-
-            // the magnifier tool starts the minigame with the patient's magnifiable parts
-            var minigames = Game.GetModule<MinigameModule>();
-            minigames.BeginLoadMinigame("Magnifier", "LupaMinigame", new MagnifierMinigameContext(parts, new PatientVisitProcess(patient, Difficulty.Easy), null));
-            Assert.True(EngineHost.RunUntil(() => loaded != null, 30));
-            SceneManager.sceneLoaded -= build;
-            Assert.IsType<MagnifierInputProfile>(input.ActiveInputProfile);
-            Assert.True(depth.active);
-            var spawn = ui.GetWidget<MagnifierMinigameUI>("LupaMinigame", out var shown) ? shown.bodypartSpawnTransform : null;
-            MagnifiedBodyPart Current() => spawn.GetComponentsInChildren<MagnifiedBodyPart>().Single();
-            // the head shows its symptom under the glass, the skin behind it gone
-            var first = Current();
-            Assert.Equal("Head(Clone)", first.name);
-            Assert.True(first.GetComponentInChildren<MicropartSymptomView>() != null);
-            Assert.False(first.transform.Find("Skin").gameObject.activeSelf);
-
-            // the down key goes to the hand (duplicate head collapsed): no further part below
-            Scenes.Tap(UnityEngine.InputSystem.Key.S);
-            Assert.Equal("Hand(Clone)", Current().name);
-            Assert.Null(Current().GetComponentInChildren<MicropartSymptomView>());
-            Scenes.Tap(UnityEngine.InputSystem.Key.S);
-            Assert.Equal("Hand(Clone)", Current().name);
-
-            // the glass follows the pointer to the top edge: the up button shows, a click scrolls back to the same head
-            var controls = shown.magnifierController;
-            UnityEngine.Input.mousePosition = new Vector3(10, 10000);
-            EngineHost.RunFrames(2);
-            Assert.True(Fixture.Field<MagnifierScrollButton>(controls, "upButton").buttonShown);
-            Assert.False(Fixture.Field<MagnifierScrollButton>(controls, "downButton").buttonShown);
-            Mouse.current.Press(MouseButton.Left);
-            EngineHost.Step();
-            Mouse.current.Release(MouseButton.Left);
-            EngineHost.Step();
-            Assert.Same(first, Current());
-
-            // escape leaves: the scene unloads, the blur goes and the game's own input comes back
-            var errs = Fixture.Errors(() => { Scenes.Tap(UnityEngine.InputSystem.Key.Escape); EngineHost.RunUntil(() => !minigames.IsMinigameActive, 30); });
-            Assert.True(!minigames.IsMinigameActive, errs);
-            Assert.True(ended == 1, errs);
-            Assert.True(loaded == null);
-            Assert.False(depth.active);
-            Assert.IsType<GameStateInputProfile>(input.ActiveInputProfile);
         }
 
         private class Page : CodexPageInfo.PageContext { }

@@ -6,6 +6,7 @@ using MiteZa.Core.GameCursor;
 using MiteZa.Core.UI;
 using MiteZa.GameModules;
 using TrustYourDoctor.Core.GameItems;
+using TrustYourDoctor.Core.InputSystem;
 using TrustYourDoctor.Core.GamepadControls;
 using TrustYourDoctor.Core.InteractionSystem;
 using TrustYourDoctor.Core.Minigames;
@@ -13,6 +14,7 @@ using TrustYourDoctor.Core.Symptoms;
 using TrustYourDoctor.Runtime.DiagnosisTools;
 using TrustYourDoctor.Runtime.GameItems;
 using TrustYourDoctor.Runtime.GamepadControls;
+using TrustYourDoctor.Runtime.InputSystem;
 using TrustYourDoctor.Runtime.InterationSystem;
 using TrustYourDoctor.Runtime.Level;
 using TrustYourDoctor.Runtime.Level.VileEffect;
@@ -25,6 +27,7 @@ using TrustYourDoctor.Runtime.Usables;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.InputSystem.LowLevel;
+using UnityEngine.Rendering;
 using UnityEngine.SceneManagement;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -133,8 +136,9 @@ namespace Game.Tests
         }
 
         // on the first day (whose first visitor gave the magnifier), a click on the toolbox opens it on the patient with
-        // the tools given so far; pointed at, its magnifier shows its cursor, and a click on it shows the patient's hand
-        // under the glass with the magnifier symptom rolled for them; the close key leaves it, back to the open toolbox
+        // the tools given so far; pointed at, its magnifier shows its cursor, and a click on it blurs the office, takes the
+        // input and shows the patient's hand under the glass with the magnifier symptom rolled for them in place of the
+        // skin; the close key leaves it, back to the open toolbox, the game's input and no blur
         [Fact]
         public void AClickOnTheToolboxShowsItsGivenToolsAndAClickOnItsMagnifierShowsThePatientsSymptomUnderTheGlass()
         {
@@ -151,10 +155,26 @@ namespace Game.Tests
                 Click(magnifier);
                 var minigames = Game.GetModule<MinigameModule>();
                 Assert.True(EngineHost.RunUntil(() => minigames.LoadedMinigame != null, 60 * 5));
+                var input = GameModulesHandler.GlobalModules.GetModule<InputModule>();
+                var blur = Object.FindObjectOfType<Volume>().profile.components[0];
+                Assert.True(input.ActiveInputProfile is MagnifierInputProfile && blur.active);
                 GameModulesHandler.GlobalModules.GetModule<UIModule>().GetWidget<MagnifierMinigameUI>("LupaMinigame", out var glass);
                 found = glass.bodypartSpawnTransform.GetComponentsInChildren<MagnifiedSymptomContainer>().Select(c => (Symptom)c.symptom).ToArray();
+                Assert.False(glass.bodypartSpawnTransform.Find("Hand(Clone)/Skin").gameObject.activeSelf);
+                // the glass follows the pointer: at the top edge no up button (the hand is the first part), at the bottom the
+                // down button, which the down key takes away (no part below the hand)
+                var (up, down) = (Field<MagnifierScrollButton>(glass.magnifierController, "upButton"), Field<MagnifierScrollButton>(glass.magnifierController, "downButton"));
+                Mouse.current.Move(new Vector2(10, 10000));
+                EngineHost.RunFrames(2);
+                Assert.False(up.buttonShown);
+                Mouse.current.Move(new Vector2(10, 0));
+                EngineHost.RunFrames(2);
+                Assert.True(down.buttonShown);
+                Tap(Key.S);
+                Assert.False(down.buttonShown);
                 Tap(Key.Escape);
                 Assert.True(EngineHost.RunUntil(() => !minigames.IsMinigameActive && tools.Active, 60 * 5));
+                Assert.True(input.ActiveInputProfile is GameStateInputProfile && !blur.active);
             }));
             Assert.Equal(new[] { Resources.Load<Symptom>("Illnesses/Symptoms/RedSpots") }, found);
             Assert.Contains(found[0], Patient.TreatmentModel.Illness.symptoms);
