@@ -253,9 +253,9 @@ public class AudioTransitionManager{
                                         audioData.Play();
                               }
                               
-                              // This uses Add directly. If another GetSound created the same GUID
-                              // while the old event was stopping, this throws.
-                              runtimeAudioDatabase.Add(soundGuid, audioData);
+                              // If another GetSound created the same GUID while the old event was
+                              // stopping, the switched sound replaces that entry.
+                              runtimeAudioDatabase[soundGuid] = audioData;
                     });
           }
 }
