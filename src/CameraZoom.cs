@@ -44,6 +44,14 @@ public class CameraZoom : MonoBehaviour
     {
     }
 
+    private void OnDestroy()
+    {
+        var eventBus = GameModulesHandler.GameModules.GetModule<EventGameModule>().CameraEventBus;
+        eventBus.OnCameraZoomIn -= BeginZoom;
+        eventBus.OnCameraExitedZoom -= EndZoom;
+        eventBus.OnMoveCameraPanning -= DoPanCamera;
+    }
+
     /// <summary>
     /// Callback for the Input Action Map, called in Update. The offset is in Axis form. If it's within the
     /// deadzone, we don't pan the camera. As the camera gets closer to the border, the value goes lower.
