@@ -35,8 +35,8 @@ namespace Evdevel.UI.Animator
             // Lerp clamps the curve output to 0..1, so the curve only shapes the timing between
             // the two scales.
             Vector2 value = Vector2.Lerp(startScale, endScale, curve.Evaluate(time));
-            // The Vector2 becomes a Vector3 with z = 0, so the z scale is set to zero.
-            rectTransform.localScale = value;
+            // Only x and y are animated; the current z scale is kept.
+            rectTransform.localScale = new Vector3(value.x, value.y, rectTransform.localScale.z);
         }
     }
 }
