@@ -72,6 +72,11 @@ public class LiquidWobbleController : MonoBehaviour
         this.currentFill = currentFillRemapped;
     }
 
+    private void OnDisable()
+    {
+        this.StopWobble();
+    }
+
     private void OnDestroy()
     {
         if (GameModulesHandler.GameModules.TryGetModule(out TrustYourDoctor.Runtime.EventsBus.EventGameModule events))
@@ -147,6 +152,7 @@ public class LiquidWobbleController : MonoBehaviour
         DOTween.Kill(this.tweenerSync);
         var seq = DOTween.Sequence();
         seq.Append(DOTween.To(() => this.currentFill, this.SetLevelImmediate, argTargetLevel, argDuration).SetTarget(this.tweenerSync));
+        seq.SetTarget(this.tweenerSync);
         // Waits until the fill tween finishes, but not until the wobble has settled.
         yield return seq.WaitForCompletion();
     }
@@ -158,6 +164,7 @@ public class LiquidWobbleController : MonoBehaviour
     private IEnumerator E_DoWobble(float fromLevel, float toLevel)
     {
         this.AddWobblePower(fromLevel, toLevel);
+        yield return null;
         
         float pulse = Mathf.PI * 2 * this.wobbleSpeedMove;
 
