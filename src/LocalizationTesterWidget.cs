@@ -56,6 +56,11 @@ public class LocalizationTesterWidget : MonoBehaviour
         UpdateUI();
     }
 
+    private void OnDestroy()
+    {
+        GameModulesHandler.GlobalModules.GetModule<LocalizationModule>().OnLanguageUpdated -= OnLanguageUpdated;
+    }
+
     private void UpdateUI()
     {
         // Shown one-based: index 0 of 12 keys displays as 1/12. An empty key list breaks the
