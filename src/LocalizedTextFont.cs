@@ -20,7 +20,7 @@ using UnityEngine;
         /// </summary>
         private void OnEnable()
         {
-            if(textComponent is null)
+            if(textComponent == null)
                 textComponent = GetComponent<TMP_Text>();
 
             GameModulesHandler.GlobalModules.GetModule<LocalizationModule>().OnLanguageUpdated +=
