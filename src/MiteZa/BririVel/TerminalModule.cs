@@ -11,7 +11,7 @@ namespace MiteZa.BririVel
     public class TerminalModule : GameModule
     {
         private bool isShow = false;
-        private string typeCommand;
+        private string typeCommand = string.Empty;
         
         private Terminal _terminal;
         
