@@ -212,8 +212,10 @@ namespace MiteZa.Extensions
         
          public static bool CheckAndFind<T>(this IEnumerable<T> source, Predicate<T> func, out T result)
          {
-            result = source.ToList().Find(func);
-            return result != null;
+            var list = source.ToList();
+            var index = list.FindIndex(func);
+            result = index >= 0 ? list[index] : default;
+            return index >= 0;
          }
          
         public static T GetOrDefault<T>(this List<T> source, int i)
