@@ -30,9 +30,8 @@ namespace MiteZa.Extensions
             var a = uiModule.WorldToViewportPosition(min) + offset;
             var b = uiModule.WorldToViewportPosition(max) + offset;
             
-            // Half of the projected min-to-max span is used, so size is a half-extent, not the
-            // full size.
-            size = (b - a) * 0.5f;
+            // The full projected min-to-max span is used, so size is the full size.
+            size = b - a;
         }
         
         
@@ -127,7 +126,7 @@ namespace MiteZa.Extensions
         
         public static Rect CalculateRectFromScreenBottomLeft(this RectTransform rt, float canvasScale)
         {
-            return new Rect(rt.GetAbsoluteCenter(canvasScale) - rt.rect.size * rt.pivot, rt.rect.size);
+            return new Rect(rt.GetAbsoluteCenter(canvasScale) - rt.rect.size * 0.5f, rt.rect.size);
         }
 
         /// <summary>
