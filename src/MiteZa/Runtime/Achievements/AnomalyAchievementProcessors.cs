@@ -38,6 +38,7 @@ namespace MiteZa.Runtime.Achievements
 
             eventModule.DayFlowEventsBus.OnDayStateChanged -= OnStateChanged;
             eventModule.SanityEventBus.OnAnomalyLevelProgress -= OnAnomalyMissed;
+            eventModule.InteractableEventBus.OnDrankLaudanum -= OnDrunkLaudanum;
         }
 
 

@@ -22,6 +22,7 @@ namespace MiteZa.Runtime.Achievements
 		{
 			var eventsModule = GameModulesHandler.GameModules.GetModule<EventGameModule>();
 			eventsModule.DayFlowEventsBus.OnDayStateChanged -= DayStateChanged;
+			eventsModule.InteractableEventBus.OnSignDefineApply -= OnSignApply;
 		}
 
 
