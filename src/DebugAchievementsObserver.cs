@@ -23,10 +23,11 @@ public class PlayerPrefsAchievementsObserver : IAchievementModuleObserver
                 // The cast truncates toward zero, so 2.9 is stored as 2.
                 PlayerPrefs.SetInt($"s_{stat.apiName}", (int)argValue);
                 break;
+            case Stat.StatType.Avgrate:
             case Stat.StatType.Float:
                 PlayerPrefs.SetFloat($"s_{stat.apiName}", argValue);
                 break;
-            // Any stat type other than Int or Float throws instead of saving.
+            // Any other stat type throws instead of saving.
             default: throw new ArgumentOutOfRangeException();
         }
     }

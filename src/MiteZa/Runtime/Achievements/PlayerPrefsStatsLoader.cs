@@ -24,12 +24,13 @@ namespace MiteZa.Runtime.Achievements
                         var intValue = PlayerPrefs.GetInt("s_" + field.apiName, (int)field.defaultValue);
                         stats.Add(field.apiName, new KeyValuePair<Stat,float>(field, intValue));
                         break;
+                    case Stat.StatType.Avgrate:
                     case Stat.StatType.Float:
                         var floatValue = PlayerPrefs.GetFloat("s_" + field.apiName, field.defaultValue);
                         stats.Add(field.apiName, new KeyValuePair<Stat,float>(field, floatValue));
                         break;
                     default:
-                        // Any stat type other than Int or Float stops the whole load.
+                        // Any other stat type stops the whole load.
                         throw new ArgumentOutOfRangeException();
                 }
             }

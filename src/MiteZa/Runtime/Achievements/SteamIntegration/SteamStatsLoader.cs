@@ -30,6 +30,7 @@ namespace MiteZa.Runtime.Achievements.SteamIntegration
 
 						statsDictionary.Add(stat.apiName, new KeyValuePair<Stat, float>(stat, integerValue));
 						break;
+					case Stat.StatType.Avgrate:
 					case Stat.StatType.Float:
 						var floatResult = SteamUserStats.GetStat(stat.apiName, out float floatValue);
 						if (!floatResult)
@@ -39,7 +40,7 @@ namespace MiteZa.Runtime.Achievements.SteamIntegration
 
 						statsDictionary.Add(stat.apiName, new KeyValuePair<Stat, float>(stat, floatValue));
 						break;
-					// Avgrate has no case, so a database with one throws here.
+					// Any other stat type throws here.
 					default:
 						throw new ArgumentOutOfRangeException();
 				}
