@@ -119,8 +119,8 @@ namespace MiteZa.Runtime.Achievements
 			var achievementModule = GameModulesHandler.GlobalModules.GetModule<AchievementsModule>();
 			achievementModule.ChangeStat("healed_patients", 1f);
 
-			// Unlike the kill path, this predicate does not skip null slots.
-			var medicineUsedOnThisPatient = argPatient.TreatmentModel.treatmentStoryModel.FirstOrDefaultSlot(x => !x.isUsedByPatient);
+			// Like the kill path, this predicate skips null slots.
+			var medicineUsedOnThisPatient = argPatient.TreatmentModel.treatmentStoryModel.FirstOrDefaultSlot(x => x != null && !x.isUsedByPatient);
 			// Needs a mixed medicine scoring at least 3, mirroring the kill path's -3.
 			if (medicineUsedOnThisPatient?.medicine is MixedMedicine && medicineUsedOnThisPatient.score >= 3f)
 			{
