@@ -42,13 +42,14 @@ namespace Game.Tests
         // ---- the start, as the bootstrap runs it ----
 
         /// <summary>The program quits and starts again on the same data folder, with the monitor's own screen mode.</summary>
-        private static void Restart()
+        private static void Restart(bool steam = true)
         {
             var kept = Path.Combine(Path.GetTempPath(), "kept-" + Guid.NewGuid().ToString("N"));
             Directory.Move(Application.persistentDataPath, kept);
             Fixture.Reset();
             Directory.Move(kept, Environment.GetEnvironmentVariable("GAME_DATA_PATH"));
             EngineHost.Reset();
+            Steamworks.SteamAPI.Running = steam;
             Screen.SetResolution(1920, 1080, FullScreenMode.FullScreenWindow);
             StartGlobals();
         }
@@ -111,6 +112,21 @@ namespace Game.Tests
             Assert.Equal(new ClassicGameMode().GenerateSaveModules().Select(m => m.GetType()).OrderBy(t => t.Name),
                 SaveUtils.SaveData.modules.Select(m => m.GetType()).OrderBy(t => t.Name));
             Assert.Equal("UserActivity:Continue", Assert.Single(GameAnalyticsSDK.GameAnalytics.SentEvents).EventId);
+        }
+
+        [Fact]
+        public void AProfileWhoseNameHoldsAnUnderscoreKeepsItsSavesOverARestart()
+        {
+            Fixture.Reset();
+            Steamworks.SteamAPI.Running = false;   // without Steam the stored profile name is used
+            PlayerPrefs.SetString("LastProfile", "Dr_Who");
+            StartGlobals();
+            NewGame(SaveNode.GameMode.ClassicMode, "Dr. Moreau", 42);
+            MorningSave();
+
+            Restart(steam: false);
+            Assert.True(Directory.Exists(Path.Combine(Application.persistentDataPath, "Profile_Dr_Who")));
+            Assert.True(Saves.HasAnySaves);
         }
 
         [Fact]

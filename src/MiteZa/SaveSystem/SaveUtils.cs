@@ -238,8 +238,8 @@ namespace MiteZa.SaveSystem
             string path = BaseDirectory;
             string fileName = $"slot_{slotID}.{FileExtension}";
             string fullPath = Path.Combine(path, fileName);
-            // Forces backslashes, so the returned path is Windows-style.
-            fullPath = fullPath.Replace('/', '\\');
+            // Normalises separators to the platform's own, so the returned path matches the OS.
+            fullPath = fullPath.Replace('/', Path.DirectorySeparatorChar);
             if (!File.Exists(fullPath))
             {
                 return null;
@@ -376,8 +376,8 @@ namespace MiteZa.SaveSystem
         }
 
         /// <summary>
-        /// Removes every folder under persistentDataPath whose last "_" part is not the current
-        /// profile name, including folders not made by this code.
+        /// Removes every folder under persistentDataPath, other than the current profile's own,
+        /// whose last "_" part is not the current profile name, including folders not made by this code.
         /// </summary>
         public static void DeleteOldDirectories()
         {
@@ -396,7 +396,7 @@ namespace MiteZa.SaveSystem
                 // For "Profile_123" this gives "123"; a folder with no "_" is compared by its
                 // whole name.
                 var folderNameParts = splittedDirectory[^1].Split("_");
-                if (folderNameParts[^1] != ProfileName)
+                if (folderNameParts[^1] != ProfileName && splittedDirectory[^1] != "Profile_" + ProfileName)
                 {
                     Directory.Delete(directory, true);
                 }
