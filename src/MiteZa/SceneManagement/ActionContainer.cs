@@ -40,13 +40,18 @@ namespace MiteZa.SceneManagement
         {
             List<UniTask> tasks = new List<UniTask>();
 
-            // Batch 0 must have at least one AddAction before running if AddWaiter was called
-            // first, since its key would otherwise be missing.
+            // Batch 0 has no key if AddWaiter was called before any AddAction; batches
+            // without a key are skipped.
             for (int i = 0; i <= index; i++)
             {
                 tasks.Clear();
 
-                foreach (Action action in _actionsDic[i])
+                if (!_actionsDic.TryGetValue(i, out List<Action> batch))
+                {
+                    continue;
+                }
+
+                foreach (Action action in batch)
                 {
                     UniTask task = action.Start();
                     tasks.Add(task);
