@@ -102,6 +102,7 @@ namespace MiteZa.TrustYourDoctor.Core.TreatmentGame
                 lastMedicine = Syringe.ComponentToSyringeMedicine(argMedicine as LiquidMedicineComponent);
                 lastMedicine.liquidFactory = liquidFactory;
                 AddMedicine(lastMedicine);
+                lastMedicine = medicines.LastOrDefault();
             }
             
 
