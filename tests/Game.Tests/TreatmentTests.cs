@@ -196,6 +196,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASelfMedicatedPatientTookADoseThreeOrFourStepsAroundTheRingFromTheIllness()
+        {
+            var (variables, categories) = Treatment();
+            variables.AddFlags("UseSelfMedication");
+            var treatment = Game.GetModule<TreatmentModule>();
+            // the highest dose of the last humor: the ring wraps round to the first humor
+            var model = Patient(categories[3], 10, ScriptableObject.CreateInstance<CharacterInfoObject>());
+            model.patientModel.TreatmentModel = model;
+            var taken = 0;
+            for (var seed = 0; seed < 40; seed++)
+            {
+                Random.InitState(seed);
+                if (!treatment.MedicineUsedBeforeCome(model.patientModel, out var medicine)) continue;
+                taken++;
+                var used = Assert.IsType<MainMedicine>(medicine);
+                // the harmful but not lethal band is 3 to 5 steps, and the roll stops one short of its end
+                Assert.InRange(Evdevel.Extensions.NumericExtensions.CircleNumericDistance(used.illnessCategory.Id * 10 + used.value, categories[3].Id * 10 + 10, 40), 3, 4);
+            }
+            Assert.True(taken > 0);
+        }
+
+        [Fact]
         public void PanaceaAndCultBottlesSitRightOfBlackBileWhenTheOfficeStarts()
         {
             Fixture.Reset();

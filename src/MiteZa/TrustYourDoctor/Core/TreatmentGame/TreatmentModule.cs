@@ -143,9 +143,9 @@ namespace MiteZa.TrustYourDoctor.Core.TreatmentGame
             int total = _treatmentParameters.maxSymptomValue * _treatmentParameters.medicineCategories.Length;
             
             // Flattens category and value into one index and wraps it around all categories; e.g.
-            // with a maximum of 10, category 1 and value 4 plus 3 give 17, which is category 1 and
+            // with a maximum of 10, category 1 and value 4 plus 3 give 16, which is category 1 and
             // value 7.
-            int totalId = (argPatient.TreatmentModel.Illness.Category.Id * _treatmentParameters.maxSymptomValue) + argPatient.TreatmentModel.Illness.Value + value;
+            int totalId = (argPatient.TreatmentModel.Illness.Category.Id * _treatmentParameters.maxSymptomValue) + (argPatient.TreatmentModel.Illness.Value - 1) + value;
             totalId = totalId.Loop(0, total);
 
             int categoryId = totalId / _treatmentParameters.maxSymptomValue;
