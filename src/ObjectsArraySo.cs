@@ -42,8 +42,8 @@ public class ObjectsArraySo : ScriptableObject
         Type _type = type.Type;
         if (!objects.IsNullOrEmpty())
             objects = allowInheriting ?
-                objects.Where(o => _type.IsAssignableFrom(o.GetType())).ToArray() :
-                objects.Where(o => _type == o.GetType()).ToArray();
+                objects.Where(o => o == null || _type.IsAssignableFrom(o.GetType())).ToArray() :
+                objects.Where(o => o == null || _type == o.GetType()).ToArray();
     }
 
     #endregion
