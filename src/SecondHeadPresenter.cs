@@ -8,10 +8,9 @@ public class SecondHeadPresenter : MainDialoguePresenter
 {
     protected override IDialogueSpeaker GenerateSpeaker()
     {
-        // The return value is ignored; with no outside process, process is null and the next line
-        // throws.
-        GameModulesHandler.GameModules.GetModule<VisitorModule>().TryGetOutsideProcess(out VisitorProcess process);
-        return new BigHeadSpeaker(characterModel, process.CharacterView);
+        // With no outside process, the speaker is created without a character view.
+        bool hasProcess = GameModulesHandler.GameModules.GetModule<VisitorModule>().TryGetOutsideProcess(out VisitorProcess process);
+        return new BigHeadSpeaker(characterModel, hasProcess && process != null ? process.CharacterView : null);
     }
 
     private class BigHeadSpeaker : CharacterSpeaker

@@ -139,10 +139,9 @@ namespace TrustYourDoctor.Core.NewDialogueSystem
         protected virtual IDialogueSpeaker GenerateSpeaker()
         {
             VisitorModule visitorsModule = GameModulesHandler.GameModules.GetModule<VisitorModule>();
-            // The return value is ignored. This assumes an outside visitor process exists when the
-            // presenter is created.
+            // With no outside process, the speaker is created without a character view.
             visitorsModule.TryGetOutsideProcess(out VisitorProcess process);
-            return new CharacterSpeaker(characterModel, process.CharacterView);
+            return new CharacterSpeaker(characterModel, process?.CharacterView);
         }
     }
 }
