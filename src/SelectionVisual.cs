@@ -12,11 +12,15 @@ public class SelectionVisual : MonoBehaviour
 	public void SetVisualActive(bool active, Action onEnd = null)
 	{
 		// The callback is replaced even when the state is unchanged, so it runs when the running
-		// tween ends.
+		// tween ends, or at once when no tween is running.
 		this.onEnd = onEnd;
 
 		if (this.active == active)
 		{
+			if (!DOTween.IsTweening(visual))
+			{
+				HandleOnEnd();
+			}
 			return;
 		}
 

@@ -287,6 +287,9 @@ namespace DG.Tweening
             return count;
         }
 
+        public static bool IsTweening(object target) =>
+            tweens.Exists(t => t.active && t.parent == null && ReferenceEquals(t.target, target));
+
         public static int KillAll(bool complete = false)
         {
             int count = 0;
