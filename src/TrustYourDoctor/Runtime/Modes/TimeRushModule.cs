@@ -87,7 +87,6 @@ namespace TrustYourDoctor.Runtime.Modes
                 if (AudioManager.instance.TransitionManager.TryGetSound(
                         AudioManager.instance.references.timeRushClockTick, out var clockTick))
                 {
-                    clockTick.Play();
                     if (!clockTicking)
                     {
                         clockTicking = true;
