@@ -169,6 +169,8 @@ namespace Game.Tests
             var creatureBody = new GameObject("Creature body", typeof(Animator), typeof(MeshRenderer));
             creatureBody.transform.SetParent(alternate.transform);
             creatureBody.SetActive(false);
+            var skin = new Material((Shader)null);
+            creatureBody.GetComponent<MeshRenderer>().sharedMaterial = skin;
             alternate.characterDefinition = new CharacterDefinition { animator = creatureBody.GetComponent<Animator>(), eyes = new GameObject("Creature eyes") };
             var switcher = new CharacterSwitcher(view, alternate);
 
@@ -179,6 +181,13 @@ namespace Game.Tests
             Assert.Same(view.transform, shown.transform.parent.parent);
             Assert.True(shown.gameObject.activeSelf);
             Assert.False(body.gameObject.activeSelf);
+            // a second switch to the body already shown keeps it, not faded out
+            var done = false;
+            switcher.SetCharacterDefAlternate(() => done = true);
+            Assert.True(done);
+            Assert.Same(shown, view.GetCharacterDefinition().animator);
+            Assert.True(shown.gameObject.activeSelf);
+            Assert.Equal(1f, skin.GetFloat("_TotalAlpha"));
 
             var back = false;
             switcher.SetCharacterDefOriginal(() => back = true);

@@ -221,6 +221,12 @@ namespace TrustYourDoctor.Character
         /// </summary>
         public void SetCharacterDefinition(CharacterDefinition otherCharacterDef, float argTime, Action onComplete = null)
         {
+            if (otherCharacterDef.animator == mainPatientAnimator)
+            {
+                onComplete?.Invoke();
+                return;
+            }
+
             otherCharacterDef.animator.gameObject.SetActive(true);
             StartCoroutine(ESetCharacterDefinition(otherCharacterDef, argTime, () =>
             {
@@ -240,7 +246,7 @@ namespace TrustYourDoctor.Character
                 _characterMatGroup.SetFillRange(0.35f, 1f);
                 // Re-applies visibility so the new body gets the silhouette or lit state that is
                 // current now.
-                _presenter.UpdateVisibility();
+                _presenter?.UpdateVisibility();
                 onComplete?.Invoke();
             }));
         }
