@@ -161,16 +161,14 @@ public class AudioManager : MonoBehaviour{
           }
           
           /// <summary>
-          /// Polls once per frame until playback reports STOPPED. An instance that never stops
-          /// keeps this coroutine running.
+          /// Polls once per frame until playback reports STOPPED or the instance is no longer
+          /// valid. An instance that never stops keeps this coroutine running.
           /// </summary>
           private IEnumerator E_CheckComplete(EventInstance audioInstance, Action onComplete){
                     PLAYBACK_STATE state;
                     
                     while (true){
-                              audioInstance.getPlaybackState(out state);
-
-                              if (state == PLAYBACK_STATE.STOPPED) break;
+                              if (audioInstance.getPlaybackState(out state) != FMOD.RESULT.OK || state == PLAYBACK_STATE.STOPPED) break;
                               
                               yield return null;
                     }

@@ -151,8 +151,8 @@ public abstract class AudioTransitionBehaviour
             if (audioData.Stop())
                 while (initialState == AudioManager.instance.TransitionManager.TransitionID)
                 {
-                    audioData.audioInstance.getPlaybackState(out PLAYBACK_STATE state);
-                    if (state == PLAYBACK_STATE.STOPPED)
+                    if (audioData.audioInstance.getPlaybackState(out PLAYBACK_STATE state) != FMOD.RESULT.OK
+                        || state == PLAYBACK_STATE.STOPPED)
                         break;
 
                     yield return null;

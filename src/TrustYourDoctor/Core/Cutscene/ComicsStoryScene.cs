@@ -63,8 +63,8 @@ namespace TrustYourDoctor.Core.Cutscene
             }
             // Keeps the subtitle up until the sound has finished playing.
             yield return new WaitWhile(() => {
-                audioInstance.getPlaybackState(out PLAYBACK_STATE state);
-                return state == PLAYBACK_STATE.PLAYING;
+                FMOD.RESULT result = audioInstance.getPlaybackState(out PLAYBACK_STATE state);
+                return result == FMOD.RESULT.OK && state == PLAYBACK_STATE.PLAYING;
             });
             uiModule.HideWidgetAtOnce("Cutscene_subtitle");
         }
