@@ -55,8 +55,8 @@ namespace TrustYourDoctor.Core.Cutscene
             yield return new WaitWhile(() => videoCutsceneWidget.uiAnimator.IsPlaying);
             // Keeps the subtitle up until the sound finishes, which can outlast the video.
             yield return new WaitWhile(() => {
-                audioInstance.getPlaybackState(out PLAYBACK_STATE state);
-                return state == PLAYBACK_STATE.PLAYING;
+                return audioInstance.getPlaybackState(out PLAYBACK_STATE state) == FMOD.RESULT.OK
+                    && state == PLAYBACK_STATE.PLAYING;
             });
             uiModule.HideWidgetAtOnce("Cutscene_subtitle");
         }
