@@ -13,21 +13,28 @@ namespace TrustYourDoctor.Core.DayConclusion
         public List<Stuff> stuffs = new List<Stuff>();
 
         /// <summary>
-        /// Every Id is reset to -1 first, so the check below always falls through and every stuff
-        /// gets a new Id on each validation. Saved Ids then depend on the order of the list.
+        /// An Id that repeats an earlier entry's Id is reset to -1 first, so only new or copied
+        /// stuffs get a new Id on validation. Existing Ids stay with their entries.
         /// </summary>
         private void OnValidate()
         {
-            foreach (var stuff in stuffs)
+            for (int i = 0; i < stuffs.Count; i++)
             {
-                stuff.Id = -1;
+                for (int j = 0; j < i; j++)
+                {
+                    if (stuffs[j].Id > -1 && stuffs[j].Id == stuffs[i].Id)
+                    {
+                        stuffs[i].Id = -1;
+                        break;
+                    }
+                }
             }
             
             foreach (var stuff in stuffs)
             {
                 if (stuff.Id > -1)
                 {
-                    if (stuffs.Count <= 2 || stuff.Id != stuffs[^2].Id)
+                    if (stuffs.Count <= 2 || stuff == stuffs[^2] || stuff.Id != stuffs[^2].Id)
                     {
                         continue;
                     }
