@@ -176,6 +176,10 @@ namespace TrustYourDoctor.Core.DayTime
             {
                 eventsModule.ProcessGenerationEventBus.OnProcessEnd -= HandleProcessEnd;
             }
+            if (GameModulesHandler.GameModules.TryGetModule(out InfinityModule infinityModule))
+            {
+                infinityModule.OnPointChange -= OnPointsChange;
+            }
         }
         private void HandleProcessEnd(VisitorProcess argVisitor)
         {
@@ -221,13 +225,14 @@ namespace TrustYourDoctor.Core.DayTime
     }
 
     /// <summary>
-    /// Same patient loop as InfinityWorkState but with no game-over flag; every process end
+    /// Same patient loop as InfinityWorkState but with only a stop flag set on Exit; every process end
     /// schedules another patient, and this state never calls NextState itself.
     /// </summary>
     public class NightmareWorkState : DayState, IWorkingState
     {
         public bool IsProcessingLocked => _processLocks.Count > 0;
         private HashSet<object> _processLocks = new HashSet<object>();
+        private bool stopped;
         private const float visitorDelay = Mathf.PI / 2f;
 
         public override DayState nextState => new EndlessGameOverState();
@@ -257,16 +262,21 @@ namespace TrustYourDoctor.Core.DayTime
             {
                 eventsModule.ProcessGenerationEventBus.OnProcessEnd -= HandleProcessEnd;
             }
+            stopped = true;
         }
         private void HandleProcessEnd(VisitorProcess argVisitor)
         {
-            // Unlike the other modes there is no stop check here, so the next patient is still
-            // called after this state is left.
+            // TryPickNextProcess checks stopped, so no patient is called after this state is
+            // left.
             GameModuleManager.Instance.DoAfterTime(visitorDelay, TryPickNextProcess);
         }
 
         private void TryPickNextProcess()
         {
+            if (stopped)
+            {
+                return;
+            }
             if (IsProcessingLocked)
             {
                 GameModuleManager.Instance.DoAfterConditionIsTrue(() => !IsProcessingLocked, TryPickNextProcess);
@@ -348,6 +358,15 @@ namespace TrustYourDoctor.Core.DayTime
             // wait find the countdown over and return.
             countdownFinished = true;
             GameModulesHandler.GameModules.GetModule<DayFlowGameModule>().DayStateMachine.NextState();
+        }
+
+        public override void Exit()
+        {
+            base.Exit();
+            if (GameModulesHandler.GameModules.TryGetModule(out CountdownModule countdownModule))
+            {
+                countdownModule.OnCountdownFinished -= OnCountdownFinished;
+            }
         }
 
         private void HandleProcessStart(VisitorProcess argProcess)
