@@ -172,8 +172,8 @@ namespace TrustYourDoctor.Core.Dialogues
             if(!popupSound.IsNull)
             {
                 // The popup sound plays at the visitor character's position.
-                GameModulesHandler.GameModules.GetModule<VisitorModule>().TryGetInsideProcess<VisitorProcess>(out var visitor);
-                AudioManager.instance.PlayOneShot(popupSound, visitor.CharacterView.transform.position);
+                if (GameModulesHandler.GameModules.GetModule<VisitorModule>().TryGetInsideProcess<VisitorProcess>(out var visitor))
+                    AudioManager.instance.PlayOneShot(popupSound, visitor.CharacterView.transform.position);
             }
 
             while (fill < 1)
