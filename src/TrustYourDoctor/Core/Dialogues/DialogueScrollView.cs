@@ -62,6 +62,7 @@ namespace TrustYourDoctor.Core.Dialogues
         /// onComplete of the message on screen, kept so Clear can still call it when it interrupts.
         /// </summary>
         Action onAdded;
+        Action releaseSkip;
 
         DialogueBubbleBlock LatchTarget
         {
@@ -189,6 +190,7 @@ namespace TrustYourDoctor.Core.Dialogues
                     skipEventBus.InputsEventBus.OnGamepadAltAction -= OnPlayerSkip;
                 }
                 eventLocalBus.InputsEventBus.OnGamepadAltAction += OnPlayerSkip;
+                releaseSkip = () => eventLocalBus.InputsEventBus.OnGamepadAltAction -= OnPlayerSkip;
 
                 IEnumerator interruptableWait = new InterruptableAwaiter(GameModuleManager.Instance, skipSource, new WaitUntil(() => bubbleAppear));
                 yield return interruptableWait;
@@ -197,6 +199,7 @@ namespace TrustYourDoctor.Core.Dialogues
                 {
                     // skipped
                     newBlock.bubble.Appear_Immediate();
+                    onAdded = null;
                     entry.onComplete?.Invoke();
                 }
                 else
@@ -301,18 +304,22 @@ namespace TrustYourDoctor.Core.Dialogues
                 Destroy(block.gameObject);
             }
 
-            onAdded?.Invoke();
-            onAdded = null;
+            blocks.Clear();
+            // The coroutine is stopped before the callbacks run.
+            StopRoutine();
+            releaseSkip?.Invoke();
+            releaseSkip = null;
 
-            while(entriesQueue.TryDequeue(out var entry))
+            Action pendingAdded = onAdded;
+            onAdded = null;
+            var pending = entriesQueue.ToArray();
+            entriesQueue.Clear();
+
+            pendingAdded?.Invoke();
+            foreach (var entry in pending)
             {
                 entry.onComplete?.Invoke();
             }
-            entriesQueue.Clear();
-
-            blocks.Clear();
-            // The coroutine is stopped after the callbacks run.
-            StopRoutine();
 
             AudioManager.instance.PlayOneShot(dialoguesClearedSound, transform.position);
         }
