@@ -30,6 +30,8 @@ namespace TrustYourDoctor.Core.EndlessMode
         private List<EndlessEventData.Runner> processEndEvents;
         private List<EndlessEventData.Runner> treatmentEvents;
         private EndlessEventsDatabase database;
+        private bool treatmentEventsRunning;
+        private bool treatmentEventsPending;
 
         /// <summary>
         /// Morning presence events get triggered in endless mode morning
@@ -109,11 +111,16 @@ namespace TrustYourDoctor.Core.EndlessMode
         }
 
         /// <summary>
-        /// Each score change starts its own coroutine, so several changes in a row can run the
-        /// treatment list at the same time.
+        /// A score change starts the treatment coroutine, or asks the running one for another pass,
+        /// so the treatment list is never run twice at the same time.
         /// </summary>
         private void OnScoreChange(float argScoreDelta)
         {
+            if (treatmentEventsRunning)
+            {
+                treatmentEventsPending = true;
+                return;
+            }
             StartCoroutine(E_RunTreatmentEvents());
         }
 
@@ -128,7 +135,13 @@ namespace TrustYourDoctor.Core.EndlessMode
 
         private IEnumerator E_RunTreatmentEvents()
         {
-            yield return E_ProcessEvents(treatmentEvents);
+            treatmentEventsRunning = true;
+            do
+            {
+                treatmentEventsPending = false;
+                yield return E_ProcessEvents(treatmentEvents);
+            } while (treatmentEventsPending);
+            treatmentEventsRunning = false;
             // Once every treatment event has ended, new patients are no longer hooked. Handlers
             // already attached to earlier patients stay attached.
             if (treatmentEvents.Count == 0)
