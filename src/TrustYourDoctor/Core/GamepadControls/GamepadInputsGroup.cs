@@ -12,14 +12,26 @@ namespace TrustYourDoctor.Core.GamepadControls
     {
         public bool IsActive => isActive;
         private bool isActive;
+        private System.Action unsubscribe;
 
         protected virtual void Awake()
         {
             var eventBus = GameModulesHandler.GameModules.GetModule<EventGameModule>().InputsEventBus;
             
-            // Subscribed in Awake and never unsubscribed here.
+            // Subscribed in Awake and unsubscribed in OnDestroy.
             eventBus.OnGamepadFocusLost += OnFocusLost;
             eventBus.OnGamepadFocusGained += OnGamepadFocusGained;
+            unsubscribe = () =>
+            {
+                eventBus.OnGamepadFocusLost -= OnFocusLost;
+                eventBus.OnGamepadFocusGained -= OnGamepadFocusGained;
+            };
+        }
+
+        protected virtual void OnDestroy()
+        {
+            unsubscribe?.Invoke();
+            unsubscribe = null;
         }
 
         private void OnFocusLost(CameraFocusPoint argFocusPoint)
