@@ -378,7 +378,8 @@ namespace TrustYourDoctor.Core.Illnesses
             // one before the position is sent.
             if (pageInfo != currentInputPage)
             {
-                MouseExit(argPageSide); 
+                currentInputPage?.EndInput();
+                currentInputPage = null;
                 MouseEnter(argPageSide);
             }
 
