@@ -66,9 +66,9 @@ namespace TrustYourDoctor.Core.InputSystem
                 concreteMousePos = TryGetMousePosition().ClampToRect(boundary);
                 if (@break)
                 {
-                    // The released-button position comes back as zero clamped to the boundary, so
-                    // end events usually carry the boundary's corner.
-                    breakPos = concreteMousePos;
+                    // The released-button position comes back as zero, so end events carry the
+                    // last dragged position instead.
+                    breakPos = prevMousePos;
                     break;
                 }
                 Drag(concreteMousePos);
