@@ -28,7 +28,7 @@ namespace TrustYourDoctor.Core.InputSystem
 
         public int MouseButton = 0;// LMB
 
-        private int rayMask;
+        private int rayMask = Physics.DefaultRaycastLayers;
 
         public float RayDist = 100;
 
