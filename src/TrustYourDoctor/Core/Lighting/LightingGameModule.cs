@@ -168,7 +168,7 @@ namespace TrustYourDoctor.Core.Lighting
 
             CurrentLighting = lightTool;
             // Setting IsOn raises the switch event, so dependants update to the new light.
-            CurrentLighting.IsOn = isOn;
+            CurrentLighting.IsOn = isOn && duration.Value > 0;
 
             Object.Instantiate(lampData.prefab);
         }
