@@ -24,10 +24,10 @@ namespace TrustYourDoctor.Core.Lighting
                 return;
             }
 
-            // Without the lighting module the presenter stays alive with a null model, so
-            // TrySwitch and IsSwitchable would then dereference null.
+            // Without the lighting module there is no model, so the presenter removes itself.
             if (!GameModulesHandler.GameModules.TryGetModule<LightingGameModule>(out var lightingGameModule))
             {
+                Destroy(this);
                 return;
             }
 
