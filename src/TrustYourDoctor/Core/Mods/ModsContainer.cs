@@ -46,7 +46,7 @@ namespace TrustYourDoctor.Core.Mods
                             var arg = modSplitted[i];
                             if (arg.StartsWith('\''))
                             {
-                                for (int j = i + 1; j < modSplitted.Length; j++)
+                                for (int j = i + 1; j < modSplitted.Length && !(arg.Length > 1 && arg.EndsWith('\'')); j++)
                                 {
                                     i++;
                                     var temparg = modSplitted[j];
