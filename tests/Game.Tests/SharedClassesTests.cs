@@ -34,6 +34,7 @@ namespace Game.Tests
             var loaded = new SaveData();
             loaded.LoadSaveData(json);
             SaveUtils.LoadByData(loaded);
+            SaveUtils.SaveData.GetJsonSaveData(); // saved while no gameplay module is there yet
             GameModulesHandler.GameModules.AddModule<EventGameModule>();
             gameplay = GameModulesHandler.GameModules.AddModule<ClassicFishmanModule>();
             GameModulesHandler.GameModules.Start();

@@ -97,12 +97,14 @@ namespace TrustYourDoctor.Core.NewFishmanSystem
         {
             // A copy of the live records is put in place only while serializing and cleared
             // afterwards. If the gameplay module is absent, whatever the field holds is written
-            // instead.
-            if (GameModulesHandler.GameModules.TryGetModule<FishmanGameplayModule>(out var module))
+            // instead and kept.
+            bool hasModule = GameModulesHandler.GameModules.TryGetModule<FishmanGameplayModule>(out var module);
+            if (hasModule)
                 fishmenRecords = new SerializableDictionary<int, FishmanData>(module.FishmanRecords);
 
             var result = base.GetJsonSaveData();
-            fishmenRecords = null;
+            if (hasModule)
+                fishmenRecords = null;
             return result;
         }
     }
