@@ -3,6 +3,7 @@ using System.Linq;
 using System.Reflection;
 using MiteZa.GameModules;
 using MiteZa.TrustYourDoctor.Core.TreatmentGame;
+using MiteZa.TrustYourDoctor.Core.TreatmentGame.Hints;
 using TMPro;
 using TrustYourDoctor.Core.Dialogues;
 using TrustYourDoctor.Core.GameItems;
@@ -170,7 +171,18 @@ namespace Game.Tests
             greetings.dialoguePhrases = new[] { JsonUtility.FromJson<DialogueEntry>("{'messageLocalized':{'key':'Hello'}}") };
             try
             {
+                // the patient's hints: two lines about the dose
+                var hints = Game.AddModule<HintsModule>();
+                hints.Start();
+                var lines = new[] { "A", "B" }.Select(k => JsonUtility.FromJson<DialogueEntry>("{'messageLocalized':{'key':'" + k + "'}}")).ToList();
+                hints.HintsDatabase.doseHints = new[] { IllnessDose.Low, IllnessDose.High }.Select(d => new DoseHints { dose = d, dialogueEntries = lines }).ToArray();
+                var combo = new HintCombo();
+                combo.hints.Add(new Dose());
+                hints.HintCombos.combos = new[] { combo };
                 var patient = new PatientModel(null);
+                // the patient's treatment holds the illness (its slots, which need the treatment module, left out)
+                patient.TreatmentModel = Fixture.With((TreatmentModel)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(TreatmentModel)),
+                    ("_illness", new Illness(Resources.Load<IllnessCategory>("Illnesses/Sanguine"), 3)));
                 var said = new List<System.Action>();
                 patient.DialogueModel.OnDialogueAdded += c => said.Add(c.onComplete);
                 new SkippablePatientDialogueSequence(new PatientVisitProcess(patient, Difficulty.Easy));
@@ -180,10 +192,10 @@ namespace Game.Tests
                 events.InteractableEventBus.InvokeOnStartToInject();
                 events.InteractableEventBus.InvokeOnStartToInject();
                 said[0]();
-                // no hints are looked up or said afterwards
+                // the hints are put up at once, unspoken, and nothing is said afterwards
                 Assert.Empty(Fixture.Errors(() => EngineHost.RunFrames(5)));
                 Assert.Single(said);
-                Assert.Equal("Hello", ((DialogueEntry)Assert.Single(patient.DialogueModel.Entries).dialogueEntry).LocalizationKey);
+                Assert.Equal(new[] { "Hello", "A", "B" }, patient.DialogueModel.Entries.Select(e => ((DialogueEntry)e.dialogueEntry).LocalizationKey));
             }
             finally { greetings.dialoguePhrases = new DialogueEntry[0]; }
         }

@@ -50,7 +50,9 @@ namespace TrustYourDoctor.Core.PatientAcceptance
             GameModuleManager.Instance.StopCoroutine(seq);
             seq = null;
             // entriesLeft is still null if the skip lands during the greeting, before hints were
-            // fetched; then nothing is flushed.
+            // fetched; then they are fetched here before flushing.
+            if (entriesLeft == null)
+                entriesLeft = GameModulesHandler.GameModules.GetModule<HintsModule>().GetHints(patientVisitProcess.Patient.TreatmentModel.Illness, patientVisitProcess.Difficulty);
             if (entriesLeft.IsNullOrEmpty()) return;
             var model = patientVisitProcess.Patient.DialogueModel;
             foreach (var entry in entriesLeft)
