@@ -574,5 +574,19 @@ namespace Game.Tests
             Assert.True(creature == null && possession.PossessingCreature == null);
             Assert.Equal(CharacterView.VisibilityState.Present, patient.VisibilityState);
         }
+
+        [Fact]
+        public void EndingAPossessionWhenNoneRunsLeavesTheNextGlitchFree()
+        {
+            Fixture.Reset();
+            Audio();
+            Modules(typeof(PossessionModule));
+            Game.Start();
+            var possession = Game.GetModule<PossessionModule>();
+
+            possession.EndPossession();
+            Assert.True(possession.StartGlitch());
+            Assert.True(EngineHost.RunUntil(() => !possession.isTransitioning, 60 * 5));
+        }
     }
 }

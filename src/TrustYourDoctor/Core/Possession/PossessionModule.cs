@@ -116,9 +116,9 @@ namespace TrustYourDoctor.Core.Possession
         {
             if (transitionCoroutine is not null)
                 StopCoroutine(transitionCoroutine);
-            // isTransitioning is set true even when nothing is possessed, and then only
+            // isTransitioning is set true only when a creature is possessed, and then only
             // E_EndPossesionSimple clears it again.
-            isTransitioning = true;
+            isTransitioning = creatureView && possessionProcess is not null;
             if (creatureView && possessionProcess is not null)
             {
                 StartCoroutine(E_EndPossesionSimple());
