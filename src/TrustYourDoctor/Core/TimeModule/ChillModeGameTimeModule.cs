@@ -38,12 +38,12 @@ namespace TrustYourDoctor.Core.TimeModule
 
         protected override void TickElapsedTime()
         {
-            if (!_tickTime)
+            if (!_tickTime || _charactersToComeCount <= 0)
                 return;
 
             var beginTimeInSeconds = TimeToSeconds(targetTimeRange.beginTime);
             // Only the hour difference is used; minutes of both range ends are ignored. With 0
-            // visitors this divides by zero.
+            // visitors the clock does not tick.
             var targetTimeInSeconds = TimeToSeconds(
                 targetTimeRange.endTime.hours - targetTimeRange.beginTime.hours,
                 0) / _charactersToComeCount;
