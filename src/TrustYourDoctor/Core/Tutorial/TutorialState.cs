@@ -77,7 +77,7 @@ namespace TrustYourDoctor.Core.Tutorial
             // The tutorial visitor is started only when nobody is waiting outside.
             if (visitorModule.HasOutsideProcess())
             {
-                throw null;
+                return;
             }
 
             var proc = tutorialEvent.VisitorProcess;
