@@ -25,7 +25,7 @@ namespace TrustYourDoctor.Core.UI
 
             // Covers an item that is already selected before Start runs, because OnSelect fired
             // before _scrollRect was set.
-            if (EventSystem.current.currentSelectedGameObject == gameObject)
+            if (EventSystem.current.currentSelectedGameObject == gameObject && _scrollRect.AutoScrollSpeed > 0f)
                 ScrollToView();
         }
 
