@@ -20,6 +20,7 @@ namespace TrustYourDoctor.Core.Usables
         
         IUsable currentUsable;
         Coroutine currentUseRoutine;
+        Coroutine currentUsageLoop;
         Dictionary<string, IUsable> usables = new Dictionary<string, IUsable>();
 
         public IUsable Current => currentUsable;
@@ -125,6 +126,7 @@ namespace TrustYourDoctor.Core.Usables
             OnUsableForceStopped?.Invoke(currentUsable);
             
             StopCoroutine(currentUseRoutine);
+            if (currentUsageLoop != null) StopCoroutine(currentUsageLoop);
             currentUseRoutine = StartCoroutine(E_Use(usable));
         }
 
@@ -138,7 +140,9 @@ namespace TrustYourDoctor.Core.Usables
             
             OnStartedUse?.Invoke(usable);
             
-            yield return StartCoroutine(usable.E_UsageLoop());
+            currentUsageLoop = StartCoroutine(usable.E_UsageLoop());
+            yield return currentUsageLoop;
+            currentUsageLoop = null;
 
             currentUsable = null;
             currentUseRoutine = null;
@@ -157,6 +161,8 @@ namespace TrustYourDoctor.Core.Usables
             OnUsableForceStopped?.Invoke(currentUsable);
             
             StopCoroutine(currentUseRoutine);
+            if (currentUsageLoop != null) StopCoroutine(currentUsageLoop);
+            currentUsageLoop = null;
             currentUsable = null;
         }
     }
