@@ -83,6 +83,7 @@ namespace Spine
         internal TrackEntry next;
         internal bool completedOnce;
 
+        public TrackEntry Next => next;
         public int TrackIndex { get; internal set; }
         public Animation Animation { get; internal set; }
         public bool Loop { get; set; }

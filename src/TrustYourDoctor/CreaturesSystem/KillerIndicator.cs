@@ -144,6 +144,8 @@ namespace TrustYourDoctor.CreaturesSystem
                 var current = tentacle.AnimationState.GetCurrent(0);
                 if (tentacle.gameObject.activeSelf && current != null && !current.Animation.Name.Equals(growAnimName))
                 {
+                    // A shrink queued behind a finishing idle is replaced by a looping idle.
+                    if (current.Next != null) tentacle.AnimationState.SetAnimation(0, idleAnim, true);
                     return;
                 }
 
