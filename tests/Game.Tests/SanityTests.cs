@@ -245,6 +245,36 @@ namespace Game.Tests
             Assert.Equal(0.2f, Glowing(), 3);
         }
 
+        [Fact]
+        public void ATotemPutAwayDuringItsStepsFreesTheQueueAndPlaysTheNextLevelOnceBack()
+        {
+            Fixture.Reset();
+            var save = new SanitySaveModule();
+            Fixture.Set(save, "saveData", new SanitySaveDTO { activeTotems = new[] { "Manipulator" } });
+            SaveUtils.SaveData.AddModule(save);
+            Modules(typeof(CreaturesModule), typeof(DayFlowGameModule));
+            Game.Start();
+            var work = new InfinityWorkState();
+            Fixture.Set(Days(), "_currentState", work);
+
+            var info = Info("Manipulator");
+            var sequence = New<TotemSequence>();
+            sequence.totemProgressSteps = new[] { Glow(info, 1, 0.25f), Glow(info, 2, 0.5f) };
+            var material = Shelf<ManipulatorTotem>(info, sequence);
+            var totem = Object.FindObjectOfType<ManipulatorTotem>().gameObject;
+            EngineHost.RunFrames(1);
+
+            Events.SanityEventBus.InvokeAnomalyLevelProgress(new AnomalyEventContext { progressLevel = 1 });
+            EngineHost.RunFrames(3);
+            Assert.True(work.IsProcessingLocked);
+            totem.SetActive(false);
+            Assert.False(work.IsProcessingLocked);
+            totem.SetActive(true);
+            Events.SanityEventBus.InvokeAnomalyLevelProgress(new AnomalyEventContext { progressLevel = 2 });
+            EngineHost.RunFrames(30);
+            Assert.Equal(0.5f, material.GetColor(Shader.PropertyToID("_EmissionColor")).r, 3);
+        }
+
         // The classic day's creature activation, followed here by a resting state.
         private class Activation : CreaturesActivationState
         {

@@ -38,6 +38,18 @@ namespace TrustYourDoctor.CreaturesSystem
             {
                 eventModule.SanityEventBus.OnAnomalyLevelProgress -= OnAnomalyChanged;
             }
+
+            // Deactivating the object stops its coroutines without running their cleanup.
+            if (progressCoroutine != null && !gameObject.activeInHierarchy)
+            {
+                progressCoroutine = null;
+
+                if (GameModulesHandler.GameModules.TryGetModule<DayFlowGameModule>(out var module)
+                    && module.DayStateMachine.CurrentState is IWorkingState workingState)
+                {
+                    workingState.RemoveProcessLock(this);
+                }
+            }
         }
         
         #endregion
@@ -75,33 +87,38 @@ namespace TrustYourDoctor.CreaturesSystem
             // Stored before the steps run, so the next comparison uses this level.
             lastAnomaly = context;
 
-            if (!sequence.IsNullOrEmpty())
+            try
             {
-                foreach (var step in sequence)
+                if (!sequence.IsNullOrEmpty())
                 {
-                    foreach (var action in step.stepStartActions)
+                    foreach (var step in sequence)
                     {
-                        action.ProcessAction();
-                    }
+                        foreach (var action in step.stepStartActions)
+                        {
+                            action.ProcessAction();
+                        }
 
-                    Debug.Log($"Begin totem sequence: {step.title}");
+                        Debug.Log($"Begin totem sequence: {step.title}");
 
-                    yield return step.stepSequence.E_Seq();
+                        yield return step.stepSequence.E_Seq();
 
-                    foreach (var action in step.stepEndAction)
-                    {
-                        action.ProcessAction();
+                        foreach (var action in step.stepEndAction)
+                        {
+                            action.ProcessAction();
+                        }
                     }
                 }
             }
-            
-            // Cleared before unlocking so a report raised while unlocking can start a new
-            // progression.
-            progressCoroutine = null;
-
-            if (module.DayStateMachine.CurrentState is IWorkingState workingState1)
+            finally
             {
-                workingState1.RemoveProcessLock(this);
+                // Cleared before unlocking so a report raised while unlocking can start a new
+                // progression.
+                progressCoroutine = null;
+
+                if (module.DayStateMachine.CurrentState is IWorkingState workingState1)
+                {
+                    workingState1.RemoveProcessLock(this);
+                }
             }
         }
 
