@@ -50,8 +50,9 @@ namespace TrustYourDoctor.MainMenu.UI
 			newGameGroup.Init(OnMainModeClicked);
 			endlessModesGroup.Init(OnSecondaryModeClicked);
 			
-			// Added without RemoveAllListeners, unlike the other buttons, so each activation adds
-			// one more ContinueGame listener.
+			// Listeners are cleared first, like the other buttons, so only one ContinueGame
+			// listener is attached.
+			continueButton.onClick.RemoveAllListeners();
 			continueButton.onClick.AddListener(ContinueGame);
 			var savesModule = GameModulesHandler.GlobalModules.GetModule<SavesMapGameModule>();
 			// Only enable the continue button if there are any saves.
@@ -234,7 +235,10 @@ namespace TrustYourDoctor.MainMenu.UI
 
 			public void Dispose()
 			{
-				var inputModule = GameModulesHandler.GlobalModules.GetModule<InputModule>();
+				if (!GameModulesHandler.GlobalModules.TryGetModule<InputModule>(out var inputModule))
+				{
+					return;
+				}
 				inputModule.UINavigation.UnregisterNavigator(this);
 				inputModule.InputActions.UI_Input.Escape.performed -= OnEsc;
 			}
