@@ -21,6 +21,13 @@ namespace TrustYourDoctor.Runtime.Calendar
         [SerializeField]
         private GameObject todayImage;
 
+        private float defaultAlpha;
+
+        private void Awake()
+        {
+            defaultAlpha = dayText.color.a;
+        }
+
         private int day;
         public int Day
         {
@@ -41,14 +48,11 @@ namespace TrustYourDoctor.Runtime.Calendar
             bool passed = Day != 0 && Day < dateDay && (!isInStartMonth || Day >= startDate.Day);
             passedImage.SetActive(passed);
             todayImage.SetActive(Day == dateDay);
-            // In the start month, days before the story start are dimmed. The alpha is never set
-            // back, so a reused cell keeps the dimming.
-            if(isInStartMonth && Day < startDate.Day)
-            {
-                Color color = dayText.color;
-                color.a = 0.5f;
-                dayText.color = color;
-            }
+            // In the start month, days before the story start are dimmed. Other cells get their
+            // original alpha back, so a reused cell does not keep the dimming.
+            Color color = dayText.color;
+            color.a = isInStartMonth && Day < startDate.Day ? 0.5f : defaultAlpha;
+            dayText.color = color;
         }
 
         public Pool<CalendarDay> Pool { get; set; }
