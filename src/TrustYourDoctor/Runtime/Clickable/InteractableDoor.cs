@@ -30,13 +30,14 @@ namespace TrustYourDoctor.Runtime.Clickable
         {
             var eventGameModule = GameModulesHandler.GameModules.GetModule<EventGameModule>();
             eventGameModule.VisitorEventBus.OnDoorKnocked += OnDoorKnocked;
-            // Not removed in OnDestroy, unlike the knock handler.
+            // Removed in OnDestroy, like the knock handler.
             eventGameModule.InputsEventBus.OnClickedDoorShortcut += MouseDown;
         }
 
         void OnDestroy()
         {
             GameModulesHandler.GameModules.GetModule<EventGameModule>().VisitorEventBus.OnDoorKnocked -= OnDoorKnocked;
+            GameModulesHandler.GameModules.GetModule<EventGameModule>().InputsEventBus.OnClickedDoorShortcut -= MouseDown;
         }
         
         public void SwitchDoorState()
