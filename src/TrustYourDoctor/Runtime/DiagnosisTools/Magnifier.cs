@@ -41,7 +41,7 @@ namespace TrustYourDoctor.Runtime.DiagnosisTools
                         // containers; stays empty when the character cannot be undressed.
                         _magnifiableBodyParts = process.CharacterView.symptomContainers.SelectMany(c => c.ControlledBodyParts.Where(bp => bp.canMagnifyBodypart)).ToArray();
                     }
-                    else _magnifiableBodyParts = new SymptomBodyPart[0];
+                    else return new SymptomBodyPart[0];
                 }
 
                 return _magnifiableBodyParts;
