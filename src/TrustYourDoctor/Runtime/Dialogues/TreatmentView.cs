@@ -57,22 +57,25 @@ namespace TrustYourDoctor.Runtime.Dialogues
             // manager so it keeps going while this object is disabled.
             bubble.Appear(.36f, () =>
             {
+                if (previous != bubble)
+                    return;
                 GameModuleManager.Instance.StartCoroutine(E_Await(entry, onComplete));
             });
         }
 
         IEnumerator E_Await(string msg, Action onComplete)
         {
+            var bubble = previous;
             // With no speaker the bubble fades out at once after appearing.
             yield return new WaitForSeconds(Speaker == null ? 0 : Speaker.Speak(msg));
 
             // If a newer entry replaced the bubble, onComplete for this entry is never invoked.
-            if (previous)
+            if (previous && previous == bubble)
             {
-                previous.Hide_FadeOut(1.2f, () =>
+                bubble.Hide_FadeOut(1.2f, () =>
                 {
-                    if (previous && previous.gameObject)
-                        Destroy(previous.gameObject);
+                    if (bubble && bubble.gameObject)
+                        Destroy(bubble.gameObject);
 
                     onComplete?.Invoke();
                 });
