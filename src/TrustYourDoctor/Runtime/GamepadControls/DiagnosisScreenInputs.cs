@@ -30,13 +30,23 @@ namespace TrustYourDoctor.Runtime.GamepadControls
 
         private void SetupInputs()
         {
-            // Handlers are subscribed once at Awake and stay attached; whether they fire is
-            // governed only by enabling or disabling the action map.
+            // Handlers are subscribed once at Awake and stay attached until OnDestroy; whether they
+            // fire is governed only by enabling or disabling the action map.
             var input = GameModulesHandler.GlobalModules.GetModule<InputModule>().InputActions.Gamepad_DiagnosisNavigation;
         
             input.MoveLeft.performed += MoveLeft;
             input.MoveRight.performed += MoveRight;
             input.Accept.performed += Accept;
+        }
+
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            var input = GameModulesHandler.GlobalModules.GetModule<InputModule>().InputActions.Gamepad_DiagnosisNavigation;
+
+            input.MoveLeft.performed -= MoveLeft;
+            input.MoveRight.performed -= MoveRight;
+            input.Accept.performed -= Accept;
         }
         
         protected override void OnActivated()
