@@ -39,6 +39,21 @@ namespace TrustYourDoctor.Runtime.GamepadControls
             input.ToggleMixMode.performed += ToggleMixMode;
             input.Cancel.performed += OnCancel;
         }
+
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            var input = GameModulesHandler.GlobalModules.GetModule<InputModule>().InputActions.Gamepad_SyringeNavigation;
+
+            input.MoveLeft.performed -= OnMoveLeft;
+            input.MoveRight.performed -= OnMoveRight;
+            input.DoseUp.performed -= AddDose;
+            input.DoseDown.performed -= RemoveDose;
+            input.EmptySyringe.performed -= EmptySyringe;
+            input.Inject.performed -= Inject;
+            input.ToggleMixMode.performed -= ToggleMixMode;
+            input.Cancel.performed -= OnCancel;
+        }
         
         protected override void OnActivated()
         {
