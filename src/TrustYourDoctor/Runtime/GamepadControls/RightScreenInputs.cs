@@ -38,6 +38,18 @@ namespace TrustYourDoctor.Runtime.GamepadControls
             input.SwitchLight.performed += OnSwitchLight;
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            var input = GameModulesHandler.GlobalModules.GetModule<InputModule>().InputActions.Gamepad_RightScreenNavigation;
+
+            input.MoveUp.performed -= OnUp;
+            input.MoveDown.performed -= OnDown;
+            input.MoveLeft.performed -= OnLeft;
+            input.MoveRight.performed -= OnRight;
+            input.SwitchLight.performed -= OnSwitchLight;
+        }
+
         protected override void OnActivated()
         {
             GameModulesHandler.GlobalModules.GetModule<InputModule>().InputActions.Gamepad_CommonInput.Enable();
