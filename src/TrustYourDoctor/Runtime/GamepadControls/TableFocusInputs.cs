@@ -42,6 +42,16 @@ namespace TrustYourDoctor.Runtime.GamepadControls
             input.Sign.performed += Sign;
         }
         
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            var input = GameModulesHandler.GlobalModules.GetModule<InputModule>().InputActions.Gamepad_TableNavigation;
+        
+            input.FocusLeftItem.performed -= FocusLeftItem;
+            input.FocusMedcard.performed -= FocusMedcard;
+            input.Sign.performed -= Sign;
+        }
+        
         protected override void OnActivated()
         {
             var inputActions = GameModulesHandler.GlobalModules.GetModule<InputModule>().InputActions;
