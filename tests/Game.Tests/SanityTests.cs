@@ -441,6 +441,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void OwlSavedOutsideStaysAwayAtGameplay()
+        {
+            Fixture.Reset();
+            var save = new PetSaveModule();
+            save.New();
+            save.pets["Owl"].petState = PetState.Outside;
+            SaveUtils.SaveData.AddModule(save);
+            var states = Global.AddModule<GameStatesModule>();
+            Global.Start();
+            SaveUtils.SaveData.AddModule(new GlobalVariablesSaveModule());
+            Modules(typeof(GlobalGameVariablesModule), typeof(PetModule));
+            Game.Start();
+
+            states.gameStateMachine.SetState(new Playing());
+            EngineHost.RunFrames(2);
+            Assert.Null(Object.FindObjectOfType<PetView>());
+            Assert.Equal(PetState.Outside, Game.GetModule<PetModule>().pets["Owl"].petState);
+        }
+
+        [Fact]
         public void KillerWakesInTheDarkShrinksInTheLightAndWakesAgainInTheNextDark()
         {
             Fixture.Reset();

@@ -20,6 +20,7 @@ namespace TrustYourDoctor.Runtime.Pet
         public void PlacePetAtPoint(int argPoint, PetView.PetVisibilityState argVisibility)
         {
             WarpTo(argPoint);
+            _petView.SetVisibility(argVisibility);
         }
         
         public IEnumerator ECome()

@@ -68,7 +68,7 @@ namespace TrustYourDoctor.Runtime.Pet
                 case PetState.Outside:
                 case PetState.Dead:
                     // Outside and dead pets are warped to point 0 and then destroyed through None
-                    // visibility handling only if the path applies it.
+                    // visibility handling.
                     _petComePath.PlacePetAtPoint(0, PetVisibilityState.None);
                     break;
                 case PetState.Inside:
