@@ -32,12 +32,15 @@ namespace TrustYourDoctor.Runtime.Pet
 
         private PetComePath _petComePath;
 
+        private EventGameModule _dayModule;
+
         [HeaderAttribute("Fast Solution")]
         public PolymorphList<ICondition> nightStateLeaveConditions;
 
         private void Start()
         {
             var dayModule = GameModulesHandler.GameModules.GetModule<EventGameModule>();
+            _dayModule = dayModule;
             dayModule.DayFlowEventsBus.OnDayStateChanged += OnDayStateChanged;
         }
 
@@ -83,6 +86,10 @@ namespace TrustYourDoctor.Runtime.Pet
 
         private void OnDestroy()
         {
+            if (_dayModule != null)
+            {
+                _dayModule.DayFlowEventsBus.OnDayStateChanged -= OnDayStateChanged;
+            }
             _presenter?.Dispose();
         }
 
