@@ -20,15 +20,15 @@ namespace TrustYourDoctor.Runtime.SanitySystem
 
         public override VisibilityAnomalyProvider.Controller GetAnomalyController(VisibilityAnomalyProvider anomalyProvider)
         {
-            // The result of the try is not checked, so this expects a visitor to be outside.
-            GameModulesHandler.GameModules.GetModule<VisitorModule>().TryGetOutsideProcess(out VisitorProcess visitorProcess);
-            switcher = new CharacterSwitcher(visitorProcess.CharacterView, prefab);
+            // Without a visitor outside there is no switcher, and the view leaves the look as it is.
+            bool hasVisitor = GameModulesHandler.GameModules.GetModule<VisitorModule>().TryGetOutsideProcess(out VisitorProcess visitorProcess);
+            switcher = hasVisitor ? new CharacterSwitcher(visitorProcess.CharacterView, prefab) : null;
             return new Controller(anomalyProvider, this);
         }
 
         public override void SetVisible(bool visible)
         {
-            if(kill)
+            if(kill || switcher == null)
                 return;
             // Only a real change of state swaps the character.
             if(visible == isSwitched)
