@@ -190,8 +190,11 @@ namespace Game.Tests
 
             // nobody outside: neither starts
             Anomaly<CharacterTransformationAnomaly>(("prefab", (object)alternate)).BeginActivationProcess(results.Add);
-            Anomaly<CharacterTransparentAnomaly>().BeginActivationProcess(results.Add);
+            var unstarted = Anomaly<CharacterTransparentAnomaly>();
+            unstarted.BeginActivationProcess(results.Add);
             Assert.Empty(results);
+            // hiding the one that never started has nothing to fade back in
+            unstarted.Hide();
             Symptom Lungs() => With(New<StethoscopeSymptom>(), ("bodyPart", "Lungs"));
             var extras = new Symptom[] { Lungs(), New<MagnifiedViewSymptom>() };
             Anomaly<ExtraSymptomAnomaly>(("symptoms", extras)).BeginActivationProcess(results.Add);

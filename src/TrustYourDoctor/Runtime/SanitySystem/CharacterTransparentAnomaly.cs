@@ -55,7 +55,7 @@ var characterView = process.CharacterView;
 
             public override void Hide()
             {
-                characterView.FadeIn(1.5f);
+                if (characterView != null) characterView.FadeIn(1.5f);
             }
         }
     }
