@@ -40,6 +40,11 @@ namespace TrustYourDoctor.Runtime.ScriptableScheduleEvents
         {
             base.End();
             CutSubtitle();
+            if (pm != null)
+            {
+                pm.TreatmentModel.OnScoreChanged -= OnPatientScoreChanged;
+                pm = null;
+            }
             if (GameModulesHandler.GameModules.TryGetModule<EventGameModule>(out var eventGameModule))
             {
                 eventGameModule.InteractableEventBus.OnStartToSign -= OnStartToSign;
@@ -69,9 +74,9 @@ namespace TrustYourDoctor.Runtime.ScriptableScheduleEvents
         {
             if(argVisitor == pm)
             {
-                // The subtitle is stopped before pm is cleared. The score handler stays attached
-                // to the departed patient's TreatmentModel.
+                // The subtitle is stopped and the score handler detached before pm is cleared.
                 CutSubtitle();
+                if (pm != null) pm.TreatmentModel.OnScoreChanged -= OnPatientScoreChanged;
                 pm = null;
             }
         }
