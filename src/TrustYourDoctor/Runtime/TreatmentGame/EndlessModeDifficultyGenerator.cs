@@ -47,11 +47,11 @@ namespace TrustYourDoctor.Runtime.TreatmentGame
 
             /// <summary>
             /// At most one entry is dequeued per call, so thresholds that are already passed
-            /// advance one call at a time. Until the first threshold is reached, diff is null.
+            /// advance one call at a time. Until the first threshold is reached, the lowest entry is used.
             /// </summary>
             private Difficulty GetDifficulty(Queue<EndlessDifficulty> queue, ref EndlessDifficulty diff)
             {
-                if (queue.TryPeek(out var genData) && GameModulesHandler.GameModules.GetModule<EndlessBaseModule>().TotalPatients >= genData.patientCount)
+                if (queue.TryPeek(out var genData) && (diff == null || GameModulesHandler.GameModules.GetModule<EndlessBaseModule>().TotalPatients >= genData.patientCount))
                 {
                     diff = genData;
                     queue.Dequeue();
