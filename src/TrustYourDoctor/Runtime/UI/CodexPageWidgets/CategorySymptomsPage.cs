@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using MiteZa.Core.UI;
 using MiteZa.Extensions;
@@ -26,6 +27,7 @@ namespace TrustYourDoctor.Runtime.UI.CodexPageWidgets
 		[SerializeField] private CategorySymptomsBlock categorySymptomsBlockTemplate;
 
 		private CategorySymptomsPageInfo.CategorySymptomsPageContext _pageContext;
+		private readonly List<CategorySymptomsBlock> _spawnedBlocks = new();
 
 		protected override void OnContextSet()
 		{
@@ -42,13 +44,21 @@ namespace TrustYourDoctor.Runtime.UI.CodexPageWidgets
 
 			title.text = _pageContext.healthType.ToString();
 
-			// Blocks are added on every context set and old ones are not removed.
+			// Blocks from a previous context set are removed before new ones are added.
+			foreach (CategorySymptomsBlock oldBlock in _spawnedBlocks)
+			{
+				if (oldBlock == null) continue;
+				oldBlock.gameObject.SetActive(false);
+				Destroy(oldBlock.gameObject);
+			}
+			_spawnedBlocks.Clear();
 			foreach (IllnessCategorySymptom illnessCategorySymptom in GameModulesHandler.GameModules
 				         .GetModule<TreatmentModule>().SymptomsDatabase.illnessCategorySymptoms
 				         .Where(x => x.argIllnessCategory.IllnessHealthType == _pageContext.healthType))
 			{
 				CategorySymptomsBlock symptomsBlock =
 					Instantiate(categorySymptomsBlockTemplate, categorySymptomBlocksContainer);
+				_spawnedBlocks.Add(symptomsBlock);
 				symptomsBlock.SetCategory(illnessCategorySymptom.argIllnessCategory);
 				symptomsBlock.gameObject.SetActive(true);
 			}
