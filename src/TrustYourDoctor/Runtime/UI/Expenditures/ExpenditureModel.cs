@@ -217,7 +217,7 @@ namespace TrustYourDoctor.Runtime.UI.Expenditures
 		}
 
 		/// <summary>
-		/// Restocks once per selected unit. The achievement unlocks even when the count is zero.
+		/// Restocks once per selected unit. The achievement unlocks only when the count is above zero.
 		/// </summary>
 		public void Buy()
 		{
@@ -228,7 +228,7 @@ namespace TrustYourDoctor.Runtime.UI.Expenditures
 					expenditureInfo.type.Restock();
 				}
 
-				if (!string.IsNullOrWhiteSpace(expenditureInfo.triggeredAchievementKey))
+				if (count > 0 && !string.IsNullOrWhiteSpace(expenditureInfo.triggeredAchievementKey))
 				{
 					GameModulesHandler.GlobalModules
 					                  .GetModule<AchievementsModule>()
