@@ -25,6 +25,13 @@ namespace TrustYourDoctor.Runtime.UI
             medicine.OnFillValueChanged += OnMedicineFillChanged;
             OnMedicineFillChanged(medicine.Count);
         }
+        private void OnEnable()
+        {
+            if (!medicine) return;
+            medicine.OnFillValueChanged -= OnMedicineFillChanged;
+            medicine.OnFillValueChanged += OnMedicineFillChanged;
+            OnMedicineFillChanged(medicine.Count);
+        }
         private void OnDisable()
         {
             if (medicine) medicine.OnFillValueChanged -= OnMedicineFillChanged;
