@@ -52,6 +52,8 @@ namespace TrustYourDoctor.Runtime.UI
             // и выбранный фильтр может потерятся
             if (GameModulesHandler.GameModules.GetModule<IllnessCodexGameModule>().IllnessCodexModel.filteredSymptoms.Contains(_symptom))
                 OnSymptomAdded(_symptom);
+            else
+                OnSymptomRemoved(_symptom);
         }
 
         private void OnSymptomRemoved(Symptom argSymptom)
