@@ -32,7 +32,7 @@ namespace TrustYourDoctor.Runtime.UI
 
                 // The category comes from the first condition only; if there are no conditions,
                 // All is true and category is null.
-                var category = (symptomForFishman.conditions.First() as CategorySymptomPickCondition)?.category;
+                var category = (symptomForFishman.conditions.FirstOrDefault() as CategorySymptomPickCondition)?.category;
 
                 return CreateArray(symptomForFishman.symptoms, category);
             }
