@@ -10,7 +10,7 @@ using UnityEngine.UI;
 namespace TrustYourDoctor.Runtime.UI
 {
     /// <summary>
-    /// Confirmation dialog. Each button runs its action from the context and then closes the top
+    /// Confirmation dialog. Each button runs its action from the context and closes the top
     /// widget.
     /// </summary>
     public class YesNoWidget : Widget, INavigationIntiator
@@ -43,17 +43,19 @@ namespace TrustYourDoctor.Runtime.UI
             yes.onClick.RemoveAllListeners();
             yes.onClick.AddListener(() =>
             {
-                // The action runs before Undo, so it may open another widget. Undo then pops
-                // whichever name is on top of the stack.
-                _context.yesAction?.Invoke();
+                // Undo runs before the action, so a widget the action opens stays on top of the
+                // stack.
+                var yesAction = _context.yesAction;
                 GameModulesHandler.GlobalModules.GetModule<UIModule>().widgetCommand.Undo();
+                yesAction?.Invoke();
             });
             
             no.onClick.RemoveAllListeners();
             no.onClick.AddListener(() =>
             {
-                _context.noAction?.Invoke();
+                var noAction = _context.noAction;
                 GameModulesHandler.GlobalModules.GetModule<UIModule>().widgetCommand.Undo();
+                noAction?.Invoke();
             });
             
             UpdateUI();
