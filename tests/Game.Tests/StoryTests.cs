@@ -157,6 +157,8 @@ namespace Game.Tests
             var calendar = Calendar(0.02f, // twelve hours pass in 1.2 seconds
                 Node(Event("first", new[] { comeIn, Flags("visited"), queueMissing }), false, "first_done"),
                 Node(Event("banned", new[] { comeIn, Flags("banned") }, new HasNoFlagCondition { bannedFlags = new[] { "visited" } }), true),
+                // one of its banned flags set is enough to keep it away
+                Node(Event("banned_too", new[] { comeIn, Flags("banned_too") }, new HasNoFlagCondition { bannedFlags = new[] { "visited", "never_set" } }), true),
                 Node(Event("story", new[] { comeIn, Flags("story") }, Has("first_done")), true, "story_done"),
                 Node(Event("late", new[] { comeIn, Flags("late") }), false));
             Game.AddModule<GameStoryModule>().Setup(calendar);
@@ -170,7 +172,7 @@ namespace Game.Tests
 
             Assert.True(EngineHost.RunUntil(() => machine.CurrentState is DayConclusionState, 60 * 10));
             Assert.True(variables.HasFlags("story", "story_done"));
-            Assert.False(variables.HasFlags("banned"));
+            Assert.False(variables.HasFlags("banned") || variables.HasFlags("banned_too"));
             Assert.False(variables.HasFlags("late")); // closing time came first: only story events were left to run
             Assert.Empty(SaveUtils.SaveData.GetModule<EventSaveModule>().eventPathsQueue);
             Assert.Equal(new[] { "WorkTimeState", "DayConclusionState" }, reached);

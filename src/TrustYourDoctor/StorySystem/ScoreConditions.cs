@@ -45,12 +45,12 @@ namespace TrustYourDoctor.StorySystem
 		public string[] bannedFlags;
 
 		/// <summary>
-		/// Negates HasFlags on the whole array, so it fails only when all banned flags are set; one
-		/// banned flag alone still passes.
+		/// Checks each banned flag with HasFlags, so it fails as soon as any one banned flag is set.
 		/// </summary>
 		public bool Evaluate()
 		{
-			return !GameModulesHandler.GameModules.GetModule<GlobalGameVariablesModule>().HasFlags(bannedFlags);
+			var variables = GameModulesHandler.GameModules.GetModule<GlobalGameVariablesModule>();
+			return !bannedFlags.Any(flag => variables.HasFlags(new[] { flag }));
 		}
 	}
 	
