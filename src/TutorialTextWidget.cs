@@ -24,6 +24,9 @@ public class TutorialTextWidget : Widget
      private LocalizedField _context;
     public LocalizedField CurrentContext => _context;
 
+    // Gamepad skip handler currently on the event bus, so it can be removed when the step changes.
+    private Action _gamepadSkip;
+
     /// <summary>
     /// A context that is not a LocalizedField clears the text and plays no popup sound.
     /// </summary>
@@ -72,15 +75,22 @@ public class TutorialTextWidget : Widget
             skipVisualAid.SetActive(true);
         }
         
-        GameModulesHandler.GameModules.GetModule<EventGameModule>().InputsEventBus.OnGamepadAltAction += OnSkip;
+        GameModulesHandler.GameModules.GetModule<EventGameModule>().InputsEventBus.OnGamepadAltAction -= _gamepadSkip;
+        _gamepadSkip = OnSkip;
+        GameModulesHandler.GameModules.GetModule<EventGameModule>().InputsEventBus.OnGamepadAltAction += _gamepadSkip;
     }
 
     /// <summary>
-    /// Only the button listeners are cleared here; a gamepad subscription added by SetSkippable
-    /// stays until it fires.
+    /// Clears the button listeners and removes any gamepad subscription added by SetSkippable.
     /// </summary>
     public void SetUnskippable()
     {
+        if (_gamepadSkip != null)
+        {
+            GameModulesHandler.GameModules.GetModule<EventGameModule>().InputsEventBus.OnGamepadAltAction -= _gamepadSkip;
+            _gamepadSkip = null;
+        }
+
         if (skipButton)
         {
             skipButton.onClick.RemoveAllListeners();
