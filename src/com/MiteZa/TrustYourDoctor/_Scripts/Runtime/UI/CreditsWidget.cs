@@ -1,5 +1,6 @@
 using MiteZa.Core.UI;
 using MiteZa.GameModules;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace com.MiteZa.TrustYourDoctor._Scripts.Runtime.UI
@@ -11,6 +12,7 @@ namespace com.MiteZa.TrustYourDoctor._Scripts.Runtime.UI
         [SerializeField] private CreditsCategoryBlock categoryBlock;
         [SerializeField] private CreditsAutoScroller creditsAutoScroller;
         [SerializeField] private UnityEngine.UI.Button backButton;
+        private readonly List<CreditsCategoryBlock> _spawnedBlocks = new List<CreditsCategoryBlock>();
 
         protected override void OnActivate()
         {
@@ -20,9 +22,16 @@ namespace com.MiteZa.TrustYourDoctor._Scripts.Runtime.UI
 
             // Every activation instantiates fresh blocks. A category with an empty persons array
             // gets a block with only its title.
+            foreach (var spawned in _spawnedBlocks)
+            {
+                if (spawned != null) Destroy(spawned.gameObject);
+            }
+            _spawnedBlocks.Clear();
+
             foreach (var creditsCategory in _creditsInfo.creditsCategories)
             {
                 var block = Instantiate(categoryBlock, container);
+                _spawnedBlocks.Add(block);
                 block.gameObject.SetActive(true);
                 block.SetTitle(creditsCategory.category);
 
