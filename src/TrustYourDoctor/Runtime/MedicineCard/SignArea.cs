@@ -30,6 +30,8 @@ namespace TrustYourDoctor.Runtime.MedicineCard
             // edit fire several times.
             signInputField.onEndEdit.RemoveAllListeners();
             signInputField.onEndEdit.AddListener(EndDefineSign);
+            GameModulesHandler.GameModules.GetModule<EventGameModule>().InputsEventBus.OnClickedSignShortcut -=
+                ClickSign;
             GameModulesHandler.GameModules.GetModule<EventGameModule>().InputsEventBus.OnClickedSignShortcut +=
                 ClickSign;
         }
