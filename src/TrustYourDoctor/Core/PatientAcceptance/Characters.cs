@@ -214,7 +214,7 @@ namespace TrustYourDoctor.Core.PatientAcceptance
         {
             // Mathf.Repeat wraps around in both directions. With 5 entries, for example, 4+1 gives
             // 0 and 0-1 gives 4. With 0 entries the result is 0.
-            position = (int) Mathf.Repeat(position + argIncr, characterIDs.Count);
+            position = characterIDs.Count == 0 ? 0 : (int) Mathf.Repeat(position + argIncr, characterIDs.Count);
         }
     }
 }
