@@ -20,7 +20,7 @@ namespace TrustYourDoctor.StorySystem
             T node = new T();
             storyNodes.Add(node);
             
-            return (T)node;
+            return node;
         }
 
         public void RemoveNode(FlowNode argEventFlowNode) => storyNodes.Remove(argEventFlowNode);

@@ -48,7 +48,7 @@ namespace Evdevel.UI.Animator
                 // remaining gives 100 / 1 = 100 units per second.
                 var cur = anchoredPosition ? rectTransform.anchoredPosition : (Vector2)rectTransform.position;
                 
-                var length = ((Vector2)cur - endPosition).magnitude;
+                var length = (cur - endPosition).magnitude;
                 var time2  = (1 - time) * tweenNode.duration;
                 var speed  = length / time2;
                 

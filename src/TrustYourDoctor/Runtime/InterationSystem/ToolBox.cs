@@ -127,7 +127,7 @@ namespace TrustYourDoctor.Runtime.InterationSystem
             ActiveTools.Add(container);
             container.ShowTools(toolItemPoints
                 .Where(p => p.PlacedItem && !p.vileObject.isActive)
-                .Select(p => (ScriptableObject)(p.PlacedItem as ToolItem).ToolData));
+                .Select(p => (p.PlacedItem as ToolItem).ToolData));
             container.Active = true;
 
             // Opening tools undresses the patient so body symptoms can show.

@@ -64,7 +64,7 @@ namespace TrustYourDoctor.Runtime.Tachometer
             for (int i = minValue; i <= maxValue; i++)
             {
                 var entry = valuePool.GetNext();
-                entry.localizer.SetKey(TreatmentUtils.TreatmentScoreAsLocalizationKey((float) i));
+                entry.localizer.SetKey(TreatmentUtils.TreatmentScoreAsLocalizationKey(i));
                 valuesDictionary.Add(i, entry);
                 // Positive numbers get a leading space to match the width of the minus sign, so
                 // the degree labels stay aligned.
