@@ -18,9 +18,7 @@ public class SingularOrPluralParser : IStringParser
             int number = int.Parse(match.Groups[1].Value);
             string text = match.Groups[2].Value;
 
-            string replacedResult = ReplaceAlgorithm(number, text);
-
-            return replacedResult;
+            return ReplaceAlgorithm(number, text);
         });
 
         return irregularResult;

@@ -20,8 +20,7 @@ namespace TrustYourDoctor.MainMenu
             AddWaiter();
 
             AddAction(new LoadSavesAction(argNode));
-            var designEvent1 = new DesignEvent(new[] { "UserActivity", "Continue" });
-            AddAction(new SendAnalyticsEventAction(designEvent1));
+            AddAction(new SendAnalyticsEventAction(new DesignEvent(new[] { "UserActivity", "Continue" })));
             AddWaiter();
 
             AddAction(new InitializeGameplayGameModules());

@@ -16,14 +16,12 @@ namespace MiteZa.Core.UI
         public WidgetInfo GetWidgetInfo(string argKey)
         {
             // Throws when no entry has the key; the first match wins for duplicates.
-            WidgetInfo priority = widgetInfos.First(x => x.key == argKey);
-            return priority;
+            return widgetInfos.First(x => x.key == argKey);
         }
 
         public TooltipInfo GetTooltipInfo(string argKey)
         {
-            TooltipInfo priority = tooltipInfos.First(x => x.key == argKey);
-            return priority;
+            return tooltipInfos.First(x => x.key == argKey);
         }
 
         /// <summary>
