@@ -37,7 +37,7 @@ namespace TrustYourDoctor.Core.DayTime
         /// </summary>
         private bool gameOver = true;
 
-        const float visitorDelay = 1.5707964f;
+        const float visitorDelay = Mathf.PI / 2f;
 
         public override DayState nextState => new EndlessGameOverState();
 

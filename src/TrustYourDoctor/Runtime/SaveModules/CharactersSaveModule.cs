@@ -178,7 +178,7 @@ namespace TrustYourDoctor.Runtime.SaveModules
             // queue.
             if (currentTreatment <= -3f)
             {
-                currentTreatment = GameModulesHandler.GameModules.GetModule<GravediggerGameModule>().TrySacrifice(pm.CharacterInfo) ? -2512 : pm.IsFishman ? -4040 : -3;
+                currentTreatment = GameModulesHandler.GameModules.GetModule<GravediggerGameModule>().TrySacrifice(pm.CharacterInfo) ? GameStatistics.GravediggerDeathCode : pm.IsFishman ? GameStatistics.FishmanDeathCode : GameStatistics.NormalDeathCode;
                 dayValue.characterTreatment[pm.CharacterInfo.Id] = currentTreatment;
                 Characters.RemoveFromQueue(pm.CharacterInfo.Id);
                 return;

@@ -82,13 +82,13 @@ namespace TrustYourDoctor.Runtime.TimeVisuals
             var currentTime = CurrentSecondsOnClock();
             var targetTime = TimeGameModule.TimeToSeconds(hr, min);
             // Folds a 24-hour target onto the twelve-hour dial, so 15:00 becomes 3:00.
-            if (targetTime > 12 * 60 * 60)
-                targetTime -= 12 * 60 * 60;
+            if (targetTime > TimeGameModule.SecondsInTwelveHours)
+                targetTime -= TimeGameModule.SecondsInTwelveHours;
             
             // A target behind the hands is pushed one lap ahead, so the hands keep moving forwards
             // instead of winding back.
             if (targetTime < currentTime)
-                targetTime += 12 * 60 * 60;
+                targetTime += TimeGameModule.SecondsInTwelveHours;
 
             // Speed in seconds of clock time per real second, picked so the whole move takes
             // advanceDuration.

@@ -35,7 +35,7 @@ namespace MiteZa.TrustYourDoctor.Core.TreatmentGame
         /// </summary>
         public void SetStartDose(int argStartDose, int argDelta)
         {
-            Liquid.SetStartValue(argStartDose, 0.03f * argDelta);
+            Liquid.SetStartValue(argStartDose, Syringe.HandleAnimationOneDoseDuration * argDelta);
         }
         
         /// <summary>

@@ -62,7 +62,7 @@ namespace MiteZa.TrustYourDoctor.Core.TreatmentGame
             OnDoseChanged(delta);
 
             // Liquid must still exist here; it is released only after the animation reaches zero.
-            yield return Liquid.SetFillValue(dose, 0.03f * delta);
+            yield return Liquid.SetFillValue(dose, Syringe.HandleAnimationOneDoseDuration * delta);
 
             if (dose == 0)
             {
