@@ -171,9 +171,9 @@ namespace MiteZa.GameModules
         /// </summary>
         public void AwaitModule<T>(Action<T> callback) where T : GameModule
         {
-            if (TryGetModule<T>(out var module1))
+            if (TryGetModule<T>(out var existingModule))
             {
-                callback(module1);
+                callback(existingModule);
                 return;
             }
 

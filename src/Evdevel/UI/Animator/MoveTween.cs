@@ -49,8 +49,8 @@ namespace Evdevel.UI.Animator
                 var cur = anchoredPosition ? rectTransform.anchoredPosition : (Vector2)rectTransform.position;
                 
                 var length = (cur - endPosition).magnitude;
-                var time2  = (1 - time) * tweenNode.duration;
-                var speed  = length / time2;
+                var remainingTime = (1 - time) * tweenNode.duration;
+                var speed  = length / remainingTime;
                 
                 // The step uses Time.deltaTime, so it follows frame time rather than the
                 // animator's clock.

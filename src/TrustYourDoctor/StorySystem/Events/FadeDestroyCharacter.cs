@@ -21,11 +21,11 @@ namespace TrustYourDoctor.StorySystem.Events
             var visitorModule = GameModulesHandler.GameModules.GetModule<VisitorModule>();
 
             // With no visitor inside, the step ends and does nothing.
-            if(visitorModule.TryGetInsideProcess<VisitorProcess>(out var visitorProcess3) == false) yield break;
+            if(visitorModule.TryGetInsideProcess<VisitorProcess>(out var visitorProcess) == false) yield break;
             Debug.Log("Lukoil");
-            (visitorProcess3.Visitor as CharacterModel).DialogueModel.Hide();
-            yield return visitorProcess3.CharacterView.FadeOut(time).WaitForCompletion();
-            UnityEngine.Object.Destroy(visitorProcess3.CharacterView.gameObject);
+            (visitorProcess.Visitor as CharacterModel).DialogueModel.Hide();
+            yield return visitorProcess.CharacterView.FadeOut(time).WaitForCompletion();
+            UnityEngine.Object.Destroy(visitorProcess.CharacterView.gameObject);
         }
     }
 }
