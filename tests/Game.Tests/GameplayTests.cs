@@ -75,7 +75,7 @@ namespace Game.Tests
             return variables;
         }
 
-        // ---- issue 5 ----
+        // ---- the profile ----
 
         [Fact]
         public void ProfileWithoutSteamIsBadProfileOnFirstRunThenTheStoredName()
@@ -97,7 +97,7 @@ namespace Game.Tests
             Assert.Equal("Alice", profile.Profile.ProfileName);
         }
 
-        // ---- issue 8 ----
+        // ---- a dialogue sequence and the day's conclusion ----
 
         [Fact]
         public void DialogueSequencePlaysEachContainersEntriesInOrderOneAtATime()
@@ -224,7 +224,7 @@ namespace Game.Tests
             Assert.Equal(2, conclusion.GetCheckedPrice(""));
         }
 
-        // ---- issue 9 ----
+        // ---- the treatment ----
 
         // the classic mode's treatment (three medicines for an easy patient) and its humors
         private static IllnessCategory[] TreatmentSetup(GameItemPoint syringePoint)
