@@ -189,7 +189,7 @@ namespace Game.Tests
             alternate.characterDefinition = new CharacterDefinition { animator = creatureBody.GetComponent<Animator>(), eyes = new GameObject("Creature eyes") };
 
             // nobody outside: neither starts
-            Anomaly<CharacterTransformationAnomaly>(("prefab", (object)alternate)).BeginActivationProcess(results.Add);
+            Anomaly<CharacterTransformationAnomaly>(("prefab", alternate)).BeginActivationProcess(results.Add);
             var unstarted = Anomaly<CharacterTransparentAnomaly>();
             unstarted.BeginActivationProcess(results.Add);
             Assert.Empty(results);
@@ -213,7 +213,7 @@ namespace Game.Tests
                 .SetValue(visitors, new PatientVisitProcess(visitor, Difficulty.Easy) { CharacterView = view });
             var body = view.GetCharacterDefinition().animator;
 
-            var transformation = Anomaly<CharacterTransformationAnomaly>(("prefab", (object)alternate));
+            var transformation = Anomaly<CharacterTransformationAnomaly>(("prefab", alternate));
             transformation.BeginActivationProcess(results.Add);
             Assert.Equal("Creature body", view.GetCharacterDefinition().animator.name);
             Assert.False(body.gameObject.activeSelf);
@@ -250,7 +250,7 @@ namespace Game.Tests
             var swapObject = new GameObject("Swap");
             swapObject.transform.SetParent(prefabs.transform);
             var swap = With(swapObject.AddComponent<CharacterDefChangeAnomalyView>(), ("prefab", alternate));
-            var swapped = Anomaly<VisibilityAnomalyProvider>(("anomalyPrefab", (object)swap), ("spawnPosKey", "Door"));
+            var swapped = Anomaly<VisibilityAnomalyProvider>(("anomalyPrefab", swap), ("spawnPosKey", "Door"));
             swapped.BeginActivationProcess(results.Add);
             Assert.Same(body, view.GetCharacterDefinition().animator);
             EngineHost.RunFrames(2);
