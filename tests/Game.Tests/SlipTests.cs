@@ -146,6 +146,11 @@ namespace Game.Tests
             Assert.InRange(image.color.a, 0.05f, 0.95f);
             Assert.True(EngineHost.RunUntil(() => done, 60));
             Assert.False(image.gameObject.activeSelf);
+
+            // a fade in and out after that shows the overlay again, fully covering while its action runs
+            var covered = false;
+            fade.StartFadeInOutEffect(0.2f, 0f, () => covered = image.gameObject.activeInHierarchy && image.color.a == 1f);
+            Assert.True(EngineHost.RunUntil(() => covered, 60));
         }
     }
 }

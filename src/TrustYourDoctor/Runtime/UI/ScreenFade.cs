@@ -22,6 +22,7 @@ namespace TrustYourDoctor.Runtime.UI
         public void StartFadeInOutEffect(float fadeDuration, float waitDuration, Action actionBetweenFades = null)
         {
             var sequence = DOTween.Sequence();
+            fadedScreenImage.gameObject.SetActive(true);
             // Alpha is reset first so a second call starts from transparent instead of the
             // leftover alpha.
             fadedScreenImage.color = fadedScreenImage.color.SetAlpha(0f);
