@@ -245,6 +245,34 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AReusedSlotShowingASaveWhoseFileIsGoneDoesNotPlayIt()
+        {
+            var (ui, menu) = BootToMainMenu(EventSystemAndCameraPoint);
+            AddSave("ClassicMode");
+            // a second save listed in the map whose file is no longer on disk
+            var gone = new SaveNode(JsonUtility.FromJson<SaveNodeDto>("{\"id\":1,\"parentId\":-1,\"fileName\":\"gone\",\"day\":2,\"version\":\"v.1.1\",\"mode\":\"ClassicMode\"," +
+                                                                    "\"createTime\":\"2024-03-05T14:07:00.0000000\",\"updateTime\":\"2024-03-05T14:07:00.0000000\"}"));
+            GameModulesHandler.GlobalModules.GetModule<SavesMapGameModule>().saveNodes.Add(gone);
+            var slots = ContinueSlots(ui, menu, 2);
+            var slot = slots[0];
+
+            // deleting the first save lists the other one in the same slot
+            Field<Button>(slot, "deleteButton").onClick.Invoke();
+            YesNoWidget sure = null;
+            Assert.True(EngineHost.RunUntil(() => ui.GetWidget("YesNoPopup", out sure), 10));
+            Field<Button>(sure, "yes").onClick.Invoke();
+            Assert.True(EngineHost.RunUntil(() => slots.Count == 1 && !ui.HasWidget("YesNoPopup"), 10));
+            Assert.Same(slot, slots[0]);
+            Assert.Same(gone, slot.SaveNode);
+
+            Field<Button>(slot, "playButton").onClick.Invoke();
+            EngineHost.RunFrames(30);
+            Assert.IsType<MainMenuState>(Machine.CurrentState);
+            Assert.True(ui.HasWidget("SavedSlotsWidget"));
+            Assert.False(ui.HasWidget("Loading_widget"));
+        }
+
+        [Fact]
         public void DeletingTheLastSaveClosesTheSlotsAndTurnsContinueOff()
         {
             var (ui, menu) = BootToMainMenu(EventSystemAndCameraPoint);

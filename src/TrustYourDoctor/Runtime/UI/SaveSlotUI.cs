@@ -58,12 +58,11 @@ namespace TrustYourDoctor.Runtime.UI
                     new Argument(context, "Untitled")
                 );
             });
-            // Play is wired only when none of the save's errors is critical. A slot with a
-            // critical error gets no play listener here and keeps whatever listener it held
-            // before.
+            // Play is wired only when none of the save's errors is critical. Old listeners are
+            // removed first, so a reused slot with a critical error has no play listener.
+            playButton.onClick.RemoveAllListeners();
             if (argSaveNode.saveErrors.Count(x => x.isCritical) == 0)
             {
-                playButton.onClick.RemoveAllListeners();
                 playButton.onClick.AddListener(() =>
                 {
                     _savesMenuWidget.Play(_saveNode);
