@@ -439,6 +439,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ComicsSkippedWithoutAClosingFadeStillEndThePictureAndItsSound()
+        {
+            Start();
+            var info = ScriptableObject.CreateInstance<CutsceneInfo>();
+            var comics = new ComicsStoryScene { storySprites = new[] { new ComicsStoryScene.StorySprite { storyBoardSprite = Picture(), subtitle = new LocalizedField { key = "Comics/One" }, duration = 10 } } };
+            comics.soundEvent.Guid.Data1 = 9102;
+            info.storyScenes.Add(comics);
+            var ended = false;
+            // the ending plays its cutscene this way
+            Global.GetModule<GameStatesModule>().gameStateMachine.SetState(new CutsceneState(info, () => ended = true, true, false));
+            EngineHost.Step();
+            Assert.True(UI.HasWidget("Comics_story_widget") && UI.HasWidget("Cutscene_subtitle"));
+
+            // a skip held through the first picture ends it and cuts its sound
+            Keyboard.current.Press(Key.Space);
+            Assert.True(EngineHost.RunUntil(() => ended, 2 * 60 + 3 * 60 + 20));
+            Assert.False(UI.HasWidget("Comics_story_widget") || UI.HasWidget("Cutscene_subtitle"));
+            comics.audioInstance.getPlaybackState(out FMOD.Studio.PLAYBACK_STATE state);
+            Assert.Equal(FMOD.Studio.PLAYBACK_STATE.STOPPED, state);
+        }
+
+        [Fact]
         public void OneVideoShowsEachPhasesSubtitleInTurnThenWaitsOutTheRestOfTheClip()
         {
             Start();

@@ -146,12 +146,7 @@ namespace TrustYourDoctor.Core.GameStates
             // Stops the scene loop so OnEndAction is not also invoked from ECutscene.
             Singleton<GameModuleManager>.Instance.StopCoroutine(cutsceneCoroutine);
             
-            if (fadeOutOnFinish)
-            {
-                // currentScene is stopped only when fadeOutOnFinish is set. The fade below runs in
-                // either case.
-                yield return currentScene.EStop();
-            }
+            yield return currentScene.EStop();
             
             yield return E_FadeOut();
             
